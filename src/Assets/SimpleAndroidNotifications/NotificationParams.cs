@@ -1,0 +1,24 @@
+using System;
+using UnityEngine;
+
+namespace Assets.SimpleAndroidNotifications
+{
+    /// <summary>
+    /// Options for one notification. Sound, vibration and light are on unless turned off.
+    /// </summary>
+    public class NotificationParams
+    {
+        public int Id;
+        public TimeSpan Delay;
+        public string Title;
+        public string Message;
+        public string Ticker;
+        public bool Sound = true;
+        public bool Vibrate = true;
+        public bool Light = true;
+
+        public NotificationIcon SmallIcon;
+        public Color SmallIconColor;
+        public string LargeIcon;
+    }
+}

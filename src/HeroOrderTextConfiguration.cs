@@ -1,0 +1,11 @@
+using System;
+
+/// <summary>
+/// Order text spoken by a hero.
+/// </summary>
+[Serializable]
+public class HeroOrderTextConfiguration : BaseIdClass
+{
+	public int hero_id;
+	public string text;
+}

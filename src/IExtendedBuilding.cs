@@ -1,0 +1,7 @@
+/// <summary>
+/// Implemented by buildings that take a click action.
+/// </summary>
+public interface IExtendedBuilding
+{
+    void OnClick();
+}
