@@ -19,7 +19,7 @@ public class AchievementCounter
     /// <summary>
     /// Increase the count of a specified achievement
     /// </summary>
-    public void IncrementAchievement(int achievementType, int count)
+    public void IncrementAchievement(int achievementType, int count = 1)
     {
         if (GameManager.instance.atFriendsFarm)
         {

@@ -55,12 +55,12 @@ public class ActionWindow : Window {
 		_animation.GetComponent<Spine.Unity.SkeletonGraphic>().AnimationState.SetAnimation(0, "animation", true);
 		_discountLabel.GetComponent<Text>().text = itemPackResult.DiscountString;
 		_rewardCount.GetComponent<Text>().text = itemPackResult.item_count.ToString();
-		decimal localPrice = product != null ? product.metadata.localizedPrice : itemPackCost.item_count; //debug
+		decimal localPrice = product != null ? product.metadata.localizedPrice : (decimal)itemPackCost.item_count; //debug
 		string localPriceString = product != null ? product.metadata.localizedPriceString : itemPackCost.item_count + "$"; //debug
 		_priceNew.text = localPriceString;
 		// Reverses the discount to get the pre-discount price, e.g. 4.99 at discount_money 50
 		// gives 4.99 / 0.5 = 9.98. A discount of 100 divides by zero.
-		decimal priceOld = localPrice / (1 - 0.01m * itemPackResult.discount_money);
+		decimal priceOld = localPrice / (1 - 0.01m * (decimal)itemPackResult.discount_money);
 		// The old price is formatted to match the store's localized string, not the device culture
 		// alone.
 		_priceOld.text = GetPriceStringByExample(priceOld, localPriceString);

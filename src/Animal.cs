@@ -18,7 +18,7 @@ public class Animal : MonoBehaviour
 
     public const string NORMAL_GO = "go";
 
-    public List<string> normalStates;
+    public List<string> normalStates = new List<string> { NORMAL_GO };
     /// <summary>
     /// Keys are pen y rows; each value holds the min (x) and max (y) local x allowed on that row.
     /// </summary>
@@ -33,7 +33,7 @@ public class Animal : MonoBehaviour
 
     public int currentState = HUNGRY;
 
-    public float speed;
+    public float speed = 0.5f;
     public string normalType;
 
 

@@ -34,6 +34,21 @@ public class BuildingConfiguration: BaseIdClass
 	public const int BUILDING_TYPE_ROCKPLANT = 24;
 
 	/// <summary>
+	/// The names the windows use for the building types above.
+	/// </summary>
+	public const int TYPE_WAREHOUSE = BUILDING_TYPE_WAREHOUSE;
+	public const int TYPE_CHIEF_HOUSE = BUILDING_TYPE_HOUSE;
+	public const int TYPE_BANK_BUILDING = BUILDING_TYPE_GOOD_STALL;
+	public const int TYPE_HERO_HOUSE = BUILDING_TYPE_SUPERFARM_BUILDING;
+	public const int TYPE_DOCK = BUILDING_TYPE_BERTH;
+	public const int TYPE_UFO = BUILDING_TYPE_EVENT;
+	public const int TYPE_ELEVATOR = BUILDING_TYPE_ELEVATOR;
+	public const int TYPE_OUTSIDE = (int)ItemTypeEnum.HEROQUEST;
+	public const int TREE_HOME = BUILDING_TYPE_TREE;
+	public const int RARE_CAT_HOUSE = BUILDING_TYPE_PLANT;
+	public const int TYPE_HOME_FIVE_CAT_PLACE = BUILDING_TYPE_ROCKPLANT;
+
+	/// <summary>
 	/// Uses the same values as BUILDING_SUBTYPE_HEATER_FRONT and BUILDING_SUBTYPE_HEATER_BACK.
 	/// </summary>
 	public static int BUILDING_ID_HEATER_1 = 1366;
@@ -58,6 +73,7 @@ public class BuildingConfiguration: BaseIdClass
 
 
 	public const int BUILDING_GROUP_TYPE_BED = 1;
+	public const int GROUP_TYPE_BED = BUILDING_GROUP_TYPE_BED;
 	public const int BUILDING_GROUP_TYPE_TRSH_1 = 1200;
 	public const int BUILDING_GROUP_TYPE_TRSH_2 = 1201;
 	public const int BUILDING_GROUP_TYPE_TRSH_18 = 1217;

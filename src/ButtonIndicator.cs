@@ -11,6 +11,10 @@ public class ButtonIndicator : MonoBehaviour {
 	public const int CONTENT_STATE_ALERT = 0;
 	public const int CONTENT_STATE_CHECK = 1;
 	public const int CONTENT_STATE_NUMBER = 2;
+
+	public const int NEEDS_ATTENTION = STATE_RED;
+	public const int NEED_MORE_ITEMS = STATE_GREEN;
+	public const int TYPE_READY = CONTENT_STATE_NUMBER;
 	
 	public GameObject backgroundRed;
 	public GameObject backgroundGreen;

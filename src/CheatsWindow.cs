@@ -6,6 +6,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Networking;
+using TutorialSystem;
 
 public class CheatsWindow : Window
 {

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Spine.Unity;
 using Spine;
+using SmartLocalization;
 
 /// <summary>
 /// Popup for a reward chest: a free daily chest, or a locked chest opened for currency or after a

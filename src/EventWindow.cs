@@ -228,7 +228,7 @@ public class EventWindow : Window
             _speedUpButton.transform.Find("Count").GetComponent<Text>().text =
                 Helpers.GetSpeedUpCost(secondsLeft).ToString();
 
-            if (AdsHelpers.HasVideoToPlay(Placement, useRewardedVideo: true)) 
+            if (AdsHelpers.HasVideoToPlay(Placement)) 
             {
                 _speedUpAdButton.SetActive(true);
                 LayoutRebuilder.ForceRebuildLayoutImmediate(_speedUpAdButton.transform.parent as RectTransform);
@@ -1110,7 +1110,7 @@ public class EventWindow : Window
     {
         yield return new WaitForSeconds(delay);
         rewardGameObject.SetActive(false);
-        FlyingIcon.AnimateIcons(reward, from: rewardGameObject.transform);
+        FlyingIcon.AnimateIcons(reward, rewardGameObject.transform);
     }
 
     public void SpeedUpUfo()

@@ -14,6 +14,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.Purchasing;
 using UnityEngine.Purchasing.Security;
 using Facebook.Unity;
+using TutorialSystem;
 
 public class GameManager : MonoBehaviour, IStoreListener
 {
@@ -24,6 +25,7 @@ public class GameManager : MonoBehaviour, IStoreListener
 
 		public event Action OnAppResurrectedEvent;
 
+		public const int ITEM_GOLD_ID = ItemConfiguration.ITEM_MONEY;
 		public const int NOTIFICATION_DAY_1 = 1;
 		public const int NOTIFICATION_DAY_1_HOURS = 20;
 		public const int NOTIFICATION_DAY_2 = 3;
@@ -697,7 +699,7 @@ public class GameManager : MonoBehaviour, IStoreListener
 						Debug.Log ("There was an error, close without saving");
 				} else if (shouldReset) {
 						Debug.Log ("Reset app");
-				} else if (GUI.currentGameMode == MainGUI.GAMEMODE_EDIT) {
+				} else if (GUI.currentGameMode == MainGUI.MODE_EDIT) {
 						Debug.Log ("It was edit mode");
 				} else {
 						if (instance.atFriendsFarm) {
@@ -935,7 +937,7 @@ public class GameManager : MonoBehaviour, IStoreListener
 								Building goCreated = location.PlaceNewBuilding (userBuilding, Vector2.zero);
 								background.SelectedBuilding (goCreated);
 						} else {
-				    GUI.setMode(MainGUI.GAMEMODE_NORMAL);
+				    GUI.setMode(MainGUI.MODE_NORMAL);
 						}
 				}
 		}

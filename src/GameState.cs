@@ -419,7 +419,7 @@ public class GameState {
 		return true;
 	}
 
-	public void AddItems<T>(List<T> items, string source, int sourceId, bool meVisitingFriend = false) {
+	public void AddItems<T>(List<T> items, string source = "Unknown", int sourceId = 0, bool meVisitingFriend = false, bool needsAnimation = true) {
 
 		for(int i = 0; i < items.Count; i++) {			
 			Type type = items[i].GetType();
@@ -485,14 +485,14 @@ public class GameState {
 		return (neededWarehouseItems + this.GetWarehouseItemsCount ()) <= warehouseCapacity;
 	}
 
-	public void TryToCollect<T>(List<T> items, string source, int sourceId, Action onCollect, bool addAfterCollect = true, bool meVisitingFriend = false) {
+	public void TryToCollect<T>(List<T> items, string source, int sourceId = 0, Action onSuccess = null, bool addAfterCollect = true, bool meVisitingFriend = false) {
 		if (CanCollect (items, meVisitingFriend)) {
 			if (addAfterCollect) {
 				AddItems (items, source, sourceId, meVisitingFriend);
 			}
-			onCollect ();
+			onSuccess ();
 		} else {
-			// When capacity is short, the items are not added and onCollect is not called; instead
+			// When capacity is short, the items are not added and onSuccess is not called; instead
 			// the finalize window offers an upgrade, which raises building_id by one and refreshes
 			// the placed building so the new capacity applies.
 			GameManager.instance.GUI.showWindow ("FinalizeWindow", null, () => {
@@ -1823,6 +1823,7 @@ public class GameState {
 
 	public void saveGameState() {
 		DataSaver.Save(this, GameState.SAVE_NAME, false);
+		GameManager.instance.ServerActions.SendSaveToServer(GetSerialized(), downloadHandler => { });
 	}
 
 	/// <summary>

@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using ProgressBar;
+using TutorialSystem;
 
 public class MainGUI : MonoBehaviour
 {
@@ -1076,7 +1077,7 @@ public class MainGUI : MonoBehaviour
         showWindow(windowName, null, null);
     }
 
-    public void showWindow(string windowName, object payload, Action action)
+    public void showWindow(string windowName, object payload, Action action = null)
     {
         // The shop stays closed while experience for a level-up is still flying to the bar.
         // setMode blocks edit mode for the same reason.

@@ -518,7 +518,7 @@ public class OrdersWindow: Window {
 			LayoutRebuilder.ForceRebuildLayoutImmediate(_cancelSpeedUpButton.transform.Find("Count").transform as RectTransform);
 			LayoutRebuilder.ForceRebuildLayoutImmediate(_cancelSpeedUpButton.transform as RectTransform);
 
-			if (AdsHelpers.HasVideoToPlay(this.Placement, fetchNewVideosIfNone:false)) {
+			if (AdsHelpers.HasVideoToPlay(this.Placement)) {
 				_cancelSpeedUpAdButton.SetActive(true);
 				// time_ad_reward is in seconds and is shown in whole minutes, rounded down.
 				// Example: 900 gives "-15m".

@@ -61,6 +61,8 @@ public class Window : MonoBehaviour
             {
                 IsOpening = true;
                 CanBeClosed = false;
+                // Without an Animator no open animation calls WindowOpened, so it follows a frame later.
+                if (!GetComponent<Animator>()) StartCoroutine(OpenWithoutAnimation());
             }
 
             // Remembers the window underneath so closing this one brings it back.
@@ -172,6 +174,12 @@ public class Window : MonoBehaviour
         IsOpening = false;
         // Starts the short wait that lets a closing tap through only after CLOSE_DELAY seconds.
         StartCoroutine("setWindowClosingFlag");
+    }
+
+    IEnumerator OpenWithoutAnimation()
+    {
+        yield return null;
+        WindowOpened();
     }
 
     IEnumerator setWindowClosingFlag()

@@ -1,0 +1,198 @@
+using UnityEngine;
+
+/// <summary>
+/// The ground the map stands on: it is panned and zoomed to show a place, and in edit mode it holds
+/// the building being placed or moved (currentlySelected). A building from the shop or from storage
+/// starts on the first free cell; placing it puts it in the save and on the map.
+/// </summary>
+public class BackgroundController : MonoBehaviour
+{
+	public float minZoomCraft = 2.5f;
+	public Girl girl;
+
+	/// <summary>
+	/// Set by the location once the buildings stand on the map.
+	/// </summary>
+	[HideInInspector]
+	public bool IsReady;
+
+	[HideInInspector]
+	public Building currentlySelected;
+
+	private bool _selectedIsNew;
+	private int _selectedFromX;
+	private int _selectedFromY;
+
+	void Awake()
+	{
+		GameManager.instance.background = this;
+	}
+
+	public bool isEditMode
+	{
+		get { return GameManager.instance.GUI.currentGameMode == MainGUI.MODE_EDIT; }
+	}
+
+	public void MoveToPosition(Vector3 worldPosition, float zoom)
+	{
+		Vector3 center = Camera.main.transform.position;
+		transform.position += new Vector3(center.x - worldPosition.x, center.y - worldPosition.y, 0);
+		Camera.main.orthographicSize = zoom;
+	}
+
+	public void MoveToBackgroundPosition(Vector3 localPosition, float zoom)
+	{
+		transform.localPosition = localPosition;
+		Camera.main.orthographicSize = zoom;
+	}
+
+	public void SelectNewBuilding(UserBuilding userBuilding)
+	{
+		Building building = GameManager.instance.location.PlaceNewBuilding(userBuilding, FindFreeCell(userBuilding.configuration, null));
+		SelectedBuilding(building);
+	}
+
+	/// <summary>
+	/// Selects a building for moving; a view not yet on the map is moved to a free cell if its own
+	/// is taken. While one is selected, others are not.
+	/// </summary>
+	public void SelectedBuilding(Building building)
+	{
+		if (currentlySelected != null) return;
+
+		UserBuilding userBuilding = building.userBuilding;
+		_selectedIsNew = !GameManager.instance.location.PlacedBuildings.ContainsKey(userBuilding);
+		_selectedFromX = userBuilding.coords_x;
+		_selectedFromY = userBuilding.coords_y;
+		if (_selectedIsNew && !IsFree(building, userBuilding.coords_x, userBuilding.coords_y))
+		{
+			Vector2 cell = FindFreeCell(userBuilding.configuration, building);
+			userBuilding.coords_x = (int)cell.x;
+			userBuilding.coords_y = (int)cell.y;
+			building.updateBuilding(false);
+		}
+		currentlySelected = building;
+		building.PulseThisBuilding();
+	}
+
+	public void placeCurrentBuilding()
+	{
+		if (currentlySelected == null) return;
+		Building building = currentlySelected;
+		currentlySelected = null;
+		building.StopPulsingThis();
+
+		UserBuilding userBuilding = building.userBuilding;
+		userBuilding.position = UserBuilding.POSITION_MAP;
+		if (!GameManager.instance.gameState.buildingsHolder.list.Contains(userBuilding))
+		{
+			GameManager.instance.gameState.buildingsHolder.add(userBuilding);
+		}
+		if (_selectedIsNew)
+		{
+			GameManager.instance.location.AddPlacedBuilding(building);
+		}
+		building.updateBuilding(false);
+		building.UpdateState();
+		SoundPlayer.instance.PlayPutSound();
+	}
+
+	/// <summary>
+	/// A building not yet on the map goes away; a moved one goes back to its cell.
+	/// </summary>
+	public void discardCurrentBuilding()
+	{
+		if (currentlySelected == null) return;
+		Building building = currentlySelected;
+		currentlySelected = null;
+		building.StopPulsingThis();
+
+		if (_selectedIsNew)
+		{
+			Destroy(building.gameObject);
+		}
+		else
+		{
+			building.userBuilding.coords_x = _selectedFromX;
+			building.userBuilding.coords_y = _selectedFromY;
+			building.updateBuilding(false);
+		}
+	}
+
+	public void deleteCurrentBuilding()
+	{
+		if (currentlySelected == null) return;
+		Building building = currentlySelected;
+		currentlySelected = null;
+
+		if (_selectedIsNew)
+		{
+			building.StopPulsingThis();
+			Destroy(building.gameObject);
+		}
+		else
+		{
+			building.RemoveBuilding();
+		}
+	}
+
+	/// <summary>
+	/// Mirrors the view; roads, fences and rock plants keep their orientation.
+	/// </summary>
+	public void rotateCurrentBuilding()
+	{
+		if (currentlySelected == null) return;
+		if (!BuildingConfiguration.CanRotateBuilding(currentlySelected.userBuilding.configuration.type)) return;
+		Vector3 scale = currentlySelected.transform.localScale;
+		currentlySelected.transform.localScale = new Vector3(-scale.x, scale.y, scale.z);
+	}
+
+	public void MoveBuildingToStorage()
+	{
+		if (currentlySelected == null) return;
+		Building building = currentlySelected;
+		currentlySelected = null;
+		building.StopPulsingThis();
+
+		building.userBuilding.position = UserBuilding.POSITION_STORAGE;
+		GameManager.instance.location.PlacedBuildings.Remove(building.userBuilding);
+		Destroy(building.gameObject);
+	}
+
+	/// <summary>
+	/// The first cell, row by row, where the building's footprint is on the grid and covers no other.
+	/// </summary>
+	private Vector2 FindFreeCell(BuildingConfiguration configuration, Building building)
+	{
+		for (int y = 1; y < Grid.LOCATION_Y_SIZE; y++)
+		{
+			for (int x = 1; x < Grid.LOCATION_X_SIZE; x++)
+			{
+				if (IsFree(configuration, building, x, y))
+				{
+					return new Vector2(x, y);
+				}
+			}
+		}
+		return Vector2.zero;
+	}
+
+	private bool IsFree(Building building, int x, int y)
+	{
+		return IsFree(building.userBuilding.configuration, building, x, y);
+	}
+
+	private bool IsFree(BuildingConfiguration configuration, Building building, int x, int y)
+	{
+		for (int cellX = x; cellX < x + configuration.width; cellX++)
+		{
+			for (int cellY = y; cellY < y + configuration.height; cellY++)
+			{
+				if (!Grid.cellOnGrid(cellX, cellY)) return false;
+				Building other = GameManager.instance.location.GetBuildingOnPosition(cellX, cellY, UserBuilding.POSITION_MAP);
+				if (other != null && other != building) return false;
+			}
+		}
+		return true;
+	}
+}

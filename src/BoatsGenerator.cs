@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+/// <summary>
+/// One boat per bought pier, each asking for the level's boat_count boxes of items the player
+/// can make (for_boats); the reward pays boats_exp and the items' sell price in coins.
+/// </summary>
+public static class BoatsGenerator
+{
+	public static void CheckBoats()
+	{
+		if (GameManager.instance.atFriendsFarm)
+		{
+			return;
+		}
+		GameState state = GameManager.instance.gameState;
+		int level = state.getUserLevel();
+		List<ItemConfiguration> items = GameConfiguration.items.list.Where(item => item.for_boats == 1 && item.level <= level).ToList();
+		if (items.Count == 0)
+		{
+			return;
+		}
+		for (int index = 0; index < state.BoughtBoats; index++)
+		{
+			if (state.boatsHolder.list.Any(boat => boat.index == index))
+			{
+				continue;
+			}
+			var userBoat = new UserBoat
+			{
+				id = state.boatsHolder.list.Count == 0 ? 1 : state.boatsHolder.list.Max(boat => boat.id) + 1,
+				index = index,
+				cost = new List<UserBoatCost>(),
+				result = new List<UserBoatReward>()
+			};
+			for (int i = 0; i < LevelConfiguration.getCurrentLevelConfiguration().boat_count; i++)
+			{
+				ItemConfiguration item = items[Random.Range(0, items.Count)];
+				userBoat.cost.Add(new UserBoatCost { item_id = item.id, item_count = 0, need_item_count = Random.Range(1, 4) });
+			}
+			state.boatsHolder.add(userBoat);
+		}
+	}
+
+	public static void GenerateBoatReward(UserBoat userBoat)
+	{
+		int exp = 0, coins = 0;
+		foreach (UserBoatCost box in userBoat.cost)
+		{
+			ItemConfiguration item = GameConfiguration.GetItem(box.item_id);
+			exp += item.boats_exp * box.need_item_count;
+			coins += item.sell_price * box.need_item_count;
+		}
+		userBoat.result.Add(new UserBoatReward { item_id = ItemConfiguration.ITEM_EXP, item_count = exp });
+		userBoat.result.Add(new UserBoatReward { item_id = ItemConfiguration.ITEM_MONEY, item_count = coins });
+	}
+}

@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The bottom panel for a building: a row of items (seeds, recipes, mine tools) or the single tool
+/// used on crops and animals. Pressing an item hands it to the callback the building gave.
+/// </summary>
+public class BottomPanel : Panel
+{
+    private const string ITEM_PREFIX = "Item";
+
+    private string _toolName;
+    private Action _toolCallback;
+
+    public void Init<T>(Building building, List<T> items, Action<object> callback)
+    {
+        Init(building);
+        RemoveButtons();
+        for (int i = 0; i < items.Count; i++)
+        {
+            T item = items[i];
+            AddButton(ITEM_PREFIX + i, () => callback(item));
+        }
+    }
+
+    public void Init(Building building, string toolName, Action callback)
+    {
+        Init(building);
+        _toolName = toolName;
+        _toolCallback = callback;
+        RemoveButtons();
+        AddButton(ITEM_PREFIX + toolName, () => callback());
+    }
+
+    /// <summary>Redraws the tool after an animal was fed, so the row matches the animals' state.</summary>
+    public void CheckAnimalsButtons()
+    {
+        if (_toolCallback != null)
+        {
+            Init(Building, _toolName, _toolCallback);
+        }
+    }
+
+    private void RemoveButtons()
+    {
+        for (int i = transform.childCount - 1; i >= 0; i--)
+        {
+            Transform child = transform.GetChild(i);
+            if (child.name.StartsWith(ITEM_PREFIX))
+            {
+                Destroy(child.gameObject);
+                child.SetParent(null);
+            }
+        }
+    }
+
+    private void AddButton(string buttonName, Action onPress)
+    {
+        var button = new GameObject(buttonName).AddComponent<Button>();
+        button.transform.SetParent(transform, false);
+        button.onClick.AddListener(() => onPress());
+    }
+}

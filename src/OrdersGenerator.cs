@@ -1,0 +1,92 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+/// <summary>
+/// Keeps the order board filled to the level's orders_max with orders for the items the player
+/// can make (for_orders, unlocked by level), in the regions the level unlocks.
+/// </summary>
+public static class OrdersGenerator
+{
+	private const int PATTERN_NORMAL = 0;
+	private const int PATTERN_HERO = 1;
+	private const int HERO_REPUTATION_REWARD = 10;
+
+	public static void CheckCount()
+	{
+		if (GameManager.instance.atFriendsFarm)
+		{
+			return;
+		}
+		var orders = GameManager.instance.gameState.ordersHolder;
+		int max = LevelConfiguration.getCurrentLevelConfiguration().orders_max;
+		while (orders.list.Count < max && GenerateAndInsertOrder())
+		{
+		}
+	}
+
+	/// <summary>
+	/// Adds one order: one to three items, paid with their orders_money and orders_exp; one order
+	/// in three is a hero's, also paying that hero's reputation. False when no item can be asked.
+	/// </summary>
+	public static bool GenerateAndInsertOrder()
+	{
+		GameState state = GameManager.instance.gameState;
+		int level = state.getUserLevel();
+		List<ItemConfiguration> items = GameConfiguration.items.list.Where(item => item.for_orders == 1 && item.level <= level).ToList();
+		List<int> regions = GetUnlockedRegions(true);
+		if (items.Count == 0 || regions.Count == 0)
+		{
+			return false;
+		}
+
+		int region = regions[Random.Range(0, regions.Count)];
+		var order = new UserOrder
+		{
+			id = state.ordersHolder.list.Count == 0 ? 1 : state.ordersHolder.list.Max(o => o.id) + 1,
+			index = Enumerable.Range(0, state.ordersHolder.list.Count + 1).First(i => state.ordersHolder.list.All(o => o.index != i)),
+			region = region,
+			pin = state.ordersHolder.list.Count(o => o.region == region),
+			pattern = Random.Range(0, 3) == 0 ? PATTERN_HERO : PATTERN_NORMAL,
+			cost = new List<UserOrderCost>(),
+			result = new List<UserOrderResult>()
+		};
+
+		int coins = 0, exp = 0;
+		foreach (ItemConfiguration item in items.OrderBy(i => Random.value).Take(Random.Range(1, 4)))
+		{
+			int count = Random.Range(1, 4);
+			order.cost.Add(new UserOrderCost { item_id = item.id, item_count = count });
+			coins += item.orders_money * count;
+			exp += item.orders_exp * count;
+		}
+		order.result.Add(new UserOrderResult { item_id = ItemConfiguration.ITEM_MONEY, item_count = coins });
+		order.result.Add(new UserOrderResult { item_id = ItemConfiguration.ITEM_EXP, item_count = exp });
+		if (order.pattern == PATTERN_HERO)
+		{
+			order.result.Add(new UserOrderResult { item_id = GetRandomHeroItemId(), item_count = HERO_REPUTATION_REWARD });
+		}
+
+		state.ordersHolder.add(order);
+		return true;
+	}
+
+	/// <summary>The regions the level unlocks (regions_max): ids from 1, or indexes from 0.</summary>
+	public static List<int> GetUnlockedRegions(bool zeroBased = false)
+	{
+		int count = Mathf.Min(LevelConfiguration.getCurrentLevelConfiguration().regions_max, GameConfiguration.regionsConfiguration.list.Count);
+		return Enumerable.Range(zeroBased ? 0 : 1, Mathf.Max(1, count)).ToList();
+	}
+
+	/// <summary>The reputation item of a random hero the player's level has met.</summary>
+	public static int GetRandomHeroItemId()
+	{
+		int level = GameManager.instance.alwaysMyGameState.getUserLevel();
+		List<HeroConfiguration> heroes = GameConfiguration.heroConfiguration.list.Where(hero => hero.user_level <= level).ToList();
+		if (heroes.Count == 0)
+		{
+			heroes = GameConfiguration.heroConfiguration.list;
+		}
+		return HeroConfiguration.HeroIdToHeroReputation(heroes[Random.Range(0, heroes.Count)].id);
+	}
+}

@@ -1,0 +1,264 @@
+// Builds the objects of each scene the game loads (the editor-made scenes are not here); SceneManager.LoadScene calls it.
+// Each root is built inactive, wired, then switched on, so its scripts wake up as in a loaded scene.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ProgressBar;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+public static class Scenes
+{
+	public static void Build(string sceneName)
+	{
+		switch (sceneName)
+		{
+			case "ResourceFetcher":
+				var fetcher = Root("ResourceFetcher", typeof(ResourceFetcher));
+				Object.Instantiate(Resources.Load<GameObject>("Windows/" + MainGUI.WINDOW_ERROR), fetcher.transform).name = MainGUI.WINDOW_ERROR;
+				fetcher.transform.Find(MainGUI.WINDOW_ERROR).gameObject.SetActive(false);
+				Show(fetcher);
+				break;
+			case "Preloader":
+				Show(Root("SaveHolder", typeof(SaveHolder)), Root("Preloader", typeof(Preloader), typeof(ServerActions)));
+				break;
+			case "UserLocation":
+				var grid = Root("Grid");
+				var waypoints = Root("FlyingChestWaypoints");
+				for (int i = 0; i < 4; i++) Make(waypoints.transform, "Waypoint" + i).transform.localPosition = new Vector3(i % 2 == 0 ? -3 : 3, i < 2 ? 2 : -2, 0);
+				var route = waypoints.transform.Cast<Transform>().Select(t => t.gameObject).ToList();
+				Add<FlyingChest>(grid.transform, "FlyingChest").Waypoints = route;
+				Add<AdsChest>(grid.transform, "AdsChest").Waypoints = route.ToList();
+				Show(Common().Concat(new[] { grid, waypoints, Root("Location", typeof(LocationController)), Root("Background", typeof(BackgroundController)), Root("Truck", typeof(Truck)) })
+					.Append(Gui(grid)).ToArray());
+				break;
+			case "Dungeon":
+				Show(Common().Append(Root("Dungeon", typeof(Dungeon))).Append(Gui(null)).ToArray());
+				break;
+		}
+	}
+
+	// What every map scene holds before its own objects: the Loader first, so GameManager exists when the others wake.
+	static IEnumerable<GameObject> Common()
+	{
+		var loader = Root("Loader", typeof(Loader));
+		loader.GetComponent<Loader>().gameManager = GameManagerPrefab();
+		var sound = Root("SoundPlayer", typeof(SoundPlayer));
+		var player = sound.GetComponent<SoundPlayer>();
+		player.currentBackground = Add<AudioSource>(sound.transform, "Background");
+		player.background = new List<AudioSource> { player.currentBackground };
+		player.ambient = new List<AudioSource>();
+		player.effects = new List<AudioSource>();
+		return new[] { loader, Root("EventManager", typeof(EventManager)), Root("Main Camera", typeof(Camera)),
+			Root("EventSystem", typeof(EventSystem), typeof(CustomStandaloneInput)), sound };
+	}
+
+	// The prefab cannot point at objects of a scene: the placeholder's blank GUI, map and truck parts are dropped,
+	// those fields are set by the scene's objects when they wake.
+	static GameObject GameManagerPrefab()
+	{
+		var prefab = Resources.Load<GameObject>("GameManager");
+		var manager = prefab.GetComponent<GameManager>();
+		foreach (var part in new Component[] { manager.background, manager.location, manager.dungeon, manager.Truck, manager.GUI })
+			if (part) Object.DestroyImmediate(part.gameObject);
+		manager.background = null;
+		manager.location = null;
+		manager.dungeon = null;
+		manager.Truck = null;
+		manager.GUI = null;
+		return prefab;
+	}
+
+	// The GUI canvas: MainGUI with the modes, panels, indicators and popups it reads, under the paths it finds them by.
+	static GameObject Gui(GameObject grid)
+	{
+		var root = Root("GUI", typeof(RectTransform), typeof(MainGUI));
+		var gui = root.GetComponent<MainGUI>();
+		var t = root.transform;
+		var normal = Add<NormalModeGUI>(t, "SafeAreaContainer/NormalModeGUI");
+		var n = normal.transform;
+		gui.normalMode = normal;
+		Add<ProgressBarBehaviour>(n, "ExpProgress");
+		Add<Text>(n, "ExpProgress/Image/Lable_Level").text = "0";
+		foreach (var badge in new[] { "Cascade/Image/Text", "Cascade/TextProfitCount", "Action/TextTimer", "ActionBag/Icon/TextTimer", "plus25/TextTimer" })
+			Add<Text>(n, "Actions/" + badge);
+		foreach (var button in new[] { "Action", "ActionBag/Icon", "plus25" })
+			Add<Button>(n, "Actions/" + button);
+		foreach (var icon in new[] { "ActionBag/Icon/Ok", "plus25/Crystal", "plus25/Coins" })
+			Make(n, "Actions/" + icon);
+		normal.actions = n.Find("Actions").gameObject;
+
+		normal.moneyCounter = Make(n, "MoneyCounter");
+		normal.moneyLabel = Add<Text>(n, "MoneyCounter/MoneyLabel");
+		normal.crystalsCounter = Make(n, "CrystalsCounter");
+		normal.crystalsLabel = Add<Text>(n, "CrystalsCounter/CrystalsLabel");
+		normal.ticketsCounter = Make(n, "TicketsCounter");
+		normal.ticketsLabel = Add<Text>(n, "TicketsCounter/TicketsLabel");
+		normal.energyCounter = Make(n, "EnergyCounter");
+		normal.energyLabel = Add<Text>(n, "EnergyCounter/EnergyLabel");
+
+		normal.leftSidebar = Make(n, "LeftSidebar");
+		Add<Image>(n, "LeftSidebar/QuestIndicator/HeroPortrait");
+		Indicator(n, "LeftSidebar/QuestIndicator/Indicator");
+		normal.superHeroIndicator = Add<SuperHeroIndicator>(n, "LeftSidebar/SuperHeroIndicator");
+		normal.superHeroIndicator.portrait = Add<Image>(n, "LeftSidebar/SuperHeroIndicator/Portrait");
+		normal.superHeroIndicator.label = Add<Text>(n, "LeftSidebar/SuperHeroIndicator/Label");
+		normal.elevatorIndicator = Add<ElevatorIndicator>(n, "LeftSidebar/ElevatorButton");
+		normal.elevatorIndicator.label = Add<Text>(n, "LeftSidebar/ElevatorButton/Label");
+
+		normal.friend = Make(n, "Friend");
+		Add<Image>(n, "Friend/FriendAvatar");
+		Add<Text>(n, "Friend/FriendAvatar/FriendLevel/Lable_FriendLevel");
+		Add<Text>(n, "Friend/FriendName");
+		Add<Button>(n, "Friend/AddFriendButton");
+		normal.friend.SetActive(false);
+
+		// The bottom row sits in one container, so BottomButtons hides and shows it without undoing each button's own state.
+		Add<BottomButtons>(n, "BottomGUI");
+		const string row = "BottomGUI/Buttons/";
+		normal.friendsButton = Add<Button>(n, row + "FriendsButton");
+		normal.editorButton = Add<Button>(n, row + "EditorButton");
+		normal.eventButton = Add<Button>(n, row + "EventButton");
+		normal.boatButton = Add<Button>(n, row + "BoatButton");
+		normal.truckButton = Add<Button>(n, row + "TruckButton");
+		normal.diaryButton = Add<Button>(n, row + "DiaryButton");
+		normal.diaryButton.gameObject.AddComponent<Animator>();
+		normal.shopButton = Add<Button>(n, row + "ShopButton");
+		normal.dungeonButton = Add<Button>(n, row + "DungeonButton");
+		normal.homeButtonSmall = Add<Button>(n, row + "HomeButtonSmall");
+		normal.homeButton = Add<Button>(n, row + "HomeButton");
+		normal.shopDungeonButton = Add<Button>(n, row + "ShopDungeonButton");
+		var diary = normal.diaryButton.transform;
+		Make(diary, "Diary_Button_Book");
+		Make(diary, "Diary_Button_Hero/HeroMask");
+		Add<ProgressBarBehaviour>(diary, "Diary_Button_Hero/HeroPresentProgress");
+		diary.Find("Diary_Button_Hero").gameObject.SetActive(false);
+		gui.FriendsIndicator = Indicator(normal.friendsButton.transform, "Indicator");
+		gui.BoatsIndicator = Indicator(normal.boatButton.transform, "Indicator");
+		gui.OrdersIndicator = Indicator(normal.truckButton.transform, "Indicator");
+		gui.DiaryIndicator = Indicator(diary, "Indicator");
+		gui.ShopIndicator = Indicator(normal.shopButton.transform, "Indicator");
+		gui.DungeonIndicator = Indicator(normal.dungeonButton.transform, "Indicator");
+		gui.EventIndicator = Indicator(normal.eventButton.transform, "Indicator");
+
+		gui.editMode = Add<EditModeGUI>(t, "SafeAreaContainer/EditModeGUI");
+		gui.editMode.applyButton = Add<Button>(gui.editMode.transform, "ApplyButton");
+		gui.editMode.rotateButton = Add<Button>(gui.editMode.transform, "RotateButton");
+		gui.editMode.storageButton = Add<Button>(gui.editMode.transform, "StorageButton");
+		gui.editMode.discardButton = Add<Button>(gui.editMode.transform, "DiscardButton");
+		gui.editMode.gameObject.SetActive(false);
+		gui.editStartMode = Make(t, "SafeAreaContainer/EditStartMode");
+		foreach (var button in new[] { "SaveButton", "DeleteButton", "PlaceButton", "RotateButton", "AddButton" })
+			Add<Button>(gui.editStartMode.transform, button);
+		gui.editStartMode.SetActive(false);
+
+		var panels = Make(t, "SafeAreaBottomPanel").transform;
+		gui.PanelsCollection = new[] { Add<BottomPanel>(panels, MainGUI.BOTTOM_ITEMS_PANEL).gameObject, CraftPanel(panels),
+			Add<SpeedUpPanel>(panels, "SpeedUpPanel").gameObject, Add<AdvicePanel>(panels, "AdvicePanel").gameObject };
+		gui.PanelsCollection[3].GetComponent<AdvicePanel>().text = Add<Text>(panels, "AdvicePanel/Text");
+		gui.timerIndicators = Make(t, "TimerIndicators");
+		gui.longTapArrow = Add<LongTapArrow>(t, "LongTapArrow");
+		gui.longTapArrow.gameObject.SetActive(false);
+
+		gui.FlyStorage = Add<FlyStorage>(t, "FlyStorage").gameObject;
+		Add<ProgressBarBehaviour>(gui.FlyStorage.transform, "Image");
+		gui.FlyStorage.SetActive(false);
+		gui.FlyingChest = grid ? grid.transform.Find("FlyingChest").gameObject : null;
+		gui.AdsChest = grid ? grid.transform.Find("AdsChest").gameObject : null;
+		gui.DialogPanel = Add<DialogPanel>(t, "DialogPanel").gameObject;
+		gui.DialogPanel.SetActive(false);
+		gui.TutorialArrow = Make(t, "TutorialArrow");
+		gui.TutorialArrow.SetActive(false);
+		gui.TutorialPopup = Make(t, "TutorialPopup");
+		foreach (var hero in new[] { "HeroGirl", "HeroMan", "HeroGrandpa", "HeroTyphoon" })
+			Make(gui.TutorialPopup.transform, "Image/Image/" + hero);
+		Add<Text>(gui.TutorialPopup.transform, "Bubble/Text");
+		gui.TutorialPopup.SetActive(false);
+		gui.backgroundOverlay = Make(t, "BackgroundOverlay");
+		return root;
+	}
+
+	// The craft panel with the six slot templates it clones, each with the parts the panel and CraftCard look up.
+	static GameObject CraftPanel(Transform parent)
+	{
+		var panel = Add<CraftPanel>(parent, MainGUI.CRAFT_PANEL).transform;
+		foreach (var slot in new[] { "CraftReady", "CraftActive", "CraftPaused" })
+		{
+			Add<CraftCard>(panel, slot).gameObject.AddComponent<Button>();
+			Add<Image>(panel, slot + "/Image");
+		}
+		Make(panel, "CraftEmpty");
+		Add<Button>(panel, "CraftBuy");
+		Make(panel, "CraftBuyLocked");
+		Add<CountdownTimer>(panel, "CraftActive/CraftCounter/Text").gameObject.AddComponent<Text>();
+		Add<Text>(panel, "CraftActive/GreenButton/ButtonTexts/Count");
+		foreach (var slot in new[] { "CraftActive", "CraftPaused" })
+		{
+			var actions = slot + "/ActionsPanel/";
+			Add<Button>(panel, actions + "GreenButton");
+			Add<Button>(panel, actions + "GreenButtonAd");
+			Add<Text>(panel, actions + "GreenButton/Count");
+			Add<Text>(panel, actions + "GreenButton/Text").gameObject.AddComponent<SmartLocalization.Editor.LocalizedText>();
+			Add<Image>(panel, actions + "GreenButton/Image");
+			Make(panel, actions + "Divider");
+			Add<Button>(panel, actions + "CancelButton");
+		}
+		foreach (var price in new[] { "BuyCristals/Text", "BuyCoins/Text" })
+			Add<Text>(panel, "CraftBuy/" + price);
+		Make(panel, "CraftBuy/VideoAd");
+		return panel.gameObject;
+	}
+
+	static ButtonIndicator Indicator(Transform parent, string path)
+	{
+		var indicator = Add<ButtonIndicator>(parent, path);
+		var i = indicator.transform;
+		indicator.backgroundRed = Make(i, "BackgroundRed");
+		indicator.backgroundGreen = Make(i, "BackgroundGreen");
+		indicator.contentAlert = Make(i, "Alert");
+		indicator.contentCheck = Make(i, "Check");
+		indicator.contentNumber = Add<Text>(i, "Number").gameObject;
+		indicator.gameObject.SetActive(false);
+		return indicator;
+	}
+
+	// A root object, inactive until Show, with these components.
+	static GameObject Root(string name, params Type[] components)
+	{
+		var root = new GameObject(name);
+		root.SetActive(false);
+		foreach (var type in components) root.AddComponent(type);
+		return root;
+	}
+
+	static void Show(params GameObject[] roots)
+	{
+		foreach (var root in roots) root.SetActive(true);
+	}
+
+	// The object at path under parent, made with the objects missing on the way (GUI objects get RectTransforms).
+	static GameObject Make(Transform parent, string path)
+	{
+		foreach (var part in path.Split('/'))
+		{
+			var next = parent.Find(part);
+			if (next == null)
+			{
+				var go = new GameObject(part);
+				if (parent is RectTransform) go.AddComponent<RectTransform>();
+				go.transform.SetParent(parent, false);
+				next = go.transform;
+			}
+			parent = next;
+		}
+		return parent.gameObject;
+	}
+
+	static T Add<T>(Transform parent, string path) where T : Component
+	{
+		var go = Make(parent, path);
+		return go.GetComponent<T>() ?? go.AddComponent<T>();
+	}
+}

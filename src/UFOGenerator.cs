@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+/// <summary>
+/// Events of UfoCount UFO visits. A new event starts event_cooldown_time after the last one
+/// started; each visit stays UfoStayTime, flies away for UfoFlyTime, and the next visit is
+/// scheduled once the current one is over. A UFO asks for three lines of items (for_ufo) and
+/// pays ufo_money and ufo_exp per line.
+/// </summary>
+public static class UFOGenerator
+{
+	// No configuration row names these; plain short values.
+	public const int UfoCount = 3;
+	public const float UfoStayTime = 1800f;
+	public const float UfoFlyTime = 600f;
+	private const int LINES = 3;
+	private const int BOXES_PER_LINE = 2;
+
+	public static void CheckEvents()
+	{
+		if (GameManager.instance.atFriendsFarm)
+		{
+			return;
+		}
+		GameState state = GameManager.instance.gameState;
+		int now = Helpers.GetCurrentTime();
+		UserEvent current = state.GetCurrentEvent();
+		if (current == null)
+		{
+			UserEvent last = state.userEvents.list.OrderBy(e => e.start_time).LastOrDefault();
+			if (last == null || now >= last.start_time + Convert.ToInt32(GameConfiguration.GetCustomVariable("event_cooldown_time")))
+			{
+				UserUfo first = GenerateUFO();
+				Schedule(first, now);
+				state.userEvents.add(new UserEvent
+				{
+					id = state.userEvents.list.Count + 1,
+					start_time = now,
+					end_time = -1,
+					ufos = new List<UserUfo> { first },
+					total_earned = new List<ItemWithCount>()
+				});
+			}
+			return;
+		}
+		UserUfo lastUfo = current.ufos.Last();
+		if (current.ufos.Count < UfoCount && lastUfo.finish_time <= now)
+		{
+			UserUfo next = GenerateUFO();
+			Schedule(next, lastUfo.cooldown_end_time);
+			current.ufos.Add(next);
+			if (current.ufos.Count >= UfoCount)
+			{
+				current.end_time = next.finish_time;
+			}
+		}
+	}
+
+	private static void Schedule(UserUfo ufo, int startTime)
+	{
+		ufo.start_time = startTime;
+		ufo.finish_time = startTime + (int)UfoStayTime;
+		ufo.cooldown_end_time = ufo.finish_time + (int)UfoFlyTime;
+	}
+
+	public static UserUfo GenerateUFO()
+	{
+		int level = GameManager.instance.gameState.getUserLevel();
+		List<ItemConfiguration> items = GameConfiguration.items.list.Where(item => item.for_ufo == 1 && item.level <= level).ToList();
+		var ufo = new UserUfo { cost = new List<UserUfoCost>(), result = new List<UserUfoReward>() };
+		for (int line = 0; line < LINES && items.Count > 0; line++)
+		{
+			int coins = 0, exp = 0;
+			for (int box = 0; box < BOXES_PER_LINE; box++)
+			{
+				ItemConfiguration item = items[UnityEngine.Random.Range(0, items.Count)];
+				int count = UnityEngine.Random.Range(1, 4) * (line + 1);
+				ufo.cost.Add(new UserUfoCost { index = line, item_id = item.id, item_count = count, item_count_loaded = 0 });
+				coins += item.ufo_money * count;
+				exp += item.ufo_exp * count;
+			}
+			ufo.result.Add(new UserUfoReward { index = line, item_id = ItemConfiguration.ITEM_MONEY, item_count = coins });
+			ufo.result.Add(new UserUfoReward { index = line, item_id = ItemConfiguration.ITEM_EXP, item_count = exp });
+		}
+		return ufo;
+	}
+
+	/// <summary>The bonus for loading every line: one to three energy.</summary>
+	public static List<UserUfoReward> GenerateRandomReward()
+	{
+		return new List<UserUfoReward> { new UserUfoReward { item_id = ItemConfiguration.ITEM_ENERGY, item_count = UnityEngine.Random.Range(1, 4) } };
+	}
+
+	/// <summary>Marks the finished events' rewards as taken.</summary>
+	public static void MarkAllRewardsTaken()
+	{
+		int now = Helpers.GetCurrentTime();
+		foreach (UserEvent userEvent in GameManager.instance.gameState.userEvents.list.Where(e => e.end_time != -1 && e.end_time < now))
+		{
+			userEvent.all_rewards_taken = true;
+		}
+	}
+}

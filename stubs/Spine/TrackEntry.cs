@@ -1,0 +1,17 @@
+// Stand-in for the Spine runtime's Spine.TrackEntry (the animation runtime is not here): one animation playing on a
+// track of an AnimationState.
+namespace Spine
+{
+    public class TrackEntry
+    {
+        internal readonly string animationName;
+        internal readonly bool loop;
+        internal bool completed;
+
+        internal TrackEntry(string animationName, bool loop)
+        {
+            this.animationName = animationName;
+            this.loop = loop;
+        }
+    }
+}

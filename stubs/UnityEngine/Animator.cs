@@ -1,0 +1,29 @@
+// Stand-in for Unity's UnityEngine.Animator (the engine is not here): nothing is animated; it records the state last played or faded to.
+namespace UnityEngine
+{
+    public class Animator : Behaviour
+    {
+        public float speed { get; set; } = 1f;
+
+        public string CurrentState { get; private set; }
+
+        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
+        {
+            CurrentState = stateName;
+        }
+
+        public void CrossFade(string stateName, float normalizedTransitionDuration)
+        {
+            CurrentState = stateName;
+        }
+
+        // There is no state machine, so triggers lead to no transition.
+        public void SetTrigger(string name)
+        {
+        }
+
+        public void ResetTrigger(string name)
+        {
+        }
+    }
+}

@@ -1,0 +1,168 @@
+// Stand-in for the Unity player (the host program; the engine is not here): loads the first scene, runs frames on the
+// virtual clock and plays commands read from standard input, one a line; after each it prints what changed on screen.
+//   wait S | frames N            run frames for S seconds of virtual time / N frames
+//   tap PATH                     PATH = names from a root object down, e.g. GUI/SafeAreaContainer/ShopButton. A Button is
+//                                pressed (onClick); otherwise the first public ProcessTouch() or OnClick() whose parameters
+//                                are all optional is called, as the game's touch handling does for a building or animal
+//   call PATH Component.Method [args]   calls a public method, arguments converted to its parameter types
+//   screen                       lists the active objects under the GUI roots (with MainGUI or any Text) and the texts
+//   log on|off                   Debug.Log lines on standard error
+//   pause | resume | quit        OnApplicationPause(true/false) / OnApplicationQuit and exit; end of input quits too
+// tap and call run one frame afterwards, so deferred work (Destroy, scene load, Start) is seen.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace UnityEngine
+{
+    public static class Player
+    {
+        const int StartFrames = 5;
+
+        public static int Main(string[] args)
+        {
+            GameServer.Server.Install();
+            SceneManager.SceneBuilder = Scenes.Build;
+            SceneManager.LoadScene("ResourceFetcher");
+            for (int i = 0; i < StartFrames; i++) PlayerLoop.RunFrame();
+            var shown = Listing();
+            shown.ForEach(Console.WriteLine);
+            string line;
+            while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
+            {
+                if (line.Trim().Length == 0) continue;
+                try
+                {
+                    if (!Execute(line.Trim())) continue;
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine("error: " + (e.InnerException ?? e).Message);
+                }
+                var now = Listing();
+                PrintChanges(shown, now);
+                shown = now;
+                if (Application.QuitRequested) break;
+            }
+            PlayerLoop.Broadcast("OnApplicationQuit");
+            return 0;
+        }
+
+        // Runs one command; false for screen, which prints the whole listing instead of the changes.
+        static bool Execute(string line)
+        {
+            var words = line.Split(' ', 2);
+            string rest = words.Length > 1 ? words[1].Trim() : "";
+            switch (words[0])
+            {
+                case "wait":
+                    PlayerLoop.Advance(float.Parse(rest, CultureInfo.InvariantCulture));
+                    break;
+                case "frames":
+                    for (int i = int.Parse(rest); i > 0; i--) PlayerLoop.RunFrame();
+                    break;
+                case "tap":
+                    Tap(FindObject(rest));
+                    PlayerLoop.RunFrame();
+                    break;
+                case "call":
+                    var parts = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    Call(FindObject(parts[0]), parts[1], parts.Skip(2).ToArray());
+                    PlayerLoop.RunFrame();
+                    break;
+                case "screen":
+                    Listing().ForEach(Console.WriteLine);
+                    return false;
+                case "log":
+                    Debug.Enabled = rest == "on";
+                    break;
+                case "pause":
+                case "resume":
+                    PlayerLoop.Broadcast("OnApplicationPause", words[0] == "pause");
+                    break;
+                default:
+                    throw new ArgumentException("unknown command: " + line);
+            }
+            return true;
+        }
+
+        // An object by its path of names from a root object; active roots first.
+        static GameObject FindObject(string path)
+        {
+            var names = path.Split('/', 2);
+            var found = GameObject.sceneObjects.Where(g => g.transform.parent is null && g.name == names[0])
+                .OrderBy(g => !g.activeInHierarchy)
+                .Select(g => names.Length == 1 ? g.transform : g.transform.Find(names[1], false))
+                .FirstOrDefault(t => t != null);
+            if (found == null) throw new ArgumentException("no object " + path);
+            return found.gameObject;
+        }
+
+        static void Tap(GameObject target)
+        {
+            if (!target.activeInHierarchy) throw new InvalidOperationException(target.name + " is not active");
+            var button = target.components.OfType<Button>().FirstOrDefault();
+            if (button != null)
+            {
+                if (!button.interactable) Console.WriteLine("(" + target.name + " is not interactable)");
+                button.Press();
+                return;
+            }
+            var handler = new[] { "ProcessTouch", "OnClick" }
+                .SelectMany(name => target.GetComponents<Component>().SelectMany(c => c.GetType().GetMethods()
+                    .Where(m => m.Name == name && m.GetParameters().All(p => p.IsOptional)).Select(m => (c, m))))
+                .FirstOrDefault();
+            if (handler.m == null) throw new InvalidOperationException(target.name + " has no Button, ProcessTouch() or OnClick()");
+            handler.m.Invoke(handler.c, handler.m.GetParameters().Select(p => Type.Missing).ToArray());
+        }
+
+        static void Call(GameObject target, string componentMethod, string[] args)
+        {
+            int dot = componentMethod.LastIndexOf('.');
+            string typeName = componentMethod.Substring(0, dot), methodName = componentMethod.Substring(dot + 1);
+            var component = target.GetComponents<Component>().FirstOrDefault(c => c.GetType().Name == typeName || c.GetType().FullName == typeName)
+                ?? throw new ArgumentException(target.name + " has no " + typeName);
+            var method = component.GetType().GetMethods()
+                .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length >= args.Length
+                    && m.GetParameters().Skip(args.Length).All(p => p.IsOptional))
+                ?? throw new ArgumentException(typeName + " has no public " + methodName + " taking " + args.Length + " arguments");
+            var values = method.GetParameters().Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : Type.Missing).ToArray();
+            var result = method.Invoke(component, values);
+            if (method.ReturnType != typeof(void)) Console.WriteLine("= " + (result ?? "null"));
+        }
+
+        static object Convert(string text, Type type) =>
+            type.IsEnum ? Enum.Parse(type, text, true) : System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+
+        // One line per active object under the GUI roots: its path, its Text's content and [Button] on buttons.
+        static List<string> Listing()
+        {
+            var lines = new List<string>();
+            foreach (var root in GameObject.sceneObjects.Where(g => g.transform.parent is null && g.activeInHierarchy
+                && (g.components.Any(c => c.GetType().Name == "MainGUI") || g.GetComponentsInChildren<Text>().Any())).ToArray())
+                AddLines(root.transform, root.name, lines);
+            return lines;
+        }
+
+        static void AddLines(Transform t, string path, List<string> lines)
+        {
+            var text = t.gameObject.components.OfType<Text>().FirstOrDefault();
+            lines.Add(path + (t.gameObject.components.OfType<Button>().Any() ? " [Button]" : "") + (text != null ? " \"" + text.text.Replace("\n", "\\n") + "\"" : ""));
+            foreach (Transform child in t)
+                if (child.gameObject.activeSelf) AddLines(child, path + "/" + child.name, lines);
+        }
+
+        static void PrintChanges(List<string> before, List<string> after)
+        {
+            var gone = before.Except(after).Select(l => "- " + l);
+            var added = after.Except(before).Select(l => "+ " + l);
+            var changes = gone.Concat(added).ToList();
+            if (changes.Count == 0) Console.WriteLine("(no change on screen)");
+            changes.ForEach(Console.WriteLine);
+        }
+    }
+}

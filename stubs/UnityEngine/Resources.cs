@@ -1,0 +1,100 @@
+// Stand-in for Unity's UnityEngine.Resources (the engine is not here): loads from the Resources folder beside the program.
+// A prefab is Resources/<path>.prefab listing its root's component classes, one a line; loading it makes a blank
+// placeholder asset (see Fill). Text files (.txt, .json, .bytes) load as TextAsset; art is a blank placeholder.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public static class Resources
+    {
+        // How deep placeholder children get their own reference fields filled.
+        const int MaxFillDepth = 2;
+        static readonly string[] TextExtensions = { ".txt", ".json", ".bytes" };
+        static readonly Dictionary<(string, Type), Object> cache = new Dictionary<(string, Type), Object>();
+
+        static string Root => Path.Combine(AppContext.BaseDirectory, "Resources");
+
+        public static Object Load(string path) => Load(path, typeof(Object));
+
+        public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
+
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            var folder = Path.Combine(Root, path);
+            if (!Directory.Exists(folder)) return new T[0];
+            return Directory.GetFiles(folder, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal)
+                .Select(f => Path.Combine(path, Path.GetRelativePath(folder, f)).Replace('\\', '/'))
+                .Select(f => f.Substring(0, f.Length - Path.GetExtension(f).Length))
+                .Distinct().Select(Load<T>).Where(a => a != null).ToArray();
+        }
+
+        public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation { isDone = true };
+
+        internal static void Clear() => cache.Clear();
+
+        static Object Load(string path, Type type)
+        {
+            if (cache.TryGetValue((path, type), out var asset)) return asset;
+            var file = Path.Combine(Root, path);
+            if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+            {
+                var prefab = File.Exists(file + ".prefab") ? LoadPrefab(path, file + ".prefab") : null;
+                asset = type == typeof(Object) || type == typeof(GameObject) ? prefab : prefab?.GetComponent(type);
+            }
+            if (asset == null && (type == typeof(Object) || type == typeof(TextAsset)))
+            {
+                var text = TextExtensions.Select(e => file + e).FirstOrDefault(File.Exists);
+                if (text != null) asset = new TextAsset(File.ReadAllText(text)) { name = Path.GetFileName(path) };
+            }
+            if (asset == null && type != typeof(Object) && type != typeof(TextAsset) && type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type))
+                asset = (Object)Activator.CreateInstance(type);
+            if (asset != null) asset.name = Path.GetFileName(path);
+            return cache[(path, type)] = asset;
+        }
+
+        static GameObject LoadPrefab(string path, string file)
+        {
+            if (cache.TryGetValue((path, typeof(GameObject)), out var loaded)) return (GameObject)loaded;
+            var prefab = new GameObject(Path.GetFileName(path), true, true) { placeholder = true };
+            foreach (var line in File.ReadAllLines(file).Select(l => l.Trim()).Where(l => l.Length > 0))
+            {
+                var type = typeof(Resources).Assembly.GetTypes()
+                    .FirstOrDefault(t => (t.Name == line || t.FullName == line) && typeof(Component).IsAssignableFrom(t));
+                if (type == null) Debug.LogError("Prefab " + path + ": no component class " + line);
+                else prefab.AddComponent(type);
+            }
+            foreach (var c in prefab.components.ToArray()) Fill(c, 1, new[] { c.GetType() });
+            cache[(path, typeof(GameObject))] = prefab;
+            return prefab;
+        }
+
+        // The placeholder rule: a script's serialized reference field (GameObject or a component) that is still null
+        // gets a blank child named after the field carrying that component, whose own fields are filled in turn up to
+        // MaxFillDepth, never making again a type already on the chain. Other null serialized fields get the empty
+        // value Unity's loading gives them ("", empty array or list, a new [Serializable] object).
+        static void Fill(Component c, int depth, Type[] chain)
+        {
+            if (Cloner.IsEngineType(c.GetType())) return;
+            foreach (var f in Cloner.SerializedFields(c.GetType()))
+            {
+                var type = f.FieldType;
+                if (f.GetValue(c) != null) continue;
+                if (type == typeof(GameObject))
+                    f.SetValue(c, c.transform.Find(f.Name, true).gameObject);
+                else if (typeof(Component).IsAssignableFrom(type))
+                {
+                    if (type.IsAbstract || chain.Contains(type)) continue;
+                    var part = c.transform.Find(f.Name, true).gameObject.GetComponent(type);
+                    f.SetValue(c, part);
+                    if (depth < MaxFillDepth) Fill(part, depth + 1, chain.Append(type).ToArray());
+                }
+                else if (type == typeof(string)) f.SetValue(c, "");
+                else if (type.IsArray) f.SetValue(c, Array.CreateInstance(type.GetElementType(), 0));
+                else if (!typeof(Object).IsAssignableFrom(type)) f.SetValue(c, Activator.CreateInstance(type, true));
+            }
+        }
+    }
+}

@@ -1,0 +1,15 @@
+// Stand-in for Unity's UnityEngine.Sprite (the engine is not here): a blank image asset; new Sprite() is a placeholder.
+namespace UnityEngine
+{
+    public class Sprite : Object
+    {
+        public Texture2D texture { get; private set; }
+
+        public Rect rect { get; private set; }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
+        {
+            return new Sprite { texture = texture, rect = rect };
+        }
+    }
+}
