@@ -17,22 +17,25 @@ public static class Scenes
 		{
 			case "ResourceFetcher":
 				var fetcher = Root("ResourceFetcher", typeof(ResourceFetcher));
-				Object.Instantiate(Resources.Load<GameObject>("Windows/" + MainGUI.WINDOW_ERROR), fetcher.transform).name = MainGUI.WINDOW_ERROR;
-				fetcher.transform.Find(MainGUI.WINDOW_ERROR).gameObject.SetActive(false);
+				var error = Object.Instantiate(Resources.Load<GameObject>("Windows/" + MainGUI.WINDOW_ERROR), fetcher.transform);
+				error.name = MainGUI.WINDOW_ERROR;
+				error.SetActive(false);
 				Show(fetcher);
 				break;
 			case "Preloader":
 				Show(Root("SaveHolder", typeof(SaveHolder)), Root("Preloader", typeof(Preloader), typeof(ServerActions)));
 				break;
 			case "UserLocation":
-				var grid = Root("Grid");
-				var waypoints = Root("FlyingChestWaypoints");
-				for (int i = 0; i < 4; i++) Make(waypoints.transform, "Waypoint" + i).transform.localPosition = new Vector3(i % 2 == 0 ? -3 : 3, i < 2 ? 2 : -2, 0);
-				var route = waypoints.transform.Cast<Transform>().Select(t => t.gameObject).ToList();
-				Add<FlyingChest>(grid.transform, "FlyingChest").Waypoints = route;
-				Add<AdsChest>(grid.transform, "AdsChest").Waypoints = route.ToList();
-				Show(Common().Concat(new[] { grid, waypoints, Root("Location", typeof(LocationController)), Root("Background", typeof(BackgroundController)), Root("Truck", typeof(Truck)) })
-					.Append(Gui(grid)).ToArray());
+				// The map pans as one: the background holds the grid the buildings stand on and the chests' route.
+				var map = Root("Background", typeof(BackgroundController));
+				var grid = Add<LocationController>(map.transform, "Grid").transform;
+				map.GetComponent<BackgroundController>().girl = Add<Girl>(grid, "Girl");
+				var route = Enumerable.Range(0, 4).Select(i => Make(map.transform, "FlyingChestWaypoints/Waypoint" + i)).ToList();
+				for (int i = 0; i < route.Count; i++) route[i].transform.localPosition = new Vector3(i % 2 == 0 ? -3 : 3, i < 2 ? 2 : -2, 0);
+				Add<FlyingChest>(grid, "FlyingChest").Waypoints = route;
+				Add<AdsChest>(grid, "AdsChest").Waypoints = route.ToList();
+				Add<Truck>(grid, "Truck");
+				Show(Common().Append(map).Append(Gui(grid)).ToArray());
 				break;
 			case "Dungeon":
 				Show(Common().Append(Root("Dungeon", typeof(Dungeon))).Append(Gui(null)).ToArray());
@@ -47,7 +50,7 @@ public static class Scenes
 		loader.GetComponent<Loader>().gameManager = GameManagerPrefab();
 		var sound = Root("SoundPlayer", typeof(SoundPlayer));
 		var player = sound.GetComponent<SoundPlayer>();
-		player.currentBackground = Add<AudioSource>(sound.transform, "Background");
+		player.currentBackground = Add<AudioSource>(sound.transform, "Music");
 		player.background = new List<AudioSource> { player.currentBackground };
 		player.ambient = new List<AudioSource>();
 		player.effects = new List<AudioSource>();
@@ -56,11 +59,12 @@ public static class Scenes
 	}
 
 	// The prefab cannot point at objects of a scene: the placeholder's blank GUI, map and truck parts are dropped,
-	// those fields are set by the scene's objects when they wake.
+	// those fields are set by the scene's objects when they wake. It holds the animal prefabs.
 	static GameObject GameManagerPrefab()
 	{
 		var prefab = Resources.Load<GameObject>("GameManager");
 		var manager = prefab.GetComponent<GameManager>();
+		manager.animalList = Resources.LoadAll<GameObject>("Animals").ToList();
 		foreach (var part in new Component[] { manager.background, manager.location, manager.dungeon, manager.Truck, manager.GUI })
 			if (part) Object.DestroyImmediate(part.gameObject);
 		manager.background = null;
@@ -72,7 +76,7 @@ public static class Scenes
 	}
 
 	// The GUI canvas: MainGUI with the modes, panels, indicators and popups it reads, under the paths it finds them by.
-	static GameObject Gui(GameObject grid)
+	static GameObject Gui(Transform grid)
 	{
 		var root = Root("GUI", typeof(RectTransform), typeof(MainGUI));
 		var gui = root.GetComponent<MainGUI>();
@@ -90,16 +94,13 @@ public static class Scenes
 			Make(n, "Actions/" + icon);
 		normal.actions = n.Find("Actions").gameObject;
 
-		normal.moneyCounter = Make(n, "MoneyCounter");
-		normal.moneyLabel = Add<Text>(n, "MoneyCounter/MoneyLabel");
-		normal.crystalsCounter = Make(n, "CrystalsCounter");
-		normal.crystalsLabel = Add<Text>(n, "CrystalsCounter/CrystalsLabel");
-		normal.ticketsCounter = Make(n, "TicketsCounter");
-		normal.ticketsLabel = Add<Text>(n, "TicketsCounter/TicketsLabel");
-		normal.energyCounter = Make(n, "EnergyCounter");
-		normal.energyLabel = Add<Text>(n, "EnergyCounter/EnergyLabel");
+		normal.moneyLabel = Counter(n, "CoinsCounter", out normal.moneyCounter);
+		normal.crystalsLabel = Counter(n, "CrystalsCounter", out normal.crystalsCounter);
+		normal.ticketsLabel = Counter(n, "TicketsCounter", out normal.ticketsCounter);
+		normal.energyLabel = Counter(n, "EnergyCounter", out normal.energyCounter);
 
 		normal.leftSidebar = Make(n, "LeftSidebar");
+		Make(n, "LeftSidebar/NewHeroCountdown");
 		Add<Image>(n, "LeftSidebar/QuestIndicator/HeroPortrait");
 		Indicator(n, "LeftSidebar/QuestIndicator/Indicator");
 		normal.superHeroIndicator = Add<SuperHeroIndicator>(n, "LeftSidebar/SuperHeroIndicator");
@@ -121,6 +122,7 @@ public static class Scenes
 		normal.friendsButton = Add<Button>(n, row + "FriendsButton");
 		normal.editorButton = Add<Button>(n, row + "EditorButton");
 		normal.eventButton = Add<Button>(n, row + "EventButton");
+		Add<Text>(normal.eventButton.transform, "Timer");
 		normal.boatButton = Add<Button>(n, row + "BoatButton");
 		normal.truckButton = Add<Button>(n, row + "TruckButton");
 		normal.diaryButton = Add<Button>(n, row + "DiaryButton");
@@ -159,15 +161,18 @@ public static class Scenes
 			Add<SpeedUpPanel>(panels, "SpeedUpPanel").gameObject, Add<AdvicePanel>(panels, "AdvicePanel").gameObject };
 		gui.PanelsCollection[3].GetComponent<AdvicePanel>().text = Add<Text>(panels, "AdvicePanel/Text");
 		gui.timerIndicators = Make(t, "TimerIndicators");
-		gui.longTapArrow = Add<LongTapArrow>(t, "LongTapArrow");
-		gui.longTapArrow.gameObject.SetActive(false);
 
 		gui.FlyStorage = Add<FlyStorage>(t, "FlyStorage").gameObject;
 		Add<ProgressBarBehaviour>(gui.FlyStorage.transform, "Image");
 		gui.FlyStorage.SetActive(false);
-		gui.FlyingChest = grid ? grid.transform.Find("FlyingChest").gameObject : null;
-		gui.AdsChest = grid ? grid.transform.Find("AdsChest").gameObject : null;
-		gui.DialogPanel = Add<DialogPanel>(t, "DialogPanel").gameObject;
+		gui.FlyingChest = grid ? grid.Find("FlyingChest").gameObject : null;
+		gui.AdsChest = grid ? grid.Find("AdsChest").gameObject : null;
+		var dialog = Add<DialogPanel>(t, "DialogPanel");
+		dialog.leftHero = Add<Image>(dialog.transform, "LeftHero");
+		dialog.rightHero = Add<Image>(dialog.transform, "RightHero");
+		dialog.phraseText = Add<Text>(dialog.transform, "Phrase");
+		dialog.nextButton = Add<Button>(dialog.transform, "NextButton");
+		gui.DialogPanel = dialog.gameObject;
 		gui.DialogPanel.SetActive(false);
 		gui.TutorialArrow = Make(t, "TutorialArrow");
 		gui.TutorialArrow.SetActive(false);
@@ -209,6 +214,14 @@ public static class Scenes
 			Add<Text>(panel, "CraftBuy/" + price);
 		Make(panel, "CraftBuy/VideoAd");
 		return panel.gameObject;
+	}
+
+	// A resource counter: the icon flying items aim at and the label.
+	static Text Counter(Transform parent, string name, out GameObject counter)
+	{
+		counter = Make(parent, name);
+		Make(counter.transform, "Image");
+		return Add<Text>(counter.transform, "Text");
 	}
 
 	static ButtonIndicator Indicator(Transform parent, string path)

@@ -21,7 +21,7 @@ namespace UnityEngine
 {
     public static class Player
     {
-        const int StartFrames = 5;
+        const int StartFrames = 15;
 
         public static int Main(string[] args)
         {

@@ -93,7 +93,7 @@ namespace UnityEngine
                 }
                 else if (type == typeof(string)) f.SetValue(c, "");
                 else if (type.IsArray) f.SetValue(c, Array.CreateInstance(type.GetElementType(), 0));
-                else if (!typeof(Object).IsAssignableFrom(type)) f.SetValue(c, Activator.CreateInstance(type, true));
+                else if (!typeof(Object).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null) f.SetValue(c, Activator.CreateInstance(type));
             }
         }
     }

@@ -1,0 +1,59 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts the game the way the player does (game server, scene builders, first scene), each run in
+/// a data folder of its own, and runs frames on the virtual clock.
+/// </summary>
+public static class GameRun
+{
+    public static string DataFolder { get; private set; }
+
+    public static void NewDataFolder()
+    {
+        DataFolder = Path.Combine(Path.GetTempPath(), "farmgame-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(DataFolder);
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", DataFolder);
+    }
+
+    /// <summary>Starts the program anew; keepData starts it again on the last run's data.</summary>
+    public static void Start(bool keepData = false)
+    {
+        PlayerLoop.Reset();
+        if (!keepData || DataFolder == null)
+            NewDataFolder();
+        GameServer.Server.Install();
+        SceneManager.SceneBuilder = Scenes.Build;
+        SceneManager.LoadScene("ResourceFetcher");
+        for (int i = 0; i < 300 && !AtFarm; i++)
+            PlayerLoop.RunFrame();
+        Assert.True(AtFarm, "the game did not reach the farm");
+        Frames(5);
+    }
+
+    public static bool AtFarm
+    {
+        get { return GameManager.instance != null && GameManager.instance.GUI != null && GameManager.instance.IsReady; }
+    }
+
+    public static GameState State
+    {
+        get { return GameManager.instance.gameState; }
+    }
+
+    public static void Frames(int count)
+    {
+        for (int i = 0; i < count; i++)
+            PlayerLoop.RunFrame();
+    }
+
+    public static void Wait(float seconds)
+    {
+        PlayerLoop.Advance(seconds);
+    }
+}

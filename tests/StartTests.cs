@@ -1,0 +1,20 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class StartTests
+{
+    [Fact]
+    public void NewGameReachesTheFarmWithTheBalancesOnScreen()
+    {
+        GameRun.Start();
+
+        Assert.True(GameManager.instance.location.PlacedBuildings.Count > 0);
+        string normalMode = "GUI/SafeAreaContainer/NormalModeGUI/";
+        Assert.Equal(GameRun.State.getItemCount(ItemConfiguration.ITEM_MONEY).ToString(),
+            GameObject.Find(normalMode + "CoinsCounter/Text").GetComponent<Text>().text);
+        Assert.Equal(GameRun.State.getItemCount(ItemConfiguration.ITEM_DIAMONDS).ToString(),
+            GameObject.Find(normalMode + "CrystalsCounter/Text").GetComponent<Text>().text);
+        Assert.Equal("1", GameObject.Find(normalMode + "ExpProgress/Image/Lable_Level").GetComponent<Text>().text);
+    }
+}
