@@ -15,11 +15,11 @@ public class AchievementConfiguration : BaseIdClass
 	public enum Action
 	{
 		PickToyBlocks = 10,
-		PickMetals = 11,
-		CollectMilk = 12,
-		CollectEggs = 13,
-		CollectWool = 14,
-		CollectBacon = 15
+		PickMetals = 15,
+		CollectMilk = 16,
+		CollectEggs = 17,
+		CollectWool = 18,
+		CollectBacon = 19
 	}
 
 	public int achievement_type;

@@ -3,6 +3,6 @@
 /// </summary>
 public static class AchievementType
 {
-	public const int HARVEST_TREE = 6;
+	public const int HARVEST_TREE = 12;
 	public const int WarehouseCapacity = 20;
 }

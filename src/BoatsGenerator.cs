@@ -3,11 +3,15 @@ using System.Linq;
 using UnityEngine;
 
 /// <summary>
-/// One boat per bought pier, each asking for the level's boat_count boxes of items the player
-/// can make (for_boats); the reward pays boats_exp and the items' sell price in coins.
+/// One boat per bought pier, each asking for three to five boxes (the dock's box groups) of items
+/// the player can make (for_boats). Loading a box pays its boats_exp; the boat brings back the
+/// items' sell price in coins.
 /// </summary>
 public static class BoatsGenerator
 {
+	private const int MIN_BOXES = 3;
+	private const int MAX_BOXES = 5;
+
 	public static void CheckBoats()
 	{
 		if (GameManager.instance.atFriendsFarm)
@@ -34,7 +38,8 @@ public static class BoatsGenerator
 				cost = new List<UserBoatCost>(),
 				result = new List<UserBoatReward>()
 			};
-			for (int i = 0; i < LevelConfiguration.getCurrentLevelConfiguration().boat_count; i++)
+			int boxes = Random.Range(MIN_BOXES, MAX_BOXES + 1);
+			for (int i = 0; i < boxes; i++)
 			{
 				ItemConfiguration item = items[Random.Range(0, items.Count)];
 				userBoat.cost.Add(new UserBoatCost { item_id = item.id, item_count = 0, need_item_count = Random.Range(1, 4) });
@@ -45,14 +50,7 @@ public static class BoatsGenerator
 
 	public static void GenerateBoatReward(UserBoat userBoat)
 	{
-		int exp = 0, coins = 0;
-		foreach (UserBoatCost box in userBoat.cost)
-		{
-			ItemConfiguration item = GameConfiguration.GetItem(box.item_id);
-			exp += item.boats_exp * box.need_item_count;
-			coins += item.sell_price * box.need_item_count;
-		}
-		userBoat.result.Add(new UserBoatReward { item_id = ItemConfiguration.ITEM_EXP, item_count = exp });
+		int coins = userBoat.cost.Sum(box => GameConfiguration.GetItem(box.item_id).sell_price * box.need_item_count);
 		userBoat.result.Add(new UserBoatReward { item_id = ItemConfiguration.ITEM_MONEY, item_count = coins });
 	}
 }

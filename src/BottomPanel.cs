@@ -5,7 +5,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The bottom panel for a building: a row of items (seeds, recipes, mine tools) or the single tool
-/// used on crops and animals. Pressing an item hands it to the callback the building gave.
+/// used on crops and animals. Pressing an item stands for dragging it onto the building: a seed or
+/// a tool is swiped over the building, then the item goes to the callback the building gave.
 /// </summary>
 public class BottomPanel : Panel
 {
@@ -21,7 +22,17 @@ public class BottomPanel : Panel
         for (int i = 0; i < items.Count; i++)
         {
             T item = items[i];
-            AddButton(ITEM_PREFIX + i, () => callback(item));
+            AddButton(ITEM_PREFIX + i, () =>
+            {
+                // The first locked seed is only shown, as what comes next.
+                SeedConfiguration seed = item as SeedConfiguration;
+                if (seed != null)
+                {
+                    if (seed.user_level > GameManager.instance.gameState.getUserLevel()) return;
+                    building.ProcessTouch(true, seed.getSeedItem().image, seed.id);
+                }
+                callback(item);
+            });
         }
     }
 
@@ -31,7 +42,11 @@ public class BottomPanel : Panel
         _toolName = toolName;
         _toolCallback = callback;
         RemoveButtons();
-        AddButton(ITEM_PREFIX + toolName, () => callback());
+        AddButton(ITEM_PREFIX + toolName, () =>
+        {
+            building.ProcessTouch(true, toolName);
+            callback();
+        });
     }
 
     /// <summary>Redraws the tool after an animal was fed, so the row matches the animals' state.</summary>

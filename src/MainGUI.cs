@@ -906,7 +906,8 @@ public class MainGUI : MonoBehaviour
                         () =>
                         {
                             GameManager.instance.CreateNewBuilding(configuration);
-                        }
+                        },
+                        false
                     );
                     
                 }

@@ -8,8 +8,6 @@ using UnityEngine;
 /// </summary>
 public static class OrdersGenerator
 {
-	private const int PATTERN_NORMAL = 0;
-	private const int PATTERN_HERO = 1;
 	private const int HERO_REPUTATION_REWARD = 10;
 
 	public static void CheckCount()
@@ -26,8 +24,10 @@ public static class OrdersGenerator
 	}
 
 	/// <summary>
-	/// Adds one order: one to three items, paid with their orders_money and orders_exp; one order
-	/// in three is a hero's, also paying that hero's reputation. False when no item can be asked.
+	/// Adds one order: one to three items, paid with their orders_money and orders_exp and the
+	/// reputation of the hero who asks. One order in three is a hero's story order (a special
+	/// order row the level has reached, not done and not on the board) when one is left. False
+	/// when no item can be asked.
 	/// </summary>
 	public static bool GenerateAndInsertOrder()
 	{
@@ -41,13 +41,16 @@ public static class OrdersGenerator
 		}
 
 		int region = regions[Random.Range(0, regions.Count)];
+		List<UserOrder> regionOrders = state.ordersHolder.list.Where(o => o.region == region).ToList();
+		SpecialOrderConfiguration special = Random.Range(0, 3) == 0 ? GetAvailableSpecialOrder(state, level) : null;
 		var order = new UserOrder
 		{
 			id = state.ordersHolder.list.Count == 0 ? 1 : state.ordersHolder.list.Max(o => o.id) + 1,
 			index = Enumerable.Range(0, state.ordersHolder.list.Count + 1).First(i => state.ordersHolder.list.All(o => o.index != i)),
 			region = region,
-			pin = state.ordersHolder.list.Count(o => o.region == region),
-			pattern = Random.Range(0, 3) == 0 ? PATTERN_HERO : PATTERN_NORMAL,
+			pin = Enumerable.Range(0, regionOrders.Count + 1).First(i => regionOrders.All(o => o.pin != i)),
+			pattern = special != null ? UserOrder.TYPE_SPECIAL : UserOrder.TYPE_NORMAL,
+			start_order_id = special != null ? special.id : 0,
 			cost = new List<UserOrderCost>(),
 			result = new List<UserOrderResult>()
 		};
@@ -62,13 +65,17 @@ public static class OrdersGenerator
 		}
 		order.result.Add(new UserOrderResult { item_id = ItemConfiguration.ITEM_MONEY, item_count = coins });
 		order.result.Add(new UserOrderResult { item_id = ItemConfiguration.ITEM_EXP, item_count = exp });
-		if (order.pattern == PATTERN_HERO)
-		{
-			order.result.Add(new UserOrderResult { item_id = GetRandomHeroItemId(), item_count = HERO_REPUTATION_REWARD });
-		}
+		int heroItemId = special != null ? HeroConfiguration.HeroIdToHeroReputation(special.hero_id) : GetRandomHeroItemId();
+		order.result.Add(new UserOrderResult { item_id = heroItemId, item_count = HERO_REPUTATION_REWARD });
 
 		state.ordersHolder.add(order);
 		return true;
+	}
+
+	private static SpecialOrderConfiguration GetAvailableSpecialOrder(GameState state, int level)
+	{
+		return GameConfiguration.specialOrderConfiguration.list.FirstOrDefault(special => special.start_level <= level
+			&& !state.completedHeroOrders.Contains(special.id) && state.ordersHolder.list.All(o => o.start_order_id != special.id));
 	}
 
 	/// <summary>The regions the level unlocks (regions_max): ids from 1, or indexes from 0.</summary>

@@ -11,6 +11,12 @@ using Object = UnityEngine.Object;
 
 public static class Scenes
 {
+	// The start has settled once the farm is built and the game has run its first-time checks (GameManager.OnReady).
+	public static bool FarmReady
+	{
+		get { return GameManager.instance != null && GameManager.instance.InitializationIsDone; }
+	}
+
 	public static void Build(string sceneName)
 	{
 		switch (sceneName)
@@ -58,13 +64,21 @@ public static class Scenes
 			Root("EventSystem", typeof(EventSystem), typeof(CustomStandaloneInput)), sound };
 	}
 
-	// The prefab cannot point at objects of a scene: the placeholder's blank GUI, map and truck parts are dropped,
-	// those fields are set by the scene's objects when they wake. It holds the animal prefabs.
+	// A prefab cannot point at objects of a scene: the placeholders' blank GUI, map and truck parts and the animals'
+	// houses are dropped, those fields are set by the scene's objects when they wake. The GameManager prefab holds the
+	// animal prefabs and the game's art, a blank sprite for each name in Resources/Sprites.txt.
 	static GameObject GameManagerPrefab()
 	{
 		var prefab = Resources.Load<GameObject>("GameManager");
 		var manager = prefab.GetComponent<GameManager>();
 		manager.animalList = Resources.LoadAll<GameObject>("Animals").ToList();
+		foreach (var animal in manager.animalList.Select(a => a.GetComponent<Animal>()))
+		{
+			if (animal.building) Object.DestroyImmediate(animal.building.gameObject);
+			animal.building = null;
+		}
+		manager.Sprites = Resources.Load<TextAsset>("Sprites").text.Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
+			.Select(Resources.Load<Sprite>).ToList();
 		foreach (var part in new Component[] { manager.background, manager.location, manager.dungeon, manager.Truck, manager.GUI })
 			if (part) Object.DestroyImmediate(part.gameObject);
 		manager.background = null;
@@ -96,6 +110,8 @@ public static class Scenes
 
 		normal.moneyLabel = Counter(n, "CoinsCounter", out normal.moneyCounter);
 		normal.crystalsLabel = Counter(n, "CrystalsCounter", out normal.crystalsCounter);
+		normal.moneyCounter.AddComponent<Button>().onClick.AddListener(gui.ShowBankWithGold);
+		normal.crystalsCounter.AddComponent<Button>().onClick.AddListener(gui.ShowBankWithCrystals);
 		normal.ticketsLabel = Counter(n, "TicketsCounter", out normal.ticketsCounter);
 		normal.energyLabel = Counter(n, "EnergyCounter", out normal.energyCounter);
 
@@ -108,6 +124,7 @@ public static class Scenes
 		normal.superHeroIndicator.label = Add<Text>(n, "LeftSidebar/SuperHeroIndicator/Label");
 		normal.elevatorIndicator = Add<ElevatorIndicator>(n, "LeftSidebar/ElevatorButton");
 		normal.elevatorIndicator.label = Add<Text>(n, "LeftSidebar/ElevatorButton/Label");
+		normal.elevatorIndicator.gameObject.AddComponent<Button>().onClick.AddListener(gui.ElevatorButtonClick);
 
 		normal.friend = Make(n, "Friend");
 		Add<Image>(n, "Friend/FriendAvatar");
@@ -132,6 +149,17 @@ public static class Scenes
 		normal.homeButtonSmall = Add<Button>(n, row + "HomeButtonSmall");
 		normal.homeButton = Add<Button>(n, row + "HomeButton");
 		normal.shopDungeonButton = Add<Button>(n, row + "ShopDungeonButton");
+		// What the editor wires to them: a MainGUI method, or showWindow with the window's name.
+		normal.friendsButton.onClick.AddListener(() => gui.showWindow(MainGUI.WINDOW_FRIENDS));
+		normal.editorButton.onClick.AddListener(gui.setEditMode);
+		normal.eventButton.onClick.AddListener(() => gui.showWindow(MainGUI.WINDOW_EVENT));
+		normal.boatButton.onClick.AddListener(() => gui.showWindow(MainGUI.WINDOW_DOCK));
+		normal.truckButton.onClick.AddListener(gui.TruckButtonClick);
+		normal.diaryButton.onClick.AddListener(() => gui.showWindow(MainGUI.WINDOW_DIARY));
+		normal.shopButton.onClick.AddListener(() => gui.showWindow(MainGUI.WINDOW_SHOP));
+		normal.dungeonButton.onClick.AddListener(gui.ElevatorButtonClick);
+		normal.homeButton.onClick.AddListener(gui.OnHomeButtonClick);
+		normal.shopDungeonButton.onClick.AddListener(() => gui.showWindow(MainGUI.WINDOW_SHOP));
 		var diary = normal.diaryButton.transform;
 		Make(diary, "Diary_Button_Book");
 		Make(diary, "Diary_Button_Hero/HeroMask");

@@ -5,9 +5,10 @@ using UnityEngine;
 
 /// <summary>
 /// Events of UfoCount UFO visits. A new event starts event_cooldown_time after the last one
-/// started; each visit stays UfoStayTime, flies away for UfoFlyTime, and the next visit is
-/// scheduled once the current one is over. A UFO asks for three lines of items (for_ufo) and
-/// pays ufo_money and ufo_exp per line.
+/// ended; each visit stays UfoStayTime, flies away for UfoFlyTime, and the next visit is
+/// scheduled once the current one is over. A UFO asks for three lines of items (for_ufo); each
+/// box pays its ufo_money and ufo_exp when loaded, and each loaded line pays the line's coins
+/// again and energy (the window's reward tiers).
 /// </summary>
 public static class UFOGenerator
 {
@@ -30,7 +31,7 @@ public static class UFOGenerator
 		if (current == null)
 		{
 			UserEvent last = state.userEvents.list.OrderBy(e => e.start_time).LastOrDefault();
-			if (last == null || now >= last.start_time + Convert.ToInt32(GameConfiguration.GetCustomVariable("event_cooldown_time")))
+			if (last == null || now >= last.end_time + Convert.ToInt32(GameConfiguration.GetCustomVariable("event_cooldown_time")))
 			{
 				UserUfo first = GenerateUFO();
 				Schedule(first, now);
@@ -72,17 +73,16 @@ public static class UFOGenerator
 		var ufo = new UserUfo { cost = new List<UserUfoCost>(), result = new List<UserUfoReward>() };
 		for (int line = 0; line < LINES && items.Count > 0; line++)
 		{
-			int coins = 0, exp = 0;
+			int coins = 0;
 			for (int box = 0; box < BOXES_PER_LINE; box++)
 			{
 				ItemConfiguration item = items[UnityEngine.Random.Range(0, items.Count)];
 				int count = UnityEngine.Random.Range(1, 4) * (line + 1);
 				ufo.cost.Add(new UserUfoCost { index = line, item_id = item.id, item_count = count, item_count_loaded = 0 });
 				coins += item.ufo_money * count;
-				exp += item.ufo_exp * count;
 			}
 			ufo.result.Add(new UserUfoReward { index = line, item_id = ItemConfiguration.ITEM_MONEY, item_count = coins });
-			ufo.result.Add(new UserUfoReward { index = line, item_id = ItemConfiguration.ITEM_EXP, item_count = exp });
+			ufo.result.Add(new UserUfoReward { index = line, item_id = ItemConfiguration.ITEM_ENERGY, item_count = line + 1 });
 		}
 		return ufo;
 	}

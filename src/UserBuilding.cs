@@ -24,6 +24,7 @@ public class UserBuilding: BaseIdClass
 
 	public UserBuilding(StartBuildingConfiguration startBuilding)
 	{
+		id = startBuilding.id;
 		building_id = startBuilding.building_id;
 		coords_x = startBuilding.coords_x;
 		coords_y = startBuilding.coords_y;

@@ -25,6 +25,8 @@ public static class GameRun
     public static void Start(bool keepData = false)
     {
         PlayerLoop.Reset();
+        // A new process starts with the game's statics as declared; one a run can leave set mid-flight.
+        FlyingIcon.ExpForNewLevelIsFlying = false;
         if (!keepData || DataFolder == null)
             NewDataFolder();
         GameServer.Server.Install();

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -7,8 +9,19 @@ public class StartTests
     [Fact]
     public void NewGameReachesTheFarmWithTheBalancesOnScreen()
     {
-        GameRun.Start();
+        var log = new StringWriter();
+        var console = Console.Error;
+        Console.SetError(log);
+        try
+        {
+            GameRun.Start();
+        }
+        finally
+        {
+            Console.SetError(console);
+        }
 
+        Assert.DoesNotContain("Exception", log.ToString());
         Assert.True(GameManager.instance.location.PlacedBuildings.Count > 0);
         string normalMode = "GUI/SafeAreaContainer/NormalModeGUI/";
         Assert.Equal(GameRun.State.getItemCount(ItemConfiguration.ITEM_MONEY).ToString(),

@@ -6,9 +6,9 @@ namespace TutorialSystem
 {
 	/// <summary>
 	/// The first-session tutorial: the four comix in turn, each a quest "Tutorial_0N" that is done
-	/// when the comix has closed itself. Progress is kept in the player's own save
-	/// (CompletedTutorials, and RememberedTutorialsSteps for a shown quest). When the last one is
-	/// done, every tutorial quest id the game checks counts as completed.
+	/// when the comix, shown in this run, has closed itself. Completed quests are kept in the
+	/// player's own save (CompletedTutorials), so a restart shows the unfinished comix again. When
+	/// the last one is done, every tutorial quest id the game checks counts as completed.
 	/// </summary>
 	public class Engine
 	{
@@ -16,6 +16,7 @@ namespace TutorialSystem
 
 		private readonly List<TutorialBase> _tutorials;
 		private bool _started;
+		private TutorialBase _shown;
 
 		public bool TutorialIsPaused { get; set; }
 
@@ -71,11 +72,10 @@ namespace TutorialSystem
 			while (IsRunning && GameManager.instance.GUI != null)
 			{
 				TutorialBase current = Current;
-				bool shown = MyState.RememberedTutorialsSteps.Contains(current.ShownStep);
+				bool shown = _shown == current;
 				if (shown && current.IsDone())
 				{
 					MyState.CompletedTutorials.Add(current.Id);
-					MyState.RememberedTutorialsSteps.Remove(current.ShownStep);
 					TutorialBase.RemoveArrow();
 					GameManager.instance.GUI.HideTutorialPopup();
 					if (Current == null)
@@ -86,7 +86,7 @@ namespace TutorialSystem
 				}
 				if (!shown)
 				{
-					MyState.RememberedTutorialsSteps.Add(current.ShownStep);
+					_shown = current;
 					current.Show();
 				}
 				return;

@@ -22,12 +22,6 @@ namespace TutorialSystem
 			_clickable = clickable;
 		}
 
-		/// <summary>The step remembered in the save once the quest has been shown.</summary>
-		public string ShownStep
-		{
-			get { return Id + "_1"; }
-		}
-
 		public void Show()
 		{
 			_show();

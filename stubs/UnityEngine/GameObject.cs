@@ -82,7 +82,11 @@ namespace UnityEngine
         public Component GetComponent(Type type)
         {
             var found = components.FirstOrDefault(type.IsInstanceOfType);
-            if (found is null && onDemand && !type.IsAbstract && typeof(Component).IsAssignableFrom(type)) return AddComponent(type);
+            if (found is null && onDemand && !type.IsAbstract && typeof(Component).IsAssignableFrom(type))
+            {
+                found = AddComponent(type);
+                Resources.Fill(found, 1, new[] { type });
+            }
             return found;
         }
 

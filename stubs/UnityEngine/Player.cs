@@ -1,7 +1,8 @@
 // Stand-in for the Unity player (the host program; the engine is not here): loads the first scene, runs frames on the
-// virtual clock and plays commands read from standard input, one a line; after each it prints what changed on screen.
+// virtual clock until the farm is ready (Scenes.FarmReady) and prints the screen, then plays commands read from standard
+// input, one a line; after each it prints what changed on screen.
 //   wait S | frames N            run frames for S seconds of virtual time / N frames
-//   tap PATH                     PATH = names from a root object down, e.g. GUI/SafeAreaContainer/ShopButton. A Button is
+//   tap PATH                     PATH = names from a root object down, e.g. GUI/DailyBonusWindow/takeButton. A Button is
 //                                pressed (onClick); otherwise the first public ProcessTouch() or OnClick() whose parameters
 //                                are all optional is called, as the game's touch handling does for a building or animal
 //   call PATH Component.Method [args]   calls a public method, arguments converted to its parameter types
@@ -21,14 +22,15 @@ namespace UnityEngine
 {
     public static class Player
     {
-        const int StartFrames = 15;
+        const int MaxStartFrames = 1000, SettleFrames = 5;
 
         public static int Main(string[] args)
         {
             GameServer.Server.Install();
             SceneManager.SceneBuilder = Scenes.Build;
             SceneManager.LoadScene("ResourceFetcher");
-            for (int i = 0; i < StartFrames; i++) PlayerLoop.RunFrame();
+            for (int i = 0; i < MaxStartFrames && !Scenes.FarmReady; i++) PlayerLoop.RunFrame();
+            for (int i = 0; i < SettleFrames; i++) PlayerLoop.RunFrame();
             var shown = Listing();
             shown.ForEach(Console.WriteLine);
             string line;

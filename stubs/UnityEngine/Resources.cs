@@ -1,7 +1,9 @@
 // Stand-in for Unity's UnityEngine.Resources (the engine is not here): loads from the Resources folder beside the program.
-// A prefab is Resources/<path>.prefab listing its root's component classes, one a line; loading it makes a blank
-// placeholder asset (see Fill). Text files (.txt, .json, .bytes) load as TextAsset; art is a blank placeholder.
+// A prefab is Resources/<path>.prefab listing its root's component classes, one a line (and "field count" lines for
+// the lengths of editor-made lists); loading it makes a blank placeholder asset (see Fill). Text files (.txt, .json,
+// .bytes) load as TextAsset; art is a blank placeholder.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -59,42 +61,81 @@ namespace UnityEngine
         {
             if (cache.TryGetValue((path, typeof(GameObject)), out var loaded)) return (GameObject)loaded;
             var prefab = new GameObject(Path.GetFileName(path), true, true) { placeholder = true };
+            var counts = new Dictionary<string, int>();
             foreach (var line in File.ReadAllLines(file).Select(l => l.Trim()).Where(l => l.Length > 0))
             {
+                var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                if (words.Length == 2 && int.TryParse(words[1], out var count))
+                {
+                    counts[words[0]] = count;
+                    continue;
+                }
                 var type = typeof(Resources).Assembly.GetTypes()
                     .FirstOrDefault(t => (t.Name == line || t.FullName == line) && typeof(Component).IsAssignableFrom(t));
                 if (type == null) Debug.LogError("Prefab " + path + ": no component class " + line);
                 else prefab.AddComponent(type);
             }
-            foreach (var c in prefab.components.ToArray()) Fill(c, 1, new[] { c.GetType() });
+            foreach (var c in prefab.components.ToArray()) Fill(c, 1, new[] { c.GetType() }, counts);
             cache[(path, typeof(GameObject))] = prefab;
             return prefab;
         }
 
         // The placeholder rule: a script's serialized reference field (GameObject or a component) that is still null
         // gets a blank child named after the field carrying that component, whose own fields are filled in turn up to
-        // MaxFillDepth, never making again a type already on the chain. Other null serialized fields get the empty
-        // value Unity's loading gives them ("", empty array or list, a new [Serializable] object).
-        static void Fill(Component c, int depth, Type[] chain)
+        // MaxFillDepth, never making again a type already on the chain. A list or array field that the prefab file
+        // gives a length ("field count" line, for editor-made rows such as OrdersWindow.regions) gets that many blank
+        // parts named field0, field1, ...; other null serialized fields get the empty value Unity's loading gives
+        // them ("", empty array or list, a new [Serializable] object).
+        internal static void Fill(Component c, int depth, Type[] chain, Dictionary<string, int> counts = null)
         {
-            if (Cloner.IsEngineType(c.GetType())) return;
-            foreach (var f in Cloner.SerializedFields(c.GetType()))
+            if (!Cloner.IsEngineType(c.GetType())) FillFields(c, c.transform, depth, chain, counts);
+        }
+
+        static void FillFields(object target, Transform host, int depth, Type[] chain, Dictionary<string, int> counts)
+        {
+            foreach (var f in Cloner.SerializedFields(target.GetType()))
             {
                 var type = f.FieldType;
-                if (f.GetValue(c) != null) continue;
-                if (type == typeof(GameObject))
-                    f.SetValue(c, c.transform.Find(f.Name, true).gameObject);
-                else if (typeof(Component).IsAssignableFrom(type))
+                var value = f.GetValue(target);
+                var element = type.IsArray ? type.GetElementType()
+                    : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
+                if (element != null && counts != null && counts.TryGetValue(f.Name, out var count) && (value == null || ((IList)value).Count == 0))
+                {
+                    var list = type.IsArray ? Array.CreateInstance(element, count) : (IList)Activator.CreateInstance(type);
+                    for (int i = 0; i < count; i++)
+                    {
+                        var item = Part(host, f.Name + i, element, depth, chain, counts);
+                        if (type.IsArray) list[i] = item; else list.Add(item);
+                    }
+                    f.SetValue(target, list);
+                }
+                else if (value != null) continue;
+                else if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
                 {
                     if (type.IsAbstract || chain.Contains(type)) continue;
-                    var part = c.transform.Find(f.Name, true).gameObject.GetComponent(type);
-                    f.SetValue(c, part);
-                    if (depth < MaxFillDepth) Fill(part, depth + 1, chain.Append(type).ToArray());
+                    f.SetValue(target, Part(host, f.Name, type, depth, chain, counts));
                 }
-                else if (type == typeof(string)) f.SetValue(c, "");
-                else if (type.IsArray) f.SetValue(c, Array.CreateInstance(type.GetElementType(), 0));
-                else if (!typeof(Object).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null) f.SetValue(c, Activator.CreateInstance(type));
+                else if (type == typeof(string)) f.SetValue(target, "");
+                else if (type.IsArray) f.SetValue(target, Array.CreateInstance(type.GetElementType(), 0));
+                else if (!typeof(Object).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null) f.SetValue(target, Activator.CreateInstance(type));
             }
+        }
+
+        // A blank part under host: a child, the component on it (filled in turn), or a [Serializable] row whose own
+        // references are made under that child.
+        static object Part(Transform host, string name, Type type, int depth, Type[] chain, Dictionary<string, int> counts)
+        {
+            var child = host.Find(name, true).gameObject;
+            if (type == typeof(GameObject)) return child;
+            if (typeof(Component).IsAssignableFrom(type))
+            {
+                var part = child.components.FirstOrDefault(type.IsInstanceOfType) ?? child.AddComponent(type);
+                if (depth < MaxFillDepth) Fill(part, depth + 1, chain.Append(type).ToArray(), counts);
+                return part;
+            }
+            var row = Activator.CreateInstance(type);
+            FillFields(row, child.transform, depth, chain, counts);
+            return row;
         }
     }
 }

@@ -1,0 +1,116 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class GuiTests
+{
+    static MainGUI Gui => GameManager.instance.GUI;
+
+    /// <summary>A new game with the daily bonus closed and the tutorial's comix tapped away.</summary>
+    static void Open()
+    {
+        GameRun.Start();
+        Gui.CloseAllWindowsNow();
+        GameRun.Frames(2);
+        for (ComixWindow comix; (comix = Gui.GetComponentInChildren<ComixWindow>()) != null; GameRun.Frames(2))
+            comix.closeButton.onClick.Invoke();
+        Assert.False(GameManager.instance.TutorialEngine.HasWorkingTutorials);
+    }
+
+    static void Close(string windowName)
+    {
+        GameRun.Wait(1);
+        Gui.GetWindow(windowName).GetComponent<Window>().closeWindow();
+        GameRun.Frames(2);
+    }
+
+    [Fact]
+    public void WindowOpensOverTheOverlayAndClosesThroughMainGUI()
+    {
+        Open();
+        Assert.All(MainGUI.AlwaysWindows, name => Assert.NotNull(Gui.GetWindow(name)));
+
+        Gui.showWindow(MainGUI.WINDOW_SETTINGS);
+        GameRun.Frames(2);
+        Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_SETTINGS));
+        Assert.Same(Gui.GetWindow(MainGUI.WINDOW_SETTINGS), Gui.CurrentVisibleWindow);
+        Assert.True(Gui.backgroundOverlay.activeSelf);
+
+        Close(MainGUI.WINDOW_SETTINGS);
+        Assert.False(Gui.AnyWindowIsVisible());
+        Assert.False(Gui.backgroundOverlay.activeSelf);
+        Assert.Null(Gui.CurrentVisibleWindow);
+    }
+
+    [Fact]
+    public void QueuedWindowsOpenOneAfterAnother()
+    {
+        Open();
+        Gui.QueueWindow(MainGUI.WINDOW_ABOUT);
+        Gui.QueueWindow(MainGUI.WINDOW_RATE_ME);
+        GameRun.Frames(2);
+        Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_ABOUT));
+        Assert.False(Gui.IsWindowVisible(MainGUI.WINDOW_RATE_ME));
+        Assert.True(Gui.IsWindowQueuedOrShown(MainGUI.WINDOW_RATE_ME));
+
+        Close(MainGUI.WINDOW_ABOUT);
+        Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_RATE_ME));
+        Close(MainGUI.WINDOW_RATE_ME);
+        Assert.False(Gui.AnyWindowIsVisible());
+    }
+
+    [Fact]
+    public void BedShowsItsSeedsAndAPressedSeedIsPlanted()
+    {
+        Open();
+        BedBuilding bed = GameManager.instance.location.PlacedBuildings.Values.OfType<BedBuilding>().First(b => !b.IsGrowing);
+        bed.ProcessTouch();
+        GameRun.Frames(2);
+
+        GameObject panel = Gui.Panels[MainGUI.BOTTOM_ITEMS_PANEL];
+        Assert.True(Gui.IsPanelVisible(MainGUI.BOTTOM_ITEMS_PANEL));
+        Button[] items = panel.GetComponentsInChildren<Button>().Where(b => b.name.StartsWith("Item")).ToArray();
+        Assert.Equal(GameConfiguration.seedConfiguration.list.Count, items.Length);
+
+        items[1].onClick.Invoke();
+        Assert.False(bed.IsGrowing);
+        items[0].onClick.Invoke();
+        GameRun.Frames(2);
+        Assert.True(bed.IsGrowing);
+        Assert.Equal(GameConfiguration.seedConfiguration.list[0].id, bed.seed.seedId);
+        Assert.False(Gui.IsPanelVisible(MainGUI.BOTTOM_ITEMS_PANEL));
+    }
+
+    [Fact]
+    public void AnimalHouseToolFeedsItsHungryAnimals()
+    {
+        Open();
+        AnimalBuilding coop = GameManager.instance.location.PlacedBuildings.Values.OfType<AnimalBuilding>().First();
+        Animal[] animals = coop.GetComponentsInChildren<Animal>();
+        AnimalConfiguration animal = GameConfiguration.GetAnimal(animals[0].userAnimal.animal_id);
+        GameRun.State.AddItems(new List<ItemWithCount> { new ItemWithCount { item_id = animal.eat_item_id, item_count = animals.Length } }, "test", 0);
+
+        coop.ProcessTouch();
+        Gui.Panels[MainGUI.BOTTOM_ITEMS_PANEL].GetComponentsInChildren<Button>().Single(b => b.name.StartsWith("Item")).onClick.Invoke();
+        GameRun.Frames(2);
+
+        Assert.All(animals, a => Assert.False(a.userAnimal.isHungry));
+        Assert.Equal(0, GameRun.State.getItemCount(animal.eat_item_id));
+        Assert.False(Gui.IsPanelVisible(MainGUI.BOTTOM_ITEMS_PANEL));
+    }
+
+    [Fact]
+    public void TruckButtonOpensTheOrdersWithAPinPerOrder()
+    {
+        Open();
+        Gui.TruckButtonClick();
+        GameRun.Frames(3);
+
+        Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_ORDERS));
+        Transform orders = Gui.GetWindow(MainGUI.WINDOW_ORDERS).transform;
+        int pins = orders.GetComponentsInChildren<TabSwitcher>().Count(p => p.transform.parent.name == "pinObject");
+        Assert.Equal(GameRun.State.ordersHolder.list.Count(o => o.finish != -1), pins);
+    }
+}

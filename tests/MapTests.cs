@@ -1,0 +1,83 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class MapTests
+{
+    static BuildingConfiguration Bed => GameConfiguration.GetBuilding(1);
+
+    static void PressShopCard(BuildingConfiguration configuration)
+    {
+        GameManager.instance.GUI.showWindow(MainGUI.WINDOW_SHOP);
+        GameRun.Frames(2);
+        ShopCard card = GameManager.instance.GUI.GetWindow(MainGUI.WINDOW_SHOP).GetComponentsInChildren<ShopCard>()
+            .First(c => c.name == configuration.IconName);
+        card.GetComponent<Button>().onClick.Invoke();
+        GameRun.Frames(2);
+    }
+
+    [Fact]
+    public void BuildingBoughtInTheShopIsPlacedOnAFreeCell()
+    {
+        GameRun.Start();
+        var location = GameManager.instance.location;
+        Assert.All(GameRun.State.buildingsHolder.list, b => Assert.Equal(b.configuration.PrefabName + "_" + b.id, location.PlacedBuildings[b].name));
+        Assert.IsType<BedBuilding>(location.GetBuildingByType(Bed.type));
+        Assert.All(location.GetComponentsInChildren<Animal>(true), a =>
+        {
+            Assert.Same(a.transform.parent.GetComponent<AnimalBuilding>(), a.building);
+            Assert.Empty(a.GetComponentsInChildren<Building>(true));
+        });
+        int coins = GameRun.State.getItemCount(ItemConfiguration.ITEM_MONEY);
+        int beds = GameRun.State.GetBuildingsBySubType(Bed.sub_type).Count;
+
+        PressShopCard(Bed);
+        Building selected = GameManager.instance.background.currentlySelected;
+        Assert.Equal(MainGUI.MODE_EDIT, GameManager.instance.GUI.currentGameMode);
+        UserBuilding bought = selected.userBuilding;
+        GameManager.instance.GUI.editMode.applyButton.onClick.Invoke();
+        GameRun.Frames(2);
+
+        Assert.Contains(bought, GameRun.State.buildingsHolder.list);
+        Assert.Same(selected, location.PlacedBuildings[bought]);
+        Assert.Equal(beds + 1, GameRun.State.GetBuildingsBySubType(Bed.sub_type).Count);
+        Assert.Equal(coins - GameConfiguration.GetBuildingCost(1)[0].item_count, GameRun.State.getItemCount(ItemConfiguration.ITEM_MONEY));
+        for (int x = 0; x < Bed.width; x++)
+            for (int y = 0; y < Bed.height; y++)
+                Assert.Same(selected, location.GetBuildingOnPosition(bought.coords_x + x, bought.coords_y + y, UserBuilding.POSITION_MAP));
+    }
+
+    [Fact]
+    public void ShopRefusesABuildingTheCoinsDoNotCover()
+    {
+        GameRun.Start();
+        GameRun.State.DecreaseItems(new System.Collections.Generic.List<ItemWithCount> {
+            new ItemWithCount { item_id = ItemConfiguration.ITEM_MONEY, item_count = GameRun.State.getItemCount(ItemConfiguration.ITEM_MONEY) - 5 } }, "test", "0");
+        int buildings = GameRun.State.buildingsHolder.list.Count;
+
+        PressShopCard(Bed);
+
+        Assert.Equal(MainGUI.MODE_NORMAL, GameManager.instance.GUI.currentGameMode);
+        Assert.Null(GameManager.instance.background.currentlySelected);
+        Assert.Equal(buildings, GameRun.State.buildingsHolder.list.Count);
+        Assert.Equal(5, GameRun.State.getItemCount(ItemConfiguration.ITEM_MONEY));
+    }
+
+    [Fact]
+    public void SeedSwipedOverAnEmptyBedGrowsAndIsPaid()
+    {
+        GameRun.Start();
+        BedBuilding bed = GameManager.instance.location.PlacedBuildings.Values.OfType<BedBuilding>().First(b => !b.IsGrowing);
+        SeedConfiguration wheat = GameConfiguration.seedConfiguration.list[0];
+        int seeds = GameRun.State.getItemCount(wheat.id);
+
+        bed.OnClick(true, wheat.getSeedItem().image, wheat.id);
+        GameRun.Frames(2);
+
+        Assert.True(bed.IsGrowing);
+        Assert.Equal(seeds - 1, GameRun.State.getItemCount(wheat.id));
+        GameRun.Wait(wheat.time + 1);
+        Assert.True(bed.IsReady);
+    }
+}

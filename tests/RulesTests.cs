@@ -1,0 +1,207 @@
+using System.Collections.Generic;
+using System.Linq;
+using GlobalHelpers;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class RulesTests
+{
+    static T Window<T>(string name) where T : Component
+    {
+        return GameManager.instance.GUI.GetWindow(name).GetComponent<T>();
+    }
+
+    static void AssertOrdersFit(GameState state)
+    {
+        var regions = OrdersGenerator.GetUnlockedRegions(true);
+        Assert.Equal(LevelConfiguration.getCurrentLevelConfiguration().orders_max, state.ordersHolder.list.Count);
+        Assert.All(state.ordersHolder.list, order =>
+        {
+            Assert.Contains(order.region, regions);
+            Assert.NotEqual(0, Helpers.GetHeroId(order.result));
+            Assert.True(order.IsNormal ? order.start_order_id == 0 : GameConfiguration.specialOrderConfiguration.dict.ContainsKey(order.start_order_id));
+        });
+        Assert.All(state.ordersHolder.list.GroupBy(order => order.region), region =>
+            Assert.Equal(region.Count(), region.Select(order => order.pin).Distinct().Count()));
+    }
+
+    static void Deliver(GameState state, UserOrder order)
+    {
+        state.AddItems(order.cost, "Test");
+        state.SendOrder(order, () => GameManager.instance.Truck.SendAway(order));
+        GameRun.Wait(Truck.TRIP_TIME);
+        GameManager.instance.Truck.OnClick(false);
+    }
+
+    [Fact]
+    public void GameClockIsTheServersAndRunsWithTheVirtualClock()
+    {
+        GameRun.Start();
+        int start = Helpers.GetCurrentTime();
+        Assert.InRange(start - GameServer.Server.Now, -1, 1);
+
+        GameRun.Wait(60);
+        Assert.Equal(start + 60, Helpers.GetCurrentTime());
+    }
+
+    [Fact]
+    public void SpeedUpCostsTheLevelsIncomeInCrystalsRoundedUpAndMissingItemsTheirBuyPrice()
+    {
+        GameRun.Start();
+        var level = LevelConfiguration.getCurrentLevelConfiguration();
+        int secondsForACrystal = Mathf.RoundToInt(3600 * level.hc_to_sc / level.money_at_hour);
+        Assert.Equal(0, Helpers.GetSpeedUpCost(0));
+        Assert.Equal(1, Helpers.GetSpeedUpCost(1));
+        Assert.Equal(1, Helpers.GetSpeedUpCost(secondsForACrystal));
+        Assert.Equal(2, Helpers.GetSpeedUpCost(secondsForACrystal + 1));
+
+        var state = GameRun.State;
+        var item = GameConfiguration.items.list.First(i => i.id >= ItemConfiguration.MINIMUM_VALUABLE_ITEM && state.getItemCount(i.id) == 0);
+        int crystals = state.getItemCount(ItemConfiguration.ITEM_DIAMONDS);
+        int paid = 0;
+        state.TryToBuy(new List<UserItem> { new UserItem(item.id, 3) }, "Test", "1", () => paid++);
+        GameRun.Frames(2);
+        var buyWindow = Window<BuyWindow>(MainGUI.WINDOW_BUY);
+        int price = Mathf.Max(1, Mathf.CeilToInt(item.buy_price * 3));
+        Assert.Equal(price.ToString(), buyWindow.transform.Find("Buttons/GreenButton/Count").GetComponent<Text>().text);
+
+        buyWindow.onAction(true);
+        Assert.Equal(1, paid);
+        Assert.Equal(crystals - price, state.getItemCount(ItemConfiguration.ITEM_DIAMONDS));
+        Assert.Equal(0, state.getItemCount(item.id));
+    }
+
+    [Fact]
+    public void NewFarmHasAFullOrderBoardOfHeroOrdersInTheUnlockedRegions()
+    {
+        GameRun.Start();
+        Assert.Equal(new List<int> { 0 }, OrdersGenerator.GetUnlockedRegions(true));
+        AssertOrdersFit(GameRun.State);
+    }
+
+    [Fact]
+    public void CancelledOrderMakesWayAfterItsWaitForANewOneOnTheFreedPin()
+    {
+        GameRun.Start();
+        var state = GameRun.State;
+        GameManager.instance.GUI.showWindow(MainGUI.WINDOW_ORDERS);
+        GameRun.Frames(2);
+        Window<OrdersWindow>(MainGUI.WINDOW_ORDERS).closeWindow(true);
+        var order = state.ordersHolder.list.First(o => o.pin == 0);
+
+        state.CancelOrder(order);
+        GameRun.Wait(LevelConfiguration.getCurrentLevelConfiguration().orders_cancel_time * 60 + 1);
+
+        Assert.DoesNotContain(order, state.ordersHolder.list);
+        Assert.Contains(state.ordersHolder.list, o => o.pin == 0);
+        AssertOrdersFit(state);
+    }
+
+    [Fact]
+    public void DeliveredOrderPaysItsResultAndTheNextLevelUnlocksARegionAndALargerBoard()
+    {
+        GameRun.Start();
+        var state = GameRun.State;
+        state.AddItems(new List<UserItem> { new UserItem(ItemConfiguration.ITEM_EXP, GameConfiguration.levels.dict[2].exp) }, "Test");
+        Assert.Equal(2, state.getUserLevel());
+        var order = state.ordersHolder.list[0];
+        int coins = state.getItemCount(ItemConfiguration.ITEM_MONEY);
+
+        Deliver(state, order);
+
+        Assert.Equal(coins + order.result.Single(r => r.item_id == ItemConfiguration.ITEM_MONEY).item_count, state.getItemCount(ItemConfiguration.ITEM_MONEY));
+        Assert.Equal(new List<int> { 1, 2 }, OrdersGenerator.GetUnlockedRegions());
+        Assert.Equal(2, state.achievementCounter.GetCount(25));
+        AssertOrdersFit(state);
+    }
+
+    [Fact]
+    public void LoadedBoatSpedUpWithCrystalsBringsTheItemsSellPrice()
+    {
+        GameRun.Start();
+        var state = GameRun.State;
+        var boat = state.boatsHolder.list.Single(b => b.index == 0);
+        Assert.InRange(boat.cost.Count, 3, 5);
+        state.AddItems(boat.cost.Select(box => new UserItem(box.item_id, box.need_item_count)).ToList(), "Test");
+        GameManager.instance.GUI.showWindow(MainGUI.WINDOW_DOCK);
+        GameRun.Frames(2);
+        var docks = Window<DocksWindow>(MainGUI.WINDOW_DOCK);
+        for (int i = 1; i <= boat.cost.Count; i++)
+        {
+            docks.transform.Find("Mask/Ship1/ShipBack/Mask/BoxesGroup/Boxes/BoxesX" + boat.cost.Count + "/ShipBox" + i).GetComponent<Button>().onClick.Invoke();
+            docks.LoadBox();
+        }
+        Assert.True(boat.start_time > 0);
+
+        int crystals = state.getItemCount(ItemConfiguration.ITEM_DIAMONDS);
+        int cost = Helpers.GetSpeedUpCost(boat.finish_time - Helpers.GetCurrentTime());
+        int coins = state.getItemCount(ItemConfiguration.ITEM_MONEY);
+        docks.SpeedUpShip(0);
+        docks.CollectBoxes(0);
+
+        Assert.Equal(crystals - cost, state.getItemCount(ItemConfiguration.ITEM_DIAMONDS));
+        int sellPrice = boat.cost.Sum(box => GameConfiguration.GetItem(box.item_id).sell_price * box.need_item_count);
+        Assert.Equal(coins + sellPrice, state.getItemCount(ItemConfiguration.ITEM_MONEY));
+        Assert.DoesNotContain(boat, state.boatsHolder.list);
+        Assert.Equal(0, state.boatsHolder.list.Single(b => b.index == 0).start_time);
+    }
+
+    [Fact]
+    public void UfoEventBringsItsVisitsInTurnAndTheNextEventWaitsForTheCooldown()
+    {
+        GameRun.Start();
+        var state = GameRun.State;
+        var userEvent = state.GetCurrentEvent();
+        var first = userEvent.ufos.Single();
+        Assert.All(Enumerable.Range(0, 2), line =>
+        {
+            Assert.Contains(first.result, r => r.index == line && r.item_id == ItemConfiguration.ITEM_MONEY);
+            Assert.Contains(first.result, r => r.index == line && r.item_id == ItemConfiguration.ITEM_ENERGY);
+        });
+        GameManager.instance.GUI.showWindow(MainGUI.WINDOW_EVENT);
+        GameRun.Frames(2);
+        Window<EventWindow>(MainGUI.WINDOW_EVENT).closeWindow(true);
+        GameRun.Frames(2);
+
+        for (int visit = 2; visit <= UFOGenerator.UfoCount; visit++)
+        {
+            GameRun.Wait(UFOGenerator.UfoStayTime + UFOGenerator.UfoFlyTime + 1);
+            Assert.Equal(visit, userEvent.ufos.Count);
+            Assert.Equal(userEvent.ufos[visit - 2].cooldown_end_time, userEvent.ufos[visit - 1].start_time);
+            Assert.Same(userEvent.ufos.Last(), state.GetCurrentUfo(userEvent));
+        }
+        Assert.Equal(userEvent.ufos.Last().finish_time, userEvent.end_time);
+        GameRun.Wait(UFOGenerator.UfoStayTime);
+        Assert.False(state.HasActiveEvent);
+        Assert.False(GameManager.instance.GUI.normalMode.eventButton.gameObject.activeSelf);
+
+        UFOGenerator.CheckEvents();
+        Assert.False(state.HasActiveEvent);
+        GameRun.Wait(int.Parse(GameConfiguration.GetCustomVariable("event_cooldown_time").ToString()));
+        UFOGenerator.CheckEvents();
+        Assert.NotSame(userEvent, state.GetCurrentEvent());
+    }
+
+    [Fact]
+    public void CompletedAchievementIsTakenFromTheDeskForItsRewardAndTheNextLevelFollows()
+    {
+        GameRun.Start();
+        var state = GameRun.State;
+        int type = (int)Achievement.AchievementType.FarmerPlanter;
+        var first = GameConfiguration.GetAchievement(type, 1);
+        state.achievementCounter.IncrementAchievement(type, first.requirement);
+        Assert.True(GameManager.instance.achievementManager.CanTake(type, state.achievementCounter.GetCount(type)));
+
+        GameManager.instance.GUI.showWindow(MainGUI.WINDOW_ACHIEVEMENTS);
+        GameRun.Frames(2);
+        var card = Window<AchievementWindow>(MainGUI.WINDOW_ACHIEVEMENTS).cards[0];
+        int crystals = state.getItemCount(ItemConfiguration.ITEM_DIAMONDS);
+        card.transform.Find("Buttons/GreenButtonBig").GetComponent<Button>().onClick.Invoke();
+
+        Assert.Equal(crystals + first.Reward.Single(r => r.item_id == ItemConfiguration.ITEM_DIAMONDS).item_count, state.getItemCount(ItemConfiguration.ITEM_DIAMONDS));
+        Assert.Equal(first.id, GameManager.instance.achievementManager.GetMaxTakenAchievement(type).achievementId);
+        Assert.Equal(2, GameManager.instance.achievementManager.GetNextAchievement(type).level);
+        Assert.False(GameManager.instance.achievementManager.CanTake(type, state.achievementCounter.GetCount(type)));
+    }
+}

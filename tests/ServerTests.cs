@@ -1,0 +1,90 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json.Nodes;
+using SmartLocalization;
+using UnityEngine;
+using Xunit;
+
+public class ServerTests
+{
+    /// <summary>Enters a code in the settings window's promo field and presses its activate button.</summary>
+    static ErrorWindow EnterPromo(string code)
+    {
+        GameManager.instance.GUI.showWindow(MainGUI.WINDOW_SETTINGS);
+        var settings = GameManager.instance.GUI.GetWindow(MainGUI.WINDOW_SETTINGS).GetComponent<SettingsWindow>();
+        settings.promoInput.text = code;
+        settings.ActivatePromo();
+        GameRun.Frames(5);
+        var answer = GameManager.instance.GUI.GetWindow(MainGUI.WINDOW_ERROR);
+        Assert.True(answer.activeSelf);
+        return answer.GetComponent<ErrorWindow>();
+    }
+
+    static int Coins
+    {
+        get { return GameRun.State.getItemCount(ItemConfiguration.ITEM_MONEY); }
+    }
+
+    [Fact]
+    public void SaveUploadedBySaveGameStateComesBackFromTheServer()
+    {
+        GameRun.Start();
+        StateTests.ChangeFarmAndSave();
+        string saved = StateTests.Farm(GameRun.State);
+
+        File.Delete(Path.Combine(Application.persistentDataPath, GameState.SAVE_NAME));
+        GameRun.Start(keepData: true);
+
+        Assert.Equal(saved, StateTests.Farm(GameRun.State));
+    }
+
+    [Fact]
+    public void ServerSaveWithMoreExperienceWinsOverTheLocalOne()
+    {
+        GameRun.Start();
+        StateTests.ChangeFarmAndSave();
+        GameRun.State.AddItems(new List<UserItem> { new UserItem(Constants.EXP_ID, 10) }, "Test");
+        GameManager.instance.ServerActions.SendSaveToServer(GameRun.State.GetSerialized(), downloadHandler => { });
+        GameRun.Frames(5);
+
+        GameRun.Start(keepData: true);
+
+        Assert.Equal(10, GameRun.State.getItemCount(Constants.EXP_ID));
+    }
+
+    [Fact]
+    public void UnknownPromoCodeIsRefused()
+    {
+        GameRun.Start();
+        string before = StateTests.Farm(GameRun.State);
+
+        var answer = EnterPromo("NOSUCHCODE");
+        Assert.Equal(LanguageManager.Instance.GetTextValue("promocode_check_desc_wrong"), answer.line2.text);
+        answer.okButton.onClick.Invoke();
+        GameRun.Frames(5);
+
+        Assert.Equal(before, StateTests.Farm(GameRun.State));
+    }
+
+    [Fact]
+    public void StoredPromoCodeRewardsOnceWhenItsAnswerIsDismissed()
+    {
+        GameRun.Start();
+        string storePath = Path.Combine(Application.persistentDataPath, GameServer.ServerStore.FILE_NAME);
+        var store = JsonNode.Parse(File.ReadAllText(storePath));
+        store["promo_codes"] = JsonNode.Parse("[{\"code\":\"gift\",\"reward\":[{\"item_id\":2,\"item_count\":30}]}]");
+        File.WriteAllText(storePath, store.ToJsonString());
+
+        var answer = EnterPromo("GIFT");
+        Assert.Equal(LanguageManager.Instance.GetTextValue("promocode_check_desc_succes"), answer.line2.text);
+        Assert.Equal(100, Coins);
+        answer.okButton.onClick.Invoke();
+        GameRun.Frames(5);
+        Assert.Equal(130, Coins);
+
+        answer = EnterPromo("gift");
+        Assert.Equal(LanguageManager.Instance.GetTextValue("promocode_check_desc_used"), answer.line2.text);
+        answer.okButton.onClick.Invoke();
+        Assert.Equal(130, Coins);
+    }
+}

@@ -1,0 +1,71 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class TutorialTests
+{
+    static bool Shown(string comix)
+    {
+        return GameObject.Find("GUI/" + comix) != null;
+    }
+
+    static void Close(string comix)
+    {
+        GameObject.Find("GUI/" + comix + "/closeButton").GetComponent<Button>().onClick.Invoke();
+        GameRun.Frames(2);
+    }
+
+    static void TakeDailyBonus()
+    {
+        GameObject.Find("GUI/DailyBonusWindow/takeButton").GetComponent<Button>().onClick.Invoke();
+        GameRun.Frames(5);
+    }
+
+    [Fact]
+    public void NewGameShowsTheFourComixInTurnAndThenEndsTheTutorial()
+    {
+        GameRun.Start();
+        var engine = GameManager.instance.TutorialEngine;
+        Assert.False(Shown(MainGUI.COMIX_0));
+
+        TakeDailyBonus();
+        Assert.True(engine.HasWorkingTutorials);
+        Assert.True(Shown(MainGUI.COMIX_0));
+        Assert.Equal(MainGUI.COMIX_0, engine.ClickableGuiElement.name);
+        Assert.True(engine.EverythingIsBlocked);
+
+        Close(MainGUI.COMIX_0);
+        Assert.True(engine.IsQuestCompleted("Tutorial_00"));
+        foreach (string comix in new[] { MainGUI.COMIX_1, MainGUI.COMIX_2, MainGUI.COMIX_3 })
+        {
+            Assert.True(Shown(comix));
+            Assert.False(GameManager.instance.GUI.normalMode.gameObject.activeSelf);
+            Close(comix);
+        }
+
+        Assert.False(GameManager.instance.TutorialIsActive);
+        Assert.False(engine.EverythingIsBlocked);
+        Assert.True(engine.IsQuestCompleted("Tutorial_27"));
+        Assert.True(GameManager.instance.GUI.normalMode.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void TutorialGoesOnFromTheComixOnScreenAfterARestartAndStaysDoneOnceFinished()
+    {
+        GameRun.Start();
+        TakeDailyBonus();
+        Close(MainGUI.COMIX_0);
+        Assert.True(Shown(MainGUI.COMIX_1));
+        PlayerLoop.Broadcast("OnApplicationPause", true);
+
+        GameRun.Start(keepData: true);
+        Assert.True(GameManager.instance.TutorialEngine.IsQuestCompleted("Tutorial_00"));
+        Assert.True(Shown(MainGUI.COMIX_1));
+
+        GameManager.instance.TutorialEngine.FinishAllTutorials();
+        PlayerLoop.Broadcast("OnApplicationPause", true);
+        GameRun.Start(keepData: true);
+        Assert.False(GameManager.instance.TutorialIsActive);
+        Assert.False(Shown(MainGUI.COMIX_1));
+    }
+}
