@@ -24,13 +24,16 @@ public class BottomPanel : Panel
             T item = items[i];
             AddButton(ITEM_PREFIX + i, () =>
             {
-                // The first locked seed is only shown, as what comes next.
+                // The first locked seed or recipe is only shown, as what comes next.
+                int level = GameManager.instance.gameState.getUserLevel();
                 SeedConfiguration seed = item as SeedConfiguration;
                 if (seed != null)
                 {
-                    if (seed.user_level > GameManager.instance.gameState.getUserLevel()) return;
+                    if (seed.user_level > level) return;
                     building.ProcessTouch(true, seed.getSeedItem().image, seed.id);
                 }
+                RecipeConfiguration recipe = item as RecipeConfiguration;
+                if (recipe != null && recipe.user_level > level) return;
                 callback(item);
             });
         }

@@ -92,6 +92,13 @@ public class Building : MonoBehaviour
 			return;
 		}
 
+		// The flying chests are map objects with no building record: a tap opens their window.
+		if (userBuilding == null)
+		{
+			OnClick(fromSwype, swypeType, swypeItemId);
+			return;
+		}
+
 		// On a friend's farm only the dock answers, for the friend's boat requests.
 		if (GameManager.instance.atFriendsFarm && userBuilding.configuration.type != BuildingConfiguration.TYPE_DOCK) return;
 

@@ -44,8 +44,8 @@ public static class FacebookHelpers
 						}
 						else
 						{
-							// The login was cancelled or failed; afterConnect still runs, while
-							// the save pause stays set.
+							// The login was cancelled or failed: saves go on as before.
+							GameManager.instance.ServerActions.sendSavePaused = false;
 							afterConnect();
 						}
 					}, true);

@@ -31,6 +31,20 @@ public class FriendsWindow : Window
             row.transform.SetParent(friendsContainer, false);
             var label = row.AddComponent<Text>();
             label.text = SocialHelpers.GetUsername(friend) + " " + GameManager.instance.gameState.getUserLevel((int)friend["exp"].i);
+            JSONObject visited = friend;
+            row.AddComponent<Button>().onClick.AddListener(() => Visit(visited));
         }
+    }
+
+    /// <summary>
+    /// A pressed row visits that friend: the visit window shows while the friend's save comes from
+    /// the server, then their farm loads.
+    /// </summary>
+    public void Visit(JSONObject friend)
+    {
+        string friendId = friend["id"].i.ToString();
+        GameManager.instance.GUI.showWindow(MainGUI.WINDOW_FRIEND_VISIT, FriendVisitWindow.TO_FRIEND, null);
+        GameManager.instance.ServerActions.GetUserLocation(friendId, downloadHandler =>
+            GameManager.instance.changeUser(friendId, friend, downloadHandler.text, true));
     }
 }

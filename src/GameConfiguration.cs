@@ -125,6 +125,10 @@ public static class GameConfiguration
 		adsRewards = Load<AdsRewardsConfiguration>("ads_rewards");
 		customVariables = Load<CustomVariables>("custom_variables");
 
+		// Each building carries its own cost rows (the craft panel prices an upgrade from them).
+		foreach (BuildingConfiguration building in buildings.list)
+			building.cost = GetBuildingCost(building.id);
+
 		version = Convert.ToInt32(GetCustomVariable("version"));
 		testGroup = Convert.ToInt32(GetCustomVariable("test_group"));
 	}

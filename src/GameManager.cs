@@ -167,6 +167,7 @@ public class GameManager : MonoBehaviour, IStoreListener
 				SceneManager.sceneLoaded += OnLevelFinishedLoading;
 
 		    Chartboost.didCompleteRewardedVideo += OnDidCompleteRewardedVideo;
+		    Chartboost.didCloseRewardedVideo += OnDidCloseRewardedVideo;
 				Chartboost.shouldDisplayRewardedVideo += OnShouldDisplayRewardedVideo;
 		}
 

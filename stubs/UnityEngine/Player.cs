@@ -2,9 +2,10 @@
 // virtual clock until the farm is ready (Scenes.FarmReady) and prints the screen, then plays commands read from standard
 // input, one a line; after each it prints what changed on screen.
 //   wait S | frames N            run frames for S seconds of virtual time / N frames
-//   tap PATH                     PATH = names from a root object down, e.g. GUI/DailyBonusWindow/takeButton. A Button is
-//                                pressed (onClick); otherwise the first public ProcessTouch() or OnClick() whose parameters
-//                                are all optional is called, as the game's touch handling does for a building or animal
+//   tap PATH                     PATH = names from a root object down, e.g. GUI/DailyBonusWindow/takeButton. Its pointer-down
+//                                handlers get the press, then a Button is pressed (onClick); otherwise the first public
+//                                ProcessTouch() or OnClick() whose parameters are all optional is called, as the game's
+//                                touch handling does for a building or animal
 //   call PATH Component.Method [args]   calls a public method, arguments converted to its parameter types
 //   screen                       lists the active objects under the GUI roots (with MainGUI or any Text) and the texts
 //   log on|off                   Debug.Log lines on standard error
@@ -107,7 +108,11 @@ namespace UnityEngine
         static void Tap(GameObject target)
         {
             if (!target.activeInHierarchy) throw new InvalidOperationException(target.name + " is not active");
+            // A press reaches the object's pointer-down handlers first, then its Button.
+            bool pointed = EventSystems.ExecuteEvents.Execute<EventSystems.IPointerDownHandler>(target,
+                handler => handler.OnPointerDown(new EventSystems.PointerEventData(null)));
             var button = target.components.OfType<Button>().FirstOrDefault();
+            if (pointed && button == null) return;
             if (button != null)
             {
                 if (!button.interactable) Console.WriteLine("(" + target.name + " is not interactable)");

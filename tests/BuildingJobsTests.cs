@@ -1,0 +1,298 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class BuildingJobsTests
+{
+    static MainGUI Gui => GameManager.instance.GUI;
+    static GameState State => GameRun.State;
+
+    static T Placed<T>() where T : Building => GameManager.instance.location.PlacedBuildings.Values.OfType<T>().First();
+
+    static T Window<T>(string name) where T : Component => Gui.GetWindow(name).GetComponent<T>();
+
+    static Button[] BottomItems => Gui.Panels[MainGUI.BOTTOM_ITEMS_PANEL].GetComponentsInChildren<Button>().Where(b => b.name.StartsWith("Item")).ToArray();
+
+    static void Open()
+    {
+        GameRun.Start();
+        Gui.CloseAllWindowsNow();
+        GameRun.Frames(2);
+        for (ComixWindow comix; (comix = Gui.GetComponentInChildren<ComixWindow>()) != null; GameRun.Frames(2))
+            comix.closeButton.onClick.Invoke();
+    }
+
+    static void Give(int itemId, int count)
+    {
+        State.AddItems(new List<UserItem> { new UserItem(itemId, count) }, "Test");
+        GameRun.Frames(2);
+        Gui.CloseAllWindowsNow();
+        GameRun.Frames(2);
+    }
+
+    static void Tap(Building building)
+    {
+        building.ProcessTouch();
+        GameRun.Frames(2);
+    }
+
+    /// <summary>Buys the rock plant in the shop and places it; it stands under construction.</summary>
+    static Building BuyRockPlant()
+    {
+        var rockPlant = GameConfiguration.GetBuilding(55);
+        Give(ItemConfiguration.ITEM_MONEY, GameConfiguration.GetBuildingCost(rockPlant.id)[0].item_count);
+        Gui.showWindow(MainGUI.WINDOW_SHOP, ShopWindow.TabIndexSpecial);
+        GameRun.Frames(2);
+        Gui.GetWindow(MainGUI.WINDOW_SHOP).GetComponentsInChildren<ShopCard>().First(c => c.name == rockPlant.IconName).GetComponent<Button>().onClick.Invoke();
+        GameRun.Frames(2);
+        Building placed = GameManager.instance.background.currentlySelected;
+        Gui.editMode.applyButton.onClick.Invoke();
+        GameRun.Frames(2);
+        if (Gui.currentGameMode != MainGUI.MODE_NORMAL)
+            Gui.editMode.discardButton.onClick.Invoke();
+        GameRun.Frames(2);
+        return placed;
+    }
+
+    static void FinalizeRockPlant(Building rockPlant)
+    {
+        GameRun.Wait(rockPlant.userBuilding.configuration.upgrade_time + 1);
+        var cost = GameConfiguration.GetBuildingFinalizeCost(rockPlant.userBuilding.building_id).Single();
+        Give(cost.item_id, cost.item_count);
+        Tap(rockPlant);
+        Window<FinalizeWindow>(MainGUI.WINDOW_FINALIZE).DoAction();
+        GameRun.Frames(2);
+    }
+
+    /// <summary>Reopened, the mine shows a cart for each find (crystals fill none right after mining); picks them all.</summary>
+    static void EmptyTheCarts(MineBuilding mine)
+    {
+        Window<MineWindow>(MainGUI.WINDOW_MINE).closeWindow(true);
+        Tap(mine);
+        for (int cart = 0; cart < 3; cart++)
+            Window<MineWindow>(MainGUI.WINDOW_MINE).PickCart(cart);
+        GameRun.Frames(2);
+    }
+
+    [Fact]
+    public void MineOpensAtItsLevelAndAToolFillsTheCartsThatPayIntoTheWarehouse()
+    {
+        Open();
+        var mine = Placed<MineBuilding>();
+        Tap(mine);
+        Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_TEASER));
+        Assert.False(Gui.IsWindowVisible(MainGUI.WINDOW_MINE));
+        Gui.CloseAllWindowsNow();
+
+        Give(ItemConfiguration.ITEM_EXP, GameConfiguration.levels.dict[MineBuilding.MINE_LEVEL].exp);
+        Tap(mine);
+        Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_MINE));
+        Assert.Equal(3, BottomItems.Length);
+        int picks = State.getItemCount(ItemConfiguration.ITEM_MINE_PICK);
+        BottomItems[0].onClick.Invoke();
+        GameRun.Frames(2);
+        Assert.Equal(picks - 1, State.getItemCount(ItemConfiguration.ITEM_MINE_PICK));
+        var rewards = State.mineRewardHolder.list.Select(r => r.item_id).ToList();
+        Assert.NotEmpty(rewards);
+
+        var counts = rewards.Distinct().ToDictionary(id => id, id => State.getItemCount(id));
+        EmptyTheCarts(mine);
+        Assert.Empty(State.mineRewardHolder.list);
+        Assert.All(counts, c => Assert.Equal(c.Value + rewards.Count(id => id == c.Key), State.getItemCount(c.Key)));
+        Assert.True(Gui.IsPanelVisible(MainGUI.BOTTOM_ITEMS_PANEL));
+    }
+
+    [Fact]
+    public void BoughtBuildingIsBuiltThenFinalizedForItsFinalizeCost()
+    {
+        Open();
+        var rockPlant = BuyRockPlant();
+        Assert.Equal(UserBuilding.STATUS_BUILDING, rockPlant.userBuilding.status);
+        Tap(rockPlant);
+        Assert.True(Gui.IsPanelVisible("SpeedUpPanel"));
+        Assert.False(Gui.IsWindowVisible(MainGUI.WINDOW_FINALIZE));
+
+        GameRun.Wait(rockPlant.userBuilding.configuration.upgrade_time + 1);
+        var cost = GameConfiguration.GetBuildingFinalizeCost(rockPlant.userBuilding.building_id).Single();
+        Give(cost.item_id, cost.item_count + 1);
+        Tap(rockPlant);
+        Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_FINALIZE));
+        Window<FinalizeWindow>(MainGUI.WINDOW_FINALIZE).DoAction();
+        GameRun.Frames(2);
+
+        Assert.True(rockPlant.userBuilding.Finalized);
+        Assert.Equal(1, State.getItemCount(cost.item_id));
+        Assert.False(Gui.IsWindowVisible(MainGUI.WINDOW_FINALIZE));
+        Assert.True(RockPlantBonus.HasRockPlant);
+    }
+
+    [Fact]
+    public void ReadyRockPlantLeadsToTheMineAndDoublesTheNextFindsThenCoolsDown()
+    {
+        Open();
+        Give(ItemConfiguration.ITEM_EXP, GameConfiguration.levels.dict[MineBuilding.MINE_LEVEL].exp);
+        var rockPlant = BuyRockPlant();
+        FinalizeRockPlant(rockPlant);
+        Tap(rockPlant);
+        Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_ROCKPLANT));
+        Window<RockPlantWindow>(MainGUI.WINDOW_ROCKPLANT).OnMineClick();
+        GameRun.Frames(2);
+        Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_MINE));
+
+        BottomItems[0].onClick.Invoke();
+        GameRun.Frames(2);
+        Assert.All(State.mineRewardHolder.list, r => Assert.True(r.shouldDouble));
+        Assert.False(RockPlantBonus.CanUseDoubleBonus);
+        var rewards = State.mineRewardHolder.list.Select(r => r.item_id).ToList();
+        var counts = rewards.Distinct().ToDictionary(id => id, id => State.getItemCount(id));
+        EmptyTheCarts(Placed<MineBuilding>());
+        Assert.All(counts, c => Assert.Equal(c.Value + 2 * rewards.Count(id => id == c.Key), State.getItemCount(c.Key)));
+    }
+
+    [Fact]
+    public void WarehouseSellsAnItemForItsSellPrice()
+    {
+        Open();
+        Tap(Placed<WarehouseBuilding>());
+        var storage = Window<WarehouseWindow>(MainGUI.WINDOW_STORAGE);
+        var wheat = GameConfiguration.GetItem(100);
+        int wheatCount = State.getItemCount(wheat.id), coins = State.getItemCount(ItemConfiguration.ITEM_MONEY);
+        var card = storage.GetComponentsInChildren<Button>().Single(b => b.name == wheat.image);
+        Assert.Equal(wheatCount.ToString(), card.transform.Find("Text").GetComponent<Text>().text);
+
+        card.onClick.Invoke();
+        storage.IncreaseSellCount();
+        storage.Sell();
+        GameRun.Frames(1);
+
+        int sold = wheatCount / 2 + 1;
+        Assert.Equal(wheatCount - sold, State.getItemCount(wheat.id));
+        Assert.Equal(coins + sold * wheat.sell_price, State.getItemCount(ItemConfiguration.ITEM_MONEY));
+        Assert.Equal((wheatCount - sold).ToString(), storage.GetComponentsInChildren<Button>().Single(b => b.name == wheat.image).transform.Find("Text").GetComponent<Text>().text);
+    }
+
+    [Fact]
+    public void FullWarehouseRefusesAHarvestAndOffersTheNextLevelForItsCost()
+    {
+        Open();
+        var warehouse = State.GetBuildingsByType(Building.WAREHOUSE)[0];
+        int capacity = warehouse.configuration.specific_1;
+        Give(100, capacity - State.GetWarehouseItemsCount());
+        var bed = GameManager.instance.location.PlacedBuildings.Values.OfType<BedBuilding>().First(b => !b.IsGrowing);
+        var wheat = GameConfiguration.seedConfiguration.list[0];
+        bed.OnClick(true, wheat.getSeedItem().image, wheat.id);
+        GameRun.Wait(wheat.time + 1);
+        int wheatCount = State.getItemCount(wheat.id);
+
+        bed.ProcessTouch(true, "pl_c_i");
+        GameRun.Frames(2);
+        Assert.True(bed.IsReady);
+        Assert.Equal(wheatCount, State.getItemCount(wheat.id));
+        Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_FINALIZE));
+
+        int next = warehouse.building_id + 1;
+        var cost = GameConfiguration.GetBuildingCost(next);
+        var have = cost.ToDictionary(c => c.item_id, c => State.getItemCount(c.item_id));
+        Assert.All(cost, c => Assert.True(have[c.item_id] >= c.item_count));
+        var finalize = Window<FinalizeWindow>(MainGUI.WINDOW_FINALIZE);
+        finalize.DoAction();
+        Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_FINALIZE));
+        finalize.DoAction();
+        GameRun.Frames(2);
+
+        Assert.Equal(next, warehouse.building_id);
+        Assert.True(warehouse.configuration.specific_1 > capacity);
+        Assert.All(cost, c => Assert.Equal(have[c.item_id] - c.item_count, State.getItemCount(c.item_id)));
+        Assert.False(Gui.IsWindowVisible(MainGUI.WINDOW_FINALIZE));
+        bed.ProcessTouch(true, "pl_c_i");
+        Assert.False(bed.IsReady);
+    }
+
+    [Fact]
+    public void DocksSellASecondBoatFromTheLevelThatAllowsItForItsCost()
+    {
+        Open();
+        var dock = Placed<DockBuilding>();
+        Tap(dock);
+        var docks = Window<DocksWindow>(MainGUI.WINDOW_DOCK);
+        Assert.True(docks.transform.Find("Restriction2").gameObject.activeSelf);
+        Assert.False(docks.transform.Find("BuyBoat2").gameObject.activeSelf);
+        Assert.False(docks.transform.Find("Mask/Ship2").gameObject.activeSelf);
+        docks.closeWindow(true);
+
+        int level = GameConfiguration.levels.list.Where(l => l.boat_count == 2).Min(l => l.id);
+        Give(ItemConfiguration.ITEM_EXP, GameConfiguration.levels.dict[level].exp);
+        Tap(dock);
+        var cost = GameConfiguration.newBoatCostConfiguration.dict[2];
+        Assert.True(docks.transform.Find("BuyBoat2").gameObject.activeSelf);
+        Assert.Equal(cost.item_count.ToString(), docks.transform.Find("BuyBoat2/AddBoat2/Count").GetComponent<Text>().text);
+        int coins = State.getItemCount(cost.item_id);
+        docks.BuyNewBoat();
+        GameRun.Frames(2);
+
+        Assert.Equal(coins - cost.item_count, State.getItemCount(cost.item_id));
+        Assert.Equal(2, State.BoughtBoats);
+        Assert.InRange(State.boatsHolder.list.Single(b => b.index == 1).cost.Count, 3, 5);
+        Assert.True(docks.transform.Find("Mask/Ship2").gameObject.activeSelf);
+        Assert.False(docks.transform.Find("BuyBoat2").gameObject.activeSelf);
+        Assert.True(dock.transform.Find("Boats/Boat1").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void BoxHelpAskedAtTheDocksIsKeptByTheServerOverARestart()
+    {
+        Open();
+        Tap(Placed<DockBuilding>());
+        var boat = State.boatsHolder.list.Single(b => b.index == 0);
+        string boxes = "Mask/Ship1/ShipBack/Mask/BoxesGroup/Boxes/BoxesX" + boat.cost.Count + "/ShipBox";
+        var docks = Window<DocksWindow>(MainGUI.WINDOW_DOCK);
+        docks.transform.Find(boxes + "2").GetComponent<Button>().onClick.Invoke();
+        Assert.True(docks.transform.Find("LoadPanel/GreenButtonHelp").gameObject.activeSelf);
+        docks.RequestHelp();
+        GameRun.Frames(5);
+        Assert.True(docks.transform.Find(boxes + "2/ShipBoxHelp").gameObject.activeSelf);
+
+        State.saveGameState();
+        GameRun.Start(keepData: true);
+        GameRun.Frames(5);
+        Assert.Contains(GameManager.instance.myHelpRequests, r => r["help_type"].str == "boat" && r["help_id"].i == boat.id && r["help_sub_id"].i == 1);
+        Gui.CloseAllWindowsNow();
+        Tap(Placed<DockBuilding>());
+        docks = Window<DocksWindow>(MainGUI.WINDOW_DOCK);
+        Assert.True(docks.transform.Find(boxes + "2/ShipBoxHelp").gameObject.activeSelf);
+        docks.transform.Find(boxes + "1").GetComponent<Button>().onClick.Invoke();
+        Assert.True(docks.transform.Find("LoadPanel/HelpRequestSent").gameObject.activeSelf);
+        Assert.False(docks.transform.Find("LoadPanel/GreenButtonHelp").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ElevatorTakesThePlayerDownToTheDungeonRoomsFromItsLevelAndHomeAgain()
+    {
+        Open();
+        var elevator = GameManager.instance.location.PlacedBuildings[State.GetBuildingsByType(BuildingConfiguration.TYPE_ELEVATOR)[0]];
+        Tap(elevator);
+        Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_TEASER_DUNGEON));
+        Gui.CloseAllWindowsNow();
+
+        Give(ItemConfiguration.ITEM_EXP, GameConfiguration.levels.dict[Building.DUNGEON_LEVEL].exp);
+        Gui.normalMode.elevatorIndicator.GetComponent<Button>().onClick.Invoke();
+        GameRun.Frames(2);
+        Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_DUNGEON_VISIT));
+        GameRun.Wait(2);
+        GameRun.Frames(10);
+        Assert.True(GameManager.instance.atDungeon);
+        Assert.NotNull(GameManager.instance.dungeon);
+        Assert.True(GameManager.instance.dungeon.IsReady);
+        Assert.All(State.roomsHolder.list, room => Assert.Equal(!room.IsEmpty, GameManager.instance.dungeon.transform.Find("Room" + room.id).gameObject.activeSelf));
+        Assert.True(Gui.normalMode.homeButtonSmall.gameObject.activeSelf);
+
+        Gui.normalMode.homeButtonSmall.onClick.Invoke();
+        GameRun.Wait(2);
+        GameRun.Frames(10);
+        Assert.False(GameManager.instance.atDungeon);
+        Assert.True(GameRun.AtFarm);
+        Assert.NotNull(GameManager.instance.location.PlacedBuildings[State.GetBuildingsByType(BuildingConfiguration.TYPE_ELEVATOR)[0]]);
+    }
+}

@@ -1,0 +1,175 @@
+using GlobalHelpers;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class ProductionTests
+{
+    static MainGUI Gui => GameManager.instance.GUI;
+    static GameState State => GameRun.State;
+
+    /// <summary>A new game with the daily bonus closed and the tutorial's comix tapped away.</summary>
+    static void Open()
+    {
+        GameRun.Start();
+        Gui.CloseAllWindowsNow();
+        GameRun.Frames(2);
+        for (ComixWindow comix; (comix = Gui.GetComponentInChildren<ComixWindow>()) != null; GameRun.Frames(2))
+            comix.closeButton.onClick.Invoke();
+    }
+
+    static T Placed<T>(string prefab = null) where T : Building
+    {
+        return GameManager.instance.location.PlacedBuildings.Values.OfType<T>().First(b => prefab == null || b.name.StartsWith(prefab));
+    }
+
+    static void Tap(Building building)
+    {
+        building.ProcessTouch();
+        GameRun.Frames(2);
+    }
+
+    static void Press(Button button)
+    {
+        button.onClick.Invoke();
+        GameRun.Frames(2);
+    }
+
+    static Button[] Items()
+    {
+        return Gui.Panels[MainGUI.BOTTOM_ITEMS_PANEL].GetComponentsInChildren<Button>().Where(b => b.name.StartsWith("Item")).ToArray();
+    }
+
+    static CraftCard Card(string state)
+    {
+        return Gui.Panels[MainGUI.CRAFT_PANEL].GetComponentsInChildren<CraftCard>().Single(c => c.name.EndsWith(state));
+    }
+
+    [Fact]
+    public void FeedMillCraftsTheRecipePressedInItsPanelAndItsProductIsTaken()
+    {
+        Open();
+        var mill = Placed<CraftBuilding>();
+        int wheat = State.getItemCount(100);
+        Tap(mill);
+        Assert.True(Gui.IsPanelVisible(MainGUI.CRAFT_PANEL));
+
+        Press(Items()[1]);
+        Assert.Empty(mill.userBuilding.crafts);
+        Press(Items()[0]);
+        Assert.Equal(401, mill.userBuilding.crafts.Single().recipe_id);
+        Assert.Equal(wheat - 2, State.getItemCount(100));
+
+        GameRun.Wait(GameConfiguration.GetRecipe(401).time);
+        Tap(mill);
+        Card("_ready").OnPointerDown(null);
+        GameRun.Frames(2);
+        Assert.Equal(1, State.getItemCount(401));
+        Assert.Empty(mill.userBuilding.crafts);
+    }
+
+    [Fact]
+    public void CraftSpedUpWithCrystalsMovesTheQueueAndACancelledOneIsDroppedForACrystal()
+    {
+        Open();
+        var mill = Placed<CraftBuilding>();
+        Tap(mill);
+        Press(Items()[0]);
+        Press(Items()[0]);
+        var crafts = mill.userBuilding.crafts.ToArray();
+        int secondFinish = crafts[1].finish_time, crystals = State.getItemCount(ItemConfiguration.ITEM_DIAMONDS);
+        int left = crafts[0].finish_time - Helpers.GetCurrentTime();
+
+        Press(Card("_active").finishButton);
+        Assert.True(crafts[0].IsReady);
+        Assert.Equal(secondFinish - left, crafts[1].finish_time);
+        Assert.Equal(crystals - Helpers.GetSpeedUpCost(left), State.getItemCount(ItemConfiguration.ITEM_DIAMONDS));
+
+        Press(Card("_active").cancelButton);
+        Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_CANCEL_CRAFT));
+        Gui.GetWindow(MainGUI.WINDOW_CANCEL_CRAFT).GetComponent<CancelCraftWindow>().CancelCraft();
+        GameRun.Frames(2);
+        Assert.Same(crafts[0], mill.userBuilding.crafts.Single());
+        Assert.Equal(crystals - Helpers.GetSpeedUpCost(left) - 1, State.getItemCount(ItemConfiguration.ITEM_DIAMONDS));
+    }
+
+    [Fact]
+    public void WorkshopGivesABuildingMaterialThenShowsTheWaitThatCrystalsCut()
+    {
+        Open();
+        var workshop = Placed<WorkshopBuilding>();
+        int first = State.nextWorkshopItem, had = State.getItemCount(first);
+        Tap(workshop);
+        Assert.Equal(had + 1, State.getItemCount(first));
+        Assert.Equal(ItemConfiguration.ITEM_TYPE_FOR_BUILD, GameConfiguration.GetItem(State.nextWorkshopItem).item_type);
+        Assert.True(State.nextWorkshopTime > Helpers.GetCurrentTime());
+
+        Tap(workshop);
+        Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_WORKSHOP));
+        int crystals = State.getItemCount(ItemConfiguration.ITEM_DIAMONDS);
+        int cost = Helpers.GetSpeedUpCost(State.nextWorkshopTime - Helpers.GetCurrentTime());
+        Press(Gui.GetWindow(MainGUI.WINDOW_WORKSHOP).transform.Find("GreenButton").GetComponent<Button>());
+        Assert.Equal(crystals - cost, State.getItemCount(ItemConfiguration.ITEM_DIAMONDS));
+        GameRun.Wait(1);
+        Assert.False(Gui.IsWindowVisible(MainGUI.WINDOW_WORKSHOP));
+
+        int next = State.nextWorkshopItem;
+        had = State.getItemCount(next);
+        Tap(workshop);
+        Assert.Equal(had + 1, State.getItemCount(next));
+    }
+
+    [Fact]
+    public void AppleTreeGivesItsHarvestsUntilItDiesAndIsThenCutWithTheAxe()
+    {
+        Open();
+        var tree = Placed<TreeBuilding>();
+        Tap(tree);
+        Assert.True(Gui.IsPanelVisible("SpeedUpPanel"));
+        for (int harvest = 1; harvest <= tree.maxGrowCount; harvest++)
+        {
+            GameRun.Wait(tree.growTime);
+            Tap(tree);
+            Assert.Equal(2 * harvest, State.getItemCount(150));
+        }
+        Assert.True(tree.isDead);
+
+        int axes = State.getItemCount(480);
+        Tap(tree);
+        Press(Items().Single(b => b.name == "Item480"));
+        Assert.Equal(axes - 1, State.getItemCount(480));
+        Assert.Equal(1, State.getItemCount(1100));
+        Assert.Null(State.GetUserTree(tree.userBuilding.id));
+        Assert.DoesNotContain(tree.userBuilding, State.buildingsHolder.list);
+    }
+
+    [Fact]
+    public void FullChickensGiveTheirEggsToTheCollectingTool()
+    {
+        Open();
+        var coop = Placed<AnimalBuilding>();
+        Animal[] animals = coop.GetComponentsInChildren<Animal>();
+        foreach (Animal animal in animals)
+            animal.FeedAnimal();
+        GameRun.Wait(GameConfiguration.GetAnimal(animals[0].userAnimal.animal_id).time);
+
+        Tap(coop);
+        Press(Items().Single());
+        Assert.Equal(animals.Length, State.getItemCount(210));
+        Assert.All(animals, a => Assert.True(a.userAnimal.isHungry));
+    }
+
+    [Fact]
+    public void BushIsClearedWithTheAxeForItsReward()
+    {
+        Open();
+        var bush = Placed<Building>("bush");
+        int axes = State.getItemCount(480), coins = State.getItemCount(ItemConfiguration.ITEM_MONEY);
+        Tap(bush);
+        Press(Items().Single(b => b.name == "Item480"));
+        Assert.Equal(axes - 1, State.getItemCount(480));
+        Assert.Equal(coins + 5, State.getItemCount(ItemConfiguration.ITEM_MONEY));
+        Assert.DoesNotContain(bush.userBuilding, State.buildingsHolder.list);
+    }
+}

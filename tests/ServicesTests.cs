@@ -1,0 +1,275 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using SmartLocalization;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
+using Xunit;
+
+public class ServicesTests
+{
+    static MainGUI Gui => GameManager.instance.GUI;
+
+    static int Count(int itemId) => GameRun.State.getItemCount(itemId);
+
+    static T Window<T>(string name) where T : Component => Gui.GetWindow(name).GetComponent<T>();
+
+    /// <summary>A new game with the daily bonus closed and the tutorial's comix tapped away.</summary>
+    static void Open()
+    {
+        GameRun.Start();
+        Gui.CloseAllWindowsNow();
+        GameRun.Frames(2);
+        for (ComixWindow comix; (comix = Gui.GetComponentInChildren<ComixWindow>()) != null; GameRun.Frames(2))
+            comix.closeButton.onClick.Invoke();
+    }
+
+    static void Press(Transform window, string path)
+    {
+        window.Find(path).GetComponent<Button>().onClick.Invoke();
+        GameRun.Frames(3);
+    }
+
+    [Fact]
+    public void BankPurchaseIsDeclinedAndAnUnvalidatedReceiptGivesNothing()
+    {
+        Open();
+        Gui.ShowBankWithCrystals();
+        GameRun.Frames(2);
+        Transform bank = Gui.GetWindow(MainGUI.WINDOW_BANK).transform;
+        int crystals = Count(ItemConfiguration.ITEM_DIAMONDS);
+        Press(bank, "Content1/Slot1");
+        Assert.False(Gui.GetWindow(MainGUI.WINDOW_ERROR).activeSelf);
+
+        UnityPurchasing.SetPurchasesSucceedForTests(true);
+        try
+        {
+            Press(bank, "Content1/Slot1");
+            Assert.Equal(LanguageManager.Instance.GetTextValue("validation_not_aprouve"), Window<ErrorWindow>(MainGUI.WINDOW_ERROR).line2.text);
+            Window<ErrorWindow>(MainGUI.WINDOW_ERROR).okButton.onClick.Invoke();
+            bank.GetComponent<BankWindow>().SwitchTab(BankWindow.TAB_VIP);
+            Press(bank, "ContentVIP/Slot1");
+        }
+        finally
+        {
+            UnityPurchasing.SetPurchasesSucceedForTests(false);
+        }
+        Assert.Equal(crystals, Count(ItemConfiguration.ITEM_DIAMONDS));
+        Assert.Equal(0, GameRun.State.PayCount);
+        Assert.False(GameRun.State.HasActiveSubscriptions());
+    }
+
+    [Fact]
+    public void AdsChestVideosRewardUntilTheHourlyLimit()
+    {
+        Open();
+        var chest = Gui.AdsChest.GetComponent<AdsChest>();
+        var rewards = GameConfiguration.adsRewards.list.Where(reward => reward.reward_group == 1).Select(reward => reward.item_id).Distinct().ToList();
+        int limit = AdsHelpers.GetAdsCondition(AdsHelpers.AdsConditionParameters.Default).hourly_count;
+        for (int video = 0; video < limit; video++)
+        {
+            Assert.True(chest.IsFlying);
+            chest.ProcessTouch();
+            GameRun.Frames(2);
+            var window = Window<AdsWindow>(MainGUI.WINDOW_ADS_CHEST);
+            int before = rewards.Sum(Count);
+            window.Play();
+            int prize = int.Parse(window.transform.Find("StatePrize/FlyingIcon/Text").GetComponent<Text>().text);
+            window.TakeReward();
+            Assert.Equal(before + prize, rewards.Sum(Count));
+            GameRun.Wait(1);
+            window.closeWindow();
+            GameRun.Frames(2);
+        }
+        Assert.True(GameRun.State.SoundsEnabled);
+        Assert.False(chest.IsFlying);
+        chest.ProcessTouch();
+        GameRun.Frames(2);
+        Assert.True(Gui.GetWindow(MainGUI.WINDOW_ADS_CHEST).transform.Find("StateNoVideos").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void FlyingChestOpenedForAVideoGivesItsPrize()
+    {
+        Open();
+        GameRun.State.AddItems(new List<UserItem> { new UserItem(Constants.EXP_ID, 230) }, "Test");
+        GameRun.Wait(5);
+        Gui.CloseAllWindowsNow();
+        GameRun.Frames(2);
+        UserChest prize = GameRun.State.heroChests.list.Single();
+        int before = Count(prize.item_id);
+
+        Gui.FlyingChest.GetComponent<FlyingChest>().ProcessTouch();
+        GameRun.Frames(2);
+        var window = Window<ChestWindow>(MainGUI.WINDOW_FLYING_CHEST);
+        Assert.True(window.transform.Find("ChestPay/VideoAdButton").gameObject.activeSelf);
+        window.OpenForAd();
+        GameRun.Wait(1);
+        window.emptySpaceTap();
+        GameRun.Frames(2);
+
+        Assert.Equal(before + prize.item_count, Count(prize.item_id));
+        Assert.True(prize.is_taken);
+    }
+
+    [Fact]
+    public void FriendIsListedAndVisitedThenHomeBringsBackTheOwnFarm()
+    {
+        GameRun.Start();
+        GameRun.State.AddItems(new List<UserItem> { new UserItem(ItemConfiguration.ITEM_MONEY, 50) }, "Test");
+        string friendSave = GameRun.State.GetSerialized();
+        Open();
+        string storePath = Path.Combine(Application.persistentDataPath, GameServer.ServerStore.FILE_NAME);
+        var store = JsonNode.Parse(File.ReadAllText(storePath));
+        store["users"].AsArray().Add(new JsonObject { ["id"] = 50, ["device"] = "friend", ["username"] = "Anna", ["exp"] = 40, ["save"] = friendSave });
+        store["friends"].AsArray().Add(new JsonObject { ["from"] = 1, ["to"] = 50, ["accepted"] = true });
+        File.WriteAllText(storePath, store.ToJsonString());
+
+        GameManager.instance.GetFriends(() => { });
+        GameRun.Frames(3);
+        Gui.showWindow(MainGUI.WINDOW_FRIENDS);
+        GameRun.Frames(2);
+        Transform row = Window<FriendsWindow>(MainGUI.WINDOW_FRIENDS).friendsContainer.GetChild(0);
+        Assert.Equal("Anna 3", row.GetComponent<Text>().text);
+        row.GetComponent<Button>().onClick.Invoke();
+        GameRun.Frames(10);
+
+        Assert.True(GameManager.instance.atFriendsFarm);
+        Assert.Equal(150, Count(ItemConfiguration.ITEM_MONEY));
+        Assert.Equal(100, GameManager.instance.alwaysMyGameState.getItemCount(ItemConfiguration.ITEM_MONEY));
+        Assert.All(GameManager.instance.location.PlacedBuildings.Keys, building => Assert.Contains(building, GameRun.State.buildingsHolder.list));
+        Assert.True(Gui.normalMode.homeButton.gameObject.activeInHierarchy);
+
+        Gui.normalMode.homeButton.onClick.Invoke();
+        GameRun.Frames(10);
+        Assert.False(GameManager.instance.atFriendsFarm);
+        Assert.Equal(100, Count(ItemConfiguration.ITEM_MONEY));
+        Assert.False(Gui.normalMode.homeButton.gameObject.activeInHierarchy);
+    }
+
+    [Fact]
+    public void SettingsSwitchSoundMusicAndLanguageAndOpenTheInfoLinks()
+    {
+        Open();
+        Gui.showWindow(MainGUI.WINDOW_SETTINGS);
+        GameRun.Frames(2);
+        var settings = Window<SettingsWindow>(MainGUI.WINDOW_SETTINGS);
+        settings.SoundsSettings.GetComponent<Toggle>().isOn = false;
+        settings.OnSoundsChange();
+        settings.MusicSettings.GetComponent<Toggle>().isOn = false;
+        settings.OnMusicChange();
+        Assert.False(GameRun.State.SoundsEnabled || GameRun.State.MusicEnabled);
+        Assert.False(SoundPlayer.instance.effectsEnabled || SoundPlayer.instance.musicEnabled);
+
+        settings.ShowLanguageWindow();
+        GameRun.Frames(2);
+        try
+        {
+            Window<LanguageWindow>(MainGUI.WINDOW_CHANGE_LANGUAGE).SetLanguage("ru");
+            Assert.Equal(LanguageHelper.GetFlagName("ru"), settings.flagImage.GetComponent<Image>().sprite.name);
+        }
+        finally
+        {
+            LanguageHelper.SaveLanguage("en");
+        }
+
+        settings.GameInfoClick();
+        GameRun.Frames(2);
+        Press(Gui.GetWindow(MainGUI.WINDOW_ABOUT).transform, "GreenButtonTerms2");
+        Assert.EndsWith("/terms/", Application.LastOpenedURL);
+    }
+
+    [Fact]
+    public void CancelledSignInsKeepTheSettingsAndTheSaves()
+    {
+        Open();
+        Gui.showWindow(MainGUI.WINDOW_SETTINGS);
+        GameRun.Frames(2);
+        var settings = Window<SettingsWindow>(MainGUI.WINDOW_SETTINGS);
+        settings.FacebookButtonAction();
+        settings.GooglePlayLogIn();
+        GameRun.Frames(3);
+        Assert.True(settings.FacebookButtonText.activeInHierarchy);
+        Assert.Equal(LanguageManager.Instance.GetTextValue("settings_facebook_connect"), settings.FacebookButtonText.GetComponent<Text>().text);
+        Assert.True(settings.GooglePlayLogInButton.activeSelf);
+
+        StateTests.ChangeFarmAndSave();
+        string saved = StateTests.Farm(GameRun.State);
+        File.Delete(Path.Combine(Application.persistentDataPath, GameState.SAVE_NAME));
+        GameRun.Start(keepData: true);
+        Assert.Equal(saved, StateTests.Farm(GameRun.State));
+    }
+
+    [Fact]
+    public void DailyBonusOffersTheNextDaysRewardOnlyAfterADay()
+    {
+        GameRun.Start();
+        var daily = Window<DailyBonusWindow>(MainGUI.WINDOW_DAILY);
+        Assert.Equal("1", daily.dayLabel.text);
+        daily.takeButton.onClick.Invoke();
+        GameRun.State.saveGameState();
+        GameRun.Frames(2);
+        GameRun.Start(keepData: true);
+        Assert.False(Gui.IsWindowQueuedOrShown(MainGUI.WINDOW_DAILY));
+
+        GameRun.Wait(86400);
+        GameManager.instance.GoToMainScene();
+        GameRun.Wait(2);
+        daily = Window<DailyBonusWindow>(MainGUI.WINDOW_DAILY);
+        Assert.True(daily.gameObject.activeSelf);
+        Assert.Equal("2", daily.dayLabel.text);
+        DailyRewardConfiguration second = GameConfiguration.dailyRewardConfiguration.list.Single(reward => reward.group_id == 2);
+        int before = Count(second.item_id);
+        daily.takeButton.onClick.Invoke();
+        Assert.Equal(before + second.item_count, Count(second.item_id));
+    }
+
+    [Fact]
+    public void SpecialOfferPopsUpAtTheNextStartFromLevelEight()
+    {
+        Open();
+        GameRun.State.AddItems(new List<UserItem> { new UserItem(Constants.EXP_ID, 300) }, "Test");
+        GameRun.State.saveGameState();
+        GameRun.Frames(2);
+        GameRun.Start(keepData: true);
+        Assert.Equal(8, GameRun.State.getUserLevel());
+        Assert.True(Gui.IsWindowQueuedOrShown(MainGUI.WINDOW_SPECIAL_OFFER_POPUP));
+        for (int i = 0; i < 5 && !Gui.IsWindowVisible(MainGUI.WINDOW_SPECIAL_OFFER_POPUP); i++)
+        {
+            Gui.CurrentVisibleWindow.GetComponent<Window>().closeWindow();
+            GameRun.Wait(1);
+        }
+
+        var popup = Window<SpecialOfferPopup>(MainGUI.WINDOW_SPECIAL_OFFER_POPUP);
+        Assert.Contains(popup.pack.id, GameRun.State.specialOffers.Select(offer => offer.id));
+        Assert.True(GameRun.State.specialOfferShown);
+    }
+
+    [Fact]
+    public void RatedGameIsNotAskedAgain()
+    {
+        Open();
+        RateMeWindow.CheckRateMeWindow();
+        GameRun.Wait(4);
+        Window<RateMeWindow>(MainGUI.WINDOW_RATE_ME).rateButton.onClick.Invoke();
+        GameRun.Frames(2);
+        Assert.StartsWith("market://", Application.LastOpenedURL);
+
+        RateMeWindow.CheckRateMeWindow();
+        GameRun.Wait(4);
+        Assert.False(Gui.IsWindowQueuedOrShown(MainGUI.WINDOW_RATE_ME));
+    }
+
+    [Fact]
+    public void EnergyShortfallOpensTheNoEnergyWindow()
+    {
+        Open();
+        int paid = 0;
+        GameRun.State.TryToBuy(new List<UserItem> { new UserItem(8, Count(8) + 5) }, "Test", "1", () => paid++);
+        GameRun.Frames(2);
+        Assert.Equal(0, paid);
+        Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_NO_ENERGY));
+    }
+}
