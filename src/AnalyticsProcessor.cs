@@ -1,19 +1,14 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The game's analytics events. No analytics service is reached here: each event is recorded in
-/// Events, in order, as its name and values, and written to the debug log.
+/// The game's analytics events. No analytics service is reached here: each event is written to
+/// the debug log as its name and values.
 /// </summary>
 public static class AnalyticsProcessor
 {
-	public static readonly List<string> Events = new List<string>();
-
 	private static void Track(string name, params object[] values)
 	{
-		string line = name + " " + string.Join(" ", values);
-		Events.Add(line);
-		Debug.Log("Analytics: " + line);
+		Debug.Log("Analytics: " + name + " " + string.Join(" ", values));
 	}
 
 	public static void TrackAchievement(string achievementId, float progress) { Track("Achievement", achievementId, progress); }

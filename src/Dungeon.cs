@@ -1,9 +1,11 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
 /// The dungeon scene's map: one view per room of gameState.roomsHolder, named "Room" + id, that
-/// shows the room's name and is hidden while the room is empty.
+/// shows the room's name, the room's collection items and its prize, and is hidden while the room
+/// is empty.
 /// </summary>
 public class Dungeon : MonoBehaviour
 {
@@ -34,9 +36,34 @@ public class Dungeon : MonoBehaviour
 				view = new GameObject("Room" + room.id).transform;
 				view.SetParent(transform, false);
 				view.gameObject.AddComponent<Text>();
+				AddButtons(view, room.id);
 			}
 			view.GetComponent<Text>().text = GameConfiguration.GetTranslation(room.Configuration.name);
 			view.gameObject.SetActive(!room.IsEmpty);
 		}
+	}
+
+	/// <summary>
+	/// A button per collection item of the room (named after its image) shows the item; "Prize",
+	/// where the room's collection gives a building, shows that building.
+	/// </summary>
+	private static void AddButtons(Transform view, int roomId)
+	{
+		foreach (ItemConfiguration item in GameConfiguration.GetRoomItems(roomId))
+		{
+			NewButton(view, item.image).onClick.AddListener(() => GameManager.instance.GUI.ShowCollectionItemWindow(item));
+		}
+		CollectionRewardConfiguration prize = GameConfiguration.collectionRewardConfiguration.list.FirstOrDefault(reward => reward.room_id == roomId && reward.reward_type == CollectionRewardConfiguration.TYPE_BUILDING);
+		if (prize != null)
+		{
+			NewButton(view, "Prize").onClick.AddListener(() => GameManager.instance.GUI.ShowCollectionPrizeWindow(prize.reward_id));
+		}
+	}
+
+	private static Button NewButton(Transform parent, string name)
+	{
+		var button = new GameObject(name).AddComponent<Button>();
+		button.transform.SetParent(parent, false);
+		return button;
 	}
 }

@@ -102,8 +102,10 @@ public static class Scenes
 		Add<Text>(n, "ExpProgress/Image/Lable_Level").text = "0";
 		foreach (var badge in new[] { "Cascade/Image/Text", "Cascade/TextProfitCount", "Action/TextTimer", "ActionBag/Icon/TextTimer", "plus25/TextTimer" })
 			Add<Text>(n, "Actions/" + badge);
+		// NormalModeGUI wires these three itself (bank, suitcase, bank); the running action's badge opens its offer.
 		foreach (var button in new[] { "Action", "ActionBag/Icon", "plus25" })
 			Add<Button>(n, "Actions/" + button);
+		Add<Button>(n, "Actions/Cascade").onClick.AddListener(() => gui.showWindow(MainGUI.WINDOW_ACTION));
 		foreach (var icon in new[] { "ActionBag/Icon/Ok", "plus25/Crystal", "plus25/Coins" })
 			Make(n, "Actions/" + icon);
 		normal.actions = n.Find("Actions").gameObject;
@@ -118,6 +120,7 @@ public static class Scenes
 		normal.leftSidebar = Make(n, "LeftSidebar");
 		Make(n, "LeftSidebar/NewHeroCountdown");
 		Add<Image>(n, "LeftSidebar/QuestIndicator/HeroPortrait");
+		Add<Button>(n, "LeftSidebar/QuestIndicator").onClick.AddListener(gui.ShowHeroQuest);
 		Indicator(n, "LeftSidebar/QuestIndicator/Indicator");
 		normal.superHeroIndicator = Add<SuperHeroIndicator>(n, "LeftSidebar/SuperHeroIndicator");
 		normal.superHeroIndicator.portrait = Add<Image>(n, "LeftSidebar/SuperHeroIndicator/Portrait");
@@ -149,6 +152,7 @@ public static class Scenes
 		normal.homeButtonSmall = Add<Button>(n, row + "HomeButtonSmall");
 		normal.homeButton = Add<Button>(n, row + "HomeButton");
 		normal.shopDungeonButton = Add<Button>(n, row + "ShopDungeonButton");
+		Add<Button>(n, row + "SettingsButton").onClick.AddListener(() => gui.showWindow(MainGUI.WINDOW_SETTINGS));
 		// What the editor wires to them: a MainGUI method, or showWindow with the window's name.
 		normal.friendsButton.onClick.AddListener(() => gui.showWindow(MainGUI.WINDOW_FRIENDS));
 		normal.editorButton.onClick.AddListener(gui.setEditMode);

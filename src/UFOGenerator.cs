@@ -8,7 +8,8 @@ using UnityEngine;
 /// ended; each visit stays UfoStayTime, flies away for UfoFlyTime, and the next visit is
 /// scheduled once the current one is over. A UFO asks for three lines of items (for_ufo); each
 /// box pays its ufo_money and ufo_exp when loaded, and each loaded line pays the line's coins
-/// again and energy (the window's reward tiers).
+/// again and energy (the window's reward tiers). Once an event is over, the finish window offers
+/// what its visits still owe, then its summary.
 /// </summary>
 public static class UFOGenerator
 {
@@ -31,6 +32,10 @@ public static class UFOGenerator
 		if (current == null)
 		{
 			UserEvent last = state.userEvents.list.OrderBy(e => e.start_time).LastOrDefault();
+			if (last != null && !last.all_rewards_taken && !GameManager.instance.GUI.IsWindowQueuedOrShown(MainGUI.WINDOW_EVENT_FINISH))
+			{
+				GameManager.instance.GUI.QueueWindow(MainGUI.WINDOW_EVENT_FINISH, new KeyValuePair<List<ItemWithCount>, UserEvent>(GetNotTakenRewards(), last));
+			}
 			if (last == null || now >= last.end_time + Convert.ToInt32(GameConfiguration.GetCustomVariable("event_cooldown_time")))
 			{
 				UserUfo first = GenerateUFO();
@@ -93,13 +98,40 @@ public static class UFOGenerator
 		return new List<UserUfoReward> { new UserUfoReward { item_id = ItemConfiguration.ITEM_ENERGY, item_count = UnityEngine.Random.Range(1, 4) } };
 	}
 
-	/// <summary>Marks the finished events' rewards as taken.</summary>
+	/// <summary>
+	/// What the finished events' visits owe that left without the event window paying them: each
+	/// loaded line's tier, as the window pays on sending, summed by item.
+	/// </summary>
+	public static List<ItemWithCount> GetNotTakenRewards()
+	{
+		var rewards = new List<UserUfoReward>();
+		foreach (UserUfo ufo in FinishedEventsUfos().Where(ufo => !ufo.reward_taken))
+		{
+			int loadedLines = Enumerable.Range(0, LINES).Count(line => ufo.cost.Where(cost => cost.index == line).All(cost => cost.item_count_loaded == cost.item_count));
+			for (int tier = 0; tier < loadedLines; tier++)
+			{
+				rewards.AddRange(ufo.result.Where(result => result.index == tier));
+				if (loadedLines == LINES)
+				{
+					rewards.AddRange(GenerateRandomReward());
+				}
+			}
+		}
+		return rewards.GroupBy(reward => reward.item_id).Select(group => new ItemWithCount { item_id = group.Key, item_count = group.Sum(reward => reward.item_count) }).ToList();
+	}
+
+	/// <summary>Marks the finished events' visits as paid.</summary>
 	public static void MarkAllRewardsTaken()
 	{
-		int now = Helpers.GetCurrentTime();
-		foreach (UserEvent userEvent in GameManager.instance.gameState.userEvents.list.Where(e => e.end_time != -1 && e.end_time < now))
+		foreach (UserUfo ufo in FinishedEventsUfos())
 		{
-			userEvent.all_rewards_taken = true;
+			ufo.reward_taken = true;
 		}
+	}
+
+	private static IEnumerable<UserUfo> FinishedEventsUfos()
+	{
+		int now = Helpers.GetCurrentTime();
+		return GameManager.instance.gameState.userEvents.list.Where(e => e.end_time != -1 && e.end_time < now).SelectMany(e => e.ufos);
 	}
 }

@@ -3,38 +3,18 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Play;
 
 public class BuildingJobsTests
 {
     static MainGUI Gui => GameManager.instance.GUI;
     static GameState State => GameRun.State;
 
-    static T Placed<T>() where T : Building => GameManager.instance.location.PlacedBuildings.Values.OfType<T>().First();
-
-    static T Window<T>(string name) where T : Component => Gui.GetWindow(name).GetComponent<T>();
-
-    static Button[] BottomItems => Gui.Panels[MainGUI.BOTTOM_ITEMS_PANEL].GetComponentsInChildren<Button>().Where(b => b.name.StartsWith("Item")).ToArray();
-
-    static void Open()
-    {
-        GameRun.Start();
-        Gui.CloseAllWindowsNow();
-        GameRun.Frames(2);
-        for (ComixWindow comix; (comix = Gui.GetComponentInChildren<ComixWindow>()) != null; GameRun.Frames(2))
-            comix.closeButton.onClick.Invoke();
-    }
-
     static void Give(int itemId, int count)
     {
         State.AddItems(new List<UserItem> { new UserItem(itemId, count) }, "Test");
         GameRun.Frames(2);
         Gui.CloseAllWindowsNow();
-        GameRun.Frames(2);
-    }
-
-    static void Tap(Building building)
-    {
-        building.ProcessTouch();
         GameRun.Frames(2);
     }
 
@@ -89,9 +69,9 @@ public class BuildingJobsTests
         Give(ItemConfiguration.ITEM_EXP, GameConfiguration.levels.dict[MineBuilding.MINE_LEVEL].exp);
         Tap(mine);
         Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_MINE));
-        Assert.Equal(3, BottomItems.Length);
+        Assert.Equal(3, Items().Length);
         int picks = State.getItemCount(ItemConfiguration.ITEM_MINE_PICK);
-        BottomItems[0].onClick.Invoke();
+        Items()[0].onClick.Invoke();
         GameRun.Frames(2);
         Assert.Equal(picks - 1, State.getItemCount(ItemConfiguration.ITEM_MINE_PICK));
         var rewards = State.mineRewardHolder.list.Select(r => r.item_id).ToList();
@@ -141,7 +121,7 @@ public class BuildingJobsTests
         GameRun.Frames(2);
         Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_MINE));
 
-        BottomItems[0].onClick.Invoke();
+        Items()[0].onClick.Invoke();
         GameRun.Frames(2);
         Assert.All(State.mineRewardHolder.list, r => Assert.True(r.shouldDouble));
         Assert.False(RockPlantBonus.CanUseDoubleBonus);

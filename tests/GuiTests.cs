@@ -3,19 +3,16 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Play;
 
 public class GuiTests
 {
     static MainGUI Gui => GameManager.instance.GUI;
 
-    /// <summary>A new game with the daily bonus closed and the tutorial's comix tapped away.</summary>
+    /// <summary>A new game opened on the farm, with no tutorial left running.</summary>
     static void Open()
     {
-        GameRun.Start();
-        Gui.CloseAllWindowsNow();
-        GameRun.Frames(2);
-        for (ComixWindow comix; (comix = Gui.GetComponentInChildren<ComixWindow>()) != null; GameRun.Frames(2))
-            comix.closeButton.onClick.Invoke();
+        Play.Open();
         Assert.False(GameManager.instance.TutorialEngine.HasWorkingTutorials);
     }
 
@@ -69,9 +66,8 @@ public class GuiTests
         bed.ProcessTouch();
         GameRun.Frames(2);
 
-        GameObject panel = Gui.Panels[MainGUI.BOTTOM_ITEMS_PANEL];
         Assert.True(Gui.IsPanelVisible(MainGUI.BOTTOM_ITEMS_PANEL));
-        Button[] items = panel.GetComponentsInChildren<Button>().Where(b => b.name.StartsWith("Item")).ToArray();
+        Button[] items = Items();
         Assert.Equal(GameConfiguration.seedConfiguration.list.Count, items.Length);
 
         items[1].onClick.Invoke();
@@ -93,7 +89,7 @@ public class GuiTests
         GameRun.State.AddItems(new List<ItemWithCount> { new ItemWithCount { item_id = animal.eat_item_id, item_count = animals.Length } }, "test", 0);
 
         coop.ProcessTouch();
-        Gui.Panels[MainGUI.BOTTOM_ITEMS_PANEL].GetComponentsInChildren<Button>().Single(b => b.name.StartsWith("Item")).onClick.Invoke();
+        Items().Single().onClick.Invoke();
         GameRun.Frames(2);
 
         Assert.All(animals, a => Assert.False(a.userAnimal.isHungry));

@@ -3,42 +3,17 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Play;
 
 public class ProductionTests
 {
     static MainGUI Gui => GameManager.instance.GUI;
     static GameState State => GameRun.State;
 
-    /// <summary>A new game with the daily bonus closed and the tutorial's comix tapped away.</summary>
-    static void Open()
-    {
-        GameRun.Start();
-        Gui.CloseAllWindowsNow();
-        GameRun.Frames(2);
-        for (ComixWindow comix; (comix = Gui.GetComponentInChildren<ComixWindow>()) != null; GameRun.Frames(2))
-            comix.closeButton.onClick.Invoke();
-    }
-
-    static T Placed<T>(string prefab = null) where T : Building
-    {
-        return GameManager.instance.location.PlacedBuildings.Values.OfType<T>().First(b => prefab == null || b.name.StartsWith(prefab));
-    }
-
-    static void Tap(Building building)
-    {
-        building.ProcessTouch();
-        GameRun.Frames(2);
-    }
-
     static void Press(Button button)
     {
         button.onClick.Invoke();
         GameRun.Frames(2);
-    }
-
-    static Button[] Items()
-    {
-        return Gui.Panels[MainGUI.BOTTOM_ITEMS_PANEL].GetComponentsInChildren<Button>().Where(b => b.name.StartsWith("Item")).ToArray();
     }
 
     static CraftCard Card(string state)

@@ -4,14 +4,10 @@ using GlobalHelpers;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Play;
 
 public class RulesTests
 {
-    static T Window<T>(string name) where T : Component
-    {
-        return GameManager.instance.GUI.GetWindow(name).GetComponent<T>();
-    }
-
     static void AssertOrdersFit(GameState state)
     {
         var regions = OrdersGenerator.GetUnlockedRegions(true);

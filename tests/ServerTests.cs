@@ -25,10 +25,9 @@ public class ServerTests
         get { return GameRun.State.getItemCount(ItemConfiguration.ITEM_MONEY); }
     }
 
-    [Fact]
-    public void SaveUploadedBySaveGameStateComesBackFromTheServer()
+    /// <summary>Changes and saves the farm, drops the local save and starts again: the server's copy comes back.</summary>
+    internal static void AssertSaveComesBackFromTheServer()
     {
-        GameRun.Start();
         StateTests.ChangeFarmAndSave();
         string saved = StateTests.Farm(GameRun.State);
 
@@ -36,6 +35,13 @@ public class ServerTests
         GameRun.Start(keepData: true);
 
         Assert.Equal(saved, StateTests.Farm(GameRun.State));
+    }
+
+    [Fact]
+    public void SaveUploadedBySaveGameStateComesBackFromTheServer()
+    {
+        GameRun.Start();
+        AssertSaveComesBackFromTheServer();
     }
 
     [Fact]
@@ -70,10 +76,9 @@ public class ServerTests
     public void StoredPromoCodeRewardsOnceWhenItsAnswerIsDismissed()
     {
         GameRun.Start();
-        string storePath = Path.Combine(Application.persistentDataPath, GameServer.ServerStore.FILE_NAME);
-        var store = JsonNode.Parse(File.ReadAllText(storePath));
-        store["promo_codes"] = JsonNode.Parse("[{\"code\":\"gift\",\"reward\":[{\"item_id\":2,\"item_count\":30}]}]");
-        File.WriteAllText(storePath, store.ToJsonString());
+        var store = GameServer.ServerStore.Load();
+        store.PromoCodes.Add(JsonNode.Parse("{\"code\":\"gift\",\"reward\":[{\"item_id\":2,\"item_count\":30}]}"));
+        store.Save();
 
         var answer = EnterPromo("GIFT");
         Assert.Equal(LanguageManager.Instance.GetTextValue("promocode_check_desc_succes"), answer.line2.text);

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using SmartLocalization;
@@ -7,24 +6,13 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
+using static Play;
 
 public class ServicesTests
 {
     static MainGUI Gui => GameManager.instance.GUI;
 
     static int Count(int itemId) => GameRun.State.getItemCount(itemId);
-
-    static T Window<T>(string name) where T : Component => Gui.GetWindow(name).GetComponent<T>();
-
-    /// <summary>A new game with the daily bonus closed and the tutorial's comix tapped away.</summary>
-    static void Open()
-    {
-        GameRun.Start();
-        Gui.CloseAllWindowsNow();
-        GameRun.Frames(2);
-        for (ComixWindow comix; (comix = Gui.GetComponentInChildren<ComixWindow>()) != null; GameRun.Frames(2))
-            comix.closeButton.onClick.Invoke();
-    }
 
     static void Press(Transform window, string path)
     {
@@ -121,11 +109,10 @@ public class ServicesTests
         GameRun.State.AddItems(new List<UserItem> { new UserItem(ItemConfiguration.ITEM_MONEY, 50) }, "Test");
         string friendSave = GameRun.State.GetSerialized();
         Open();
-        string storePath = Path.Combine(Application.persistentDataPath, GameServer.ServerStore.FILE_NAME);
-        var store = JsonNode.Parse(File.ReadAllText(storePath));
-        store["users"].AsArray().Add(new JsonObject { ["id"] = 50, ["device"] = "friend", ["username"] = "Anna", ["exp"] = 40, ["save"] = friendSave });
-        store["friends"].AsArray().Add(new JsonObject { ["from"] = 1, ["to"] = 50, ["accepted"] = true });
-        File.WriteAllText(storePath, store.ToJsonString());
+        var store = GameServer.ServerStore.Load();
+        store.Users.Add(new JsonObject { ["id"] = 50, ["device"] = "friend", ["username"] = "Anna", ["exp"] = 40, ["save"] = friendSave });
+        store.Friends.Add(new JsonObject { ["from"] = 1, ["to"] = 50, ["accepted"] = true });
+        store.Save();
 
         GameManager.instance.GetFriends(() => { });
         GameRun.Frames(3);
@@ -195,11 +182,7 @@ public class ServicesTests
         Assert.Equal(LanguageManager.Instance.GetTextValue("settings_facebook_connect"), settings.FacebookButtonText.GetComponent<Text>().text);
         Assert.True(settings.GooglePlayLogInButton.activeSelf);
 
-        StateTests.ChangeFarmAndSave();
-        string saved = StateTests.Farm(GameRun.State);
-        File.Delete(Path.Combine(Application.persistentDataPath, GameState.SAVE_NAME));
-        GameRun.Start(keepData: true);
-        Assert.Equal(saved, StateTests.Farm(GameRun.State));
+        ServerTests.AssertSaveComesBackFromTheServer();
     }
 
     [Fact]

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -71,11 +70,10 @@ public class StateTests
         Assert.Equal(saved, Farm(GameRun.State));
 
         File.WriteAllText(LocalSavePath, "not a save!");
-        string storePath = Path.Combine(Application.persistentDataPath, GameServer.ServerStore.FILE_NAME);
-        var store = JsonNode.Parse(File.ReadAllText(storePath));
-        foreach (var user in store["users"].AsArray())
+        var store = GameServer.ServerStore.Load();
+        foreach (var user in store.Users)
             user["save"] = "not a save!";
-        File.WriteAllText(storePath, store.ToJsonString());
+        store.Save();
         GameRun.Start(keepData: true);
         Assert.True(GameState.newGame);
         Assert.Equal(100, GameRun.State.getItemCount(ItemConfiguration.ITEM_MONEY));

@@ -20,8 +20,6 @@ namespace UnityEngine
         internal virtual string GetName() => _name;
         internal virtual void SetName(string value) => _name = value;
 
-        public int GetInstanceID() => id;
-
         public override string ToString() => this ? name + " (" + GetType().FullName + ")" : "null";
         public override bool Equals(object other) => (other == null || other is Object) && this == other as Object;
         public override int GetHashCode() => id;

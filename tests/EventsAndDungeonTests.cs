@@ -1,0 +1,85 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static Play;
+
+public class EventsAndDungeonTests
+{
+    static MainGUI Gui => GameManager.instance.GUI;
+    static GameState State => GameRun.State;
+
+    [Fact]
+    public void FinishedUfoEventOffersWhatItsUnsentVisitOwesOnceThenItsSummary()
+    {
+        Open();
+        var userEvent = State.GetCurrentEvent();
+        var line = userEvent.ufos.Single().cost.Where(box => box.index == 0).ToList();
+        State.AddItems(line.Select(box => new UserItem(box.item_id, box.item_count)).ToList(), "Test");
+        Gui.showWindow(MainGUI.WINDOW_EVENT);
+        GameRun.Frames(2);
+        var eventWindow = Window<EventWindow>(MainGUI.WINDOW_EVENT);
+        for (int place = 1; place <= line.Count; place++)
+        {
+            eventWindow.transform.Find("ItemPlaceMask/ItemPlace2/Shelf1/Place" + place + "/Item").GetComponent<Button>().onClick.Invoke();
+            eventWindow.LoadBox();
+        }
+        eventWindow.closeWindow(true);
+        GameRun.Wait(UFOGenerator.UfoCount * (UFOGenerator.UfoStayTime + UFOGenerator.UfoFlyTime));
+        Assert.False(State.HasActiveEvent);
+        Gui.CloseAllWindowsNow();
+
+        // As the start and each level-up check the events.
+        UFOGenerator.CheckEvents();
+        GameRun.Frames(2);
+        Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_EVENT_FINISH));
+        var finish = Window<EventFinishWindow>(MainGUI.WINDOW_EVENT_FINISH);
+        // The first visit left unsent with its first line loaded: it owes that line's tier.
+        int owedCoins = userEvent.ufos[0].result.Single(r => r.index == 0 && r.item_id == ItemConfiguration.ITEM_MONEY).item_count;
+        int owedEnergy = userEvent.ufos[0].result.Single(r => r.index == 0 && r.item_id == ItemConfiguration.ITEM_ENERGY).item_count;
+        int coins = State.getItemCount(ItemConfiguration.ITEM_MONEY), energy = State.getItemCount(ItemConfiguration.ITEM_ENERGY);
+        Assert.Equal(owedCoins.ToString(), finish.transform.Find("BubbleAvard/TextIncome/CountSC/Text").GetComponent<Text>().text);
+
+        finish.emptySpaceTap();
+        Assert.Equal(coins + owedCoins, State.getItemCount(ItemConfiguration.ITEM_MONEY));
+        Assert.Equal(energy + owedEnergy, State.getItemCount(ItemConfiguration.ITEM_ENERGY));
+        Assert.True(finish.transform.Find("BubbleFinal").gameObject.activeSelf);
+        Assert.Equal(UFOGenerator.UfoCount.ToString(), finish.transform.Find("BubbleFinal/TextSent/Count/Text").GetComponent<Text>().text);
+        finish.emptySpaceTap();
+        GameRun.Frames(2);
+        Assert.True(userEvent.all_rewards_taken);
+        Assert.False(Gui.IsWindowVisible(MainGUI.WINDOW_EVENT_FINISH));
+
+        UFOGenerator.CheckEvents();
+        Assert.False(Gui.IsWindowQueuedOrShown(MainGUI.WINDOW_EVENT_FINISH));
+        Assert.Equal(coins + owedCoins, State.getItemCount(ItemConfiguration.ITEM_MONEY));
+    }
+
+    [Fact]
+    public void DungeonRoomShowsItsCollectionItemsAndItsPrize()
+    {
+        Open();
+        State.AddItems(new List<UserItem> { new UserItem(ItemConfiguration.ITEM_EXP, GameConfiguration.levels.dict[Building.DUNGEON_LEVEL].exp) }, "Test");
+        GameRun.Frames(2);
+        Gui.CloseAllWindowsNow();
+        GameManager.instance.GoToDungeon();
+        GameRun.Wait(2);
+        GameRun.Frames(10);
+        Assert.True(GameManager.instance.atDungeon);
+        var room = GameManager.instance.dungeon.transform.Find("Room1");
+        var item = GameConfiguration.GetRoomItems(1)[0];
+
+        room.Find(item.image).GetComponent<Button>().onClick.Invoke();
+        GameRun.Frames(2);
+        Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_COLLECTION_ITEM));
+        Assert.Equal(GameConfiguration.GetTranslation(item.name), Gui.GetWindow(MainGUI.WINDOW_COLLECTION_ITEM).transform.Find("ItemName").GetComponent<Text>().text);
+        Gui.CloseAllWindowsNow();
+
+        room.Find("Prize").GetComponent<Button>().onClick.Invoke();
+        GameRun.Frames(2);
+        Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_COLLECTION_PRIZE));
+        var prize = GameConfiguration.GetBuilding(GameConfiguration.collectionRewardConfiguration.list.Single(r => r.room_id == 1 && r.reward_type == CollectionRewardConfiguration.TYPE_BUILDING).reward_id);
+        Assert.Equal(prize.IconName, Gui.GetWindow(MainGUI.WINDOW_COLLECTION_PRIZE).transform.Find("PrizeCircle/PrizeIcon").GetComponent<Image>().sprite.name);
+    }
+}

@@ -1,0 +1,43 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The player's steps the tests share: a new game on the farm, a tap on a building, a window's
+/// component and the items of the bottom panel.
+/// </summary>
+public static class Play
+{
+    static MainGUI Gui => GameManager.instance.GUI;
+
+    /// <summary>A new game with the daily bonus closed and the tutorial's comix tapped away.</summary>
+    public static void Open()
+    {
+        GameRun.Start();
+        Gui.CloseAllWindowsNow();
+        GameRun.Frames(2);
+        for (ComixWindow comix; (comix = Gui.GetComponentInChildren<ComixWindow>()) != null; GameRun.Frames(2))
+            comix.closeButton.onClick.Invoke();
+    }
+
+    public static void Tap(Building building)
+    {
+        building.ProcessTouch();
+        GameRun.Frames(2);
+    }
+
+    public static T Placed<T>(string prefab = null) where T : Building
+    {
+        return GameManager.instance.location.PlacedBuildings.Values.OfType<T>().First(b => prefab == null || b.name.StartsWith(prefab));
+    }
+
+    public static T Window<T>(string name) where T : Component
+    {
+        return Gui.GetWindow(name).GetComponent<T>();
+    }
+
+    public static Button[] Items()
+    {
+        return Gui.Panels[MainGUI.BOTTOM_ITEMS_PANEL].GetComponentsInChildren<Button>().Where(b => b.name.StartsWith("Item")).ToArray();
+    }
+}
