@@ -98,7 +98,9 @@ public static class Scenes
 		var normal = Add<NormalModeGUI>(t, "SafeAreaContainer/NormalModeGUI");
 		var n = normal.transform;
 		gui.normalMode = normal;
-		Add<ProgressBarBehaviour>(n, "ExpProgress");
+		// The bar's fill end calls MainGUI's private handler, as the editor's event wiring would.
+		Add<ProgressBarBehaviour>(n, "ExpProgress").onComplete.AddListener(
+			(UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), gui, "onExpBarFillComplete"));
 		Add<Text>(n, "ExpProgress/Image/Lable_Level").text = "0";
 		foreach (var badge in new[] { "Cascade/Image/Text", "Cascade/TextProfitCount", "Action/TextTimer", "ActionBag/Icon/TextTimer", "plus25/TextTimer" })
 			Add<Text>(n, "Actions/" + badge);

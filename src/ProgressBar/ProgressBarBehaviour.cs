@@ -1,5 +1,6 @@
 using ProgressBar.Utils;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace ProgressBar
@@ -13,11 +14,14 @@ namespace ProgressBar
     {
         public RectTransform m_FillRect;
         public Text m_AttachedText;
+        /// <summary>Raised the frame after the filler reaches 100%, when a fill animation would end.</summary>
+        public UnityEvent onComplete = new UnityEvent();
 
         private readonly ProgressValue m_Value = new ProgressValue(0, 100);
         private FillerProperty m_FillerInfo;
         private float m_MaxTextValue;
         private float m_CurrentTextValue;
+        private bool m_Completing;
 
         private FillerProperty FillerInfo
         {
@@ -38,6 +42,7 @@ namespace ProgressBar
         public void SetFillerSizeAsPercentage(float percent)
         {
             m_Value.Set(System.Math.Clamp(percent, 0f, 100f));
+            m_Completing = percent >= 100f;
             m_CurrentTextValue = m_MaxTextValue * m_Value.Normalized;
             if (m_FillRect != null)
             {
@@ -63,6 +68,13 @@ namespace ProgressBar
         {
             m_MaxTextValue = 0;
             SetFillerSizeAsPercentage(0);
+        }
+
+        void Update()
+        {
+            if (!m_Completing) return;
+            m_Completing = false;
+            onComplete.Invoke();
         }
 
         private void UpdateText()
