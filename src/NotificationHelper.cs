@@ -8,6 +8,7 @@ public class NotificationHelper {
     public static void RegisterForNotifications () {}
     public static void ClearNotifications () {
         NotificationManager.CancelAll();
+        GameManager.instance.gameState.userNotifications.clear();
     }
 
     /// <summary>

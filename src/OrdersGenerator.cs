@@ -26,8 +26,8 @@ public static class OrdersGenerator
 	/// <summary>
 	/// Adds one order: one to three items, paid with their orders_money and orders_exp and the
 	/// reputation of the hero who asks. One order in three is a hero's story order (a special
-	/// order row the level has reached, not done and not on the board) when one is left. False
-	/// when no item can be asked.
+	/// order row the level has reached, not done and not on the board) when one is left; a row that
+	/// asks a hero's reputation level is a super order. False when no item can be asked.
 	/// </summary>
 	public static bool GenerateAndInsertOrder()
 	{
@@ -49,7 +49,7 @@ public static class OrdersGenerator
 			index = Enumerable.Range(0, state.ordersHolder.list.Count + 1).First(i => state.ordersHolder.list.All(o => o.index != i)),
 			region = region,
 			pin = Enumerable.Range(0, regionOrders.Count + 1).First(i => regionOrders.All(o => o.pin != i)),
-			pattern = special != null ? UserOrder.TYPE_SPECIAL : UserOrder.TYPE_NORMAL,
+			pattern = special == null ? UserOrder.TYPE_NORMAL : special.restriction_hero_level > 0 ? UserOrder.TYPE_SUPER : UserOrder.TYPE_SPECIAL,
 			start_order_id = special != null ? special.id : 0,
 			cost = new List<UserOrderCost>(),
 			result = new List<UserOrderResult>()

@@ -197,7 +197,7 @@ public static class Scenes
 		gui.timerIndicators = Make(t, "TimerIndicators");
 
 		gui.FlyStorage = Add<FlyStorage>(t, "FlyStorage").gameObject;
-		Add<ProgressBarBehaviour>(gui.FlyStorage.transform, "Image");
+		Add<ProgressBarBehaviour>(gui.FlyStorage.transform, "Image").m_AttachedText = Add<Text>(gui.FlyStorage.transform, "Image/Text");
 		gui.FlyStorage.SetActive(false);
 		gui.FlyingChest = grid ? grid.Find("FlyingChest").gameObject : null;
 		gui.AdsChest = grid ? grid.Find("AdsChest").gameObject : null;

@@ -28,7 +28,9 @@ public class EventsAndDungeonTests
         eventWindow.closeWindow(true);
         GameRun.Wait(UFOGenerator.UfoCount * (UFOGenerator.UfoStayTime + UFOGenerator.UfoFlyTime));
         Assert.False(State.HasActiveEvent);
-        Gui.CloseAllWindowsNow();
+        // Closing a window opens the next queued one (the rate-me window comes on a timer).
+        for (int i = 0; i < 5 && Gui.AnyWindowIsVisible(); i++)
+            Gui.CloseAllWindowsNow();
 
         // As the start and each level-up check the events.
         UFOGenerator.CheckEvents();

@@ -11,6 +11,8 @@ namespace Assets.SimpleAndroidNotifications
         static readonly List<NotificationParams> scheduled = new List<NotificationParams>();
         static int lastId;
 
+        public static IReadOnlyList<NotificationParams> Scheduled => scheduled;
+
         public static int SendWithAppIcon(TimeSpan delay, string title, string message, Color smallIconColor, NotificationIcon smallIcon)
         {
             NotificationParams notification = new NotificationParams

@@ -9,7 +9,8 @@
 //   call PATH Component.Method [args]   calls a public method, arguments converted to its parameter types
 //   screen                       lists the active objects under the GUI roots (with MainGUI or any Text) and the texts
 //   log on|off                   Debug.Log lines on standard error
-//   pause | resume | quit        OnApplicationPause(true/false) / OnApplicationQuit and exit; end of input quits too
+//   pause | resume | quit        OnApplicationFocus(false) then OnApplicationPause(true) / OnApplicationPause(false) then
+//                                OnApplicationFocus(true), as Android sends them / OnApplicationQuit and exit; end of input quits too
 // tap and call run one frame afterwards, so deferred work (Destroy, scene load, Start) is seen.
 using System;
 using System.Collections.Generic;
@@ -84,8 +85,12 @@ namespace UnityEngine
                     Debug.Enabled = rest == "on";
                     break;
                 case "pause":
+                    PlayerLoop.Broadcast("OnApplicationFocus", false);
+                    PlayerLoop.Broadcast("OnApplicationPause", true);
+                    break;
                 case "resume":
-                    PlayerLoop.Broadcast("OnApplicationPause", words[0] == "pause");
+                    PlayerLoop.Broadcast("OnApplicationPause", false);
+                    PlayerLoop.Broadcast("OnApplicationFocus", true);
                     break;
                 default:
                     throw new ArgumentException("unknown command: " + line);

@@ -1,0 +1,128 @@
+using System.Collections.Generic;
+using System.Linq;
+using SmartLocalization;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static Play;
+
+public class HeroesTests
+{
+    static MainGUI Gui => GameManager.instance.GUI;
+
+    static void Deliver(UserOrder order)
+    {
+        var state = GameRun.State;
+        state.AddItems(order.cost.Select(cost => new UserItem(cost.item_id, cost.item_count)).ToList(), "Test");
+        state.SendOrder(order, () => GameManager.instance.Truck.SendAway(order));
+        GameRun.Wait(Truck.TRIP_TIME);
+        GameManager.instance.Truck.OnClick(false);
+        GameRun.Wait(3);
+    }
+
+    [Fact]
+    public void OrderReputationFillingAHeartGivesTheHerosLetterInTheDiary()
+    {
+        Open();
+        var state = GameRun.State;
+        var order = state.ordersHolder.list[0];
+        int reputation = order.result.Single(r => ItemConfiguration.IsHeroReputation(r.item_id)).item_id;
+        state.AddItems(new List<UserItem> { new UserItem(reputation, 90) }, "Test");
+        Assert.Empty(state.heroRewards.list);
+
+        Deliver(order);
+
+        Assert.Equal(100, state.getItemCount(reputation));
+        var reward = state.heroRewards.list.Single();
+        Assert.Equal((HeroConfiguration.HeroReputationToHeroId(reputation), HeroRewardGenerator.TYPE_LETTER, 0), (reward.hero_id, reward.hero_reward_type, reward.is_taken));
+        Assert.True(Gui.normalMode.diaryButton.transform.Find("Diary_Button_Book").gameObject.activeSelf);
+        Assert.True(Gui.DiaryIndicator.gameObject.activeSelf);
+        Gui.normalMode.diaryButton.onClick.Invoke();
+        GameRun.Frames(2);
+        Assert.Equal(MainGUI.WINDOW_DIARY, Gui.CurrentVisibleWindow.name);
+    }
+
+    [Fact]
+    public void SentSuperOrderPlaysItsHeroDialogPhraseByPhraseAndThenIntroducesTheNewHero()
+    {
+        Open();
+        var state = GameRun.State;
+        state.AddItems(new List<UserItem> { new UserItem(ItemConfiguration.ITEM_EXP, GameConfiguration.levels.dict[3].exp) }, "Test");
+        Gui.CloseAllWindowsNow();
+        for (int i = 0; i < 50 && state.GetSuperOrder() == null; i++)
+        {
+            state.ordersHolder.delete(state.ordersHolder.list.First(o => o.IsNormal));
+            OrdersGenerator.CheckCount();
+        }
+        var order = state.GetSuperOrder();
+        Assert.NotNull(order);
+        var special = GameConfiguration.specialOrderConfiguration.dict[order.start_order_id];
+        state.AddItems(order.cost.Select(cost => new UserItem(cost.item_id, cost.item_count)).ToList(), "Test");
+        GameRun.Frames(2);
+        Assert.True(Gui.normalMode.superHeroIndicator.gameObject.activeSelf);
+        Assert.Equal(GameConfiguration.GetTranslation(GameConfiguration.heroConfiguration.dict[special.hero_id].name), Gui.normalMode.superHeroIndicator.label.text);
+
+        Gui.showWindow(MainGUI.WINDOW_ORDERS, order.id);
+        GameRun.Frames(3);
+        Window<OrdersWindow>(MainGUI.WINDOW_ORDERS).SendCurrentOrder();
+        GameRun.Frames(2);
+
+        var dialog = Gui.DialogPanel.GetComponent<DialogPanel>();
+        var phrases = new JSONObject(GameConfiguration.GetTranslation(special.dialog));
+        for (int i = 0; phrases[i.ToString()] != null; i++)
+        {
+            Assert.True(Gui.DialogPanel.activeSelf);
+            Assert.Equal(phrases[i.ToString()]["message"].str, dialog.phraseText.text);
+            Assert.Equal(phrases[i.ToString()]["side"].n == 0, dialog.leftHero.gameObject.activeSelf);
+            dialog.nextButton.onClick.Invoke();
+            GameRun.Frames(2);
+        }
+        Assert.False(Gui.DialogPanel.activeSelf);
+        Assert.Equal(MainGUI.WINDOW_HERO, Gui.CurrentVisibleWindow.name);
+    }
+
+    [Fact]
+    public void AdviceShowsWhenTheFarmIsIdleHidesWhenTakenAndComesBackAfterAMinute()
+    {
+        Open();
+        var panel = Gui.Panels["AdvicePanel"];
+        Assert.True(panel.activeSelf);
+        Assert.Equal(LanguageManager.Instance.GetTextValue("advicePopup_moreBeds"), panel.GetComponent<AdvicePanel>().text.text);
+
+        Gui.normalMode.shopButton.onClick.Invoke();
+        GameRun.Frames(2);
+        Assert.False(panel.activeSelf);
+        Gui.CloseAllWindowsNow();
+        GameRun.Wait(30);
+        Assert.False(panel.activeSelf);
+        GameRun.Wait(31);
+        Assert.True(panel.activeSelf);
+    }
+
+    [Fact]
+    public void SuitcaseFillsWithCrystalsPerOrderAndItsPurchaseIsDeclinedUnpaid()
+    {
+        Open();
+        var state = GameRun.State;
+        var deal = state.suitcaseSuperdeal;
+        Assert.True(Gui.normalMode.transform.Find("Actions/ActionBag").gameObject.activeSelf);
+        int orders = SuitcaseSuperdeal.MIN_CRYSTALS_TO_BUY / SuitcaseSuperdeal.CRYSTALS_PER_ORDER;
+        for (int i = 0; i < orders; i++)
+            Deliver(state.ordersHolder.list.First(o => o.IsNormal));
+        Assert.Equal(SuitcaseSuperdeal.MIN_CRYSTALS_TO_BUY, deal.CrystalsCount);
+
+        Gui.normalMode.transform.Find("Actions/ActionBag/Icon").GetComponent<Button>().onClick.Invoke();
+        GameRun.Frames(2);
+        var window = Window<SuitcaseWindow>(MainGUI.WINDOW_SUITCASE);
+        Assert.Equal(deal.CrystalsCount + "/" + SuitcaseSuperdeal.MAX_CRYSTALS, window.countLabel.text);
+        Assert.True(window.buyButton.gameObject.activeSelf);
+        int crystals = state.getItemCount(ItemConfiguration.ITEM_DIAMONDS);
+
+        window.BuySuitcase();
+        GameRun.Frames(3);
+
+        Assert.False(deal.isBought);
+        Assert.True(deal.CanBuyCrystals);
+        Assert.Equal(crystals, state.getItemCount(ItemConfiguration.ITEM_DIAMONDS));
+    }
+}

@@ -1,0 +1,130 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Assets.SimpleAndroidNotifications;
+using GameServer;
+using GlobalHelpers;
+using SmartLocalization;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static Play;
+
+public class LifecycleTests
+{
+    static MainGUI Gui => GameManager.instance.GUI;
+    static GameState State => GameRun.State;
+    static string LocalSave => Path.Combine(Application.persistentDataPath, GameState.SAVE_NAME);
+
+    // The player's pause and resume, in the order Android sends them.
+    static void Pause()
+    {
+        PlayerLoop.Broadcast("OnApplicationFocus", false);
+        PlayerLoop.Broadcast("OnApplicationPause", true);
+    }
+
+    static void Resume()
+    {
+        PlayerLoop.Broadcast("OnApplicationPause", false);
+        PlayerLoop.Broadcast("OnApplicationFocus", true);
+        GameRun.Frames(2);
+    }
+
+    static void Press(Button button)
+    {
+        button.onClick.Invoke();
+        GameRun.Frames(2);
+    }
+
+    /// <summary>The local day and hour each scheduled return notification is due at, in day order.</summary>
+    static List<(int days, int hour)> ReturnNotifications()
+    {
+        var today = Helpers.GetServerDateTime().Date;
+        var messages = Enumerable.Range(1, 5).Select(day => LanguageManager.Instance.GetTextValue("notification_return_day" + day)).ToList();
+        return NotificationManager.Scheduled.Where(n => messages.Contains(n.Message))
+            .Select(n => Helpers.UnixTimeStampToDateTime(Helpers.GetCurrentTime() + (int)n.Delay.TotalSeconds))
+            .Select(due => ((due.Date - today).Days, due.Hour)).ToList();
+    }
+
+    [Fact]
+    public void PauseSavesAndSchedulesTheReturnNotificationsEveryTimeAndResumeUpdatesTheOpenWindow()
+    {
+        Open();
+        File.Delete(LocalSave);
+        State.AddItems(new List<UserItem> { new UserItem(ItemConfiguration.ITEM_MONEY, 50) }, "Test");
+        Pause();
+        Assert.True(File.Exists(LocalSave));
+        string serverSave = ServerStore.Text(ServerStore.Load().FindUserByDevice(DeviceIdentifier.DeviceId)["save"]);
+        Assert.Equal(State.GetSerialized(), serverSave);
+        var expected = new List<(int, int)> { (GameManager.NOTIFICATION_DAY_1, GameManager.NOTIFICATION_DAY_1_HOURS),
+            (GameManager.NOTIFICATION_DAY_2, GameManager.NOTIFICATION_DAY_2_HOURS), (GameManager.NOTIFICATION_DAY_3, GameManager.NOTIFICATION_DAY_3_HOURS),
+            (GameManager.NOTIFICATION_DAY_4, GameManager.NOTIFICATION_DAY_4_HOURS), (GameManager.NOTIFICATION_DAY_5, GameManager.NOTIFICATION_DAY_5_HOURS) };
+        Assert.Equal(expected, ReturnNotifications());
+
+        Gui.showWindow(MainGUI.WINDOW_FINALIZE);
+        GameRun.Frames(2);
+        var storage = Gui.GetWindow(MainGUI.WINDOW_FINALIZE).transform.Find("StorageProgressBlock/StorageProgress/Label").GetComponent<Text>();
+        State.AddItems(new List<UserItem> { new UserItem(100, 3) }, "Test");
+        Resume();
+        Assert.StartsWith(State.GetWarehouseItemsCount() + "/", storage.text);
+
+        Pause();
+        Assert.Equal(expected, ReturnNotifications());
+    }
+
+    [Fact]
+    public void FarmIsSavedEveryTwentySecondsAndOnQuitForTheNextStart()
+    {
+        Open();
+        File.Delete(LocalSave);
+        GameRun.Wait(21);
+        Assert.True(File.Exists(LocalSave));
+
+        State.AddBuildingToStorage(1);
+        string farm = StateTests.Farm(State);
+        PlayerLoop.Broadcast("OnApplicationQuit");
+        GameRun.Start(keepData: true);
+        Assert.Equal(farm, StateTests.Farm(State));
+    }
+
+    [Fact]
+    public void IdleMillSleepsAndTheWarehouseBarCostIconsAndMessagesGoAfterTheirTime()
+    {
+        Open();
+        var mill = Placed<CraftBuilding>();
+        var zzz = mill.GetComponentInChildren<ZzzIndicator>(true);
+        Assert.True(zzz.gameObject.activeSelf);
+        Tap(mill);
+        for (int press = 0; press < 3; press++)
+            Press(Items()[0]);
+        Assert.False(zzz.gameObject.activeSelf);
+        Assert.Equal(LanguageManager.Instance.GetTextValue("craft_no_space"), Gui.GetComponentInChildren<AnimTextMessage>().text);
+        Placed<BedBuilding>().ProcessTouch(true, "seed", 100);
+        GameRun.Frames(2);
+        Assert.Equal("-1", Gui.transform.Find("DecreasingIcon/Text").GetComponent<Text>().text);
+
+        GameRun.Wait(2 * GameConfiguration.GetRecipe(401).time);
+        Assert.True(zzz.gameObject.activeSelf);
+        Tap(mill);
+        Gui.Panels[MainGUI.CRAFT_PANEL].GetComponentsInChildren<CraftCard>().First(c => c.name.EndsWith("_ready")).OnPointerDown(null);
+        GameRun.Frames(2);
+        Assert.True(Gui.FlyStorage.activeSelf);
+        int capacity = GameConfiguration.GetBuilding(State.GetBuildingsByType(Building.WAREHOUSE)[0].building_id).specific_1;
+        Assert.Equal(State.GetWarehouseItemsCount() + "/" + capacity, Gui.FlyStorage.transform.Find("Image/Text").GetComponent<Text>().text);
+
+        GameRun.Wait(5);
+        Assert.False(Gui.FlyStorage.activeSelf);
+        Assert.Empty(Gui.GetComponentsInChildren<AnimTextMessage>(true));
+        Assert.Empty(Gui.GetComponentsInChildren<DecreasingIcon>(true));
+        Assert.Empty(Gui.GetComponentsInChildren<FlyingIcon>(true));
+    }
+
+    [Fact]
+    public void CheatsWindowStaysClosedWhilePlaying()
+    {
+        Open();
+        // Only GameManager.Update opens it, past a hash check nothing sets, after corner taps a device without touches never sends.
+        GameRun.Wait(30);
+        Assert.False(Gui.GetWindow(MainGUI.WINDOW_CHEATS).activeSelf);
+    }
+}
