@@ -125,4 +125,33 @@ public class HeroesTests
         Assert.True(deal.CanBuyCrystals);
         Assert.Equal(crystals, state.getItemCount(ItemConfiguration.ITEM_DIAMONDS));
     }
+
+    [Fact]
+    public void FactoryUnlockedAtLevelThreeBringsAHeroQuestWhoseIndicatorOpensTheHeroShare()
+    {
+        Open();
+        var exp = new List<UserItem> { new UserItem(ItemConfiguration.ITEM_EXP, GameConfiguration.levels.dict[3].exp) };
+        GameRun.State.AddItems(exp, "Test");
+        FlyingIcon.AnimateIcons(exp, Gui.normalMode.transform);
+        GameRun.Wait(3);
+        Gui.CurrentVisibleWindow.GetComponent<Window>().closeWindow();
+        GameRun.Wait(1);
+
+        Assert.Equal(MainGUI.WINDOW_LEVELUP, Gui.CurrentVisibleWindow.name);
+        var factory = GameConfiguration.buildings.list.Single(b => b.type == BuildingConfiguration.TYPE_OUTSIDE && b.user_level == 3 && b.level == 1);
+        Assert.Contains(GameManager.instance.GetImage(factory.IconName), Gui.CurrentVisibleWindow.GetComponentsInChildren<Image>().Select(i => i.sprite));
+        var quest = GameRun.State.heroQuests.list.Single();
+        Assert.Equal((factory.id, 0), (quest.building_id, quest.is_shown));
+        Gui.CurrentVisibleWindow.GetComponent<Window>().closeWindow();
+        GameRun.Wait(1);
+        var indicator = Gui.transform.Find("SafeAreaContainer/NormalModeGUI/LeftSidebar/QuestIndicator");
+        Assert.True(indicator.gameObject.activeSelf);
+
+        indicator.GetComponent<Button>().onClick.Invoke();
+        GameRun.Frames(2);
+
+        Assert.Equal(MainGUI.WINDOW_HERO, Gui.CurrentVisibleWindow.name);
+        Assert.Equal(1, quest.is_shown);
+        Assert.False(indicator.gameObject.activeSelf);
+    }
 }
