@@ -117,6 +117,12 @@ namespace UnityEngine
             bool pointed = EventSystems.ExecuteEvents.Execute<EventSystems.IPointerDownHandler>(target,
                 handler => handler.OnPointerDown(new EventSystems.PointerEventData(null)));
             var button = target.components.OfType<Button>().FirstOrDefault();
+            var toggle = target.components.OfType<Toggle>().FirstOrDefault();
+            if (toggle != null)
+            {
+                toggle.OnPointerClick(new EventSystems.PointerEventData(null));
+                return;
+            }
             if (pointed && button == null) return;
             if (button != null)
             {

@@ -1,7 +1,8 @@
 // Stand-in for Unity's UnityEngine.Resources (the engine is not here): loads from the Resources folder beside the program.
 // A prefab is Resources/<path>.prefab listing its root's component classes, one a line (and "field count" lines for
-// the lengths of editor-made lists); loading it makes a blank placeholder asset (see Fill). Text files (.txt, .json,
-// .bytes) load as TextAsset; art is a blank placeholder.
+// the lengths of editor-made lists, and "PATH [Toggle] => Component.Method [argument]" lines for the listeners the
+// editor sets on the Button (or Toggle) at PATH under the root, "." for the root itself); loading it makes a blank placeholder asset (see
+// Fill). Text files (.txt, .json, .bytes) load as TextAsset; art is a blank placeholder.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -62,8 +63,14 @@ namespace UnityEngine
             if (cache.TryGetValue((path, typeof(GameObject)), out var loaded)) return (GameObject)loaded;
             var prefab = new GameObject(Path.GetFileName(path), true, true) { placeholder = true };
             var counts = new Dictionary<string, int>();
+            var listeners = new List<string>();
             foreach (var line in File.ReadAllLines(file).Select(l => l.Trim()).Where(l => l.Length > 0))
             {
+                if (line.Contains(" => "))
+                {
+                    listeners.Add(line);
+                    continue;
+                }
                 var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
                 if (words.Length == 2 && int.TryParse(words[1], out var count))
                 {
@@ -76,8 +83,31 @@ namespace UnityEngine
                 else prefab.AddComponent(type);
             }
             foreach (var c in prefab.components.ToArray()) Fill(c, 1, new[] { c.GetType() }, counts);
+            foreach (var line in listeners) AddListener(prefab, path, line);
             cache[(path, typeof(GameObject))] = prefab;
             return prefab;
+        }
+
+        // "PATH [Toggle] => Component.Method [argument]": the component is the first of that class on the root or below it;
+        // the object at PATH gets a Button (a Toggle) unless it has one.
+        static void AddListener(GameObject prefab, string path, string line)
+        {
+            var sides = line.Split(" => ", 2);
+            var call = sides[1].Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            int dot = call[0].LastIndexOf('.');
+            string typeName = call[0].Substring(0, dot);
+            var target = prefab.Hierarchy().SelectMany(g => g.components).FirstOrDefault(c => c.GetType().Name == typeName);
+            var control = sides[0].Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            var holder = control[0] == "." ? prefab : prefab.transform.Find(control[0], true).gameObject;
+            if (target == null)
+            {
+                Debug.LogError("Prefab " + path + ": no component " + typeName + " for " + line);
+                return;
+            }
+            UnityEngine.Events.UnityEventBase onPress = control.Length > 1 && control[1] == "Toggle"
+                ? (holder.components.OfType<UI.Toggle>().FirstOrDefault() ?? holder.AddComponent<UI.Toggle>()).onValueChanged
+                : (holder.components.OfType<UI.Button>().FirstOrDefault() ?? holder.AddComponent<UI.Button>()).onClick;
+            onPress.AddPersistentListener(target, call[0].Substring(dot + 1), call.Length > 1 ? call[1] : null);
         }
 
         // The placeholder rule: a script's serialized reference field (GameObject or a component) that is still null

@@ -1,6 +1,7 @@
 // Stand-in for Unity's UnityEngine.Events.UnityEvent (the engine is not here): an event whose listeners take no arguments.
 namespace UnityEngine.Events
 {
+    [System.Serializable]
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call)
