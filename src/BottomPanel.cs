@@ -5,8 +5,9 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The bottom panel for a building: a row of items (seeds, recipes, mine tools) or the single tool
-/// used on crops and animals. Pressing an item stands for dragging it onto the building: a seed or
-/// a tool is swiped over the building, then the item goes to the callback the building gave.
+/// used on crops and animals. An item is dragged over the map: a seed or a tool is swiped over each
+/// building or animal it passes, a recipe or mine tool is taken by the panel's own building; let go,
+/// the item goes to the callback the building gave.
 /// </summary>
 public class BottomPanel : Panel
 {
@@ -22,20 +23,21 @@ public class BottomPanel : Panel
         for (int i = 0; i < items.Count; i++)
         {
             T item = items[i];
-            AddButton(ITEM_PREFIX + i, () =>
+            AddItem(ITEM_PREFIX + i, over =>
             {
                 // The first locked seed or recipe is only shown, as what comes next.
                 int level = GameManager.instance.gameState.getUserLevel();
+                Building target = over.GetComponentInParent<Building>();
                 SeedConfiguration seed = item as SeedConfiguration;
                 if (seed != null)
                 {
-                    if (seed.user_level > level) return;
-                    building.ProcessTouch(true, seed.getSeedItem().image, seed.id);
+                    if (seed.user_level > level || target == null) return false;
+                    target.ProcessTouch(true, seed.getSeedItem().image, seed.id);
+                    return true;
                 }
                 RecipeConfiguration recipe = item as RecipeConfiguration;
-                if (recipe != null && recipe.user_level > level) return;
-                callback(item);
-            });
+                return target == building && (recipe == null || recipe.user_level <= level);
+            }, () => callback(item));
         }
     }
 
@@ -45,17 +47,21 @@ public class BottomPanel : Panel
         _toolName = toolName;
         _toolCallback = callback;
         RemoveButtons();
-        AddButton(ITEM_PREFIX + toolName, () =>
+        AddItem(ITEM_PREFIX + toolName, over =>
         {
-            building.ProcessTouch(true, toolName);
-            callback();
-        });
+            Animal animal = over.GetComponentInParent<Animal>();
+            Building target = over.GetComponentInParent<Building>();
+            if (animal != null) animal.OnClick(true, toolName);
+            else if (target != null) target.ProcessTouch(true, toolName);
+            return animal != null || target != null;
+        }, callback);
     }
 
-    /// <summary>Redraws the tool after an animal was fed, so the row matches the animals' state.</summary>
+    /// <summary>Redraws the tool after an animal was fed, so the row matches the animals' state; not
+    /// while the tool is being swiped, which lets go of the panel at its end.</summary>
     public void CheckAnimalsButtons()
     {
-        if (_toolCallback != null)
+        if (_toolCallback != null && !GameManager.instance.GUI.AnyGUIElementIsDragged)
         {
             Init(Building, _toolName, _toolCallback);
         }
@@ -74,10 +80,12 @@ public class BottomPanel : Panel
         }
     }
 
-    private void AddButton(string buttonName, Action onPress)
+    private void AddItem(string itemName, Func<GameObject, bool> onSwipe, Action onDrop)
     {
-        var button = new GameObject(buttonName).AddComponent<Button>();
-        button.transform.SetParent(transform, false);
-        button.onClick.AddListener(() => onPress());
+        var item = new GameObject(itemName).AddComponent<Draggable>();
+        item.transform.SetParent(transform, false);
+        item.gameObject.AddComponent<Image>();
+        item.onSwipe = onSwipe;
+        item.onDrop = onDrop;
     }
 }

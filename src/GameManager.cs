@@ -169,6 +169,18 @@ public class GameManager : MonoBehaviour, IStoreListener
 		    Chartboost.didCompleteRewardedVideo += OnDidCompleteRewardedVideo;
 		    Chartboost.didCloseRewardedVideo += OnDidCloseRewardedVideo;
 				Chartboost.shouldDisplayRewardedVideo += OnShouldDisplayRewardedVideo;
+				Application.logMessageReceived += HandleException;
+		}
+
+		// An uncaught exception (no network, the server failed) stops the saves and shows the error window; its button closes the game.
+		void HandleException (string condition, string stackTrace, LogType type)
+		{
+				if (type != LogType.Exception || wasError || GUI == null) return;
+				wasError = true;
+				errorMessage = condition;
+				GUI.showWindow ("ErrorWindow", new List<string> { string.Empty, LanguageManager.Instance.GetTextValue ("error_window_text"), "Ok" }, () => {
+						Application.Quit ();
+				});
 		}
 
 	    private void OnDisable()
@@ -177,6 +189,7 @@ public class GameManager : MonoBehaviour, IStoreListener
 			Chartboost.didCompleteRewardedVideo -= OnDidCompleteRewardedVideo;
 		    Chartboost.didCloseRewardedVideo -= OnDidCloseRewardedVideo;
 		    Chartboost.shouldDisplayRewardedVideo -= OnShouldDisplayRewardedVideo;
+		    Application.logMessageReceived -= HandleException;
 	    }
 
     void OnLevelFinishedLoading (Scene scene, LoadSceneMode mode)

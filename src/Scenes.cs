@@ -17,6 +17,13 @@ public static class Scenes
 		get { return GameManager.instance != null && GameManager.instance.InitializationIsDone; }
 	}
 
+	// Where the player's touch lands for a map cell (the host's `drag ... x,y`): the cell's point on the grid, in the world,
+	// which is the screen here.
+	public static Vector3 CellPosition(int x, int y)
+	{
+		return GameManager.instance.location.transform.position + Grid.isoToScr(new Vector3(x, y, 0));
+	}
+
 	public static void Build(string sceneName)
 	{
 		switch (sceneName)

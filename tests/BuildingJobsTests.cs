@@ -71,8 +71,7 @@ public class BuildingJobsTests
         Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_MINE));
         Assert.Equal(3, Items().Length);
         int picks = State.getItemCount(ItemConfiguration.ITEM_MINE_PICK);
-        Items()[0].onClick.Invoke();
-        GameRun.Frames(2);
+        Swipe(Items()[0], mine);
         Assert.Equal(picks - 1, State.getItemCount(ItemConfiguration.ITEM_MINE_PICK));
         var rewards = State.mineRewardHolder.list.Select(r => r.item_id).ToList();
         Assert.NotEmpty(rewards);
@@ -121,8 +120,7 @@ public class BuildingJobsTests
         GameRun.Frames(2);
         Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_MINE));
 
-        Items()[0].onClick.Invoke();
-        GameRun.Frames(2);
+        Swipe(Items()[0], Placed<MineBuilding>());
         Assert.All(State.mineRewardHolder.list, r => Assert.True(r.shouldDouble));
         Assert.False(RockPlantBonus.CanUseDoubleBonus);
         var rewards = State.mineRewardHolder.list.Select(r => r.item_id).ToList();

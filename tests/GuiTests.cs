@@ -59,7 +59,7 @@ public class GuiTests
     }
 
     [Fact]
-    public void BedShowsItsSeedsAndAPressedSeedIsPlanted()
+    public void BedShowsItsSeedsAndASeedDraggedOntoItIsPlanted()
     {
         Open();
         BedBuilding bed = GameManager.instance.location.PlacedBuildings.Values.OfType<BedBuilding>().First(b => !b.IsGrowing);
@@ -67,13 +67,12 @@ public class GuiTests
         GameRun.Frames(2);
 
         Assert.True(Gui.IsPanelVisible(MainGUI.BOTTOM_ITEMS_PANEL));
-        Button[] items = Items();
+        Draggable[] items = Items();
         Assert.Equal(GameConfiguration.seedConfiguration.list.Count, items.Length);
 
-        items[1].onClick.Invoke();
+        Swipe(items[1], bed);
         Assert.False(bed.IsGrowing);
-        items[0].onClick.Invoke();
-        GameRun.Frames(2);
+        Swipe(items[0], bed);
         Assert.True(bed.IsGrowing);
         Assert.Equal(GameConfiguration.seedConfiguration.list[0].id, bed.seed.seedId);
         Assert.False(Gui.IsPanelVisible(MainGUI.BOTTOM_ITEMS_PANEL));
@@ -89,8 +88,7 @@ public class GuiTests
         GameRun.State.AddItems(new List<ItemWithCount> { new ItemWithCount { item_id = animal.eat_item_id, item_count = animals.Length } }, "test", 0);
 
         coop.ProcessTouch();
-        Items().Single().onClick.Invoke();
-        GameRun.Frames(2);
+        Swipe(Items().Single(), coop);
 
         Assert.All(animals, a => Assert.False(a.userAnimal.isHungry));
         Assert.Equal(0, GameRun.State.getItemCount(animal.eat_item_id));

@@ -96,11 +96,11 @@ public class LifecycleTests
         Assert.True(zzz.gameObject.activeSelf);
         Tap(mill);
         for (int press = 0; press < 3; press++)
-            Press(Items()[0]);
+            Swipe(Items()[0], mill);
         Assert.False(zzz.gameObject.activeSelf);
         Assert.Equal(LanguageManager.Instance.GetTextValue("craft_no_space"), Gui.GetComponentInChildren<AnimTextMessage>().text);
-        Placed<BedBuilding>().ProcessTouch(true, "seed", 100);
-        GameRun.Frames(2);
+        Tap(Placed<BedBuilding>());
+        Swipe(Items()[0], Placed<BedBuilding>());
         Assert.Equal("-1", Gui.transform.Find("DecreasingIcon/Text").GetComponent<Text>().text);
 
         GameRun.Wait(2 * GameConfiguration.GetRecipe(401).time);
@@ -123,8 +123,14 @@ public class LifecycleTests
     public void CheatsWindowStaysClosedWhilePlaying()
     {
         Open();
-        // Only GameManager.Update opens it, past a hash check nothing sets, after corner taps a device without touches never sends.
-        GameRun.Wait(30);
+        // GameManager.Update opens it after this sequence of corner taps, but only past a hash check nothing sets.
+        var corners = new[] { new Vector2(0, 0), new Vector2(Screen.width, 0), new Vector2(0, Screen.height), new Vector2(Screen.width, Screen.height) };
+        foreach (int corner in new[] { 0, 0, 3, 3, 0, 1, 0, 2 })
+        {
+            Player.Touch(TouchPhase.Began, corners[corner], null);
+            Player.Touch(TouchPhase.Ended, corners[corner], null);
+        }
+        GameRun.Frames(5);
         Assert.False(Gui.GetWindow(MainGUI.WINDOW_CHEATS).activeSelf);
     }
 }

@@ -36,8 +36,15 @@ public static class Play
         return Gui.GetWindow(name).GetComponent<T>();
     }
 
-    public static Button[] Items()
+    public static Draggable[] Items()
     {
-        return Gui.Panels[MainGUI.BOTTOM_ITEMS_PANEL].GetComponentsInChildren<Button>().Where(b => b.name.StartsWith("Item")).ToArray();
+        return Gui.Panels[MainGUI.BOTTOM_ITEMS_PANEL].GetComponentsInChildren<Draggable>();
+    }
+
+    /// <summary>The player's drag of a bottom-panel item onto a building.</summary>
+    public static void Swipe(Draggable item, Component target)
+    {
+        Player.Drag(item.gameObject, target.gameObject, target.transform.position);
+        GameRun.Frames(2);
     }
 }

@@ -30,9 +30,9 @@ public class ProductionTests
         Tap(mill);
         Assert.True(Gui.IsPanelVisible(MainGUI.CRAFT_PANEL));
 
-        Press(Items()[1]);
+        Swipe(Items()[1], mill);
         Assert.Empty(mill.userBuilding.crafts);
-        Press(Items()[0]);
+        Swipe(Items()[0], mill);
         Assert.Equal(401, mill.userBuilding.crafts.Single().recipe_id);
         Assert.Equal(wheat - 2, State.getItemCount(100));
 
@@ -50,8 +50,8 @@ public class ProductionTests
         Open();
         var mill = Placed<CraftBuilding>();
         Tap(mill);
-        Press(Items()[0]);
-        Press(Items()[0]);
+        Swipe(Items()[0], mill);
+        Swipe(Items()[0], mill);
         var crafts = mill.userBuilding.crafts.ToArray();
         int secondFinish = crafts[1].finish_time, crystals = State.getItemCount(ItemConfiguration.ITEM_DIAMONDS);
         int left = crafts[0].finish_time - Helpers.GetCurrentTime();
@@ -112,7 +112,7 @@ public class ProductionTests
 
         int axes = State.getItemCount(480);
         Tap(tree);
-        Press(Items().Single(b => b.name == "Item480"));
+        Swipe(Items().Single(b => b.name == "Item480"), tree);
         Assert.Equal(axes - 1, State.getItemCount(480));
         Assert.Equal(1, State.getItemCount(1100));
         Assert.Null(State.GetUserTree(tree.userBuilding.id));
@@ -130,7 +130,7 @@ public class ProductionTests
         GameRun.Wait(GameConfiguration.GetAnimal(animals[0].userAnimal.animal_id).time);
 
         Tap(coop);
-        Press(Items().Single());
+        Swipe(Items().Single(), coop);
         Assert.Equal(animals.Length, State.getItemCount(210));
         Assert.All(animals, a => Assert.True(a.userAnimal.isHungry));
     }
@@ -142,7 +142,7 @@ public class ProductionTests
         var bush = Placed<Building>("bush");
         int axes = State.getItemCount(480), coins = State.getItemCount(ItemConfiguration.ITEM_MONEY);
         Tap(bush);
-        Press(Items().Single(b => b.name == "Item480"));
+        Swipe(Items().Single(b => b.name == "Item480"), bush);
         Assert.Equal(axes - 1, State.getItemCount(480));
         Assert.Equal(coins + 5, State.getItemCount(ItemConfiguration.ITEM_MONEY));
         Assert.DoesNotContain(bush.userBuilding, State.buildingsHolder.list);

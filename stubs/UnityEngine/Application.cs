@@ -36,10 +36,8 @@ namespace UnityEngine
             get { return SystemLanguage.English; }
         }
 
-        public static NetworkReachability internetReachability
-        {
-            get { return NetworkReachability.ReachableViaLocalAreaNetwork; }
-        }
+        // The host's `network off|on` switches it.
+        public static NetworkReachability internetReachability { get; internal set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
         // No store check can be made here, so the game reports the check as unavailable.
         public static bool genuineCheckAvailable
@@ -55,6 +53,16 @@ namespace UnityEngine
         public static string LastOpenedURL { get; private set; }
 
         public static bool QuitRequested { get; private set; }
+
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+        // Errors and exceptions logged through Debug (an uncaught exception in a script is logged as one).
+        public static event LogCallback logMessageReceived;
+
+        internal static void RaiseLogMessage(string condition, string stackTrace, LogType type)
+        {
+            logMessageReceived?.Invoke(condition, stackTrace, type);
+        }
 
         public static void OpenURL(string url)
         {

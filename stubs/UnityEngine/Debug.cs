@@ -35,11 +35,13 @@ namespace UnityEngine
         public static void LogError(object message)
         {
             Console.Error.WriteLine("Error: " + (message ?? "Null"));
+            Application.RaiseLogMessage((message ?? "Null").ToString(), "", LogType.Error);
         }
 
         public static void LogException(Exception exception)
         {
             Console.Error.WriteLine("Exception: " + exception);
+            Application.RaiseLogMessage(exception.GetType().Name + ": " + exception.Message, exception.StackTrace, LogType.Exception);
         }
     }
 }

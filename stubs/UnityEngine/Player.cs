@@ -6,12 +6,16 @@
 //                                handlers get the press, then a Button is pressed (onClick); otherwise the first public
 //                                ProcessTouch() or OnClick() whose parameters are all optional is called, as the game's
 //                                touch handling does for a building or animal
-//   call PATH Component.Method [args]   calls a public method, arguments converted to its parameter types
+//   drag FROM TO                 a touch pressed on the object at FROM, moved to TO (an object path, or a map cell x,y) and
+//                                released there, one frame each, through Input and the EventSystem (which reports the
+//                                object under the pointer: FROM, then TO)
+//   key NAME                     a key pressed for one frame (Input.GetKeyDown), e.g. key Escape
+//   network off|on               Application.internetReachability
 //   screen                       lists the active objects under the GUI roots (with MainGUI or any Text) and the texts
 //   log on|off                   Debug.Log lines on standard error
 //   pause | resume | quit        OnApplicationFocus(false) then OnApplicationPause(true) / OnApplicationPause(false) then
 //                                OnApplicationFocus(true), as Android sends them / OnApplicationQuit and exit; end of input quits too
-// tap and call run one frame afterwards, so deferred work (Destroy, scene load, Start) is seen.
+// tap, drag and key run one frame afterwards, so deferred work (Destroy, scene load, Start) is seen.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -73,10 +77,20 @@ namespace UnityEngine
                     Tap(FindObject(rest));
                     PlayerLoop.RunFrame();
                     break;
-                case "call":
-                    var parts = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-                    Call(FindObject(parts[0]), parts[1], parts.Skip(2).ToArray());
+                case "drag":
+                    var ends = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    var cell = ends[1].Split(',');
+                    if (cell.Length == 2) Drag(FindObject(ends[0]), null, Scenes.CellPosition(int.Parse(cell[0]), int.Parse(cell[1])));
+                    else Drag(FindObject(ends[0]), FindObject(ends[1]), FindObject(ends[1]).transform.position);
+                    break;
+                case "key":
+                    Input.keysDown.Add(Enum.Parse<KeyCode>(rest, true));
                     PlayerLoop.RunFrame();
+                    Input.keysDown.Clear();
+                    PlayerLoop.RunFrame();
+                    break;
+                case "network":
+                    Application.internetReachability = rest == "off" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
                     break;
                 case "screen":
                     Listing().ForEach(Console.WriteLine);
@@ -138,23 +152,34 @@ namespace UnityEngine
             handler.m.Invoke(handler.c, handler.m.GetParameters().Select(p => Type.Missing).ToArray());
         }
 
-        static void Call(GameObject target, string componentMethod, string[] args)
+        // A one-finger drag: pressed on from, moved to the end point over the object to (none for a bare map cell),
+        // released there, then a frame to settle.
+        public static void Drag(GameObject from, GameObject to, Vector3 end)
         {
-            int dot = componentMethod.LastIndexOf('.');
-            string typeName = componentMethod.Substring(0, dot), methodName = componentMethod.Substring(dot + 1);
-            var component = target.GetComponents<Component>().FirstOrDefault(c => c.GetType().Name == typeName || c.GetType().FullName == typeName)
-                ?? throw new ArgumentException(target.name + " has no " + typeName);
-            var method = component.GetType().GetMethods()
-                .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length >= args.Length
-                    && m.GetParameters().Skip(args.Length).All(p => p.IsOptional))
-                ?? throw new ArgumentException(typeName + " has no public " + methodName + " taking " + args.Length + " arguments");
-            var values = method.GetParameters().Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : Type.Missing).ToArray();
-            var result = method.Invoke(component, values);
-            if (method.ReturnType != typeof(void)) Console.WriteLine("= " + (result ?? "null"));
+            if (!from.activeInHierarchy) throw new InvalidOperationException(from.name + " is not active");
+            Vector2 start = from.transform.position;
+            if (start == (Vector2)end) end += new Vector3(1, 0, 0);
+            Touch(TouchPhase.Began, start, from);
+            Touch(TouchPhase.Moved, end, to);
+            Touch(TouchPhase.Ended, end, to);
+            PlayerLoop.RunFrame();
         }
 
-        static object Convert(string text, Type type) =>
-            type.IsEnum ? Enum.Parse(type, text, true) : System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+        // One frame with one finger at a screen point in that phase; the EventSystem reports over as under it.
+        public static void Touch(TouchPhase phase, Vector2 position, GameObject over)
+        {
+            Input.touches.Add(new UnityEngine.Touch { fingerId = 0, phase = phase, position = position, type = TouchType.Direct });
+            if (EventSystems.EventSystem.current != null) EventSystems.EventSystem.current.pointerTarget = over;
+            try
+            {
+                PlayerLoop.RunFrame();
+            }
+            finally
+            {
+                Input.touches.Clear();
+                if (EventSystems.EventSystem.current != null) EventSystems.EventSystem.current.pointerTarget = null;
+            }
+        }
 
         // One line per active object under the GUI roots: its path, its Text's content and [Button] on buttons.
         static List<string> Listing()

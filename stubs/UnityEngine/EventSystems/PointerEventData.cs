@@ -15,6 +15,8 @@ namespace UnityEngine.EventSystems
         public Vector2 pressPosition;
         public GameObject pointerEnter;
         public GameObject pointerPress;
+        public GameObject pointerDrag;
+        public bool dragging;
         public bool eligibleForClick;
         public InputButton button;
         public RaycastResult pointerCurrentRaycast;

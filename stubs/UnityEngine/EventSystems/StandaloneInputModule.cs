@@ -1,6 +1,8 @@
 // Stand-in for Unity's UnityEngine.EventSystems.StandaloneInputModule (the engine is not here): each frame, every touch
 // is pressed, moved and released on the object under it: a press deselects what is not under the pointer and sends
-// pointer-down up the hierarchy, a release on the pressed object sends the click. As on a phone, the mouse is not read.
+// pointer-down up the hierarchy, a release on the pressed object sends the click. A touch that moves from where it was
+// pressed drags the drag handler found up from the pressed object (begin, drag on every move, end at the release), and
+// a drag is no click. As on a phone, the mouse is not read.
 namespace UnityEngine.EventSystems
 {
     public class StandaloneInputModule : PointerInputModule
@@ -25,7 +27,26 @@ namespace UnityEngine.EventSystems
                 else
                 {
                     HandlePointerExitAndEnter(pointer, pointer.pointerCurrentRaycast.gameObject);
+                    ProcessDrag(pointer);
                 }
+            }
+        }
+
+        private void ProcessDrag(PointerEventData pointerEvent)
+        {
+            if (pointerEvent.pointerDrag == null)
+            {
+                return;
+            }
+            if (!pointerEvent.dragging && pointerEvent.position != pointerEvent.pressPosition)
+            {
+                ExecuteEvents.Execute<IBeginDragHandler>(pointerEvent.pointerDrag, h => h.OnBeginDrag(pointerEvent));
+                pointerEvent.dragging = true;
+                pointerEvent.eligibleForClick = false;
+            }
+            if (pointerEvent.dragging)
+            {
+                ExecuteEvents.Execute<IDragHandler>(pointerEvent.pointerDrag, h => h.OnDrag(pointerEvent));
             }
         }
 
@@ -47,6 +68,8 @@ namespace UnityEngine.EventSystems
                     newPressed = ExecuteEvents.GetEventHandler<IPointerClickHandler>(currentOverGo);
                 }
                 pointerEvent.pointerPress = newPressed;
+                pointerEvent.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(currentOverGo);
+                pointerEvent.dragging = false;
             }
             if (released)
             {
@@ -55,8 +78,14 @@ namespace UnityEngine.EventSystems
                 {
                     ExecuteEvents.Execute<IPointerClickHandler>(pointerEvent.pointerPress, h => h.OnPointerClick(pointerEvent));
                 }
+                if (pointerEvent.pointerDrag != null && pointerEvent.dragging)
+                {
+                    ExecuteEvents.Execute<IEndDragHandler>(pointerEvent.pointerDrag, h => h.OnEndDrag(pointerEvent));
+                }
                 pointerEvent.eligibleForClick = false;
                 pointerEvent.pointerPress = null;
+                pointerEvent.pointerDrag = null;
+                pointerEvent.dragging = false;
                 HandlePointerExitAndEnter(pointerEvent, null);
             }
         }
