@@ -118,7 +118,7 @@ public class AchievementCard : MonoBehaviour
 
 			_icon.sprite = GameManager.instance.GetImage(NextAchivement.IconName);
 			_nameLabel.text = GameConfiguration.GetTranslation(NextAchivement.title);
-			_descriptionLabel.text = GameConfiguration.GetTranslation(NextAchivement.description);
+			_descriptionLabel.text = string.Format(GameConfiguration.GetTranslation(NextAchivement.description), NextAchivement.requirement);
 			SetReward(_currentReward);
 		}
 		else
@@ -131,7 +131,7 @@ public class AchievementCard : MonoBehaviour
 
 			_icon.sprite = GameManager.instance.GetImage(NextAchivement.IconName);
 			_nameLabel.text = GameConfiguration.GetTranslation(NextAchivement.title);
-			_descriptionLabel.text = GameConfiguration.GetTranslation(NextAchivement.description);
+			_descriptionLabel.text = string.Format(GameConfiguration.GetTranslation(NextAchivement.description), NextAchivement.requirement);
 			SetProgress(_currentCount, NextAchivement.requirement);
 			SetReward(_currentReward);
 		}

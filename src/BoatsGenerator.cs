@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// One boat per bought pier, each asking for three to five boxes (the dock's box groups) of items
 /// the player can make (for_boats). Loading a box pays its boats_exp; the boat brings back the
-/// items' sell price in coins.
+/// items' sell price in coins, a building material and a mine tool (the dock's stickers).
 /// </summary>
 public static class BoatsGenerator
 {
@@ -52,5 +52,9 @@ public static class BoatsGenerator
 	{
 		int coins = userBoat.cost.Sum(box => GameConfiguration.GetItem(box.item_id).sell_price * box.need_item_count);
 		userBoat.result.Add(new UserBoatReward { item_id = ItemConfiguration.ITEM_MONEY, item_count = coins });
+		List<ItemConfiguration> materials = GameConfiguration.items.list.Where(item => item.item_type == ItemConfiguration.ITEM_TYPE_FOR_BUILD).ToList();
+		userBoat.result.Add(new UserBoatReward { item_id = materials[Random.Range(0, materials.Count)].id, item_count = 1 });
+		int[] tools = { ItemConfiguration.ITEM_MINE_PICK, ItemConfiguration.ITEM_MINE_SQUIB, ItemConfiguration.ITEM_MINE_DYNAMITE };
+		userBoat.result.Add(new UserBoatReward { item_id = tools[Random.Range(0, tools.Length)], item_count = 1 });
 	}
 }

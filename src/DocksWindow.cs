@@ -564,7 +564,7 @@ public class DocksWindow : Window
                 doCollectBoxesJob(shipIndex, userBoat);
             }
             else {
-                GameManager.instance.gameState.TryToCollect(userBoat.result, "Boat", userBoat.id, () => doCollectBoxesJob(shipIndex, userBoat));    
+                GameManager.instance.gameState.TryToCollect(userBoat.result, "Boat", userBoat.id, () => doCollectBoxesJob(shipIndex, userBoat), false);    
             }
         }
     }

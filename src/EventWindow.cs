@@ -710,6 +710,7 @@ public class EventWindow : Window
             if (GameManager.instance.GUI.normalMode.eventButton.gameObject.activeSelf)
             {
                 GameManager.instance.GUI.normalMode.eventButton.gameObject.SetActive(false);
+                UFOGenerator.CheckEvents();
             }
 
             // No event is active any more, so the window closes even if input is currently held.

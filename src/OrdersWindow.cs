@@ -769,7 +769,7 @@ public class OrdersWindow: Window {
         if (_sendButtonActiveProgress.activeSelf) {
             return;
         }
-        // When the truck is waiting to be unloaded, the cost is paid first. The order is then sent
+        // When the truck is waiting to be unloaded, the cost is checked first. The order is then sent
         // only after the unload, using orderId captured now because the selection may change
         // meanwhile.
         if (GameManager.instance.Truck.IsWaitingForUnLoading()) {
@@ -780,7 +780,7 @@ public class OrdersWindow: Window {
                 });
                 GameManager.instance.Truck.OnClick(true);
                 closeWindow(true);
-            }));
+            }), false);
         } else {
             sendJob(_currentlySelectedOrder);
         }

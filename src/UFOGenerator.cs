@@ -75,7 +75,7 @@ public static class UFOGenerator
 	{
 		int level = GameManager.instance.gameState.getUserLevel();
 		List<ItemConfiguration> items = GameConfiguration.items.list.Where(item => item.for_ufo == 1 && item.level <= level).ToList();
-		var ufo = new UserUfo { cost = new List<UserUfoCost>(), result = new List<UserUfoReward>() };
+		var ufo = new UserUfo { can_finish_increased = true, cost = new List<UserUfoCost>(), result = new List<UserUfoReward>() };
 		for (int line = 0; line < LINES && items.Count > 0; line++)
 		{
 			int coins = 0;

@@ -144,6 +144,54 @@ public class RulesTests
     }
 
     [Fact]
+    public void ReturnedBoatPaysItsRewardOfCoinsAnItemAndAMineToolOnce()
+    {
+        Open();
+        var state = GameRun.State;
+        var boat = state.boatsHolder.list.Single(b => b.index == 0);
+        state.AddItems(boat.cost.Select(box => new UserItem(box.item_id, box.need_item_count)).ToList(), "Test");
+        Tap(Placed<DockBuilding>());
+        var docks = Window<DocksWindow>(MainGUI.WINDOW_DOCK);
+        for (int i = 1; i <= boat.cost.Count; i++)
+        {
+            docks.transform.Find("Mask/Ship1/ShipBack/Mask/BoxesGroup/Boxes/BoxesX" + boat.cost.Count + "/ShipBox" + i).GetComponent<Button>().onClick.Invoke();
+            docks.LoadBox();
+        }
+        docks.closeWindow(true);
+        GameRun.Wait(boat.finish_time - Helpers.GetCurrentTime() + 1);
+        Tap(Placed<DockBuilding>());
+        Assert.Equal(3, boat.result.Count);
+        Assert.Contains(boat.result, r => ItemConfiguration.IsForMine(r.item_id));
+        var counts = boat.result.ToDictionary(r => r.item_id, r => state.getItemCount(r.item_id));
+
+        docks.CollectBoxes(0);
+
+        Assert.All(boat.result, r => Assert.Equal(counts[r.item_id] + r.item_count, state.getItemCount(r.item_id)));
+    }
+
+    [Fact]
+    public void OrderSentWhileTheTruckWaitsToBeUnloadedIsChargedOnceAndSent()
+    {
+        Open();
+        var state = GameRun.State;
+        foreach (var order in state.ordersHolder.list.Take(2).ToList())
+        {
+            var counts = order.cost.ToDictionary(c => c.item_id, c => state.getItemCount(c.item_id));
+            state.AddItems(order.cost, "Test");
+            GameManager.instance.GUI.showWindow(MainGUI.WINDOW_ORDERS, order.id);
+            GameRun.Frames(2);
+            Window<OrdersWindow>(MainGUI.WINDOW_ORDERS).SendCurrentOrder();
+            GameRun.Frames(2);
+
+            Assert.Equal(-1, order.finish);
+            Assert.All(order.cost, c => Assert.Equal(counts[c.item_id], state.getItemCount(c.item_id)));
+            GameManager.instance.GUI.CloseAllWindowsNow();
+            GameRun.Wait(OrdersWindow.ORDER_TRIP_TIME / 1000 + 1);
+            Assert.True(GameManager.instance.Truck.IsWaitingForUnLoading());
+        }
+    }
+
+    [Fact]
     public void UfoEventBringsItsVisitsInTurnAndTheNextEventWaitsForTheCooldown()
     {
         GameRun.Start();
