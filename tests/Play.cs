@@ -10,10 +10,10 @@ public static class Play
 {
     static MainGUI Gui => GameManager.instance.GUI;
 
-    /// <summary>A new game with the daily bonus closed and the tutorial's comix tapped away.</summary>
-    public static void Open()
+    /// <summary>A new game (keepData: on the data folder already set) with the daily bonus closed and the tutorial's comix tapped away.</summary>
+    public static void Open(bool keepData = false)
     {
-        GameRun.Start();
+        GameRun.Start(keepData);
         Gui.CloseAllWindowsNow();
         GameRun.Frames(2);
         for (ComixWindow comix; (comix = Gui.GetComponentInChildren<ComixWindow>()) != null; GameRun.Frames(2))
