@@ -2,8 +2,10 @@ using UnityEngine;
 
 /// <summary>
 /// The ground the map stands on: it is panned and zoomed to show a place, and in edit mode it holds
-/// the building being placed or moved (currentlySelected). A building from the shop or from storage
-/// starts on the first free cell; placing it puts it in the save and on the map.
+/// the building being placed or moved (currentlySelected), which a finger pressed on it drags from
+/// cell to cell. A building from the shop or from storage starts on the first free cell; placing it
+/// puts it in the save and on the map, back on the cell it had before the drag if another building
+/// holds the new one.
 /// </summary>
 public class BackgroundController : MonoBehaviour
 {
@@ -22,6 +24,9 @@ public class BackgroundController : MonoBehaviour
 	private bool _selectedIsNew;
 	private int _selectedFromX;
 	private int _selectedFromY;
+	private bool _dragging;
+	private int _grabX;
+	private int _grabY;
 
 	void Awake()
 	{
@@ -31,6 +36,38 @@ public class BackgroundController : MonoBehaviour
 	public bool isEditMode
 	{
 		get { return GameManager.instance.GUI.currentGameMode == MainGUI.MODE_EDIT; }
+	}
+
+	/// <summary>
+	/// In edit mode one finger pressed on the selected building (on another one, it is selected
+	/// first) moves it with the pointer, snapped to the cell under the pointer.
+	/// </summary>
+	void Update()
+	{
+		if (!isEditMode || Input.touchCount != 1) return;
+		Touch touch = Input.GetTouch(0);
+		Vector3 cell = Grid.scrToIso((Vector3)touch.position - GameManager.instance.location.transform.position);
+		int x = (int)cell.x, y = (int)cell.y;
+		if (touch.phase == TouchPhase.Began)
+		{
+			Building touched = GameManager.instance.location.GetBuildingOnPosition(x, y, UserBuilding.POSITION_MAP);
+			if (currentlySelected == null && touched != null) touched.ProcessTouch();
+			if (currentlySelected == null) return;
+			UserBuilding selected = currentlySelected.userBuilding;
+			_grabX = x - selected.coords_x;
+			_grabY = y - selected.coords_y;
+			_dragging = _grabX >= 0 && _grabX < selected.configuration.width && _grabY >= 0 && _grabY < selected.configuration.height;
+		}
+		else if (touch.phase == TouchPhase.Moved && _dragging)
+		{
+			currentlySelected.userBuilding.coords_x = x - _grabX;
+			currentlySelected.userBuilding.coords_y = y - _grabY;
+			currentlySelected.updateBuilding(false);
+		}
+		else
+		{
+			_dragging = false;
+		}
 	}
 
 	public void MoveToPosition(Vector3 worldPosition, float zoom)
@@ -62,8 +99,6 @@ public class BackgroundController : MonoBehaviour
 
 		UserBuilding userBuilding = building.userBuilding;
 		_selectedIsNew = !GameManager.instance.location.PlacedBuildings.ContainsKey(userBuilding);
-		_selectedFromX = userBuilding.coords_x;
-		_selectedFromY = userBuilding.coords_y;
 		if (_selectedIsNew && !IsFree(building, userBuilding.coords_x, userBuilding.coords_y))
 		{
 			Vector2 cell = FindFreeCell(userBuilding.configuration, building);
@@ -71,7 +106,10 @@ public class BackgroundController : MonoBehaviour
 			userBuilding.coords_y = (int)cell.y;
 			building.updateBuilding(false);
 		}
+		_selectedFromX = userBuilding.coords_x;
+		_selectedFromY = userBuilding.coords_y;
 		currentlySelected = building;
+		GameManager.instance.GUI.editMode.SetEditButtons();
 		building.PulseThisBuilding();
 	}
 
@@ -83,6 +121,11 @@ public class BackgroundController : MonoBehaviour
 		building.StopPulsingThis();
 
 		UserBuilding userBuilding = building.userBuilding;
+		if (!IsFree(building, userBuilding.coords_x, userBuilding.coords_y))
+		{
+			userBuilding.coords_x = _selectedFromX;
+			userBuilding.coords_y = _selectedFromY;
+		}
 		userBuilding.position = UserBuilding.POSITION_MAP;
 		if (!GameManager.instance.gameState.buildingsHolder.list.Contains(userBuilding))
 		{

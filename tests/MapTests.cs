@@ -80,4 +80,43 @@ public class MapTests
         GameRun.Wait(wheat.time + 1);
         Assert.True(bed.IsReady);
     }
+
+    /// <summary>In edit mode the player drags the bed to the point given, then presses Apply.</summary>
+    static Building MoveBed(Vector3 to)
+    {
+        GameManager.instance.GUI.setMode(MainGUI.MODE_EDIT);
+        Building bed = GameManager.instance.location.PlacedBuildings.Values.OfType<BedBuilding>().First();
+        Player.Drag(bed.gameObject, null, to);
+        GameManager.instance.GUI.editMode.applyButton.onClick.Invoke();
+        GameRun.Frames(2);
+        return bed;
+    }
+
+    [Fact]
+    public void BuildingDraggedInEditModeStandsOnTheNewCellAtTheNextStart()
+    {
+        GameRun.Start();
+        UserBuilding bed = MoveBed(Scenes.CellPosition(30, 30)).userBuilding;
+        Assert.Equal((30, 30), (bed.coords_x, bed.coords_y));
+        PlayerLoop.Broadcast("OnApplicationQuit");
+
+        GameRun.Start(keepData: true);
+        Assert.Equal((30, 30), (GameRun.State.buildingsHolder.dict[bed.id].coords_x, GameRun.State.buildingsHolder.dict[bed.id].coords_y));
+    }
+
+    [Fact]
+    public void BuildingDraggedOntoAnotherGoesBackToItsCellAndTheChiefHouseCannotBeStored()
+    {
+        GameRun.Start();
+        var chief = GameManager.instance.location.PlacedBuildings.Values.First(b => b.name.StartsWith("chief_house"));
+        Building bed = GameManager.instance.location.PlacedBuildings.Values.OfType<BedBuilding>().First();
+        var from = (bed.userBuilding.coords_x, bed.userBuilding.coords_y);
+        MoveBed(chief.transform.position);
+        Assert.Equal(from, (bed.userBuilding.coords_x, bed.userBuilding.coords_y));
+
+        GameManager.instance.GUI.setMode(MainGUI.MODE_EDIT);
+        Play.Tap(chief);
+        Assert.Same(chief, GameManager.instance.background.currentlySelected);
+        Assert.False(GameManager.instance.GUI.editMode.storageButton.gameObject.activeSelf);
+    }
 }
