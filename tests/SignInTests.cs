@@ -18,7 +18,7 @@ public class SignInTests
         Gui.showWindow(MainGUI.WINDOW_SETTINGS);
         GameRun.Frames(2);
         var settings = Window<SettingsWindow>(MainGUI.WINDOW_SETTINGS);
-        settings.GetComponent<Button>().onClick.Invoke();
+        settings.transform.Find("FacebookButton").GetComponent<Button>().onClick.Invoke();
         GameRun.Frames(10);
         return settings;
     }

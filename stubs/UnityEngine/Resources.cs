@@ -1,6 +1,7 @@
 // Stand-in for Unity's UnityEngine.Resources (the engine is not here): loads from the Resources folder beside the program.
 // A prefab is Resources/<path>.prefab listing its root's component classes, one a line (and "field count" lines for
-// the lengths of editor-made lists, and "PATH [Toggle] => Component.Method [argument]" lines for the listeners the
+// the lengths of editor-made lists, "field = PATH" lines for a field's part that the editor laid deeper than the root,
+// and "PATH [Toggle] => Component.Method [argument]" lines for the listeners the
 // editor sets on the Button (or Toggle) at PATH under the root, "." for the root itself); loading it makes a blank placeholder asset (see
 // Fill). Text files (.txt, .json, .bytes) load as TextAsset; art is a blank placeholder.
 using System;
@@ -64,8 +65,15 @@ namespace UnityEngine
             var prefab = new GameObject(Path.GetFileName(path), true, true) { placeholder = true };
             var counts = new Dictionary<string, int>();
             var listeners = new List<string>();
+            var places = new Dictionary<string, string>();
             foreach (var line in File.ReadAllLines(file).Select(l => l.Trim()).Where(l => l.Length > 0))
             {
+                if (line.Contains(" = "))
+                {
+                    var place = line.Split(" = ", 2);
+                    places[place[0].Trim()] = place[1].Trim();
+                    continue;
+                }
                 if (line.Contains(" => "))
                 {
                     listeners.Add(line);
@@ -82,7 +90,7 @@ namespace UnityEngine
                 if (type == null) Debug.LogError("Prefab " + path + ": no component class " + line);
                 else prefab.AddComponent(type);
             }
-            foreach (var c in prefab.components.ToArray()) Fill(c, 1, new[] { c.GetType() }, counts);
+            foreach (var c in prefab.components.ToArray()) Fill(c, 1, new[] { c.GetType() }, counts, places);
             foreach (var line in listeners) AddListener(prefab, path, line);
             cache[(path, typeof(GameObject))] = prefab;
             return prefab;
@@ -116,12 +124,12 @@ namespace UnityEngine
         // gives a length ("field count" line, for editor-made rows such as OrdersWindow.regions) gets that many blank
         // parts named field0, field1, ...; other null serialized fields get the empty value Unity's loading gives
         // them ("", empty array or list, a new [Serializable] object).
-        internal static void Fill(Component c, int depth, Type[] chain, Dictionary<string, int> counts = null)
+        internal static void Fill(Component c, int depth, Type[] chain, Dictionary<string, int> counts = null, Dictionary<string, string> places = null)
         {
-            if (!Cloner.IsEngineType(c.GetType())) FillFields(c, c.transform, depth, chain, counts);
+            if (!Cloner.IsEngineType(c.GetType())) FillFields(c, c.transform, depth, chain, counts, places);
         }
 
-        static void FillFields(object target, Transform host, int depth, Type[] chain, Dictionary<string, int> counts)
+        static void FillFields(object target, Transform host, int depth, Type[] chain, Dictionary<string, int> counts, Dictionary<string, string> places = null)
         {
             foreach (var f in Cloner.SerializedFields(target.GetType()))
             {
@@ -143,7 +151,7 @@ namespace UnityEngine
                 else if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
                 {
                     if (type.IsAbstract || chain.Contains(type)) continue;
-                    f.SetValue(target, Part(host, f.Name, type, depth, chain, counts));
+                    f.SetValue(target, Part(host, places != null && places.TryGetValue(f.Name, out var place) ? place : f.Name, type, depth, chain, counts));
                 }
                 else if (type == typeof(string)) f.SetValue(target, "");
                 else if (type.IsArray) f.SetValue(target, Array.CreateInstance(type.GetElementType(), 0));
