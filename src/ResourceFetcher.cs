@@ -104,6 +104,14 @@ public class ResourceFetcher : MonoBehaviour {
 
     private void ContinueStarting()
     {
+        // Until the terms of use are accepted the start waits for the popup's Accept.
+        if (PlayerPrefs.GetInt("terms") != 1)
+        {
+            var terms = transform.Find(MainGUI.WINDOW_TERMS_OF_USE).GetComponent<TermsOfUseWindow>();
+            terms.onAccept = LoadPreloader;
+            terms.gameObject.SetActive(true);
+            return;
+        }
         LoadPreloader();
     }
 

@@ -26,6 +26,9 @@ public static class Scenes
 				var error = Object.Instantiate(Resources.Load<GameObject>("Windows/" + MainGUI.WINDOW_ERROR), fetcher.transform);
 				error.name = MainGUI.WINDOW_ERROR;
 				error.SetActive(false);
+				var terms = Object.Instantiate(Resources.Load<GameObject>("Windows/" + MainGUI.WINDOW_TERMS_OF_USE), fetcher.transform);
+				terms.name = MainGUI.WINDOW_TERMS_OF_USE;
+				terms.SetActive(false);
 				Show(fetcher);
 				break;
 			case "Preloader":

@@ -63,6 +63,7 @@ public class BuildingJobsTests
         var mine = Placed<MineBuilding>();
         Tap(mine);
         Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_TEASER));
+        Assert.Equal(GameConfiguration.GetTranslation("teaser_2"), Window<TeaserWindow>(MainGUI.WINDOW_TEASER).teaserText.text);
         Assert.False(Gui.IsWindowVisible(MainGUI.WINDOW_MINE));
         Gui.CloseAllWindowsNow();
 

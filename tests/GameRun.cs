@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -24,6 +25,24 @@ public static class GameRun
     /// <summary>Starts the program anew; keepData starts it again on the last run's data.</summary>
     public static void Start(bool keepData = false)
     {
+        Launch(keepData);
+        for (int i = 0; i < 300 && !AtFarm; i++)
+        {
+            // A first start waits for the terms of use: the player presses Accept.
+            GameObject accept = GameObject.Find(TermsAccept);
+            if (accept != null)
+                accept.GetComponent<Button>().onClick.Invoke();
+            PlayerLoop.RunFrame();
+        }
+        Assert.True(AtFarm, "the game did not reach the farm");
+        Frames(5);
+    }
+
+    public const string TermsAccept = "ResourceFetcher/" + MainGUI.WINDOW_TERMS_OF_USE + "/Accept";
+
+    /// <summary>Loads the first scene, as the program does, and runs no frame.</summary>
+    public static void Launch(bool keepData = false)
+    {
         PlayerLoop.Reset();
         // A new process starts with the game's statics as declared; one a run can leave set mid-flight.
         FlyingIcon.ExpForNewLevelIsFlying = false;
@@ -32,10 +51,6 @@ public static class GameRun
         GameServer.Server.Install();
         SceneManager.SceneBuilder = Scenes.Build;
         SceneManager.LoadScene("ResourceFetcher");
-        for (int i = 0; i < 300 && !AtFarm; i++)
-            PlayerLoop.RunFrame();
-        Assert.True(AtFarm, "the game did not reach the farm");
-        Frames(5);
     }
 
     public static bool AtFarm

@@ -151,7 +151,33 @@ public class HeroesTests
         GameRun.Frames(2);
 
         Assert.Equal(MainGUI.WINDOW_HERO, Gui.CurrentVisibleWindow.name);
+        var share = Window<HeroShareWindow>(MainGUI.WINDOW_HERO);
+        Assert.Equal(GameConfiguration.GetTranslation(GameConfiguration.heroConfiguration.dict[quest.hero_id].name), share.heroName.text);
+        Assert.Equal(GameConfiguration.GetTranslation(GameConfiguration.buildingQuestConfiguration.list.Single(q => q.sub_type == factory.sub_type).text), share.message.text);
         Assert.Equal(1, quest.is_shown);
         Assert.False(indicator.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void TakingAHerosRewardInTheDiaryAddsItsItemsAndClearsTheBadge()
+    {
+        Open();
+        var state = GameRun.State;
+        var reward = new UserHeroRewards { hero_id = 1, hero_reward_type = HeroRewardGenerator.TYPE_ITEM, item_id = ItemConfiguration.ITEM_DIAMONDS, item_count = 3 };
+        state.heroRewards.add(reward);
+        Gui.UpdateDiaryIndicator();
+        int crystals = state.getItemCount(ItemConfiguration.ITEM_DIAMONDS);
+        Gui.normalMode.diaryButton.onClick.Invoke();
+        GameRun.Frames(2);
+        var row = Window<DiaryWindow>(MainGUI.WINDOW_DIARY).rewardsContainer.GetChild(0);
+        Assert.Contains("3 ", row.GetComponent<Text>().text);
+
+        row.GetComponent<Button>().onClick.Invoke();
+        GameRun.Frames(2);
+
+        Assert.Equal(1, reward.is_taken);
+        Assert.Equal(crystals + 3, state.getItemCount(ItemConfiguration.ITEM_DIAMONDS));
+        Assert.False(Gui.DiaryIndicator.gameObject.activeSelf);
+        Assert.Null(Window<DiaryWindow>(MainGUI.WINDOW_DIARY).rewardsContainer.GetChild(0).GetComponent<Button>());
     }
 }

@@ -30,4 +30,22 @@ public class StartTests
             GameObject.Find(normalMode + "CrystalsCounter/Text").GetComponent<Text>().text);
         Assert.Equal("1", GameObject.Find(normalMode + "ExpProgress/Image/Lable_Level").GetComponent<Text>().text);
     }
+
+    [Fact]
+    public void FirstStartWaitsForTheTermsOfUseAndASecondStartDoesNotShowThem()
+    {
+        GameRun.Launch();
+        GameRun.Frames(100);
+        Assert.False(GameRun.AtFarm);
+        GameObject accept = GameObject.Find(GameRun.TermsAccept);
+
+        accept.GetComponent<Button>().onClick.Invoke();
+        GameRun.Frames(100);
+
+        Assert.True(GameRun.AtFarm);
+        Assert.Equal(1, PlayerPrefs.GetInt("terms"));
+        GameRun.Launch(keepData: true);
+        GameRun.Frames(100);
+        Assert.True(GameRun.AtFarm);
+    }
 }

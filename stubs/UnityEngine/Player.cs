@@ -1,6 +1,6 @@
 // Stand-in for the Unity player (the host program; the engine is not here): loads the first scene, runs frames on the
-// virtual clock until the farm is ready (Scenes.FarmReady) and prints the screen, then plays commands read from standard
-// input, one a line; after each it prints what changed on screen.
+// virtual clock until the farm is ready (Scenes.FarmReady) or a window waits for a tap, and prints the screen, then plays
+// commands read from standard input, one a line; after each it prints what changed on screen.
 //   wait S | frames N            run frames for S seconds of virtual time / N frames
 //   tap PATH                     PATH = names from a root object down, e.g. GUI/DailyBonusWindow/takeButton. Its pointer-down
 //                                handlers get the press, then a Button is pressed (onClick); otherwise the first public
@@ -31,7 +31,8 @@ namespace UnityEngine
             GameServer.Server.Install();
             SceneManager.SceneBuilder = Scenes.Build;
             SceneManager.LoadScene("ResourceFetcher");
-            for (int i = 0; i < MaxStartFrames && !Scenes.FarmReady; i++) PlayerLoop.RunFrame();
+            // A window shown before the farm (the terms of use) waits for the player's tap.
+            for (int i = 0; i < MaxStartFrames && !Scenes.FarmReady && !Object.FindObjectOfType<Window>(); i++) PlayerLoop.RunFrame();
             for (int i = 0; i < SettleFrames; i++) PlayerLoop.RunFrame();
             var shown = Listing();
             shown.ForEach(Console.WriteLine);

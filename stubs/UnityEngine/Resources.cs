@@ -1,8 +1,9 @@
 // Stand-in for Unity's UnityEngine.Resources (the engine is not here): loads from the Resources folder beside the program.
 // A prefab is Resources/<path>.prefab listing its root's component classes, one a line (and "field count" lines for
-// the lengths of editor-made lists, and "PATH [Toggle] => Component.Method [argument]" lines for the listeners the
-// editor sets on the Button (or Toggle) at PATH under the root, "." for the root itself); loading it makes a blank placeholder asset (see
-// Fill). Text files (.txt, .json, .bytes) load as TextAsset; art is a blank placeholder.
+// the lengths of editor-made lists, "PATH [Toggle] => Component.Method [argument]" lines for the listeners the
+// editor sets on the Button (or Toggle) at PATH under the root, "." for the root itself, and "PATH Component field=value"
+// lines for a component the editor put on the child at PATH, with its text fields); loading it makes a blank placeholder
+// asset (see Fill). Text files (.txt, .json, .bytes) load as TextAsset; art is a blank placeholder.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -64,6 +65,7 @@ namespace UnityEngine
             var prefab = new GameObject(Path.GetFileName(path), true, true) { placeholder = true };
             var counts = new Dictionary<string, int>();
             var listeners = new List<string>();
+            var parts = new List<string[]>();
             foreach (var line in File.ReadAllLines(file).Select(l => l.Trim()).Where(l => l.Length > 0))
             {
                 if (line.Contains(" => "))
@@ -77,16 +79,29 @@ namespace UnityEngine
                     counts[words[0]] = count;
                     continue;
                 }
-                var type = typeof(Resources).Assembly.GetTypes()
-                    .FirstOrDefault(t => (t.Name == line || t.FullName == line) && typeof(Component).IsAssignableFrom(t));
+                if (words.Length > 1)
+                {
+                    parts.Add(words);
+                    continue;
+                }
+                var type = ComponentType(line);
                 if (type == null) Debug.LogError("Prefab " + path + ": no component class " + line);
                 else prefab.AddComponent(type);
             }
             foreach (var c in prefab.components.ToArray()) Fill(c, 1, new[] { c.GetType() }, counts);
+            foreach (var words in parts)
+            {
+                var part = prefab.transform.Find(words[0], true).gameObject.AddComponent(ComponentType(words[1]));
+                foreach (var field in words.Skip(2).Select(w => w.Split('=', 2)))
+                    part.GetType().GetField(field[0]).SetValue(part, field[1]);
+            }
             foreach (var line in listeners) AddListener(prefab, path, line);
             cache[(path, typeof(GameObject))] = prefab;
             return prefab;
         }
+
+        static Type ComponentType(string name) => typeof(Resources).Assembly.GetTypes()
+            .FirstOrDefault(t => (t.Name == name || t.FullName == name) && typeof(Component).IsAssignableFrom(t));
 
         // "PATH [Toggle] => Component.Method [argument]": the component is the first of that class on the root or below it;
         // the object at PATH gets a Button (a Toggle) unless it has one.
