@@ -216,6 +216,8 @@ public static class Scenes
 		Add<Text>(gui.TutorialPopup.transform, "Bubble/Text");
 		gui.TutorialPopup.SetActive(false);
 		gui.backgroundOverlay = Make(t, "BackgroundOverlay");
+		// A tap on the overlay around a window is the empty-space tap that closes it.
+		gui.backgroundOverlay.AddComponent<Button>().onClick.AddListener(gui.CloseCurrentWindow);
 		return root;
 	}
 

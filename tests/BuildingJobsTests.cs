@@ -42,8 +42,7 @@ public class BuildingJobsTests
         var cost = GameConfiguration.GetBuildingFinalizeCost(rockPlant.userBuilding.building_id).Single();
         Give(cost.item_id, cost.item_count);
         Tap(rockPlant);
-        Window<FinalizeWindow>(MainGUI.WINDOW_FINALIZE).DoAction();
-        GameRun.Frames(2);
+        Press(MainGUI.WINDOW_FINALIZE, "Buttons/GreenButtonBig");
     }
 
     /// <summary>Reopened, the mine shows a cart for each find (crystals fill none right after mining); picks them all.</summary>
@@ -51,9 +50,8 @@ public class BuildingJobsTests
     {
         Window<MineWindow>(MainGUI.WINDOW_MINE).closeWindow(true);
         Tap(mine);
-        for (int cart = 0; cart < 3; cart++)
-            Window<MineWindow>(MainGUI.WINDOW_MINE).PickCart(cart);
-        GameRun.Frames(2);
+        for (int cart = 1; cart <= 3; cart++)
+            Press(MainGUI.WINDOW_MINE, "Cart" + cart);
     }
 
     [Fact]
@@ -99,8 +97,7 @@ public class BuildingJobsTests
         Give(cost.item_id, cost.item_count + 1);
         Tap(rockPlant);
         Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_FINALIZE));
-        Window<FinalizeWindow>(MainGUI.WINDOW_FINALIZE).DoAction();
-        GameRun.Frames(2);
+        Press(MainGUI.WINDOW_FINALIZE, "Buttons/GreenButtonBig");
 
         Assert.True(rockPlant.userBuilding.Finalized);
         Assert.Equal(1, State.getItemCount(cost.item_id));
@@ -117,8 +114,7 @@ public class BuildingJobsTests
         FinalizeRockPlant(rockPlant);
         Tap(rockPlant);
         Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_ROCKPLANT));
-        Window<RockPlantWindow>(MainGUI.WINDOW_ROCKPLANT).OnMineClick();
-        GameRun.Frames(2);
+        Press(MainGUI.WINDOW_ROCKPLANT, "toMineButton");
         Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_MINE));
 
         Items()[0].onClick.Invoke();
@@ -142,10 +138,9 @@ public class BuildingJobsTests
         var card = storage.GetComponentsInChildren<Button>().Single(b => b.name == wheat.image);
         Assert.Equal(wheatCount.ToString(), card.transform.Find("Text").GetComponent<Text>().text);
 
-        card.onClick.Invoke();
-        storage.IncreaseSellCount();
-        storage.Sell();
-        GameRun.Frames(1);
+        Press(card);
+        Press(MainGUI.WINDOW_STORAGE, "SellPanel/PlusButton");
+        Press(MainGUI.WINDOW_STORAGE, "SellPanel/GreenButton");
 
         int sold = wheatCount / 2 + 1;
         Assert.Equal(wheatCount - sold, State.getItemCount(wheat.id));
@@ -176,11 +171,9 @@ public class BuildingJobsTests
         var cost = GameConfiguration.GetBuildingCost(next);
         var have = cost.ToDictionary(c => c.item_id, c => State.getItemCount(c.item_id));
         Assert.All(cost, c => Assert.True(have[c.item_id] >= c.item_count));
-        var finalize = Window<FinalizeWindow>(MainGUI.WINDOW_FINALIZE);
-        finalize.DoAction();
+        Press(MainGUI.WINDOW_FINALIZE, "Buttons/GreenButtonBig");
         Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_FINALIZE));
-        finalize.DoAction();
-        GameRun.Frames(2);
+        Press(MainGUI.WINDOW_FINALIZE, "Buttons/GreenButtonBig");
 
         Assert.Equal(next, warehouse.building_id);
         Assert.True(warehouse.configuration.specific_1 > capacity);
@@ -209,8 +202,7 @@ public class BuildingJobsTests
         Assert.True(docks.transform.Find("BuyBoat2").gameObject.activeSelf);
         Assert.Equal(cost.item_count.ToString(), docks.transform.Find("BuyBoat2/AddBoat2/Count").GetComponent<Text>().text);
         int coins = State.getItemCount(cost.item_id);
-        docks.BuyNewBoat();
-        GameRun.Frames(2);
+        Press(MainGUI.WINDOW_DOCK, "BuyBoat2/AddBoat2");
 
         Assert.Equal(coins - cost.item_count, State.getItemCount(cost.item_id));
         Assert.Equal(2, State.BoughtBoats);
@@ -230,8 +222,8 @@ public class BuildingJobsTests
         var docks = Window<DocksWindow>(MainGUI.WINDOW_DOCK);
         docks.transform.Find(boxes + "2").GetComponent<Button>().onClick.Invoke();
         Assert.True(docks.transform.Find("LoadPanel/GreenButtonHelp").gameObject.activeSelf);
-        docks.RequestHelp();
-        GameRun.Frames(5);
+        Press(MainGUI.WINDOW_DOCK, "LoadPanel/GreenButtonHelp");
+        GameRun.Frames(3);
         Assert.True(docks.transform.Find(boxes + "2/ShipBoxHelp").gameObject.activeSelf);
 
         State.saveGameState();

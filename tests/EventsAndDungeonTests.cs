@@ -23,7 +23,7 @@ public class EventsAndDungeonTests
         for (int place = 1; place <= line.Count; place++)
         {
             eventWindow.transform.Find("ItemPlaceMask/ItemPlace2/Shelf1/Place" + place + "/Item").GetComponent<Button>().onClick.Invoke();
-            eventWindow.LoadBox();
+            Press(MainGUI.WINDOW_EVENT, "LoadPanel/GreenButton");
         }
         eventWindow.closeWindow(true);
         GameRun.Wait(UFOGenerator.UfoCount * (UFOGenerator.UfoStayTime + UFOGenerator.UfoFlyTime));
@@ -43,13 +43,12 @@ public class EventsAndDungeonTests
         int coins = State.getItemCount(ItemConfiguration.ITEM_MONEY), energy = State.getItemCount(ItemConfiguration.ITEM_ENERGY);
         Assert.Equal(owedCoins.ToString(), finish.transform.Find("BubbleAvard/TextIncome/CountSC/Text").GetComponent<Text>().text);
 
-        finish.emptySpaceTap();
+        Press(MainGUI.WINDOW_EVENT_FINISH, "BubbleAvard/GreenButtonBig");
         Assert.Equal(coins + owedCoins, State.getItemCount(ItemConfiguration.ITEM_MONEY));
         Assert.Equal(energy + owedEnergy, State.getItemCount(ItemConfiguration.ITEM_ENERGY));
         Assert.True(finish.transform.Find("BubbleFinal").gameObject.activeSelf);
         Assert.Equal(UFOGenerator.UfoCount.ToString(), finish.transform.Find("BubbleFinal/TextSent/Count/Text").GetComponent<Text>().text);
-        finish.emptySpaceTap();
-        GameRun.Frames(2);
+        Press(MainGUI.WINDOW_EVENT_FINISH, "BubbleFinal/GreenButtonBig");
         Assert.True(userEvent.all_rewards_taken);
         Assert.False(Gui.IsWindowVisible(MainGUI.WINDOW_EVENT_FINISH));
 

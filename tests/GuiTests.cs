@@ -19,8 +19,8 @@ public class GuiTests
     static void Close(string windowName)
     {
         GameRun.Wait(1);
-        Gui.GetWindow(windowName).GetComponent<Window>().closeWindow();
-        GameRun.Frames(2);
+        Assert.Same(Gui.GetWindow(windowName), Gui.CurrentVisibleWindow);
+        Press(Gui.backgroundOverlay.GetComponent<Button>());
     }
 
     [Fact]

@@ -64,8 +64,7 @@ public class HeroesTests
 
         Gui.showWindow(MainGUI.WINDOW_ORDERS, order.id);
         GameRun.Frames(3);
-        Window<OrdersWindow>(MainGUI.WINDOW_ORDERS).SendCurrentOrder();
-        GameRun.Frames(2);
+        Press(MainGUI.WINDOW_ORDERS, "ButtonActive");
 
         var dialog = Gui.DialogPanel.GetComponent<DialogPanel>();
         var phrases = new JSONObject(GameConfiguration.GetTranslation(special.dialog));
@@ -118,8 +117,7 @@ public class HeroesTests
         Assert.True(window.buyButton.gameObject.activeSelf);
         int crystals = state.getItemCount(ItemConfiguration.ITEM_DIAMONDS);
 
-        window.BuySuitcase();
-        GameRun.Frames(3);
+        Press(window.buyButton);
 
         Assert.False(deal.isBought);
         Assert.True(deal.CanBuyCrystals);

@@ -30,12 +30,6 @@ public class LifecycleTests
         GameRun.Frames(2);
     }
 
-    static void Press(Button button)
-    {
-        button.onClick.Invoke();
-        GameRun.Frames(2);
-    }
-
     /// <summary>The local day and hour each scheduled return notification is due at, in day order.</summary>
     static List<(int days, int hour)> ReturnNotifications()
     {

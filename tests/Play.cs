@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The player's steps the tests share: a new game on the farm, a tap on a building, a window's
-/// component and the items of the bottom panel.
+/// component, a press of a button and the items of the bottom panel.
 /// </summary>
 public static class Play
 {
@@ -34,6 +34,19 @@ public static class Play
     public static T Window<T>(string name) where T : Component
     {
         return Gui.GetWindow(name).GetComponent<T>();
+    }
+
+    /// <summary>Presses a button: its listeners run, the editor's first.</summary>
+    public static void Press(Button button)
+    {
+        button.onClick.Invoke();
+        GameRun.Frames(2);
+    }
+
+    /// <summary>Presses the button at path under the window.</summary>
+    public static void Press(string window, string path)
+    {
+        Press(Gui.GetWindow(window).transform.Find(path).GetComponent<Button>());
     }
 
     public static Button[] Items()

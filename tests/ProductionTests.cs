@@ -10,12 +10,6 @@ public class ProductionTests
     static MainGUI Gui => GameManager.instance.GUI;
     static GameState State => GameRun.State;
 
-    static void Press(Button button)
-    {
-        button.onClick.Invoke();
-        GameRun.Frames(2);
-    }
-
     static CraftCard Card(string state)
     {
         return Gui.Panels[MainGUI.CRAFT_PANEL].GetComponentsInChildren<CraftCard>().Single(c => c.name.EndsWith(state));
@@ -63,7 +57,7 @@ public class ProductionTests
 
         Press(Card("_active").cancelButton);
         Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_CANCEL_CRAFT));
-        Gui.GetWindow(MainGUI.WINDOW_CANCEL_CRAFT).GetComponent<CancelCraftWindow>().CancelCraft();
+        Press(MainGUI.WINDOW_CANCEL_CRAFT, "Buttons/GreenButton");
         GameRun.Frames(2);
         Assert.Same(crafts[0], mill.userBuilding.crafts.Single());
         Assert.Equal(crystals - Helpers.GetSpeedUpCost(left) - 1, State.getItemCount(ItemConfiguration.ITEM_DIAMONDS));

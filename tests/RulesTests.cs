@@ -62,7 +62,7 @@ public class RulesTests
         int price = Mathf.Max(1, Mathf.CeilToInt(item.buy_price * 3));
         Assert.Equal(price.ToString(), buyWindow.transform.Find("Buttons/GreenButton/Count").GetComponent<Text>().text);
 
-        buyWindow.onAction(true);
+        Press(MainGUI.WINDOW_BUY, "Buttons/GreenButton");
         Assert.Equal(1, paid);
         Assert.Equal(crystals - price, state.getItemCount(ItemConfiguration.ITEM_DIAMONDS));
         Assert.Equal(0, state.getItemCount(item.id));
@@ -126,15 +126,15 @@ public class RulesTests
         for (int i = 1; i <= boat.cost.Count; i++)
         {
             docks.transform.Find("Mask/Ship1/ShipBack/Mask/BoxesGroup/Boxes/BoxesX" + boat.cost.Count + "/ShipBox" + i).GetComponent<Button>().onClick.Invoke();
-            docks.LoadBox();
+            Press(MainGUI.WINDOW_DOCK, "LoadPanel/GreenButton");
         }
         Assert.True(boat.start_time > 0);
 
         int crystals = state.getItemCount(ItemConfiguration.ITEM_DIAMONDS);
         int cost = Helpers.GetSpeedUpCost(boat.finish_time - Helpers.GetCurrentTime());
         int coins = state.getItemCount(ItemConfiguration.ITEM_MONEY);
-        docks.SpeedUpShip(0);
-        docks.CollectBoxes(0);
+        Press(MainGUI.WINDOW_DOCK, "SpeedUp1/GreenButton");
+        Press(MainGUI.WINDOW_DOCK, "Mask/Ship1/ShipFront");
 
         Assert.Equal(crystals - cost, state.getItemCount(ItemConfiguration.ITEM_DIAMONDS));
         int sellPrice = boat.cost.Sum(box => GameConfiguration.GetItem(box.item_id).sell_price * box.need_item_count);

@@ -13,7 +13,7 @@ public class ServerTests
         GameManager.instance.GUI.showWindow(MainGUI.WINDOW_SETTINGS);
         var settings = GameManager.instance.GUI.GetWindow(MainGUI.WINDOW_SETTINGS).GetComponent<SettingsWindow>();
         settings.promoInput.text = code;
-        settings.ActivatePromo();
+        Play.Press(MainGUI.WINDOW_SETTINGS, "PromoButton");
         GameRun.Frames(5);
         var answer = GameManager.instance.GUI.GetWindow(MainGUI.WINDOW_ERROR);
         Assert.True(answer.activeSelf);

@@ -14,31 +14,24 @@ public class ServicesTests
 
     static int Count(int itemId) => GameRun.State.getItemCount(itemId);
 
-    static void Press(Transform window, string path)
-    {
-        window.Find(path).GetComponent<Button>().onClick.Invoke();
-        GameRun.Frames(3);
-    }
-
     [Fact]
     public void BankPurchaseIsDeclinedAndAnUnvalidatedReceiptGivesNothing()
     {
         Open();
         Gui.ShowBankWithCrystals();
         GameRun.Frames(2);
-        Transform bank = Gui.GetWindow(MainGUI.WINDOW_BANK).transform;
         int crystals = Count(ItemConfiguration.ITEM_DIAMONDS);
-        Press(bank, "Content1/Slot1");
+        Press(MainGUI.WINDOW_BANK, "Content1/Slot1");
         Assert.False(Gui.GetWindow(MainGUI.WINDOW_ERROR).activeSelf);
 
         UnityPurchasing.SetPurchasesSucceedForTests(true);
         try
         {
-            Press(bank, "Content1/Slot1");
+            Press(MainGUI.WINDOW_BANK, "Content1/Slot1");
             Assert.Equal(LanguageManager.Instance.GetTextValue("validation_not_aprouve"), Window<ErrorWindow>(MainGUI.WINDOW_ERROR).line2.text);
             Window<ErrorWindow>(MainGUI.WINDOW_ERROR).okButton.onClick.Invoke();
-            bank.GetComponent<BankWindow>().SwitchTab(BankWindow.TAB_VIP);
-            Press(bank, "ContentVIP/Slot1");
+            Press(MainGUI.WINDOW_BANK, "TabVipPassive");
+            Press(MainGUI.WINDOW_BANK, "ContentVIP/Slot1");
         }
         finally
         {
@@ -63,13 +56,12 @@ public class ServicesTests
             GameRun.Frames(2);
             var window = Window<AdsWindow>(MainGUI.WINDOW_ADS_CHEST);
             int before = rewards.Sum(Count);
-            window.Play();
+            Press(MainGUI.WINDOW_ADS_CHEST, "StatePlay/VideoAdButton");
             int prize = int.Parse(window.transform.Find("StatePrize/FlyingIcon/Text").GetComponent<Text>().text);
-            window.TakeReward();
+            Press(MainGUI.WINDOW_ADS_CHEST, "StatePrize/GreenButtonBig");
             Assert.Equal(before + prize, rewards.Sum(Count));
             GameRun.Wait(1);
-            window.closeWindow();
-            GameRun.Frames(2);
+            Press(Gui.backgroundOverlay.GetComponent<Button>());
         }
         Assert.True(GameRun.State.SoundsEnabled);
         Assert.False(chest.IsFlying);
@@ -93,10 +85,9 @@ public class ServicesTests
         GameRun.Frames(2);
         var window = Window<ChestWindow>(MainGUI.WINDOW_FLYING_CHEST);
         Assert.True(window.transform.Find("ChestPay/VideoAdButton").gameObject.activeSelf);
-        window.OpenForAd();
+        Press(MainGUI.WINDOW_FLYING_CHEST, "ChestPay/VideoAdButton");
         GameRun.Wait(1);
-        window.emptySpaceTap();
-        GameRun.Frames(2);
+        Press(Gui.backgroundOverlay.GetComponent<Button>());
 
         Assert.Equal(before + prize.item_count, Count(prize.item_id));
         Assert.True(prize.is_taken);
@@ -144,17 +135,14 @@ public class ServicesTests
         GameRun.Frames(2);
         var settings = Window<SettingsWindow>(MainGUI.WINDOW_SETTINGS);
         settings.SoundsSettings.GetComponent<Toggle>().isOn = false;
-        settings.OnSoundsChange();
         settings.MusicSettings.GetComponent<Toggle>().isOn = false;
-        settings.OnMusicChange();
         Assert.False(GameRun.State.SoundsEnabled || GameRun.State.MusicEnabled);
         Assert.False(SoundPlayer.instance.effectsEnabled || SoundPlayer.instance.musicEnabled);
 
-        settings.ShowLanguageWindow();
-        GameRun.Frames(2);
+        Press(MainGUI.WINDOW_SETTINGS, "LanguageButton");
         try
         {
-            Window<LanguageWindow>(MainGUI.WINDOW_CHANGE_LANGUAGE).SetLanguage("ru");
+            Press(MainGUI.WINDOW_CHANGE_LANGUAGE, "ButtonRussian");
             Assert.Equal(LanguageHelper.GetFlagName("ru"), settings.flagImage.GetComponent<Image>().sprite.name);
         }
         finally
@@ -162,9 +150,8 @@ public class ServicesTests
             LanguageHelper.SaveLanguage("en");
         }
 
-        settings.GameInfoClick();
-        GameRun.Frames(2);
-        Press(Gui.GetWindow(MainGUI.WINDOW_ABOUT).transform, "GreenButtonTerms2");
+        Press(MainGUI.WINDOW_SETTINGS, "InfoButton");
+        Press(MainGUI.WINDOW_ABOUT, "GreenButtonTerms2");
         Assert.EndsWith("/terms/", Application.LastOpenedURL);
     }
 
@@ -175,8 +162,8 @@ public class ServicesTests
         Gui.showWindow(MainGUI.WINDOW_SETTINGS);
         GameRun.Frames(2);
         var settings = Window<SettingsWindow>(MainGUI.WINDOW_SETTINGS);
-        settings.FacebookButtonAction();
-        settings.GooglePlayLogIn();
+        Press(settings.FacebookButtonText.GetComponent<Button>());
+        Press(settings.GooglePlayLogInButton.GetComponent<Button>());
         GameRun.Frames(3);
         Assert.True(settings.FacebookButtonText.activeInHierarchy);
         Assert.Equal(LanguageManager.Instance.GetTextValue("settings_facebook_connect"), settings.FacebookButtonText.GetComponent<Text>().text);

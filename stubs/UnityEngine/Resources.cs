@@ -88,26 +88,26 @@ namespace UnityEngine
             return prefab;
         }
 
-        // "PATH [Toggle] => Component.Method [argument]": the component is the first of that class on the root or below it;
-        // the object at PATH gets a Button (a Toggle) unless it has one.
+        // "PATH [Toggle] => Component.Method [argument]": the component is the first of that class on PATH or its parents,
+        // else on the root or below it, looked up when pressed (see PersistentCall); the object at PATH gets a Button (a
+        // Toggle) unless it has one.
         static void AddListener(GameObject prefab, string path, string line)
         {
             var sides = line.Split(" => ", 2);
             var call = sides[1].Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
             int dot = call[0].LastIndexOf('.');
             string typeName = call[0].Substring(0, dot);
-            var target = prefab.Hierarchy().SelectMany(g => g.components).FirstOrDefault(c => c.GetType().Name == typeName);
             var control = sides[0].Split(' ', StringSplitOptions.RemoveEmptyEntries);
             var holder = control[0] == "." ? prefab : prefab.transform.Find(control[0], true).gameObject;
-            if (target == null)
+            if (!typeof(Resources).Assembly.GetTypes().Any(t => t.Name == typeName && typeof(Component).IsAssignableFrom(t)))
             {
-                Debug.LogError("Prefab " + path + ": no component " + typeName + " for " + line);
+                Debug.LogError("Prefab " + path + ": no component class " + typeName + " for " + line);
                 return;
             }
             UnityEngine.Events.UnityEventBase onPress = control.Length > 1 && control[1] == "Toggle"
                 ? (holder.components.OfType<UI.Toggle>().FirstOrDefault() ?? holder.AddComponent<UI.Toggle>()).onValueChanged
                 : (holder.components.OfType<UI.Button>().FirstOrDefault() ?? holder.AddComponent<UI.Button>()).onClick;
-            onPress.AddPersistentListener(target, call[0].Substring(dot + 1), call.Length > 1 ? call[1] : null);
+            onPress.AddPersistentListener(holder, prefab, typeName, call[0].Substring(dot + 1), call.Length > 1 ? call[1] : null);
         }
 
         // The placeholder rule: a script's serialized reference field (GameObject or a component) that is still null

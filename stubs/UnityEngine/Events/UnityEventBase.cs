@@ -13,9 +13,9 @@ namespace UnityEngine.Events
         private List<Delegate> m_Calls = new List<Delegate>();
         private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
 
-        internal void AddPersistentListener(Object target, string methodName, string argument)
+        internal void AddPersistentListener(GameObject control, GameObject root, string typeName, string methodName, string argument)
         {
-            m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName, argument = argument });
+            m_PersistentCalls.Add(new PersistentCall { control = control, root = root, typeName = typeName, methodName = methodName, argument = argument });
         }
 
         protected void AddCall(Delegate call)
