@@ -162,7 +162,7 @@ public class ServicesTests
         Gui.showWindow(MainGUI.WINDOW_SETTINGS);
         GameRun.Frames(2);
         var settings = Window<SettingsWindow>(MainGUI.WINDOW_SETTINGS);
-        Press(settings.FacebookButtonText.GetComponent<Button>());
+        Press(settings.FacebookButtonText.transform.parent.GetComponent<Button>());
         Press(settings.GooglePlayLogInButton.GetComponent<Button>());
         GameRun.Frames(3);
         Assert.True(settings.FacebookButtonText.activeInHierarchy);
