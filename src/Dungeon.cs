@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -5,7 +6,7 @@ using UnityEngine.UI;
 /// <summary>
 /// The dungeon scene's map: one view per room of gameState.roomsHolder, named "Room" + id, that
 /// shows the room's name, the room's collection items and its prize, and is hidden while the room
-/// is empty.
+/// is empty. Its "Reward" button takes the room's next collection reward while one is due.
 /// </summary>
 public class Dungeon : MonoBehaviour
 {
@@ -39,6 +40,7 @@ public class Dungeon : MonoBehaviour
 				AddButtons(view, room.id);
 			}
 			view.GetComponent<Text>().text = GameConfiguration.GetTranslation(room.Configuration.name);
+			view.Find("Reward").gameObject.SetActive(NextReward(room.id) != null);
 			view.gameObject.SetActive(!room.IsEmpty);
 		}
 	}
@@ -58,6 +60,42 @@ public class Dungeon : MonoBehaviour
 		{
 			NewButton(view, "Prize").onClick.AddListener(() => GameManager.instance.GUI.ShowCollectionPrizeWindow(prize.reward_id));
 		}
+		NewButton(view, "Reward").onClick.AddListener(() => GameManager.instance.dungeon.TakeReward(view, roomId));
+	}
+
+	/// <summary>
+	/// The room's collection_rewards row with the lowest reward_number above those taken, once the
+	/// player holds that many complete sets of the room's items; null while none is due.
+	/// </summary>
+	private static CollectionRewardConfiguration NextReward(int roomId)
+	{
+		GameState gameState = GameManager.instance.gameState;
+		return GameConfiguration.collectionRewardConfiguration.list
+			.Where(reward => reward.room_id == roomId && reward.reward_number > gameState.MaxCollectionRewardNumber(roomId))
+			.OrderBy(reward => reward.reward_number)
+			.FirstOrDefault(reward => reward.reward_number <= gameState.GetCollectionCount(roomId));
+	}
+
+	/// <summary>
+	/// Records the next reward as taken and grants it: an item goes to the warehouse, a building goes
+	/// to the farm to be placed.
+	/// </summary>
+	private void TakeReward(Transform view, int roomId)
+	{
+		CollectionRewardConfiguration reward = NextReward(roomId);
+		GameState gameState = GameManager.instance.gameState;
+		gameState.SetRewardTaken(reward.id);
+		if (reward.reward_type == CollectionRewardConfiguration.TYPE_BUILDING)
+		{
+			GameManager.instance.GoToMainScene(gameState.AddBuildingToStorage(reward.reward_id).id);
+		}
+		else
+		{
+			var items = new List<UserItem> { new UserItem(reward.reward_id, reward.reward_count) };
+			gameState.AddItems(items, "Collection", reward.id);
+			FlyingIcon.AnimateIcons(items, view);
+		}
+		UpdateRooms();
 	}
 
 	private static Button NewButton(Transform parent, string name)

@@ -58,10 +58,8 @@ public class EventsAndDungeonTests
         Assert.Equal(coins + owedCoins, State.getItemCount(ItemConfiguration.ITEM_MONEY));
     }
 
-    [Fact]
-    public void DungeonRoomShowsItsCollectionItemsAndItsPrize()
+    static void GoDown()
     {
-        Open();
         State.AddItems(new List<UserItem> { new UserItem(ItemConfiguration.ITEM_EXP, GameConfiguration.levels.dict[Building.DUNGEON_LEVEL].exp) }, "Test");
         GameRun.Frames(2);
         Gui.CloseAllWindowsNow();
@@ -69,6 +67,13 @@ public class EventsAndDungeonTests
         GameRun.Wait(2);
         GameRun.Frames(10);
         Assert.True(GameManager.instance.atDungeon);
+    }
+
+    [Fact]
+    public void DungeonRoomShowsItsCollectionItemsAndItsPrize()
+    {
+        Open();
+        GoDown();
         var room = GameManager.instance.dungeon.transform.Find("Room1");
         var item = GameConfiguration.GetRoomItems(1)[0];
 
@@ -83,5 +88,23 @@ public class EventsAndDungeonTests
         Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_COLLECTION_PRIZE));
         var prize = GameConfiguration.GetBuilding(GameConfiguration.collectionRewardConfiguration.list.Single(r => r.room_id == 1 && r.reward_type == CollectionRewardConfiguration.TYPE_BUILDING).reward_id);
         Assert.Equal(prize.IconName, Gui.GetWindow(MainGUI.WINDOW_COLLECTION_PRIZE).transform.Find("PrizeCircle/PrizeIcon").GetComponent<Image>().sprite.name);
+    }
+
+    [Fact]
+    public void CompleteSetInARoomGivesItsNextRewardAndTheBadgeFalls()
+    {
+        Open();
+        State.AddItems(GameConfiguration.GetRoomItems(1).Select(item => new UserItem(item.id, 1)).ToList(), "Test");
+        GoDown();
+        var reward = GameConfiguration.collectionRewardConfiguration.list.Single(r => r.room_id == 1 && r.reward_number == 1);
+        int before = State.getItemCount(reward.reward_id);
+        Assert.Equal(1, State.GetCollectionNotTakenRewards());
+
+        var take = GameManager.instance.dungeon.transform.Find("Room1/Reward");
+        take.GetComponent<Button>().onClick.Invoke();
+        Assert.Equal(before + reward.reward_count, State.getItemCount(reward.reward_id));
+        Assert.True(State.HasCollectionReward(reward.id));
+        Assert.Equal(0, State.GetCollectionNotTakenRewards());
+        Assert.False(take.gameObject.activeSelf);
     }
 }

@@ -1,5 +1,7 @@
-// Stand-in for the game's server (there is none here): its data, one JSON file in persistentDataPath holding the
-// users with their saves, the friendships, the help requests and the promo codes (none unless put there).
+// Stand-in for the game's server (there is none here): its data, one JSON file in persistentDataPath (or the file
+// GAME_SERVER_STORE names, so that players with their own data folders share one server) holding the users with
+// their saves, the friendships, the help requests and the promo codes (none unless put there).
+using System;
 using System.IO;
 using System.Linq;
 using System.Text.Encodings.Web;
@@ -25,7 +27,7 @@ namespace GameServer
 
         static string FilePath
         {
-            get { return Path.Combine(Application.persistentDataPath, FILE_NAME); }
+            get { return Environment.GetEnvironmentVariable("GAME_SERVER_STORE") ?? Path.Combine(Application.persistentDataPath, FILE_NAME); }
         }
 
         public JsonArray Users { get { return (JsonArray)root["users"]; } }
