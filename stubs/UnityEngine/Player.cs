@@ -11,7 +11,8 @@
 //                                object under the pointer: FROM, then TO)
 //   key NAME                     a key pressed for one frame (Input.GetKeyDown), e.g. key Escape
 //   network off|on               Application.internetReachability
-//   screen                       lists the active objects under the GUI roots (with MainGUI or any Text) and the texts
+//   screen                       lists the active objects under the GUI roots (with MainGUI or any Text), the texts and
+//                                what can be pressed or dragged
 //   log on|off                   Debug.Log lines on standard error
 //   pause | resume | quit        OnApplicationFocus(false) then OnApplicationPause(true) / OnApplicationPause(false) then
 //                                OnApplicationFocus(true), as Android sends them / OnApplicationQuit and exit; end of input quits too
@@ -182,7 +183,8 @@ namespace UnityEngine
             }
         }
 
-        // One line per active object under the GUI roots: its path, its Text's content and [Button] on buttons.
+        // One line per active object under the GUI roots: its path, its Text's content, and [Button] on buttons, [Toggle on]
+        // or [Toggle off] on toggles and [Drag] on what can be dragged.
         static List<string> Listing()
         {
             var lines = new List<string>();
@@ -195,7 +197,11 @@ namespace UnityEngine
         static void AddLines(Transform t, string path, List<string> lines)
         {
             var text = t.gameObject.components.OfType<Text>().FirstOrDefault();
-            lines.Add(path + (t.gameObject.components.OfType<Button>().Any() ? " [Button]" : "") + (text != null ? " \"" + text.text.Replace("\n", "\\n") + "\"" : ""));
+            var toggle = t.gameObject.components.OfType<Toggle>().FirstOrDefault();
+            string mark = t.gameObject.components.OfType<Button>().Any() ? " [Button]"
+                : toggle != null ? (toggle.isOn ? " [Toggle on]" : " [Toggle off]")
+                : t.gameObject.components.OfType<EventSystems.IDragHandler>().Any() ? " [Drag]" : "";
+            lines.Add(path + mark + (text != null ? " \"" + text.text.Replace("\n", "\\n") + "\"" : ""));
             foreach (Transform child in t)
                 if (child.gameObject.activeSelf) AddLines(child, path + "/" + child.name, lines);
         }
