@@ -6,4 +6,8 @@ using UnityEngine;
 /// </summary>
 public class Extension : MonoBehaviour
 {
+	/// <summary>
+	/// Null until the extension is bought.
+	/// </summary>
+	public UserExtension userExtension;
 }

@@ -192,7 +192,7 @@ public static class Scenes
 
 		var panels = Make(t, "SafeAreaBottomPanel").transform;
 		gui.PanelsCollection = new[] { Add<BottomPanel>(panels, MainGUI.BOTTOM_ITEMS_PANEL).gameObject, CraftPanel(panels),
-			Add<SpeedUpPanel>(panels, "SpeedUpPanel").gameObject, Add<AdvicePanel>(panels, "AdvicePanel").gameObject };
+			SpeedUpPanel(panels), Add<AdvicePanel>(panels, "AdvicePanel").gameObject };
 		gui.PanelsCollection[3].GetComponent<AdvicePanel>().text = Add<Text>(panels, "AdvicePanel/Text");
 		gui.timerIndicators = Make(t, "TimerIndicators");
 
@@ -247,6 +247,17 @@ public static class Scenes
 		foreach (var price in new[] { "BuyCristals/Text", "BuyCoins/Text" })
 			Add<Text>(panel, "CraftBuy/" + price);
 		Make(panel, "CraftBuy/VideoAd");
+		return panel.gameObject;
+	}
+
+	// The speed-up panel with its countdown, its price on the crystals button and the video button, wired as the editor wires them.
+	static GameObject SpeedUpPanel(Transform parent)
+	{
+		var panel = Add<SpeedUpPanel>(parent, "SpeedUpPanel");
+		Add<Text>(panel.transform, "Timer/Text");
+		Add<Text>(panel.transform, "GreenButton/Count");
+		Add<Button>(panel.transform, "GreenButton").onClick.AddListener(panel.SpeedUp);
+		Add<Button>(panel.transform, "VideoAdButton").onClick.AddListener(panel.SpeedUpForAd);
 		return panel.gameObject;
 	}
 

@@ -1,0 +1,59 @@
+using GlobalHelpers;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static Play;
+
+public class SpeedUpTests
+{
+    static MainGUI Gui => GameManager.instance.GUI;
+    static GameState State => GameRun.State;
+    static Transform Panel => Gui.Panels["SpeedUpPanel"].transform;
+
+    /// <summary>Plants the first seed on the first bed and taps it while it grows.</summary>
+    static BedBuilding GrowingBedTapped()
+    {
+        var bed = Placed<BedBuilding>();
+        Tap(bed);
+        Items()[0].onClick.Invoke();
+        GameRun.Frames(2);
+        Tap(bed);
+        return bed;
+    }
+
+    static void PressSpeedUp()
+    {
+        Panel.Find("GreenButton").GetComponent<Button>().onClick.Invoke();
+        GameRun.Frames(2);
+    }
+
+    [Fact]
+    public void PanelShowsTheWaitAndItsPriceAndItsButtonFinishesTheCropForIt()
+    {
+        Open();
+        int crystals = State.getItemCount(ItemConfiguration.ITEM_DIAMONDS);
+        var bed = GrowingBedTapped();
+        int left = bed.seed.finishTime - Helpers.GetCurrentTime();
+        Assert.True(Gui.IsPanelVisible("SpeedUpPanel"));
+        Assert.Equal(Helpers.SecondsToHHMMSS(left), Panel.Find("Timer/Text").GetComponent<Text>().text);
+        Assert.Equal(Helpers.GetSpeedUpCost(left).ToString(), Panel.Find("GreenButton/Count").GetComponent<Text>().text);
+
+        PressSpeedUp();
+        Assert.True(bed.IsReady);
+        Assert.Equal(crystals - Helpers.GetSpeedUpCost(left), State.getItemCount(ItemConfiguration.ITEM_DIAMONDS));
+        Assert.False(Gui.IsPanelVisible("SpeedUpPanel"));
+    }
+
+    [Fact]
+    public void WithTooFewCrystalsTheBankOpensAndNothingIsFinished()
+    {
+        Open();
+        State.DecreaseItems(Helpers.CrystalsToCost(State.getItemCount(ItemConfiguration.ITEM_DIAMONDS)), "Test", "0");
+        var bed = GrowingBedTapped();
+
+        PressSpeedUp();
+        Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_BANK));
+        Assert.True(bed.IsGrowing);
+        Assert.True(Gui.IsPanelVisible("SpeedUpPanel"));
+    }
+}
