@@ -160,7 +160,8 @@ public class BackgroundController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The first cell, row by row, where the building's footprint is on the grid and covers no other.
+	/// The first cell, row by row, where the building's footprint is on the grid, covers no other and
+	/// no locked land.
 	/// </summary>
 	private Vector2 FindFreeCell(BuildingConfiguration configuration, Building building)
 	{
@@ -189,6 +190,7 @@ public class BackgroundController : MonoBehaviour
 			for (int cellY = y; cellY < y + configuration.height; cellY++)
 			{
 				if (!Grid.cellOnGrid(cellX, cellY)) return false;
+				if (GameManager.instance.location.IsLocked(cellX, cellY)) return false;
 				Building other = GameManager.instance.location.GetBuildingOnPosition(cellX, cellY, UserBuilding.POSITION_MAP);
 				if (other != null && other != building) return false;
 			}

@@ -179,6 +179,16 @@ public static class GameConfiguration
 		return ListBy(extensionCostConfiguration, cost => cost.extension_id == extensionId);
 	}
 
+	public static List<ExtensionFinalizeCostConfiguration> GetExtensionFinalizeCost(int extensionId)
+	{
+		return ListBy(extensionFinalizeCostConfiguration, cost => cost.extension_id == extensionId);
+	}
+
+	public static List<ExtensionFinalizeRewardConfiguration> GetExtensionFinalizeReward(int extensionId)
+	{
+		return ListBy(extensionFinalizeRewardConfiguration, reward => reward.extension_id == extensionId);
+	}
+
 	public static RecipeConfiguration GetRecipe(int id)
 	{
 		return recipeConfiguration.dict[id];

@@ -5,11 +5,13 @@ using UnityEngine;
 /// <summary>
 /// The map of the farm: at start it puts a view of every building of gameState.buildingsHolder that
 /// is not in storage on its cell, made from the prefab GameManager.buildings holds under the
-/// configuration's PrefabName. A view is named PrefabName + "_" + the user building's id.
+/// configuration's PrefabName. A view is named PrefabName + "_" + the user building's id. Each
+/// extension that is not ready lies on its land as "extension_" + its name.
 /// </summary>
 public class LocationController : MonoBehaviour
 {
 	public Dictionary<UserBuilding, Building> PlacedBuildings = new Dictionary<UserBuilding, Building>();
+	public List<Extension> Extensions = new List<Extension>();
 
 	void Awake()
 	{
@@ -24,6 +26,15 @@ public class LocationController : MonoBehaviour
 			Building building = CreateBuilding(userBuilding);
 			AddPlacedBuilding(building);
 			building.updateBuilding(true);
+		}
+
+		foreach (ExtensionConfiguration configuration in GameConfiguration.extensionConfiguration.list)
+		{
+			UserExtension userExtension = GameManager.instance.gameState.GetUserExtension(configuration.name);
+			if (userExtension == null || !userExtension.isReady)
+			{
+				Extensions.Add(CreateExtension(configuration, userExtension));
+			}
 		}
 
 		GameManager.instance.background.IsReady = true;
@@ -61,6 +72,25 @@ public class LocationController : MonoBehaviour
 		building.userBuilding = userBuilding;
 		building.SetBuildingIndicator(false);
 		return building;
+	}
+
+	private Extension CreateExtension(ExtensionConfiguration configuration, UserExtension userExtension)
+	{
+		Extension extension = new GameObject("extension_" + configuration.name).AddComponent<Extension>();
+		extension.transform.SetParent(transform, false);
+		extension.configuration = configuration;
+		extension.userExtension = userExtension;
+		Vector3 position = Grid.isoToScr(new Vector3(extension.coordsX, extension.coordsY, 0));
+		extension.transform.localPosition = new Vector3(position.x, position.y, -position.y);
+		return extension;
+	}
+
+	/// <summary>
+	/// The land of an extension that is not ready holds no building.
+	/// </summary>
+	public bool IsLocked(int x, int y)
+	{
+		return Extensions.Exists(extension => extension.Covers(x, y));
 	}
 
 	public Building GetBuildingByType(int type)

@@ -1,0 +1,79 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static Play;
+
+public class ExtensionTests
+{
+    static MainGUI Gui => GameManager.instance.GUI;
+    static GameState State => GameRun.State;
+    static Transform Finalize => Gui.GetWindow(MainGUI.WINDOW_FINALIZE).transform;
+
+    static void Tap(Extension extension)
+    {
+        extension.OnClick();
+        GameRun.Frames(2);
+    }
+
+    static void Press(string button)
+    {
+        Finalize.Find(button).GetComponent<Button>().onClick.Invoke();
+        GameRun.Frames(2);
+    }
+
+    static Extension OnMap(int name)
+    {
+        return GameManager.instance.location.Extensions.SingleOrDefault(e => e.configuration.name == name);
+    }
+
+    /// <summary>The cell a new bed brought onto the given cell is left on, as edit mode takes it.</summary>
+    static int BedBroughtTo(int x, int y)
+    {
+        var bed = GameManager.instance.location.PlaceNewBuilding(new UserBuilding(GameConfiguration.GetBuilding(1), x, y), new Vector2(x, y));
+        GameManager.instance.background.SelectedBuilding(bed);
+        GameManager.instance.background.discardCurrentBuilding();
+        return bed.userBuilding.coords_x;
+    }
+
+    [Fact]
+    public void ExtensionIsBoughtBuiltAndFinalizedAfterARestartAndItsLandThenTakesABuilding()
+    {
+        Open();
+        var extension = GameManager.instance.location.Extensions[0];
+        int name = extension.configuration.name, x = extension.coordsX, y = extension.coordsY;
+        Assert.NotEqual(x, BedBroughtTo(x, y));
+        // The first four extensions open for a video, the next ones for their cost.
+        foreach (var other in GameManager.instance.location.Extensions.Skip(1).Take(4).ToList())
+        {
+            Tap(other);
+            Press("Buttons/VideoAdButton");
+        }
+
+        Tap(extension);
+        var cost = GameConfiguration.GetExtensionCost(name).Single();
+        Assert.Equal(cost.item_count.ToString(), Finalize.Find("ItemsBlock").GetComponentInChildren<Text>().text);
+        int coins = State.getItemCount(cost.item_id);
+        Press("Buttons/GreenButtonBig");
+        Assert.Equal(coins - cost.item_count, State.getItemCount(cost.item_id));
+        Assert.True(State.GetUserExtension(name).isBuilding);
+
+        PlayerLoop.Broadcast("OnApplicationQuit");
+        GameRun.Start(keepData: true);
+        extension = OnMap(name);
+        Tap(extension);
+        Assert.True(Gui.IsPanelVisible("SpeedUpPanel"));
+
+        GameRun.Wait(extension.configuration.time + 1);
+        var finalizeCost = GameConfiguration.GetExtensionFinalizeCost(name).Single();
+        var reward = GameConfiguration.GetExtensionFinalizeReward(name).Single();
+        int tools = State.getItemCount(finalizeCost.item_id), rewards = State.getItemCount(reward.item_id);
+        Tap(extension);
+        Assert.Equal(tools - finalizeCost.item_count, State.getItemCount(finalizeCost.item_id));
+        Assert.Equal(rewards + reward.item_count, State.getItemCount(reward.item_id));
+        Assert.True(State.GetUserExtension(name).isReady);
+        Assert.Null(OnMap(name));
+        Assert.False(extension);
+        Assert.Equal(x, BedBroughtTo(x, y));
+    }
+}
