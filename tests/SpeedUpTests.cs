@@ -15,8 +15,7 @@ public class SpeedUpTests
     {
         var bed = Placed<BedBuilding>();
         Tap(bed);
-        Items()[0].onClick.Invoke();
-        GameRun.Frames(2);
+        Swipe(Items()[0], bed);
         Tap(bed);
         return bed;
     }
