@@ -7,26 +7,12 @@ using static Play;
 
 public class BuildingJobsTests
 {
-    static MainGUI Gui => GameManager.instance.GUI;
-    static GameState State => GameRun.State;
-
-    static void Give(int itemId, int count)
-    {
-        State.AddItems(new List<UserItem> { new UserItem(itemId, count) }, "Test");
-        GameRun.Frames(2);
-        Gui.CloseAllWindowsNow();
-        GameRun.Frames(2);
-    }
-
     /// <summary>Buys the rock plant in the shop and places it; it stands under construction.</summary>
     static Building BuyRockPlant()
     {
         var rockPlant = GameConfiguration.GetBuilding(55);
         Give(ItemConfiguration.ITEM_MONEY, GameConfiguration.GetBuildingCost(rockPlant.id)[0].item_count);
-        Gui.showWindow(MainGUI.WINDOW_SHOP, ShopWindow.TabIndexSpecial);
-        GameRun.Frames(2);
-        Gui.GetWindow(MainGUI.WINDOW_SHOP).GetComponentsInChildren<ShopCard>().First(c => c.name == rockPlant.IconName).GetComponent<Button>().onClick.Invoke();
-        GameRun.Frames(2);
+        PressShopCard(rockPlant, ShopWindow.TabIndexSpecial);
         Building placed = GameManager.instance.background.currentlySelected;
         Gui.editMode.applyButton.onClick.Invoke();
         GameRun.Frames(2);

@@ -7,9 +7,6 @@ using static Play;
 
 public class EventsAndDungeonTests
 {
-    static MainGUI Gui => GameManager.instance.GUI;
-    static GameState State => GameRun.State;
-
     [Fact]
     public void FinishedUfoEventOffersWhatItsUnsentVisitOwesOnceThenItsSummary()
     {
@@ -59,9 +56,7 @@ public class EventsAndDungeonTests
 
     static void GoDown()
     {
-        State.AddItems(new List<UserItem> { new UserItem(ItemConfiguration.ITEM_EXP, GameConfiguration.levels.dict[Building.DUNGEON_LEVEL].exp) }, "Test");
-        GameRun.Frames(2);
-        Gui.CloseAllWindowsNow();
+        Give(ItemConfiguration.ITEM_EXP, GameConfiguration.levels.dict[Building.DUNGEON_LEVEL].exp);
         GameManager.instance.GoToDungeon();
         GameRun.Wait(2);
         GameRun.Frames(10);

@@ -6,19 +6,11 @@ using static Play;
 
 public class ExtensionTests
 {
-    static MainGUI Gui => GameManager.instance.GUI;
-    static GameState State => GameRun.State;
     static Transform Finalize => Gui.GetWindow(MainGUI.WINDOW_FINALIZE).transform;
 
     static void Tap(Extension extension)
     {
         extension.OnClick();
-        GameRun.Frames(2);
-    }
-
-    static void Press(string button)
-    {
-        Finalize.Find(button).GetComponent<Button>().onClick.Invoke();
         GameRun.Frames(2);
     }
 
@@ -47,14 +39,14 @@ public class ExtensionTests
         foreach (var other in GameManager.instance.location.Extensions.Skip(1).Take(4).ToList())
         {
             Tap(other);
-            Press("Buttons/VideoAdButton");
+            Press(MainGUI.WINDOW_FINALIZE, "Buttons/VideoAdButton");
         }
 
         Tap(extension);
         var cost = GameConfiguration.GetExtensionCost(name).Single();
         Assert.Equal(cost.item_count.ToString(), Finalize.Find("ItemsBlock").GetComponentInChildren<Text>().text);
         int coins = State.getItemCount(cost.item_id);
-        Press("Buttons/GreenButtonBig");
+        Press(MainGUI.WINDOW_FINALIZE, "Buttons/GreenButtonBig");
         Assert.Equal(coins - cost.item_count, State.getItemCount(cost.item_id));
         Assert.True(State.GetUserExtension(name).isBuilding);
 

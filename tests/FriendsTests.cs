@@ -10,19 +10,6 @@ using static Play;
 /// </summary>
 public class FriendsTests
 {
-    static Transform OpenPanel(System.Action<GameServer.ServerStore> setUp)
-    {
-        Open();
-        var store = GameServer.ServerStore.Load();
-        setUp(store);
-        store.Save();
-        GameManager.instance.GetFriends(() => { });
-        GameRun.Frames(3);
-        GameManager.instance.GUI.showWindow(MainGUI.WINDOW_FRIENDS);
-        GameRun.Frames(2);
-        return Window<FriendsWindow>(MainGUI.WINDOW_FRIENDS).friendsContainer;
-    }
-
     static string[] Rows(Transform list)
     {
         return Enumerable.Range(0, list.childCount).Select(i => list.GetChild(i).name).ToArray();
@@ -30,14 +17,14 @@ public class FriendsTests
 
     static void Press(Transform list, string row, string button)
     {
-        list.GetChild(Rows(list).ToList().IndexOf(row)).GetComponentsInChildren<Button>().Single(b => b.name == button).onClick.Invoke();
-        GameRun.Frames(5);
+        Play.Press(list.GetChild(Rows(list).ToList().IndexOf(row)).GetComponentsInChildren<Button>().Single(b => b.name == button));
+        GameRun.Frames(3);
     }
 
     [Fact]
     public void RandomPlayerIsAskedAndAnAcceptedRequestMakesAFriend()
     {
-        var list = OpenPanel(store =>
+        var list = OpenFriends(store =>
         {
             store.Users.Add(new JsonObject { ["id"] = 50, ["device"] = "random", ["exp"] = 40, ["save"] = "save" });
             store.Users.Add(new JsonObject { ["id"] = 51, ["device"] = "asker", ["exp"] = 0 });
@@ -54,7 +41,7 @@ public class FriendsTests
     [Fact]
     public void HelpRewardIsTakenFromTheServerAsATicket()
     {
-        var list = OpenPanel(store =>
+        var list = OpenFriends(store =>
         {
             store.Users.Add(new JsonObject { ["id"] = 50, ["device"] = "friend", ["exp"] = 40 });
             store.Helps.Add(new JsonObject { ["in_user_id"] = 50, ["out_user_id"] = 1, ["help_type"] = "boat", ["help_id"] = 1, ["help_sub_id"] = 0, ["accepted"] = 1 });

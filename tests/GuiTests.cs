@@ -7,8 +7,6 @@ using static Play;
 
 public class GuiTests
 {
-    static MainGUI Gui => GameManager.instance.GUI;
-
     /// <summary>A new game opened on the farm, with no tutorial left running.</summary>
     static void Open()
     {
@@ -18,9 +16,8 @@ public class GuiTests
 
     static void Close(string windowName)
     {
-        GameRun.Wait(1);
         Assert.Same(Gui.GetWindow(windowName), Gui.CurrentVisibleWindow);
-        Press(Gui.backgroundOverlay.GetComponent<Button>());
+        TapOverlay();
     }
 
     [Fact]

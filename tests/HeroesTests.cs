@@ -8,18 +8,6 @@ using static Play;
 
 public class HeroesTests
 {
-    static MainGUI Gui => GameManager.instance.GUI;
-
-    static void Deliver(UserOrder order)
-    {
-        var state = GameRun.State;
-        state.AddItems(order.cost.Select(cost => new UserItem(cost.item_id, cost.item_count)).ToList(), "Test");
-        state.SendOrder(order, () => GameManager.instance.Truck.SendAway(order));
-        GameRun.Wait(Truck.TRIP_TIME);
-        GameManager.instance.Truck.OnClick(false);
-        GameRun.Wait(3);
-    }
-
     [Fact]
     public void OrderReputationFillingAHeartGivesTheHerosLetterInTheDiary()
     {
@@ -47,8 +35,7 @@ public class HeroesTests
     {
         Open();
         var state = GameRun.State;
-        state.AddItems(new List<UserItem> { new UserItem(ItemConfiguration.ITEM_EXP, GameConfiguration.levels.dict[3].exp) }, "Test");
-        Gui.CloseAllWindowsNow();
+        Give(ItemConfiguration.ITEM_EXP, GameConfiguration.levels.dict[3].exp);
         for (int i = 0; i < 50 && state.GetSuperOrder() == null; i++)
         {
             state.ordersHolder.delete(state.ordersHolder.list.First(o => o.IsNormal));
@@ -136,6 +123,8 @@ public class HeroesTests
         GameRun.Wait(1);
 
         Assert.Equal(MainGUI.WINDOW_LEVELUP, Gui.CurrentVisibleWindow.name);
+        Assert.Equal("3", Gui.normalMode.transform.Find("ExpProgress/Image/Lable_Level").GetComponent<Text>().text);
+        Assert.Equal(GameConfiguration.levels.dict[3].orders_max, GameRun.State.ordersHolder.list.Count);
         var factory = GameConfiguration.buildings.list.Single(b => b.type == BuildingConfiguration.TYPE_OUTSIDE && b.user_level == 3 && b.level == 1);
         Assert.Contains(GameManager.instance.GetImage(factory.IconName), Gui.CurrentVisibleWindow.GetComponentsInChildren<Image>().Select(i => i.sprite));
         var quest = GameRun.State.heroQuests.list.Single();

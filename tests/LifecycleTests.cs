@@ -12,8 +12,6 @@ using static Play;
 
 public class LifecycleTests
 {
-    static MainGUI Gui => GameManager.instance.GUI;
-    static GameState State => GameRun.State;
     static string LocalSave => Path.Combine(Application.persistentDataPath, GameState.SAVE_NAME);
 
     // The player's pause and resume, in the order Android sends them.

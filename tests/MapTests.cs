@@ -2,20 +2,11 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Play;
 
 public class MapTests
 {
     static BuildingConfiguration Bed => GameConfiguration.GetBuilding(1);
-
-    static void PressShopCard(BuildingConfiguration configuration)
-    {
-        GameManager.instance.GUI.showWindow(MainGUI.WINDOW_SHOP);
-        GameRun.Frames(2);
-        ShopCard card = GameManager.instance.GUI.GetWindow(MainGUI.WINDOW_SHOP).GetComponentsInChildren<ShopCard>()
-            .First(c => c.name == configuration.IconName);
-        card.GetComponent<Button>().onClick.Invoke();
-        GameRun.Frames(2);
-    }
 
     [Fact]
     public void BuildingBoughtInTheShopIsPlacedOnAFreeCell()

@@ -1,14 +1,18 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
 /// The player's steps the tests share: a new game on the farm, a tap on a building, a window's
-/// component, a press of a button and the items of the bottom panel.
+/// component, a press of a button, the items of the bottom panel, and the items, orders and windows
+/// (settings, friends, shop) several test files reach the same way.
 /// </summary>
 public static class Play
 {
-    static MainGUI Gui => GameManager.instance.GUI;
+    public static MainGUI Gui => GameManager.instance.GUI;
+
+    public static GameState State => GameRun.State;
 
     /// <summary>A new game (keepData: on the data folder already set) with the daily bonus closed and the tutorial's comix tapped away.</summary>
     public static void Open(bool keepData = false)
@@ -59,5 +63,60 @@ public static class Play
     {
         Player.Drag(item.gameObject, target.gameObject, target.transform.position);
         GameRun.Frames(2);
+    }
+
+    /// <summary>Adds items and closes the windows they bring (a level-up's).</summary>
+    public static void Give(int itemId, int count)
+    {
+        State.AddItems(new List<UserItem> { new UserItem(itemId, count) }, "Test");
+        GameRun.Frames(2);
+        Gui.CloseAllWindowsNow();
+        GameRun.Frames(2);
+    }
+
+    /// <summary>Adds the order's items, sends it and unloads the truck when it is back.</summary>
+    public static void Deliver(UserOrder order)
+    {
+        State.AddItems(order.cost.Select(cost => new UserItem(cost.item_id, cost.item_count)).ToList(), "Test");
+        State.SendOrder(order, () => GameManager.instance.Truck.SendAway(order));
+        GameRun.Wait(Truck.TRIP_TIME);
+        GameManager.instance.Truck.OnClick(false);
+        GameRun.Wait(3);
+    }
+
+    public static SettingsWindow OpenSettings()
+    {
+        Gui.showWindow(MainGUI.WINDOW_SETTINGS);
+        GameRun.Frames(2);
+        return Window<SettingsWindow>(MainGUI.WINDOW_SETTINGS);
+    }
+
+    /// <summary>A new game whose game server's store setUp fills, and its friends window with the rows the server sends.</summary>
+    public static Transform OpenFriends(System.Action<GameServer.ServerStore> setUp)
+    {
+        Open();
+        var store = GameServer.ServerStore.Load();
+        setUp(store);
+        store.Save();
+        GameManager.instance.GetFriends(() => { });
+        GameRun.Frames(3);
+        Gui.showWindow(MainGUI.WINDOW_FRIENDS);
+        GameRun.Frames(2);
+        return Window<FriendsWindow>(MainGUI.WINDOW_FRIENDS).friendsContainer;
+    }
+
+    /// <summary>Opens the shop (on the tab given) and presses the building's card.</summary>
+    public static void PressShopCard(BuildingConfiguration building, object tab = null)
+    {
+        Gui.showWindow(MainGUI.WINDOW_SHOP, tab);
+        GameRun.Frames(2);
+        Press(Gui.GetWindow(MainGUI.WINDOW_SHOP).GetComponentsInChildren<ShopCard>().First(c => c.name == building.IconName).GetComponent<Button>());
+    }
+
+    /// <summary>The player's tap beside the open window, on the overlay, a second after it opened.</summary>
+    public static void TapOverlay()
+    {
+        GameRun.Wait(1);
+        Press(Gui.backgroundOverlay.GetComponent<Button>());
     }
 }

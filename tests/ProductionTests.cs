@@ -7,9 +7,6 @@ using static Play;
 
 public class ProductionTests
 {
-    static MainGUI Gui => GameManager.instance.GUI;
-    static GameState State => GameRun.State;
-
     static CraftCard Card(string state)
     {
         return Gui.Panels[MainGUI.CRAFT_PANEL].GetComponentsInChildren<CraftCard>().Single(c => c.name.EndsWith(state));

@@ -22,36 +22,10 @@ public class RulesTests
             Assert.Equal(region.Count(), region.Select(order => order.pin).Distinct().Count()));
     }
 
-    static void Deliver(GameState state, UserOrder order)
-    {
-        state.AddItems(order.cost, "Test");
-        state.SendOrder(order, () => GameManager.instance.Truck.SendAway(order));
-        GameRun.Wait(Truck.TRIP_TIME);
-        GameManager.instance.Truck.OnClick(false);
-    }
-
     [Fact]
-    public void GameClockIsTheServersAndRunsWithTheVirtualClock()
+    public void MissingItemsAreBoughtForTheirBuyPriceInCrystals()
     {
         GameRun.Start();
-        int start = Helpers.GetCurrentTime();
-        Assert.InRange(start - GameServer.Server.Now, -1, 1);
-
-        GameRun.Wait(60);
-        Assert.Equal(start + 60, Helpers.GetCurrentTime());
-    }
-
-    [Fact]
-    public void SpeedUpCostsTheLevelsIncomeInCrystalsRoundedUpAndMissingItemsTheirBuyPrice()
-    {
-        GameRun.Start();
-        var level = LevelConfiguration.getCurrentLevelConfiguration();
-        int secondsForACrystal = Mathf.RoundToInt(3600 * level.hc_to_sc / level.money_at_hour);
-        Assert.Equal(0, Helpers.GetSpeedUpCost(0));
-        Assert.Equal(1, Helpers.GetSpeedUpCost(1));
-        Assert.Equal(1, Helpers.GetSpeedUpCost(secondsForACrystal));
-        Assert.Equal(2, Helpers.GetSpeedUpCost(secondsForACrystal + 1));
-
         var state = GameRun.State;
         var item = GameConfiguration.items.list.First(i => i.id >= ItemConfiguration.MINIMUM_VALUABLE_ITEM && state.getItemCount(i.id) == 0);
         int crystals = state.getItemCount(ItemConfiguration.ITEM_DIAMONDS);
@@ -104,7 +78,7 @@ public class RulesTests
         var order = state.ordersHolder.list[0];
         int coins = state.getItemCount(ItemConfiguration.ITEM_MONEY);
 
-        Deliver(state, order);
+        Deliver(order);
 
         Assert.Equal(coins + order.result.Single(r => r.item_id == ItemConfiguration.ITEM_MONEY).item_count, state.getItemCount(ItemConfiguration.ITEM_MONEY));
         Assert.Equal(new List<int> { 1, 2 }, OrdersGenerator.GetUnlockedRegions());
@@ -155,7 +129,7 @@ public class RulesTests
         for (int i = 1; i <= boat.cost.Count; i++)
         {
             docks.transform.Find("Mask/Ship1/ShipBack/Mask/BoxesGroup/Boxes/BoxesX" + boat.cost.Count + "/ShipBox" + i).GetComponent<Button>().onClick.Invoke();
-            docks.LoadBox();
+            Press(MainGUI.WINDOW_DOCK, "LoadPanel/GreenButton");
         }
         docks.closeWindow(true);
         GameRun.Wait(boat.finish_time - Helpers.GetCurrentTime() + 1);
@@ -164,7 +138,7 @@ public class RulesTests
         Assert.Contains(boat.result, r => ItemConfiguration.IsForMine(r.item_id));
         var counts = boat.result.ToDictionary(r => r.item_id, r => state.getItemCount(r.item_id));
 
-        docks.CollectBoxes(0);
+        Press(MainGUI.WINDOW_DOCK, "Mask/Ship1/ShipFront");
 
         Assert.All(boat.result, r => Assert.Equal(counts[r.item_id] + r.item_count, state.getItemCount(r.item_id)));
     }
@@ -180,8 +154,7 @@ public class RulesTests
             state.AddItems(order.cost, "Test");
             GameManager.instance.GUI.showWindow(MainGUI.WINDOW_ORDERS, order.id);
             GameRun.Frames(2);
-            Window<OrdersWindow>(MainGUI.WINDOW_ORDERS).SendCurrentOrder();
-            GameRun.Frames(2);
+            Press(MainGUI.WINDOW_ORDERS, "ButtonActive");
 
             Assert.Equal(-1, order.finish);
             Assert.All(order.cost, c => Assert.Equal(counts[c.item_id], state.getItemCount(c.item_id)));

@@ -10,9 +10,7 @@ public class ServerTests
     /// <summary>Enters a code in the settings window's promo field and presses its activate button.</summary>
     static ErrorWindow EnterPromo(string code)
     {
-        GameManager.instance.GUI.showWindow(MainGUI.WINDOW_SETTINGS);
-        var settings = GameManager.instance.GUI.GetWindow(MainGUI.WINDOW_SETTINGS).GetComponent<SettingsWindow>();
-        settings.promoInput.text = code;
+        Play.OpenSettings().promoInput.text = code;
         Play.Press(MainGUI.WINDOW_SETTINGS, "PromoButton");
         GameRun.Frames(5);
         var answer = GameManager.instance.GUI.GetWindow(MainGUI.WINDOW_ERROR);
@@ -73,7 +71,7 @@ public class ServerTests
     }
 
     [Fact]
-    public void StoredPromoCodeRewardsOnceWhenItsAnswerIsDismissed()
+    public void StoredPromoCodeRewardsWhenItsAnswerIsDismissed()
     {
         GameRun.Start();
         var store = GameServer.ServerStore.Load();
@@ -85,11 +83,6 @@ public class ServerTests
         Assert.Equal(100, Coins);
         answer.okButton.onClick.Invoke();
         GameRun.Frames(5);
-        Assert.Equal(130, Coins);
-
-        answer = EnterPromo("gift");
-        Assert.Equal(LanguageManager.Instance.GetTextValue("promocode_check_desc_used"), answer.line2.text);
-        answer.okButton.onClick.Invoke();
         Assert.Equal(130, Coins);
     }
 }

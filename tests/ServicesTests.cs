@@ -10,8 +10,6 @@ using static Play;
 
 public class ServicesTests
 {
-    static MainGUI Gui => GameManager.instance.GUI;
-
     static int Count(int itemId) => GameRun.State.getItemCount(itemId);
 
     [Fact]
@@ -60,8 +58,7 @@ public class ServicesTests
             int prize = int.Parse(window.transform.Find("StatePrize/FlyingIcon/Text").GetComponent<Text>().text);
             Press(MainGUI.WINDOW_ADS_CHEST, "StatePrize/GreenButtonBig");
             Assert.Equal(before + prize, rewards.Sum(Count));
-            GameRun.Wait(1);
-            Press(Gui.backgroundOverlay.GetComponent<Button>());
+            TapOverlay();
         }
         Assert.True(GameRun.State.SoundsEnabled);
         Assert.False(chest.IsFlying);
@@ -86,8 +83,7 @@ public class ServicesTests
         var window = Window<ChestWindow>(MainGUI.WINDOW_FLYING_CHEST);
         Assert.True(window.transform.Find("ChestPay/VideoAdButton").gameObject.activeSelf);
         Press(MainGUI.WINDOW_FLYING_CHEST, "ChestPay/VideoAdButton");
-        GameRun.Wait(1);
-        Press(Gui.backgroundOverlay.GetComponent<Button>());
+        TapOverlay();
 
         Assert.Equal(before + prize.item_count, Count(prize.item_id));
         Assert.True(prize.is_taken);
@@ -99,17 +95,11 @@ public class ServicesTests
         GameRun.Start();
         GameRun.State.AddItems(new List<UserItem> { new UserItem(ItemConfiguration.ITEM_MONEY, 50) }, "Test");
         string friendSave = GameRun.State.GetSerialized();
-        Open();
-        var store = GameServer.ServerStore.Load();
-        store.Users.Add(new JsonObject { ["id"] = 50, ["device"] = "friend", ["username"] = "Anna", ["exp"] = 40, ["save"] = friendSave });
-        store.Friends.Add(new JsonObject { ["from"] = 1, ["to"] = 50, ["accepted"] = true });
-        store.Save();
-
-        GameManager.instance.GetFriends(() => { });
-        GameRun.Frames(3);
-        Gui.showWindow(MainGUI.WINDOW_FRIENDS);
-        GameRun.Frames(2);
-        Transform row = Window<FriendsWindow>(MainGUI.WINDOW_FRIENDS).friendsContainer.GetChild(0);
+        Transform row = OpenFriends(store =>
+        {
+            store.Users.Add(new JsonObject { ["id"] = 50, ["device"] = "friend", ["username"] = "Anna", ["exp"] = 40, ["save"] = friendSave });
+            store.Friends.Add(new JsonObject { ["from"] = 1, ["to"] = 50, ["accepted"] = true });
+        }).GetChild(0);
         Assert.Equal("Anna 3", row.GetComponent<Text>().text);
         row.GetComponent<Button>().onClick.Invoke();
         GameRun.Frames(10);
@@ -131,9 +121,7 @@ public class ServicesTests
     public void SettingsSwitchSoundMusicAndLanguageAndOpenTheInfoLinks()
     {
         Open();
-        Gui.showWindow(MainGUI.WINDOW_SETTINGS);
-        GameRun.Frames(2);
-        var settings = Window<SettingsWindow>(MainGUI.WINDOW_SETTINGS);
+        var settings = OpenSettings();
         settings.SoundsSettings.GetComponent<Toggle>().isOn = false;
         settings.MusicSettings.GetComponent<Toggle>().isOn = false;
         Assert.False(GameRun.State.SoundsEnabled || GameRun.State.MusicEnabled);
@@ -144,24 +132,24 @@ public class ServicesTests
         {
             Press(MainGUI.WINDOW_CHANGE_LANGUAGE, "ButtonRussian");
             Assert.Equal(LanguageHelper.GetFlagName("ru"), settings.flagImage.GetComponent<Image>().sprite.name);
+            Press(MainGUI.WINDOW_SETTINGS, "InfoButton");
+            Press(MainGUI.WINDOW_ABOUT, "GreenButtonTerms2");
+            Assert.EndsWith("/terms/", Application.LastOpenedURL);
+
+            GameRun.Start(keepData: true);
+            Assert.Equal("Настройки", LanguageManager.Instance.GetTextValue("settings_header"));
         }
         finally
         {
             LanguageHelper.SaveLanguage("en");
         }
-
-        Press(MainGUI.WINDOW_SETTINGS, "InfoButton");
-        Press(MainGUI.WINDOW_ABOUT, "GreenButtonTerms2");
-        Assert.EndsWith("/terms/", Application.LastOpenedURL);
     }
 
     [Fact]
     public void CancelledSignInsKeepTheSettingsAndTheSaves()
     {
         Open();
-        Gui.showWindow(MainGUI.WINDOW_SETTINGS);
-        GameRun.Frames(2);
-        var settings = Window<SettingsWindow>(MainGUI.WINDOW_SETTINGS);
+        var settings = OpenSettings();
         Press(settings.FacebookButtonText.transform.parent.GetComponent<Button>());
         Press(settings.GooglePlayLogInButton.GetComponent<Button>());
         GameRun.Frames(3);

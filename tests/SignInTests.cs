@@ -8,18 +8,14 @@ public class SignInTests
 {
     const string FB_USER = "1001:Anna;1002:Boris";
 
-    static MainGUI Gui => GameManager.instance.GUI;
-
     static int Crystals => GameRun.State.getItemCount(ItemConfiguration.ITEM_DIAMONDS);
 
     /// <summary>Opens the settings window and presses its Facebook button (Connect or Disconnect).</summary>
     static SettingsWindow PressFacebook()
     {
-        Gui.showWindow(MainGUI.WINDOW_SETTINGS);
-        GameRun.Frames(2);
-        var settings = Window<SettingsWindow>(MainGUI.WINDOW_SETTINGS);
-        settings.transform.Find("FacebookButton").GetComponent<Button>().onClick.Invoke();
-        GameRun.Frames(10);
+        var settings = OpenSettings();
+        Press(MainGUI.WINDOW_SETTINGS, "FacebookButton");
+        GameRun.Frames(8);
         return settings;
     }
 

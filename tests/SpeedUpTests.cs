@@ -6,8 +6,6 @@ using static Play;
 
 public class SpeedUpTests
 {
-    static MainGUI Gui => GameManager.instance.GUI;
-    static GameState State => GameRun.State;
     static Transform Panel => Gui.Panels["SpeedUpPanel"].transform;
 
     /// <summary>Plants the first seed on the first bed and taps it while it grows.</summary>
@@ -18,12 +16,6 @@ public class SpeedUpTests
         Swipe(Items()[0], bed);
         Tap(bed);
         return bed;
-    }
-
-    static void PressSpeedUp()
-    {
-        Panel.Find("GreenButton").GetComponent<Button>().onClick.Invoke();
-        GameRun.Frames(2);
     }
 
     [Fact]
@@ -37,7 +29,7 @@ public class SpeedUpTests
         Assert.Equal(Helpers.SecondsToHHMMSS(left), Panel.Find("Timer/Text").GetComponent<Text>().text);
         Assert.Equal(Helpers.GetSpeedUpCost(left).ToString(), Panel.Find("GreenButton/Count").GetComponent<Text>().text);
 
-        PressSpeedUp();
+        Press(Panel.Find("GreenButton").GetComponent<Button>());
         Assert.True(bed.IsReady);
         Assert.Equal(crystals - Helpers.GetSpeedUpCost(left), State.getItemCount(ItemConfiguration.ITEM_DIAMONDS));
         Assert.False(Gui.IsPanelVisible("SpeedUpPanel"));
@@ -50,7 +42,7 @@ public class SpeedUpTests
         State.DecreaseItems(Helpers.CrystalsToCost(State.getItemCount(ItemConfiguration.ITEM_DIAMONDS)), "Test", "0");
         var bed = GrowingBedTapped();
 
-        PressSpeedUp();
+        Press(Panel.Find("GreenButton").GetComponent<Button>());
         Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_BANK));
         Assert.True(bed.IsGrowing);
         Assert.True(Gui.IsPanelVisible("SpeedUpPanel"));

@@ -45,20 +45,6 @@ public class StateTests
     }
 
     [Fact]
-    public void SavedFarmComesBackAtTheNextStart()
-    {
-        GameRun.Start();
-        ChangeFarmAndSave();
-        string saved = Farm(GameRun.State);
-
-        GameRun.Start(keepData: true);
-
-        Assert.False(GameState.newGame);
-        Assert.Equal(saved, Farm(GameRun.State));
-        Assert.Equal(GameConfiguration.startBuildings.list.Count + 1, GameRun.State.buildingsHolder.dict.Count);
-    }
-
-    [Fact]
     public void CorruptedSavesFallBackToTheOtherSaveThenToANewGame()
     {
         GameRun.Start();

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Play;
 
 public class TutorialTests
 {
@@ -11,14 +12,13 @@ public class TutorialTests
 
     static void Close(string comix)
     {
-        GameObject.Find("GUI/" + comix + "/closeButton").GetComponent<Button>().onClick.Invoke();
-        GameRun.Frames(2);
+        Press(GameObject.Find("GUI/" + comix + "/closeButton").GetComponent<Button>());
     }
 
     static void TakeDailyBonus()
     {
-        GameObject.Find("GUI/DailyBonusWindow/takeButton").GetComponent<Button>().onClick.Invoke();
-        GameRun.Frames(5);
+        Press(GameObject.Find("GUI/DailyBonusWindow/takeButton").GetComponent<Button>());
+        GameRun.Frames(3);
     }
 
     [Fact]
