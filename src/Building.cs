@@ -22,8 +22,6 @@ public class Building : MonoBehaviour
 	public Indicator indicator;
 	public int indicatorType = Indicator.READY_INDICATOR;
 
-	public bool IsPulsing { get; private set; }
-
 	public virtual string SpeedUpPlacement
 	{
 		get { return "buildingAcceleration"; }
@@ -166,27 +164,35 @@ public class Building : MonoBehaviour
 				}
 				break;
 			case BuildingConfiguration.BUILDING_TYPE_TRASH:
-				OfferClearing();
+				PulseThisBuilding();
+				OfferClearing("Trash");
 				break;
 		}
 	}
 
 	/// <summary>
-	/// Trash is cleared with the tool of its finalize cost, which pays the finalize reward.
+	/// Trash and dead trees are cleared with the tool of their finalize cost, which pays the
+	/// finalize reward.
 	/// </summary>
-	private void OfferClearing()
+	protected void OfferClearing(string source)
 	{
-		var cost = GameConfiguration.GetBuildingFinalizeCost(userBuilding.building_id);
-		if (cost.Count == 0) return;
-		PulseThisBuilding();
-		GameManager.instance.GUI.ShowBottomPanelForCropsAndAnimals(this, cost[0].item_id.ToString(), () =>
+		var cutCost = GameConfiguration.GetBuildingFinalizeCost(userBuilding.building_id);
+		// Only the first cost entry's item is shown as the cutting tool; the whole cost list
+		// is still charged.
+		var finalizeToolId = cutCost[0].item_id;
+		GameManager.instance.GUI.ShowBottomPanelForCropsAndAnimals(this, finalizeToolId.ToString(), () =>
 		{
-			GameManager.instance.gameState.TryToBuy(cost, "Trash", userBuilding.building_id.ToString(), () =>
+			GameManager.instance.gameState.TryToBuy(cutCost, source, userBuilding.building_id.ToString(), () =>
 			{
-				SoundPlayer.instance.PlayTrashSound(cost[0].item_id);
+				SoundPlayer.instance.PlayTrashSound(finalizeToolId);
+
 				var reward = GameConfiguration.GetBuildingFinalizeReward(userBuilding.building_id);
-				GameManager.instance.gameState.AddItems(reward, "Trash", userBuilding.building_id);
+
+				GameManager.instance.gameState.AddItems(reward, source, userBuilding.building_id);
 				FlyingIcon.AnimateIcons(reward, transform);
+
+				// A tree's record is deleted from treesHolder before the building goes, so no
+				// orphan UserTree stays behind.
 				RemoveBuilding();
 				GameManager.instance.GUI.HideAllPanels();
 			}, true, false, false, "rewardedVideo");
@@ -232,9 +238,11 @@ public class Building : MonoBehaviour
 		PulseWithBlack(false);
 	}
 
+	/// <summary>
+	/// The black pulse is art alone; nothing here shows it.
+	/// </summary>
 	public void PulseWithBlack(bool isPulsing)
 	{
-		IsPulsing = isPulsing;
 	}
 
 	/// <summary>

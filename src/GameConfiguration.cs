@@ -42,10 +42,6 @@ public static class GameConfiguration
 	public static StateHolder<MineRewardConfiguration> mineRewardConfiguration;
 	public static StateHolder<Region> regionsConfiguration;
 	public static StateHolder<SpecialOrderConfiguration> specialOrderConfiguration;
-	public static StateHolder<FriendsOrderConfiguration> friendsOrderConfiguration;
-	public static StateHolder<JewelryOrderConfiguration> jewelryOrderConfiguration;
-	public static StateHolder<JewelryOrderCostConfiguration> jewelryOrderCostConfiguration;
-	public static StateHolder<JewelryOrderRewardConfiguration> jewelryOrderRewardConfiguration;
 	public static StateHolder<HeroConfiguration> heroConfiguration;
 	public static StateHolder<HeroOrderTextConfiguration> heroOrderTextConfiguration;
 	public static StateHolder<HeroRewardStringConfiguration> heroRewardStringConfiguration;
@@ -101,10 +97,6 @@ public static class GameConfiguration
 		mineRewardConfiguration = Load<MineRewardConfiguration>("mine_rewards");
 		regionsConfiguration = Load<Region>("regions");
 		specialOrderConfiguration = Load<SpecialOrderConfiguration>("special_orders");
-		friendsOrderConfiguration = Load<FriendsOrderConfiguration>("friends_orders");
-		jewelryOrderConfiguration = Load<JewelryOrderConfiguration>("jewelry_orders");
-		jewelryOrderCostConfiguration = Load<JewelryOrderCostConfiguration>("jewelry_order_cost");
-		jewelryOrderRewardConfiguration = Load<JewelryOrderRewardConfiguration>("jewelry_order_rewards");
 		heroConfiguration = Load<HeroConfiguration>("heroes");
 		heroOrderTextConfiguration = Load<HeroOrderTextConfiguration>("hero_order_texts");
 		heroRewardStringConfiguration = Load<HeroRewardStringConfiguration>("hero_reward_strings");

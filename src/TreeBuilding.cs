@@ -39,28 +39,7 @@ public class TreeBuilding : Building
 
 		if (isDead)
 		{
-			var cutCost = GameConfiguration.GetBuildingFinalizeCost(userBuilding.building_id);
-			// Only the first cost entry's item is shown as the cutting tool; the whole cost list
-			// is still charged.
-			var finalizeToolId = cutCost[0].item_id;
-			GameManager.instance.GUI.ShowBottomPanelForCropsAndAnimals(this, finalizeToolId.ToString(), () =>
-			{
-				GameManager.instance.gameState.TryToBuy(cutCost,"Tree",userBuilding.building_id.ToString(), () =>
-				{
-					SoundPlayer.instance.PlayTrashSound(finalizeToolId);
-
-					var reward = GameConfiguration.GetBuildingFinalizeReward(userBuilding.building_id);
-
-					GameManager.instance.gameState.AddItems(reward,"Tree", userBuilding.building_id);
-					FlyingIcon.AnimateIcons(reward, transform);
-
-					// The tree record is deleted from treesHolder before the building goes, so no
-					// orphan UserTree stays behind.
-					RemoveBuilding();
-					GameManager.instance.GUI.HideAllPanels();
-				}, true, false, false, "rewardedVideo");
-			});
-
+			OfferClearing("Tree");
 			return;
 		}
 

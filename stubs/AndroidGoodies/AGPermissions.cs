@@ -19,7 +19,6 @@ namespace DeadMosquito.AndroidGoodies
 
         public class PermissionRequestResult
         {
-            public string Permission;
             public PermissionStatus Status;
             public bool ShouldShowRequestPermissionRationale;
         }
@@ -35,7 +34,7 @@ namespace DeadMosquito.AndroidGoodies
             for (int i = 0; i < permissions.Length; i++)
             {
                 granted.Add(permissions[i]);
-                results[i] = new PermissionRequestResult { Permission = permissions[i], Status = PermissionStatus.Granted };
+                results[i] = new PermissionRequestResult { Status = PermissionStatus.Granted };
             }
             onRequestPermissionsResults(results);
         }

@@ -42,8 +42,8 @@ namespace Facebook.Unity
             if (callback != null)
             {
                 callback(user == null
-                    ? new FacebookResult("{\"cancelled\":true}", null, true)
-                    : new FacebookResult(new JsonObject { ["user_id"] = user[0].Key }.ToJsonString(), null, false));
+                    ? new FacebookResult("{\"cancelled\":true}", null)
+                    : new FacebookResult(new JsonObject { ["user_id"] = user[0].Key }.ToJsonString(), null));
             }
         }
 
@@ -58,8 +58,8 @@ namespace Facebook.Unity
             if (callback != null)
             {
                 callback(answer == null
-                    ? new FacebookResult("{\"error\":{\"message\":\"not logged in or unknown path\"}}", "not logged in or unknown path", false)
-                    : new FacebookResult(answer.ToJsonString(), null, false));
+                    ? new FacebookResult("{\"error\":{\"message\":\"not logged in or unknown path\"}}", "not logged in or unknown path")
+                    : new FacebookResult(answer.ToJsonString(), null));
             }
         }
 

@@ -3,17 +3,14 @@ namespace Facebook.Unity
 {
     class FacebookResult : ILoginResult, IGraphResult
     {
-        internal FacebookResult(string rawResult, string error, bool cancelled)
+        internal FacebookResult(string rawResult, string error)
         {
             RawResult = rawResult;
             Error = error;
-            Cancelled = cancelled;
         }
 
         public string RawResult { get; }
 
         public string Error { get; }
-
-        public bool Cancelled { get; }
     }
 }

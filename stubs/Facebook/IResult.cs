@@ -6,7 +6,5 @@ namespace Facebook.Unity
         string RawResult { get; }
 
         string Error { get; }
-
-        bool Cancelled { get; }
     }
 }

@@ -18,7 +18,7 @@ namespace Spine
             {
                 tracks.Add(null);
             }
-            TrackEntry entry = new TrackEntry(animationName, loop);
+            TrackEntry entry = new TrackEntry(loop);
             tracks[trackIndex] = entry;
             return entry;
         }

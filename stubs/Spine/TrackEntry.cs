@@ -4,13 +4,11 @@ namespace Spine
 {
     public class TrackEntry
     {
-        internal readonly string animationName;
         internal readonly bool loop;
         internal bool completed;
 
-        internal TrackEntry(string animationName, bool loop)
+        internal TrackEntry(bool loop)
         {
-            this.animationName = animationName;
             this.loop = loop;
         }
     }

@@ -1,14 +1,11 @@
 // Stand-in for Unity's UnityEngine.AndroidJavaObject (the engine is not here): answers Java calls as an Android 9 device
-// with auto-rotation on, records every call in Calls ("class.member"), and gives default(T) to calls it does not know.
+// with auto-rotation on, and gives default(T) to calls it does not know.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public class AndroidJavaObject : IDisposable
     {
-        public static readonly List<string> Calls = new List<string>();
-
         private readonly string _className;
 
         public AndroidJavaObject(string className)
@@ -43,7 +40,6 @@ namespace UnityEngine
         private T Answer<T>(string member, object[] args)
         {
             var call = _className + "." + member;
-            Calls.Add(call);
             object answer = null;
             switch (call)
             {

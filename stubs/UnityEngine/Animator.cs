@@ -1,20 +1,16 @@
-// Stand-in for Unity's UnityEngine.Animator (the engine is not here): nothing is animated; it records the state last played or faded to.
+// Stand-in for Unity's UnityEngine.Animator (the engine is not here): nothing is animated.
 namespace UnityEngine
 {
     public class Animator : Behaviour
     {
         public float speed { get; set; } = 1f;
 
-        public string CurrentState { get; private set; }
-
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
-            CurrentState = stateName;
         }
 
         public void CrossFade(string stateName, float normalizedTransitionDuration)
         {
-            CurrentState = stateName;
         }
 
         // There is no state machine, so triggers lead to no transition.

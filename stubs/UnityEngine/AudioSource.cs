@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.AudioSource (the engine is not here): silent; it holds its settings and whether it plays.
+// Stand-in for Unity's UnityEngine.AudioSource (the engine is not here): silent; it holds its settings.
 namespace UnityEngine
 {
     public class AudioSource : Behaviour
@@ -7,16 +7,12 @@ namespace UnityEngine
 
         public bool loop { get; set; }
 
-        public bool isPlaying { get; private set; }
-
         public void Play()
         {
-            isPlaying = true;
         }
 
         public void Stop()
         {
-            isPlaying = false;
         }
     }
 }

@@ -1,14 +1,9 @@
-// Stand-in for Unity's UnityEngine.Random (the engine is not here): Range over a System.Random, InitState to make runs repeatable.
+// Stand-in for Unity's UnityEngine.Random (the engine is not here): Range over a System.Random.
 namespace UnityEngine
 {
     public static class Random
     {
         private static System.Random _random = new System.Random();
-
-        public static void InitState(int seed)
-        {
-            _random = new System.Random(seed);
-        }
 
         // From 0 to 1, both included.
         public static float value

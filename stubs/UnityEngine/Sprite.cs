@@ -3,13 +3,9 @@ namespace UnityEngine
 {
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-
-        public Rect rect { get; private set; }
-
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect };
+            return new Sprite();
         }
     }
 }

@@ -1,6 +1,4 @@
 // Stand-in for Unity's UnityEngine.TextAsset (the engine is not here): the text of a data file.
-using System.Text;
-
 namespace UnityEngine
 {
     public class TextAsset : Object
@@ -15,10 +13,5 @@ namespace UnityEngine
         }
 
         public string text { get; }
-
-        public byte[] bytes
-        {
-            get { return Encoding.UTF8.GetBytes(text); }
-        }
     }
 }

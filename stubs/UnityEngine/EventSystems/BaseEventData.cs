@@ -3,11 +3,8 @@ namespace UnityEngine.EventSystems
 {
     public class BaseEventData
     {
-        protected EventSystem m_EventSystem;
-
         public BaseEventData(EventSystem eventSystem)
         {
-            m_EventSystem = eventSystem;
         }
     }
 }
