@@ -419,7 +419,7 @@ public class GameState {
 		return true;
 	}
 
-	public void AddItems<T>(List<T> items, string source = "Unknown", int sourceId = 0, bool meVisitingFriend = false, bool needsAnimation = true) {
+	public void AddItems<T>(List<T> items, string source = "Unknown", int sourceId = 0, bool meVisitingFriend = false) {
 
 		for(int i = 0; i < items.Count; i++) {			
 			Type type = items[i].GetType();

@@ -267,7 +267,7 @@ public class LevelUpWindow : Window
         _scrollView.GetComponent<ScrollRect>().horizontalNormalizedPosition = 0;
 
         // Rewards are granted every time Init runs, after the list is built.
-        GameManager.instance.gameState.AddItems(levelRewards, "Unknown", needsAnimation: false);
+        GameManager.instance.gameState.AddItems(levelRewards, "Unknown");
         AnalyticsProcessor.TrackLevelUp();
     }
 
