@@ -3,7 +3,7 @@
 // commands read from standard input, one a line; after each it prints what changed on screen.
 //   wait S | frames N            run frames for S seconds of virtual time / N frames
 //   tap PATH                     PATH = names from a root object down, e.g. GUI/DailyBonusWindow/takeButton. Its pointer-down
-//                                handlers get the press, then a Button is pressed (onClick); otherwise the first public
+//                                handlers get the press, then a Toggle flips or a Button is pressed (onClick); otherwise the first public
 //                                ProcessTouch() or OnClick() whose parameters are all optional is called, as the game's
 //                                touch handling does for a building or animal
 //   drag FROM TO                 a touch pressed on the object at FROM, moved to TO (an object path, or a map cell x,y) and
