@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 /// <summary>
 /// The ground the map stands on: it is panned and zoomed to show a place, and in edit mode it holds
@@ -27,6 +29,8 @@ public class BackgroundController : MonoBehaviour
 	private bool _dragging;
 	private int _grabX;
 	private int _grabY;
+	private bool _mapTouched;
+	private Vector2 _pressPosition;
 
 	void Awake()
 	{
@@ -40,12 +44,18 @@ public class BackgroundController : MonoBehaviour
 
 	/// <summary>
 	/// In edit mode one finger pressed on the selected building (on another one, it is selected
-	/// first) moves it with the pointer, snapped to the cell under the pointer.
+	/// first) moves it with the pointer, snapped to the cell under the pointer. Otherwise the map
+	/// takes the taps that do not land on the GUI.
 	/// </summary>
 	void Update()
 	{
-		if (!isEditMode || Input.touchCount != 1) return;
+		if (Input.touchCount != 1) return;
 		Touch touch = Input.GetTouch(0);
+		if (!isEditMode)
+		{
+			TakeTap(touch);
+			return;
+		}
 		Vector3 cell = Grid.scrToIso((Vector3)touch.position - GameManager.instance.location.transform.position);
 		int x = (int)cell.x, y = (int)cell.y;
 		if (touch.phase == TouchPhase.Began)
@@ -68,6 +78,43 @@ public class BackgroundController : MonoBehaviour
 		{
 			_dragging = false;
 		}
+	}
+
+	/// <summary>
+	/// A touch pressed on the map (a building, an animal, a land extension or the ground) notes
+	/// whether a panel was open; released where it was pressed, it hides the panels when the GUI
+	/// says they can go for what was touched, then the touched object answers the tap.
+	/// </summary>
+	private void TakeTap(Touch touch)
+	{
+		MainGUI gui = GameManager.instance.GUI;
+		GameObject over = ObjectUnder(touch.position);
+		if (touch.phase == TouchPhase.Began)
+		{
+			_mapTouched = over == null || over.GetComponentInParent<MainGUI>() == null;
+			_pressPosition = touch.position;
+			if (_mapTouched) gui.AnyPanelIsActiveOnTouchDown = gui.AnyPanelIsVisible();
+			return;
+		}
+		if (touch.phase != TouchPhase.Ended || !_mapTouched) return;
+		_mapTouched = false;
+		if (touch.position != _pressPosition) return;
+
+		Animal animal = over != null ? over.GetComponentInParent<Animal>() : null;
+		Building building = over != null && animal == null ? over.GetComponentInParent<Building>() : null;
+		Extension extension = over != null ? over.GetComponentInParent<Extension>() : null;
+		if (gui.CanHidePanels(building, animal)) gui.HideAllPanels();
+		if (animal != null) animal.OnClick();
+		else if (building != null) building.ProcessTouch();
+		else if (extension != null) extension.OnClick();
+	}
+
+	private static GameObject ObjectUnder(Vector2 position)
+	{
+		if (EventSystem.current == null) return null;
+		var hits = new List<RaycastResult>();
+		EventSystem.current.RaycastAll(new PointerEventData(EventSystem.current) { position = position }, hits);
+		return hits.Count > 0 ? hits[0].gameObject : null;
 	}
 
 	public void MoveToPosition(Vector3 worldPosition, float zoom)

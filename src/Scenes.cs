@@ -36,7 +36,7 @@ public static class Scenes
 				var terms = Object.Instantiate(Resources.Load<GameObject>("Windows/" + MainGUI.WINDOW_TERMS_OF_USE), fetcher.transform);
 				terms.name = MainGUI.WINDOW_TERMS_OF_USE;
 				terms.SetActive(false);
-				Show(fetcher);
+				Show(fetcher, Root("EventSystem", typeof(EventSystem), typeof(StandaloneInputModule)));
 				break;
 			case "Preloader":
 				Show(Root("SaveHolder", typeof(SaveHolder)), Root("Preloader", typeof(Preloader), typeof(ServerActions)));

@@ -37,7 +37,8 @@ public class BuildingJobsTests
         Window<MineWindow>(MainGUI.WINDOW_MINE).closeWindow(true);
         Tap(mine);
         for (int cart = 1; cart <= 3; cart++)
-            Press(MainGUI.WINDOW_MINE, "Cart" + cart);
+            if (Gui.GetWindow(MainGUI.WINDOW_MINE).transform.Find("Cart" + cart).gameObject.activeSelf)
+                Press(MainGUI.WINDOW_MINE, "Cart" + cart);
     }
 
     [Fact]

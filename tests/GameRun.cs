@@ -31,7 +31,7 @@ public static class GameRun
             // A first start waits for the terms of use: the player presses Accept.
             GameObject accept = GameObject.Find(TermsAccept);
             if (accept != null)
-                accept.GetComponent<Button>().onClick.Invoke();
+                Player.Tap(accept);
             PlayerLoop.RunFrame();
         }
         Assert.True(AtFarm, "the game did not reach the farm");
@@ -43,6 +43,8 @@ public static class GameRun
     /// <summary>Loads the first scene, as the program does, and runs no frame.</summary>
     public static void Launch(bool keepData = false)
     {
+        // The program that ran before ends: the game server keeps its clock.
+        GameServer.Server.Stop();
         PlayerLoop.Reset();
         // A new process starts with the game's statics as declared; one a run can leave set mid-flight.
         FlyingIcon.ExpForNewLevelIsFlying = false;

@@ -98,7 +98,7 @@ public class LifecycleTests
         GameRun.Wait(2 * GameConfiguration.GetRecipe(401).time);
         Assert.True(zzz.gameObject.activeSelf);
         Tap(mill);
-        Gui.Panels[MainGUI.CRAFT_PANEL].GetComponentsInChildren<CraftCard>().First(c => c.name.EndsWith("_ready")).OnPointerDown(null);
+        Tap(Gui.Panels[MainGUI.CRAFT_PANEL].GetComponentsInChildren<CraftCard>().First(c => c.name.EndsWith("_ready")));
         GameRun.Frames(2);
         Assert.True(Gui.FlyStorage.activeSelf);
         int capacity = GameConfiguration.GetBuilding(State.GetBuildingsByType(Building.WAREHOUSE)[0].building_id).specific_1;

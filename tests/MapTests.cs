@@ -56,20 +56,39 @@ public class MapTests
     }
 
     [Fact]
-    public void SeedSwipedOverAnEmptyBedGrowsAndIsPaid()
+    public void OneSwipeOverTwoBedsPlantsBothAndOneSickleSwipeHarvestsBoth()
     {
-        GameRun.Start();
-        BedBuilding bed = GameManager.instance.location.PlacedBuildings.Values.OfType<BedBuilding>().First(b => !b.IsGrowing);
+        Open();
+        BedBuilding[] beds = GameManager.instance.location.PlacedBuildings.Values.OfType<BedBuilding>().Where(b => !b.IsGrowing).Take(2).ToArray();
         SeedConfiguration wheat = GameConfiguration.seedConfiguration.list[0];
-        int seeds = GameRun.State.getItemCount(wheat.id);
+        int seeds = State.getItemCount(wheat.id);
 
-        bed.OnClick(true, wheat.getSeedItem().image, wheat.id);
-        GameRun.Frames(2);
+        Tap(beds[0]);
+        Player.Drag(Items()[0].gameObject, beds[0].gameObject, beds[1].gameObject);
+        Assert.All(beds, bed => Assert.True(bed.IsGrowing));
+        Assert.Equal(seeds - 2, State.getItemCount(wheat.id));
 
-        Assert.True(bed.IsGrowing);
-        Assert.Equal(seeds - 1, GameRun.State.getItemCount(wheat.id));
         GameRun.Wait(wheat.time + 1);
-        Assert.True(bed.IsReady);
+        Tap(beds[0]);
+        Player.Drag(Items()[0].gameObject, beds[0].gameObject, beds[1].gameObject);
+        GameRun.Frames(2);
+        Assert.All(beds, bed => Assert.False(bed.IsGrowing || bed.IsReady));
+        int crop = GameConfiguration.GetSeedReward(wheat.id).Where(r => r.item_id == wheat.id).Sum(r => r.item_count);
+        Assert.Equal(seeds - 2 + 2 * crop, State.getItemCount(wheat.id));
+    }
+
+    [Fact]
+    public void TapOnTheGroundClosesTheOpenPanelButATapOnItsOwnBedKeepsIt()
+    {
+        Open();
+        BedBuilding bed = Placed<BedBuilding>();
+        Tap(bed);
+        Assert.True(Gui.IsPanelVisible(MainGUI.BOTTOM_ITEMS_PANEL));
+
+        Tap(bed);
+        Assert.True(Gui.IsPanelVisible(MainGUI.BOTTOM_ITEMS_PANEL));
+        Player.Tap(null, Scenes.CellPosition(30, 30));
+        Assert.False(Gui.IsPanelVisible(MainGUI.BOTTOM_ITEMS_PANEL));
     }
 
     /// <summary>In edit mode the player drags the bed to the point given, then presses Apply.</summary>
@@ -77,7 +96,7 @@ public class MapTests
     {
         GameManager.instance.GUI.setMode(MainGUI.MODE_EDIT);
         Building bed = GameManager.instance.location.PlacedBuildings.Values.OfType<BedBuilding>().First();
-        Player.Drag(bed.gameObject, null, to);
+        Player.Drag(bed.gameObject, ((GameObject)null, to));
         GameManager.instance.GUI.editMode.applyButton.onClick.Invoke();
         GameRun.Frames(2);
         return bed;

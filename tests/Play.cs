@@ -21,12 +21,13 @@ public static class Play
         Gui.CloseAllWindowsNow();
         GameRun.Frames(2);
         for (ComixWindow comix; (comix = Gui.GetComponentInChildren<ComixWindow>()) != null; GameRun.Frames(2))
-            comix.closeButton.onClick.Invoke();
+            Press(comix.closeButton);
     }
 
-    public static void Tap(Building building)
+    /// <summary>The player's tap on a building, an animal or a button.</summary>
+    public static void Tap(Component target)
     {
-        building.ProcessTouch();
+        Player.Tap(target.gameObject);
         GameRun.Frames(2);
     }
 
@@ -40,11 +41,10 @@ public static class Play
         return Gui.GetWindow(name).GetComponent<T>();
     }
 
-    /// <summary>Presses a button: its listeners run, the editor's first.</summary>
+    /// <summary>The player's tap on a button: its listeners run, the editor's first.</summary>
     public static void Press(Button button)
     {
-        button.onClick.Invoke();
-        GameRun.Frames(2);
+        Tap(button);
     }
 
     /// <summary>Presses the button at path under the window.</summary>
@@ -61,7 +61,7 @@ public static class Play
     /// <summary>The player's drag of a bottom-panel item onto a building.</summary>
     public static void Swipe(Draggable item, Component target)
     {
-        Player.Drag(item.gameObject, target.gameObject, target.transform.position);
+        Player.Drag(item.gameObject, target.gameObject);
         GameRun.Frames(2);
     }
 

@@ -29,8 +29,7 @@ public class ProductionTests
 
         GameRun.Wait(GameConfiguration.GetRecipe(401).time);
         Tap(mill);
-        Card("_ready").OnPointerDown(null);
-        GameRun.Frames(2);
+        Tap(Card("_ready"));
         Assert.Equal(1, State.getItemCount(401));
         Assert.Empty(mill.userBuilding.crafts);
     }
@@ -45,13 +44,14 @@ public class ProductionTests
         Swipe(Items()[0], mill);
         var crafts = mill.userBuilding.crafts.ToArray();
         int secondFinish = crafts[1].finish_time, crystals = State.getItemCount(ItemConfiguration.ITEM_DIAMONDS);
+        Press(Card("_active").button);
         int left = crafts[0].finish_time - Helpers.GetCurrentTime();
-
         Press(Card("_active").finishButton);
         Assert.True(crafts[0].IsReady);
         Assert.Equal(secondFinish - left, crafts[1].finish_time);
         Assert.Equal(crystals - Helpers.GetSpeedUpCost(left), State.getItemCount(ItemConfiguration.ITEM_DIAMONDS));
 
+        Press(Card("_active").button);
         Press(Card("_active").cancelButton);
         Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_CANCEL_CRAFT));
         Press(MainGUI.WINDOW_CANCEL_CRAFT, "Buttons/GreenButton");

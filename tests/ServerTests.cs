@@ -10,7 +10,7 @@ public class ServerTests
     /// <summary>Enters a code in the settings window's promo field and presses its activate button.</summary>
     static ErrorWindow EnterPromo(string code)
     {
-        Play.OpenSettings().promoInput.text = code;
+        Player.Type(Play.OpenSettings().promoInput.gameObject, code);
         Play.Press(MainGUI.WINDOW_SETTINGS, "PromoButton");
         GameRun.Frames(5);
         var answer = GameManager.instance.GUI.GetWindow(MainGUI.WINDOW_ERROR);

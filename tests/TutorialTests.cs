@@ -33,6 +33,8 @@ public class TutorialTests
         Assert.True(Shown(MainGUI.COMIX_0));
         Assert.Equal(MainGUI.COMIX_0, engine.ClickableGuiElement.name);
         Assert.True(engine.EverythingIsBlocked);
+        Press(GameManager.instance.GUI.normalMode.shopButton);
+        Assert.False(GameManager.instance.GUI.IsWindowVisible(MainGUI.WINDOW_SHOP));
 
         Close(MainGUI.COMIX_0);
         Assert.True(engine.IsQuestCompleted("Tutorial_00"));

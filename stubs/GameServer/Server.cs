@@ -1,6 +1,7 @@
 // Stand-in for the game's server (there is none here): answers in process the requests ServerActions sends to
 // the game-server URLs (see WebRequestRouter), from the ServerStore file. A player is known by the "device"
-// parameter; the server time is the machine's unix time read at Install plus Time.realtimeSinceStartup.
+// parameter; the server time is the machine's unix time read at Install, or the clock the store kept from an earlier
+// run if that is later, plus Time.realtimeSinceStartup, so it never goes back.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,12 +23,28 @@ namespace GameServer
         public const int PROMO_EXPIRED = 4;
 
         static long _startTime;
+        static string _storePath;
 
         /// <summary>Routes the game-server URLs to this stand-in; call once before the first scene.</summary>
         public static void Install()
         {
-            _startTime = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - (long)Time.realtimeSinceStartup;
+            _storePath = ServerStore.FilePath;
+            long machineTime = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            _startTime = Math.Max(machineTime, ServerStore.Load().Clock) - (long)Time.realtimeSinceStartup;
             WebRequestRouter.GameServer = Handle;
+        }
+
+        /// <summary>Ends the run (the host calls it as the program ends): the store keeps the clock for the next run.</summary>
+        public static void Stop()
+        {
+            if (_storePath == null)
+            {
+                return;
+            }
+            var store = ServerStore.Load(_storePath);
+            store.Clock = Math.Max(store.Clock, Now);
+            store.Save();
+            _storePath = null;
         }
 
         public static long Now
@@ -40,6 +57,7 @@ namespace GameServer
             var parameters = method == "POST" ? form : ParseQuery(url);
             var store = ServerStore.Load();
             string answer = Answer(Param(parameters, "action"), parameters, store);
+            store.Clock = Math.Max(store.Clock, Now);
             store.Save();
             return (200, answer);
         }

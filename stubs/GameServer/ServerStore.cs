@@ -1,6 +1,6 @@
 // Stand-in for the game's server (there is none here): its data, one JSON file in persistentDataPath (or the file
 // GAME_SERVER_STORE names, so that players with their own data folders share one server) holding the users with
-// their saves, the friendships, the help requests and the promo codes (none unless put there).
+// their saves, the friendships, the help requests, the promo codes (none unless put there) and the server's clock.
 using System;
 using System.IO;
 using System.Linq;
@@ -19,13 +19,15 @@ namespace GameServer
         public static readonly JsonSerializerOptions JSON = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
         readonly JsonObject root;
+        readonly string path;
 
-        ServerStore(JsonObject root)
+        ServerStore(JsonObject root, string path)
         {
             this.root = root;
+            this.path = path;
         }
 
-        static string FilePath
+        public static string FilePath
         {
             get { return Environment.GetEnvironmentVariable("GAME_SERVER_STORE") ?? Path.Combine(Application.persistentDataPath, FILE_NAME); }
         }
@@ -41,9 +43,17 @@ namespace GameServer
         /// <summary>Rows {code, reward: [{item_id, item_count}], limit, expires, used_by: [user ids]}; limit and expires 0 for none.</summary>
         public JsonArray PromoCodes { get { return (JsonArray)root["promo_codes"]; } }
 
-        public static ServerStore Load()
+        /// <summary>The latest server time a run has reached on this store.</summary>
+        public long Clock
         {
-            var root = File.Exists(FilePath) ? JsonNode.Parse(File.ReadAllText(FilePath)) as JsonObject : null;
+            get { return Long(root["clock"]); }
+            set { root["clock"] = value; }
+        }
+
+        public static ServerStore Load(string path = null)
+        {
+            path = path ?? FilePath;
+            var root = File.Exists(path) ? JsonNode.Parse(File.ReadAllText(path)) as JsonObject : null;
             root = root ?? new JsonObject();
             foreach (var name in new[] { "users", "friends", "help_requests", "promo_codes" })
             {
@@ -56,12 +66,12 @@ namespace GameServer
             {
                 root["next_user_id"] = 1L;
             }
-            return new ServerStore(root);
+            return new ServerStore(root, path);
         }
 
         public void Save()
         {
-            File.WriteAllText(FilePath, root.ToJsonString(new JsonSerializerOptions(JSON) { WriteIndented = true }));
+            File.WriteAllText(path, root.ToJsonString(new JsonSerializerOptions(JSON) { WriteIndented = true }));
         }
 
         public static long Long(JsonNode node)

@@ -97,10 +97,11 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
             Hierarchy().Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToArray();
 
+        // Looks up the hierarchy for a component that is there: a made-on-demand child adds nothing here.
         public T GetComponentInParent<T>()
         {
             for (var t = transform; t != null; t = t.parent)
-                if (t.gameObject.GetComponent(typeof(T)) is T c) return c;
+                if (t.gameObject.components.OfType<T>().FirstOrDefault() is T c) return c;
             return default;
         }
 

@@ -2,13 +2,15 @@
 // virtual clock until the farm is ready (Scenes.FarmReady) or a window waits for a tap, and prints the screen, then plays
 // commands read from standard input, one a line; after each it prints what changed on screen.
 //   wait S | frames N            run frames for S seconds of virtual time / N frames
-//   tap PATH                     PATH = names from a root object down, e.g. GUI/DailyBonusWindow/takeButton. Its pointer-down
-//                                handlers get the press, then a Toggle flips or a Button is pressed (onClick); otherwise the first public
-//                                ProcessTouch() or OnClick() whose parameters are all optional is called, as the game's
-//                                touch handling does for a building or animal
-//   drag FROM TO                 a touch pressed on the object at FROM, moved to TO (an object path, or a map cell x,y) and
-//                                released there, one frame each, through Input and the EventSystem (which reports the
-//                                object under the pointer: FROM, then TO)
+//   tap POINT                    a touch pressed and released over POINT, one frame each, through Input and the EventSystem
+//                                (which reports the object under the pointer), so the game's input module decides what a
+//                                button or toggle gets, and the game's map handling what a building, an animal or the
+//                                ground gets. POINT = names from a root object down, e.g. GUI/DailyBonusWindow/takeButton,
+//                                or a map cell x,y (nothing under the pointer but the ground)
+//   drag FROM VIA... TO          a touch pressed on FROM, moved over each VIA and to TO (points as in tap) and released
+//                                there, one frame each
+//   type PATH TEXT               a tap on the input field at PATH, then, if it took the focus, TEXT as its text (the
+//                                device's keyboard)
 //   key NAME                     a key pressed for one frame (Input.GetKeyDown), e.g. key Escape
 //   network off|on               Application.internetReachability
 //   screen                       lists the active objects under the GUI roots (with MainGUI or any Text), the texts and
@@ -16,7 +18,7 @@
 //   log on|off                   Debug.Log lines on standard error
 //   pause | resume | quit        OnApplicationFocus(false) then OnApplicationPause(true) / OnApplicationPause(false) then
 //                                OnApplicationFocus(true), as Android sends them / OnApplicationQuit and exit; end of input quits too
-// tap, drag and key run one frame afterwards, so deferred work (Destroy, scene load, Start) is seen.
+// tap, drag, type and key run one frame afterwards, so deferred work (Destroy, scene load, Start) is seen.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -59,6 +61,7 @@ namespace UnityEngine
                 if (Application.QuitRequested) break;
             }
             PlayerLoop.Broadcast("OnApplicationQuit");
+            GameServer.Server.Stop();
             return 0;
         }
 
@@ -76,14 +79,16 @@ namespace UnityEngine
                     for (int i = int.Parse(rest); i > 0; i--) PlayerLoop.RunFrame();
                     break;
                 case "tap":
-                    Tap(FindObject(rest));
-                    PlayerLoop.RunFrame();
+                    var point = Point(rest);
+                    Tap(point.over, point.at);
                     break;
                 case "drag":
-                    var ends = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-                    var cell = ends[1].Split(',');
-                    if (cell.Length == 2) Drag(FindObject(ends[0]), null, Scenes.CellPosition(int.Parse(cell[0]), int.Parse(cell[1])));
-                    else Drag(FindObject(ends[0]), FindObject(ends[1]), FindObject(ends[1]).transform.position);
+                    var points = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(Point).ToArray();
+                    Drag(points[0].over, points.Skip(1).ToArray());
+                    break;
+                case "type":
+                    var field = rest.Split(' ', 2);
+                    Type(FindObject(field[0]), field.Length > 1 ? field[1] : "");
                     break;
                 case "key":
                     Input.keysDown.Add(Enum.Parse<KeyCode>(rest, true));
@@ -126,45 +131,60 @@ namespace UnityEngine
             return found.gameObject;
         }
 
-        static void Tap(GameObject target)
+        // A point of a tap or drag: a map cell x,y (the ground's point, no object under it), or the object at a path and its position.
+        static (GameObject over, Vector3 at) Point(string point)
         {
-            if (!target.activeInHierarchy) throw new InvalidOperationException(target.name + " is not active");
-            // A press reaches the object's pointer-down handlers first, then its Button.
-            bool pointed = EventSystems.ExecuteEvents.Execute<EventSystems.IPointerDownHandler>(target,
-                handler => handler.OnPointerDown(new EventSystems.PointerEventData(null)));
-            var button = target.components.OfType<Button>().FirstOrDefault();
-            var toggle = target.components.OfType<Toggle>().FirstOrDefault();
-            if (toggle != null)
-            {
-                toggle.OnPointerClick(new EventSystems.PointerEventData(null));
-                return;
-            }
-            if (pointed && button == null) return;
-            if (button != null)
-            {
-                if (!button.interactable) Console.WriteLine("(" + target.name + " is not interactable)");
-                button.Press();
-                return;
-            }
-            var handler = new[] { "ProcessTouch", "OnClick" }
-                .SelectMany(name => target.GetComponents<Component>().SelectMany(c => c.GetType().GetMethods()
-                    .Where(m => m.Name == name && m.GetParameters().All(p => p.IsOptional)).Select(m => (c, m))))
-                .FirstOrDefault();
-            if (handler.m == null) throw new InvalidOperationException(target.name + " has no Button, ProcessTouch() or OnClick()");
-            handler.m.Invoke(handler.c, handler.m.GetParameters().Select(p => Type.Missing).ToArray());
+            var cell = point.Split(',');
+            if (cell.Length == 2 && int.TryParse(cell[0], out int x) && int.TryParse(cell[1], out int y)) return (null, Scenes.CellPosition(x, y));
+            var target = FindObject(point);
+            return (target, target.transform.position);
         }
 
-        // A one-finger drag: pressed on from, moved to the end point over the object to (none for a bare map cell),
-        // released there, then a frame to settle.
-        public static void Drag(GameObject from, GameObject to, Vector3 end)
+        // A one-finger tap on the object: pressed and released over it at its position, then a frame to settle.
+        public static void Tap(GameObject target)
+        {
+            Tap(target, target.transform.position);
+        }
+
+        public static void Tap(GameObject target, Vector3 at)
+        {
+            if (target != null && !target.activeInHierarchy) throw new InvalidOperationException(target.name + " is not active");
+            var button = target == null ? null : target.components.OfType<Selectable>().FirstOrDefault();
+            if (button != null && !button.interactable) Console.WriteLine("(" + target.name + " is not interactable)");
+            Touch(TouchPhase.Began, at, target);
+            Touch(TouchPhase.Ended, at, target);
+            PlayerLoop.RunFrame();
+        }
+
+        // The device's keyboard: it opens when a tap gives the input field the focus, and sets its text.
+        public static void Type(GameObject target, string text)
+        {
+            var field = target.components.OfType<InputField>().FirstOrDefault();
+            if (field == null) throw new InvalidOperationException(target.name + " is no input field");
+            Tap(target);
+            if (EventSystems.EventSystem.current == null || EventSystems.EventSystem.current.currentSelectedGameObject != target)
+                throw new InvalidOperationException(target.name + " did not take the focus");
+            field.text = text;
+            PlayerLoop.RunFrame();
+        }
+
+        // A one-finger drag: pressed on from, moved over each object at its point (none for a bare map cell), one frame
+        // each, released at the last, then a frame to settle.
+        public static void Drag(GameObject from, params (GameObject over, Vector3 at)[] points)
         {
             if (!from.activeInHierarchy) throw new InvalidOperationException(from.name + " is not active");
             Vector2 start = from.transform.position;
-            if (start == (Vector2)end) end += new Vector3(1, 0, 0);
             Touch(TouchPhase.Began, start, from);
-            Touch(TouchPhase.Moved, end, to);
-            Touch(TouchPhase.Ended, end, to);
+            foreach (var point in points)
+                Touch(TouchPhase.Moved, start == (Vector2)point.at ? point.at + new Vector3(1, 0, 0) : point.at, point.over);
+            var end = points[points.Length - 1];
+            Touch(TouchPhase.Ended, start == (Vector2)end.at ? end.at + new Vector3(1, 0, 0) : end.at, end.over);
             PlayerLoop.RunFrame();
+        }
+
+        public static void Drag(GameObject from, params GameObject[] over)
+        {
+            Drag(from, over.Select(o => (o, o.transform.position)).ToArray());
         }
 
         // One frame with one finger at a screen point in that phase; the EventSystem reports over as under it.
@@ -184,7 +204,7 @@ namespace UnityEngine
         }
 
         // One line per active object under the GUI roots: its path, its Text's content, and [Button] on buttons, [Toggle on]
-        // or [Toggle off] on toggles and [Drag] on what can be dragged.
+        // or [Toggle off] on toggles, [Input] on input fields (with their text) and [Drag] on what can be dragged.
         static List<string> Listing()
         {
             var lines = new List<string>();
@@ -198,10 +218,13 @@ namespace UnityEngine
         {
             var text = t.gameObject.components.OfType<Text>().FirstOrDefault();
             var toggle = t.gameObject.components.OfType<Toggle>().FirstOrDefault();
+            var field = t.gameObject.components.OfType<InputField>().FirstOrDefault();
             string mark = t.gameObject.components.OfType<Button>().Any() ? " [Button]"
                 : toggle != null ? (toggle.isOn ? " [Toggle on]" : " [Toggle off]")
+                : field != null ? " [Input]"
                 : t.gameObject.components.OfType<EventSystems.IDragHandler>().Any() ? " [Drag]" : "";
-            lines.Add(path + mark + (text != null ? " \"" + text.text.Replace("\n", "\\n") + "\"" : ""));
+            string shown = text != null ? text.text : field != null ? field.text : null;
+            lines.Add(path + mark + (shown != null ? " \"" + shown.Replace("\n", "\\n") + "\"" : ""));
             foreach (Transform child in t)
                 if (child.gameObject.activeSelf) AddLines(child, path + "/" + child.name, lines);
         }
