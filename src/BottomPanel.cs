@@ -6,8 +6,8 @@ using UnityEngine.UI;
 /// <summary>
 /// The bottom panel for a building: a row of items (seeds, recipes, mine tools) or the single tool
 /// used on crops and animals. An item is dragged over the map: a seed or a tool is swiped over each
-/// building or animal it passes, a recipe or mine tool is taken by the panel's own building; let go,
-/// the item goes to the callback the building gave.
+/// building or animal it passes, a recipe, mine tool or clearing tool is taken by the panel's own
+/// building; let go, the item goes to the callback the building gave.
 /// </summary>
 public class BottomPanel : Panel
 {
@@ -47,13 +47,16 @@ public class BottomPanel : Panel
         _toolName = toolName;
         _toolCallback = callback;
         RemoveButtons();
+        // The clearing tool (the item of the building's finalize cost) is taken by this building only.
+        bool clearing = GameConfiguration.GetBuildingFinalizeCost(building.userBuilding.building_id)
+            .Exists(cost => cost.item_id.ToString() == toolName);
         AddItem(ITEM_PREFIX + toolName, over =>
         {
             Animal animal = over.GetComponentInParent<Animal>();
             Building target = over.GetComponentInParent<Building>();
             if (animal != null) animal.OnClick(true, toolName);
             else if (target != null) target.ProcessTouch(true, toolName);
-            return animal != null || target != null;
+            return animal != null || target != null && (!clearing || target == building);
         }, callback);
     }
 

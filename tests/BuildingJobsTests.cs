@@ -169,6 +169,36 @@ public class BuildingJobsTests
         Assert.False(bed.IsReady);
     }
 
+    /// <summary>The storage window's upgrade, paid with the finalize window's button given.</summary>
+    static void UpgradeWarehouse(string button)
+    {
+        Tap(Placed<WarehouseBuilding>());
+        Press(MainGUI.WINDOW_STORAGE, "GreenButtonBig");
+        Press(MainGUI.WINDOW_FINALIZE, button);
+        Gui.CloseAllWindowsNow();
+        GameRun.Frames(2);
+    }
+
+    [Fact]
+    public void WarehouseGoesFromItsSecondLevelToTheThirdForAVideoAndOnForTheNextLevelsCost()
+    {
+        Open();
+        var warehouse = State.GetBuildingsByType(Building.WAREHOUSE)[0];
+        Give(1054, 5);
+        Give(ItemConfiguration.ITEM_MONEY, 200);
+        UpgradeWarehouse("Buttons/GreenButtonBig");
+        Assert.Equal(2, warehouse.configuration.level);
+
+        UpgradeWarehouse("Buttons/VideoAdButton");
+        Assert.Equal(3, warehouse.configuration.level);
+
+        var cost = GameConfiguration.GetBuildingCost(warehouse.building_id + 1);
+        var have = cost.ToDictionary(c => c.item_id, c => State.getItemCount(c.item_id));
+        UpgradeWarehouse("Buttons/GreenButtonBig");
+        Assert.Equal(4, warehouse.configuration.level);
+        Assert.All(cost, c => Assert.Equal(have[c.item_id] - c.item_count, State.getItemCount(c.item_id)));
+    }
+
     [Fact]
     public void DocksSellASecondBoatFromTheLevelThatAllowsItForItsCost()
     {

@@ -127,15 +127,14 @@ public class ProductionTests
     }
 
     [Fact]
-    public void BushIsClearedWithTheAxeForItsReward()
+    public void AxeDroppedOnAnotherBuildingSpendsNothingAndClearsNothing()
     {
         Open();
         var bush = Placed<Building>("bush");
-        int axes = State.getItemCount(480), coins = State.getItemCount(ItemConfiguration.ITEM_MONEY);
+        int axes = State.getItemCount(480);
         Tap(bush);
-        Swipe(Items().Single(b => b.name == "Item480"), bush);
-        Assert.Equal(axes - 1, State.getItemCount(480));
-        Assert.Equal(coins + 5, State.getItemCount(ItemConfiguration.ITEM_MONEY));
-        Assert.DoesNotContain(bush.userBuilding, State.buildingsHolder.list);
+        Swipe(Items().Single(b => b.name == "Item480"), Placed<Building>("chief_house"));
+        Assert.Equal(axes, State.getItemCount(480));
+        Assert.Contains(bush.userBuilding, State.buildingsHolder.list);
     }
 }
