@@ -91,7 +91,8 @@ public class BackgroundController : MonoBehaviour
 		GameObject over = ObjectUnder(touch.position);
 		if (touch.phase == TouchPhase.Began)
 		{
-			_mapTouched = over == null || over.GetComponentInParent<MainGUI>() == null;
+			// The GUI and, while a window is shown, its overlay lie over the map.
+			_mapTouched = !gui.backgroundOverlay.activeInHierarchy && (over == null || over.GetComponentInParent<MainGUI>() == null);
 			_pressPosition = touch.position;
 			if (_mapTouched) gui.AnyPanelIsActiveOnTouchDown = gui.AnyPanelIsVisible();
 			return;

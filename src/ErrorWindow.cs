@@ -6,7 +6,8 @@ using UnityEngine.UI;
 /// A message with one confirming button; the "ErrorWindow" and "ExitWindow" prefabs both show it.
 /// The payload's strings go to line1..line3 in order: for an error the header, the message and
 /// the button caption; for the exit question the question, the confirm and the cancel captions.
-/// The button closes the window and then runs the callback; an empty-space tap only closes it.
+/// The button closes the window and then runs the callback. The exit window's cancel button and an
+/// empty-space tap only close it; the error window's prefab keeps it open until its button is pressed.
 /// </summary>
 public class ErrorWindow : Window
 {

@@ -584,12 +584,10 @@ public class GameManager : MonoBehaviour, IStoreListener
 								if (friends [i].HasField ("facebook_id") && !friends [i] ["facebook_id"].IsNull) {
 										var friendInfo = new JSONObject ();
 										friendInfo.AddField ("first_name", friends [i] ["username"].str);
-										friendInfo.AddField ("id", friends [i] ["facebook_id"].i.ToString ());
-										friendInfo.AddField ("picture", new JSONObject ("{\"data\":{\"url\":\"" + friends [i] ["userpic"].str + "\"}}"));
 										if (!facebookInfo.ContainsKey (friends [i] ["facebook_id"].i.ToString ())) {
 												friendPhotoWatingCount++;
 												facebookInfo.Add (friends [i] ["facebook_id"].i.ToString (), friendInfo);
-												StartCoroutine ("getFacebookProfilePicture", friendInfo);
+												StartCoroutine ("getFacebookProfilePicture", friends [i] ["facebook_id"].i.ToString ());
 										}
 								}
 						}

@@ -34,7 +34,8 @@ public class BuildingJobsTests
     /// <summary>Reopened, the mine shows a cart for each find (crystals fill none right after mining); picks them all.</summary>
     static void EmptyTheCarts(MineBuilding mine)
     {
-        Window<MineWindow>(MainGUI.WINDOW_MINE).closeWindow(true);
+        while (Gui.CurrentVisibleWindow != null)
+            TapOverlay();
         Tap(mine);
         for (int cart = 1; cart <= 3; cart++)
             if (Gui.GetWindow(MainGUI.WINDOW_MINE).transform.Find("Cart" + cart).gameObject.activeSelf)

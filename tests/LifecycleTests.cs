@@ -64,19 +64,52 @@ public class LifecycleTests
         Assert.Equal(expected, ReturnNotifications());
     }
 
+    /// <summary>The program ends as the game asked (Application.Quit): the host sends OnApplicationQuit.</summary>
+    static void HostQuits()
+    {
+        Assert.True(Application.QuitRequested);
+        PlayerLoop.Broadcast("OnApplicationQuit");
+    }
+
     [Fact]
-    public void FarmIsSavedEveryTwentySecondsAndOnQuitForTheNextStart()
+    public void FarmIsSavedEveryTwentySecondsAndWhenThePlayerLeavesThroughTheExitWindow()
     {
         Open();
         File.Delete(LocalSave);
         GameRun.Wait(21);
         Assert.True(File.Exists(LocalSave));
 
-        State.AddBuildingToStorage(1);
+        Player.Key(KeyCode.Escape);
+        GameRun.Wait(1);
+        Press(MainGUI.WINDOW_EXIT, "cancelButton");
+        Assert.False(Gui.IsWindowVisible(MainGUI.WINDOW_EXIT));
+        Assert.False(Application.QuitRequested);
+        State.AddItems(new List<UserItem> { new UserItem(ItemConfiguration.ITEM_MONEY, 7) }, "Test");
         string farm = StateTests.Farm(State);
-        PlayerLoop.Broadcast("OnApplicationQuit");
+        GameRun.Wait(1);
+        Player.Key(KeyCode.Escape);
+        GameRun.Wait(1);
+        Press(MainGUI.WINDOW_EXIT, "okButton");
+        HostQuits();
         GameRun.Start(keepData: true);
         Assert.Equal(farm, StateTests.Farm(State));
+    }
+
+    [Fact]
+    public void WithoutNetworkTheErrorWindowStaysUntilItsButtonClosesTheGameWithoutSaving()
+    {
+        Open();
+        Player.Network(false);
+        GameRun.Wait(6);
+        Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_ERROR));
+        string saved = File.ReadAllText(LocalSave);
+        State.AddItems(new List<UserItem> { new UserItem(ItemConfiguration.ITEM_MONEY, 7) }, "Test");
+
+        TapOverlay();
+        Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_ERROR));
+        Press(MainGUI.WINDOW_ERROR, "okButton");
+        HostQuits();
+        Assert.Equal(saved, File.ReadAllText(LocalSave));
     }
 
     [Fact]

@@ -87,60 +87,37 @@ public class RulesTests
     }
 
     [Fact]
-    public void LoadedBoatSpedUpWithCrystalsBringsTheItemsSellPrice()
+    public void LoadedBoatSpedUpWithCrystalsPaysItsRewardOfCoinsAnItemAndAMineToolOnce()
     {
-        GameRun.Start();
+        Open();
         var state = GameRun.State;
         var boat = state.boatsHolder.list.Single(b => b.index == 0);
         Assert.InRange(boat.cost.Count, 3, 5);
         state.AddItems(boat.cost.Select(box => new UserItem(box.item_id, box.need_item_count)).ToList(), "Test");
-        GameManager.instance.GUI.showWindow(MainGUI.WINDOW_DOCK);
-        GameRun.Frames(2);
+        Tap(Placed<DockBuilding>());
         var docks = Window<DocksWindow>(MainGUI.WINDOW_DOCK);
         for (int i = 1; i <= boat.cost.Count; i++)
         {
-            docks.transform.Find("Mask/Ship1/ShipBack/Mask/BoxesGroup/Boxes/BoxesX" + boat.cost.Count + "/ShipBox" + i).GetComponent<Button>().onClick.Invoke();
+            Press(docks.transform.Find("Mask/Ship1/ShipBack/Mask/BoxesGroup/Boxes/BoxesX" + boat.cost.Count + "/ShipBox" + i).GetComponent<Button>());
             Press(MainGUI.WINDOW_DOCK, "LoadPanel/GreenButton");
         }
         Assert.True(boat.start_time > 0);
 
         int crystals = state.getItemCount(ItemConfiguration.ITEM_DIAMONDS);
         int cost = Helpers.GetSpeedUpCost(boat.finish_time - Helpers.GetCurrentTime());
-        int coins = state.getItemCount(ItemConfiguration.ITEM_MONEY);
         Press(MainGUI.WINDOW_DOCK, "SpeedUp1/GreenButton");
-        Press(MainGUI.WINDOW_DOCK, "Mask/Ship1/ShipFront");
-
         Assert.Equal(crystals - cost, state.getItemCount(ItemConfiguration.ITEM_DIAMONDS));
-        int sellPrice = boat.cost.Sum(box => GameConfiguration.GetItem(box.item_id).sell_price * box.need_item_count);
-        Assert.Equal(coins + sellPrice, state.getItemCount(ItemConfiguration.ITEM_MONEY));
-        Assert.DoesNotContain(boat, state.boatsHolder.list);
-        Assert.Equal(0, state.boatsHolder.list.Single(b => b.index == 0).start_time);
-    }
-
-    [Fact]
-    public void ReturnedBoatPaysItsRewardOfCoinsAnItemAndAMineToolOnce()
-    {
-        Open();
-        var state = GameRun.State;
-        var boat = state.boatsHolder.list.Single(b => b.index == 0);
-        state.AddItems(boat.cost.Select(box => new UserItem(box.item_id, box.need_item_count)).ToList(), "Test");
-        Tap(Placed<DockBuilding>());
-        var docks = Window<DocksWindow>(MainGUI.WINDOW_DOCK);
-        for (int i = 1; i <= boat.cost.Count; i++)
-        {
-            docks.transform.Find("Mask/Ship1/ShipBack/Mask/BoxesGroup/Boxes/BoxesX" + boat.cost.Count + "/ShipBox" + i).GetComponent<Button>().onClick.Invoke();
-            Press(MainGUI.WINDOW_DOCK, "LoadPanel/GreenButton");
-        }
-        docks.closeWindow(true);
-        GameRun.Wait(boat.finish_time - Helpers.GetCurrentTime() + 1);
-        Tap(Placed<DockBuilding>());
         Assert.Equal(3, boat.result.Count);
+        int sellPrice = boat.cost.Sum(box => GameConfiguration.GetItem(box.item_id).sell_price * box.need_item_count);
+        Assert.Contains(boat.result, r => r.item_id == ItemConfiguration.ITEM_MONEY && r.item_count == sellPrice);
         Assert.Contains(boat.result, r => ItemConfiguration.IsForMine(r.item_id));
         var counts = boat.result.ToDictionary(r => r.item_id, r => state.getItemCount(r.item_id));
 
         Press(MainGUI.WINDOW_DOCK, "Mask/Ship1/ShipFront");
 
         Assert.All(boat.result, r => Assert.Equal(counts[r.item_id] + r.item_count, state.getItemCount(r.item_id)));
+        Assert.DoesNotContain(boat, state.boatsHolder.list);
+        Assert.Equal(0, state.boatsHolder.list.Single(b => b.index == 0).start_time);
     }
 
     [Fact]

@@ -52,7 +52,7 @@ namespace UnityEngine
 
         public static string LastOpenedURL { get; private set; }
 
-        public static bool QuitRequested { get; private set; }
+        public static bool QuitRequested { get; internal set; }
 
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
 

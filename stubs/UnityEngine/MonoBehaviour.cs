@@ -11,7 +11,7 @@ namespace UnityEngine
 {
     public class MonoBehaviour : Behaviour
     {
-        static readonly ConcurrentDictionary<(Type, string, int), MethodInfo> methods = new ConcurrentDictionary<(Type, string, int), MethodInfo>();
+        static readonly ConcurrentDictionary<(Type, string, string), MethodInfo> methods = new ConcurrentDictionary<(Type, string, string), MethodInfo>();
 
         // awoken: Awake ran. running: OnEnable ran and OnDisable not since. started: Start ran.
         internal bool awoken, running, started;
@@ -55,22 +55,28 @@ namespace UnityEngine
             base.DestroyNow();
         }
 
-        // The method a message or a by-name call reaches: declared on the type or a base class, any access.
-        static MethodInfo FindMethod(Type type, string name, int parameters) => methods.GetOrAdd((type, name, parameters), key =>
+        // The method a message or a by-name call reaches: declared on the type or a base class, any access; of its
+        // overloads, the one whose parameters take the arguments, else the first that takes no more of them.
+        static MethodInfo FindMethod(Type type, string name, object[] args) =>
+            methods.GetOrAdd((type, name, string.Join(",", args.Select(a => a == null ? "null" : a.GetType().FullName))), key =>
         {
             for (var t = key.Item1; t != typeof(MonoBehaviour); t = t.BaseType)
             {
-                var m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .FirstOrDefault(x => x.Name == key.Item2 && x.GetParameters().Length <= key.Item3);
+                var found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                    .Where(x => x.Name == key.Item2 && x.GetParameters().Length <= args.Length).ToList();
+                var m = found.FirstOrDefault(x => Takes(x.GetParameters(), args)) ?? found.FirstOrDefault();
                 if (m != null) return m;
             }
             return null;
         });
 
+        static bool Takes(ParameterInfo[] parameters, object[] args) => parameters.Length == args.Length
+            && parameters.Select((p, i) => args[i] == null ? !p.ParameterType.IsValueType : p.ParameterType.IsInstanceOfType(args[i])).All(ok => ok);
+
         // Calls a message if the script has it; an exception is logged and the caller goes on, like Unity.
         internal object Send(string message, params object[] args)
         {
-            var m = FindMethod(GetType(), message, args.Length);
+            var m = FindMethod(GetType(), message, args);
             if (m == null) return null;
             try
             {
@@ -87,7 +93,7 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(string methodName, object value = null)
         {
-            if (FindMethod(GetType(), methodName, 1) == null)
+            if (FindMethod(GetType(), methodName, new[] { value }) == null)
             {
                 Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
                 return null;

@@ -91,13 +91,10 @@ namespace UnityEngine
                     Type(FindObject(field[0]), field.Length > 1 ? field[1] : "");
                     break;
                 case "key":
-                    Input.keysDown.Add(Enum.Parse<KeyCode>(rest, true));
-                    PlayerLoop.RunFrame();
-                    Input.keysDown.Clear();
-                    PlayerLoop.RunFrame();
+                    Key(Enum.Parse<KeyCode>(rest, true));
                     break;
                 case "network":
-                    Application.internetReachability = rest == "off" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
+                    Network(rest != "off");
                     break;
                 case "screen":
                     Listing().ForEach(Console.WriteLine);
@@ -138,6 +135,21 @@ namespace UnityEngine
             if (cell.Length == 2 && int.TryParse(cell[0], out int x) && int.TryParse(cell[1], out int y)) return (null, Scenes.CellPosition(x, y));
             var target = FindObject(point);
             return (target, target.transform.position);
+        }
+
+        // A key pressed for one frame, then a frame to settle.
+        public static void Key(KeyCode key)
+        {
+            Input.keysDown.Add(key);
+            PlayerLoop.RunFrame();
+            Input.keysDown.Clear();
+            PlayerLoop.RunFrame();
+        }
+
+        // The device's network switched on or off.
+        public static void Network(bool on)
+        {
+            Application.internetReachability = on ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
         }
 
         // A one-finger tap on the object: pressed and released over it at its position, then a frame to settle.

@@ -74,9 +74,12 @@ namespace UnityEngine
                 if (b.gameObject.activeInHierarchy) b.Send(message, args);
         }
 
-        // For tests: destroys every scene object, forgets loaded assets and restarts the clock.
+        // For tests: destroys every scene object, forgets loaded assets and restarts the clock, as a new start of the
+        // program on a device with its network on.
         public static void Reset()
         {
+            Application.QuitRequested = false;
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             foreach (var go in GameObject.sceneObjects.ToArray()) go.DestroyNow();
             behaviours.Clear();
             coroutines.Clear();

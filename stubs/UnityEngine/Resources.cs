@@ -3,7 +3,8 @@
 // the lengths of editor-made lists, "field = PATH" lines for a field's part that the editor laid deeper than the root,
 // "PATH [Toggle] => Component.Method [argument]" lines for the listeners the editor sets on the Button (or Toggle) at
 // PATH under the root, "." for the root itself, and "PATH Component field=value" lines for a component the editor put on
-// the child at PATH, with its text fields); loading it makes a blank placeholder asset (see Fill). Text files (.txt,
+// the child at PATH (or the one already there, on the root for "."), with the values of its text, number or bool
+// fields); loading it makes a blank placeholder asset (see Fill). Text files (.txt,
 // .json, .bytes) load as TextAsset; art is a blank placeholder.
 using System;
 using System.Collections;
@@ -99,9 +100,14 @@ namespace UnityEngine
             foreach (var c in prefab.components.ToArray()) Fill(c, 1, new[] { c.GetType() }, counts, places);
             foreach (var words in parts)
             {
-                var part = prefab.transform.Find(words[0], true).gameObject.AddComponent(ComponentType(words[1]));
+                var holder = words[0] == "." ? prefab : prefab.transform.Find(words[0], true).gameObject;
+                var partType = ComponentType(words[1]);
+                var part = holder.components.FirstOrDefault(partType.IsInstanceOfType) ?? holder.AddComponent(partType);
                 foreach (var field in words.Skip(2).Select(w => w.Split('=', 2)))
-                    part.GetType().GetField(field[0]).SetValue(part, field[1]);
+                {
+                    var info = part.GetType().GetField(field[0]);
+                    info.SetValue(part, Convert.ChangeType(field[1], info.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+                }
             }
             foreach (var line in listeners) AddListener(prefab, path, line);
             cache[(path, typeof(GameObject))] = prefab;
