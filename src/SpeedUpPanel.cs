@@ -58,7 +58,7 @@ public class SpeedUpPanel : Panel
         Animal = animal;
         Extension = extension;
         _pulsingBuilding = Building.CurrentlyPulsingBuilding;
-        _adButton.SetActive(AdsHelpers.HasVideoToPlay(Placement, false));
+        _adButton.SetActive(AdsHelpers.HasVideoToPlay(Placement));
         Update();
     }
 

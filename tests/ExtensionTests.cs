@@ -8,23 +8,23 @@ public class ExtensionTests
 {
     static Transform Finalize => Gui.GetWindow(MainGUI.WINDOW_FINALIZE).transform;
 
-    static void Tap(Extension extension)
-    {
-        extension.OnClick();
-        GameRun.Frames(2);
-    }
-
     static Extension OnMap(int name)
     {
         return GameManager.instance.location.Extensions.SingleOrDefault(e => e.configuration.name == name);
     }
 
-    /// <summary>The cell a new bed brought onto the given cell is left on, as edit mode takes it.</summary>
+    /// <summary>
+    /// The cell a bed bought in the shop, dragged onto the given cell and applied, is left on; the next bed
+    /// the shop then brings while the level allows more is discarded.
+    /// </summary>
     static int BedBroughtTo(int x, int y)
     {
-        var bed = GameManager.instance.location.PlaceNewBuilding(new UserBuilding(GameConfiguration.GetBuilding(1), x, y), new Vector2(x, y));
-        GameManager.instance.background.SelectedBuilding(bed);
-        GameManager.instance.background.discardCurrentBuilding();
+        PressShopCard(GameConfiguration.GetBuilding(1));
+        Building bed = GameManager.instance.background.currentlySelected;
+        Player.Drag(bed.gameObject, ((GameObject)null, Scenes.CellPosition(x, y)));
+        Press(Gui.editMode.applyButton);
+        if (Gui.currentGameMode == MainGUI.MODE_EDIT)
+            Press(Gui.editMode.discardButton);
         return bed.userBuilding.coords_x;
     }
 
@@ -51,7 +51,7 @@ public class ExtensionTests
         Assert.True(State.GetUserExtension(name).isBuilding);
 
         PlayerLoop.Broadcast("OnApplicationQuit");
-        GameRun.Start(keepData: true);
+        Open(keepData: true);
         extension = OnMap(name);
         Tap(extension);
         Assert.True(Gui.IsPanelVisible("SpeedUpPanel"));

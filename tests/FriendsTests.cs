@@ -50,7 +50,7 @@ public class FriendsTests
 
         Press(list, "HelpReward0", "Take");
         Assert.Equal(tickets + FriendsWindow.HELP_REWARD_TICKETS, GameRun.State.getItemCount(ItemConfiguration.ITEM_TICKET));
-        Assert.Empty(GameServer.ServerStore.Load().Helps);
+        Assert.Empty(GameManager.instance.helpRewards);
         Assert.Empty(Rows(list));
     }
 }

@@ -150,21 +150,29 @@ public class HeroesTests
     {
         Open();
         var state = GameRun.State;
-        var reward = new UserHeroRewards { hero_id = 1, hero_reward_type = HeroRewardGenerator.TYPE_ITEM, item_id = ItemConfiguration.ITEM_DIAMONDS, item_count = 3 };
-        state.heroRewards.add(reward);
-        Gui.UpdateDiaryIndicator();
-        int crystals = state.getItemCount(ItemConfiguration.ITEM_DIAMONDS);
+        var order = state.ordersHolder.list[0];
+        int reputation = order.result.Single(r => ItemConfiguration.IsHeroReputation(r.item_id)).item_id;
+        // The hero's first hearts brought all its letters, read already; the order fills the next heart.
+        while (!state.AllLettersTaken(HeroConfiguration.HeroReputationToHeroId(reputation)))
+            state.AddItems(new List<UserItem> { new UserItem(reputation, 100) }, "Test");
+        state.heroRewards.list.ForEach(letter => letter.is_taken = 1);
+        state.AddItems(new List<UserItem> { new UserItem(reputation, 90) }, "Test");
+        Deliver(order);
+        var reward = state.heroRewards.list.Last();
+        Assert.Equal(HeroRewardGenerator.TYPE_ITEM, reward.hero_reward_type);
+        Assert.True(Gui.DiaryIndicator.gameObject.activeSelf);
+        int items = state.getItemCount(reward.item_id), index = state.heroRewards.list.IndexOf(reward);
         Gui.normalMode.diaryButton.onClick.Invoke();
         GameRun.Frames(2);
-        var row = Window<DiaryWindow>(MainGUI.WINDOW_DIARY).rewardsContainer.GetChild(0);
-        Assert.Contains("3 ", row.GetComponent<Text>().text);
+        var row = Window<DiaryWindow>(MainGUI.WINDOW_DIARY).rewardsContainer.GetChild(index);
+        Assert.Contains(reward.item_count + " ", row.GetComponent<Text>().text);
 
         row.GetComponent<Button>().onClick.Invoke();
         GameRun.Frames(2);
 
         Assert.Equal(1, reward.is_taken);
-        Assert.Equal(crystals + 3, state.getItemCount(ItemConfiguration.ITEM_DIAMONDS));
+        Assert.Equal(items + reward.item_count, state.getItemCount(reward.item_id));
         Assert.False(Gui.DiaryIndicator.gameObject.activeSelf);
-        Assert.Null(Window<DiaryWindow>(MainGUI.WINDOW_DIARY).rewardsContainer.GetChild(0).GetComponent<Button>());
+        Assert.Null(Window<DiaryWindow>(MainGUI.WINDOW_DIARY).rewardsContainer.GetChild(index).GetComponent<Button>());
     }
 }

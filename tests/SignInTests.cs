@@ -31,7 +31,7 @@ public class SignInTests
             Assert.True(FacebookHelpers.IsConnected());
             Assert.Equal("Anna", settings.FacebookLoggedUserName.GetComponent<Text>().text);
             Assert.Equal(crystals + 5, Crystals);
-            Assert.NotNull(GameServer.ServerStore.Load().FindUserByFacebook("1001"));
+            Assert.Equal(1001, SaveHolder.instance.UserFBId);
 
             PressFacebook();
             Assert.False(FacebookHelpers.IsConnected());
@@ -42,6 +42,28 @@ public class SignInTests
         finally
         {
             Environment.SetEnvironmentVariable("FB_USER", null);
+        }
+    }
+
+    [Fact]
+    public void GooglePlaySignInShowsThePlayersNameAndSignOutHidesIt()
+    {
+        Environment.SetEnvironmentVariable("GOOGLE_PLAY_USER", "Vera");
+        try
+        {
+            Open();
+            var settings = OpenSettings();
+            Press(settings.GooglePlayLogInButton.GetComponent<Button>());
+            Assert.True(settings.GooglePlayLoggedUseName.activeSelf);
+            Assert.Equal("Vera", settings.GooglePlayLoggedUseName.GetComponent<Text>().text);
+
+            Press(settings.GooglePlayLogOutButton.GetComponent<Button>());
+            Assert.False(settings.GooglePlayLoggedUseName.activeSelf);
+            Assert.True(settings.GooglePlayLogInButton.activeSelf);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("GOOGLE_PLAY_USER", null);
         }
     }
 
