@@ -34,8 +34,7 @@ public class BuildingJobsTests
     /// <summary>Reopened, the mine shows a cart for each find (crystals fill none right after mining); picks them all.</summary>
     static void EmptyTheCarts(MineBuilding mine)
     {
-        while (Gui.CurrentVisibleWindow != null)
-            TapOverlay();
+        CloseWindows();
         Tap(mine);
         for (int cart = 1; cart <= 3; cart++)
             if (Gui.GetWindow(MainGUI.WINDOW_MINE).transform.Find("Cart" + cart).gameObject.activeSelf)

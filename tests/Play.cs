@@ -12,6 +12,9 @@ public static class Play
 {
     public static MainGUI Gui => GameManager.instance.GUI;
 
+    /// <summary>The level from which the friends button shows.</summary>
+    public const int FriendsLevel = 7;
+
     public static GameState State => GameRun.State;
 
     /// <summary>A new game (keepData: on the data folder already set) with the daily bonus closed and the tutorial's comix tapped away.</summary>
@@ -74,43 +77,63 @@ public static class Play
         GameRun.Frames(2);
     }
 
+    /// <summary>The orders window opened with the truck button, the order's pin pressed on its map.</summary>
+    public static OrdersWindow OpenOrder(UserOrder order)
+    {
+        Press(Gui.normalMode.truckButton);
+        var orders = Window<OrdersWindow>(MainGUI.WINDOW_ORDERS);
+        Press(orders.regions[order.region].pins[order.pin].pinObject.GetComponentInChildren<Button>());
+        return orders;
+    }
+
     /// <summary>Adds the order's items, sends it and unloads the truck when it is back.</summary>
     public static void Deliver(UserOrder order)
     {
         State.AddItems(order.cost.Select(cost => new UserItem(cost.item_id, cost.item_count)).ToList(), "Test");
-        State.SendOrder(order, () => GameManager.instance.Truck.SendAway(order));
-        GameRun.Wait(Truck.TRIP_TIME);
-        GameManager.instance.Truck.OnClick(false);
+        OpenOrder(order);
+        Press(MainGUI.WINDOW_ORDERS, "ButtonActive");
+        Gui.CloseAllWindowsNow();
+        GameRun.Wait(OrdersWindow.ORDER_TRIP_TIME / 1000 + 1);
+        Press(Gui.normalMode.truckButton);
         GameRun.Wait(3);
     }
 
     public static SettingsWindow OpenSettings()
     {
-        Gui.showWindow(MainGUI.WINDOW_SETTINGS);
-        GameRun.Frames(2);
+        Press(Gui.normalMode.transform.Find("BottomGUI/Buttons/SettingsButton").GetComponent<Button>());
         return Window<SettingsWindow>(MainGUI.WINDOW_SETTINGS);
     }
 
-    /// <summary>A new game whose game server's store setUp fills, and its friends window with the rows the server sends.</summary>
+    /// <summary>A new game at the level that shows the friends button, whose game server's store setUp fills, and its
+    /// friends window with the rows the server sends.</summary>
     public static Transform OpenFriends(System.Action<GameServer.ServerStore> setUp)
     {
         Open();
+        Give(ItemConfiguration.ITEM_EXP, GameConfiguration.levels.dict[FriendsLevel].exp);
         var store = GameServer.ServerStore.Load();
         setUp(store);
         store.Save();
-        GameManager.instance.GetFriends(() => { });
+        // The game asks the server for the friends' info every FRIENDS_UPDATE_TIME seconds.
+        GameRun.Wait(GameManager.FRIENDS_UPDATE_TIME);
+        Gui.CloseAllWindowsNow();
+        Press(Gui.normalMode.friendsButton);
         GameRun.Frames(3);
-        Gui.showWindow(MainGUI.WINDOW_FRIENDS);
-        GameRun.Frames(2);
         return Window<FriendsWindow>(MainGUI.WINDOW_FRIENDS).friendsContainer;
     }
 
     /// <summary>Opens the shop (on the tab given) and presses the building's card.</summary>
-    public static void PressShopCard(BuildingConfiguration building, object tab = null)
+    public static void PressShopCard(BuildingConfiguration building, int tab = ShopWindow.TabIndexYard)
     {
-        Gui.showWindow(MainGUI.WINDOW_SHOP, tab);
-        GameRun.Frames(2);
+        Press(Gui.normalMode.shopButton);
+        Press(MainGUI.WINDOW_SHOP, "ShopTab" + tab);
         Press(Gui.GetWindow(MainGUI.WINDOW_SHOP).GetComponentsInChildren<ShopCard>().First(c => c.name == building.IconName).GetComponent<Button>());
+    }
+
+    /// <summary>The player's taps beside the windows on screen until none is left.</summary>
+    public static void CloseWindows()
+    {
+        for (int i = 0; i < 10 && Gui.CurrentVisibleWindow != null; i++)
+            TapOverlay();
     }
 
     /// <summary>The player's tap beside the open window, on the overlay, a second after it opened.</summary>

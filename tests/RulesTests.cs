@@ -71,16 +71,18 @@ public class RulesTests
     [Fact]
     public void DeliveredOrderPaysItsResultAndTheNextLevelUnlocksARegionAndALargerBoard()
     {
-        GameRun.Start();
+        Open();
         var state = GameRun.State;
-        state.AddItems(new List<UserItem> { new UserItem(ItemConfiguration.ITEM_EXP, GameConfiguration.levels.dict[2].exp) }, "Test");
+        Give(ItemConfiguration.ITEM_EXP, GameConfiguration.levels.dict[2].exp);
         Assert.Equal(2, state.getUserLevel());
         var order = state.ordersHolder.list[0];
         int coins = state.getItemCount(ItemConfiguration.ITEM_MONEY);
 
         Deliver(order);
 
-        Assert.Equal(coins + order.result.Single(r => r.item_id == ItemConfiguration.ITEM_MONEY).item_count, state.getItemCount(ItemConfiguration.ITEM_MONEY));
+        // The level-up window comes when the order's experience fills the bar, with the level's reward.
+        int levelReward = GameConfiguration.levelRewardConfiguration.list.Where(r => r.level_id == 2 && r.item_id == ItemConfiguration.ITEM_MONEY).Sum(r => r.item_count);
+        Assert.Equal(coins + order.result.Single(r => r.item_id == ItemConfiguration.ITEM_MONEY).item_count + levelReward, state.getItemCount(ItemConfiguration.ITEM_MONEY));
         Assert.Equal(new List<int> { 1, 2 }, OrdersGenerator.GetUnlockedRegions());
         Assert.Equal(2, state.achievementCounter.GetCount(25));
         AssertOrdersFit(state);
