@@ -26,8 +26,7 @@ public class GuiTests
         Open();
         Assert.All(MainGUI.AlwaysWindows, name => Assert.NotNull(Gui.GetWindow(name)));
 
-        Gui.showWindow(MainGUI.WINDOW_SETTINGS);
-        GameRun.Frames(2);
+        OpenSettings();
         Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_SETTINGS));
         Assert.Same(Gui.GetWindow(MainGUI.WINDOW_SETTINGS), Gui.CurrentVisibleWindow);
         Assert.True(Gui.backgroundOverlay.activeSelf);
@@ -60,8 +59,7 @@ public class GuiTests
     {
         Open();
         BedBuilding bed = GameManager.instance.location.PlacedBuildings.Values.OfType<BedBuilding>().First(b => !b.IsGrowing);
-        bed.ProcessTouch();
-        GameRun.Frames(2);
+        Tap(bed);
 
         Assert.True(Gui.IsPanelVisible(MainGUI.BOTTOM_ITEMS_PANEL));
         Draggable[] items = Items();
@@ -84,7 +82,7 @@ public class GuiTests
         AnimalConfiguration animal = GameConfiguration.GetAnimal(animals[0].userAnimal.animal_id);
         GameRun.State.AddItems(new List<ItemWithCount> { new ItemWithCount { item_id = animal.eat_item_id, item_count = animals.Length } }, "test", 0);
 
-        coop.ProcessTouch();
+        Tap(coop);
         Swipe(Items().Single(), coop);
 
         Assert.All(animals, a => Assert.False(a.userAnimal.isHungry));
@@ -96,8 +94,7 @@ public class GuiTests
     public void TruckButtonOpensTheOrdersWithAPinPerOrder()
     {
         Open();
-        Gui.TruckButtonClick();
-        GameRun.Frames(3);
+        Press(Gui.normalMode.truckButton);
 
         Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_ORDERS));
         Transform orders = Gui.GetWindow(MainGUI.WINDOW_ORDERS).transform;

@@ -53,8 +53,8 @@ public class LifecycleTests
             (GameManager.NOTIFICATION_DAY_4, GameManager.NOTIFICATION_DAY_4_HOURS), (GameManager.NOTIFICATION_DAY_5, GameManager.NOTIFICATION_DAY_5_HOURS) };
         Assert.Equal(expected, ReturnNotifications());
 
-        Gui.showWindow(MainGUI.WINDOW_FINALIZE);
-        GameRun.Frames(2);
+        Tap(Placed<WarehouseBuilding>());
+        Press(MainGUI.WINDOW_STORAGE, "GreenButtonBig");
         var storage = Gui.GetWindow(MainGUI.WINDOW_FINALIZE).transform.Find("StorageProgressBlock/StorageProgress/Label").GetComponent<Text>();
         State.AddItems(new List<UserItem> { new UserItem(100, 3) }, "Test");
         Resume();

@@ -11,7 +11,7 @@ public class MapTests
     [Fact]
     public void BuildingBoughtInTheShopIsPlacedOnAFreeCell()
     {
-        GameRun.Start();
+        Open();
         var location = GameManager.instance.location;
         Assert.All(GameRun.State.buildingsHolder.list, b => Assert.Equal(b.configuration.PrefabName + "_" + b.id, location.PlacedBuildings[b].name));
         Assert.IsType<BedBuilding>(location.GetBuildingByType(Bed.type));
@@ -27,8 +27,7 @@ public class MapTests
         Building selected = GameManager.instance.background.currentlySelected;
         Assert.Equal(MainGUI.MODE_EDIT, GameManager.instance.GUI.currentGameMode);
         UserBuilding bought = selected.userBuilding;
-        GameManager.instance.GUI.editMode.applyButton.onClick.Invoke();
-        GameRun.Frames(2);
+        Press(Gui.editMode.applyButton);
 
         Assert.Contains(bought, GameRun.State.buildingsHolder.list);
         Assert.Same(selected, location.PlacedBuildings[bought]);
@@ -42,7 +41,7 @@ public class MapTests
     [Fact]
     public void ShopRefusesABuildingTheCoinsDoNotCover()
     {
-        GameRun.Start();
+        Open();
         GameRun.State.DecreaseItems(new System.Collections.Generic.List<ItemWithCount> {
             new ItemWithCount { item_id = ItemConfiguration.ITEM_MONEY, item_count = GameRun.State.getItemCount(ItemConfiguration.ITEM_MONEY) - 5 } }, "test", "0");
         int buildings = GameRun.State.buildingsHolder.list.Count;
@@ -94,18 +93,17 @@ public class MapTests
     /// <summary>In edit mode the player drags the bed to the point given, then presses Apply.</summary>
     static Building MoveBed(Vector3 to)
     {
-        GameManager.instance.GUI.setMode(MainGUI.MODE_EDIT);
+        Press(Gui.normalMode.editorButton);
         Building bed = GameManager.instance.location.PlacedBuildings.Values.OfType<BedBuilding>().First();
         Player.Drag(bed.gameObject, ((GameObject)null, to));
-        GameManager.instance.GUI.editMode.applyButton.onClick.Invoke();
-        GameRun.Frames(2);
+        Press(Gui.editMode.applyButton);
         return bed;
     }
 
     [Fact]
     public void BuildingDraggedInEditModeStandsOnTheNewCellAtTheNextStart()
     {
-        GameRun.Start();
+        Open();
         UserBuilding bed = MoveBed(Scenes.CellPosition(30, 30)).userBuilding;
         Assert.Equal((30, 30), (bed.coords_x, bed.coords_y));
         PlayerLoop.Broadcast("OnApplicationQuit");
@@ -117,14 +115,14 @@ public class MapTests
     [Fact]
     public void BuildingDraggedOntoAnotherGoesBackToItsCellAndTheChiefHouseCannotBeStored()
     {
-        GameRun.Start();
+        Open();
         var chief = GameManager.instance.location.PlacedBuildings.Values.First(b => b.name.StartsWith("chief_house"));
         Building bed = GameManager.instance.location.PlacedBuildings.Values.OfType<BedBuilding>().First();
         var from = (bed.userBuilding.coords_x, bed.userBuilding.coords_y);
         MoveBed(chief.transform.position);
         Assert.Equal(from, (bed.userBuilding.coords_x, bed.userBuilding.coords_y));
 
-        GameManager.instance.GUI.setMode(MainGUI.MODE_EDIT);
+        Press(Gui.normalMode.editorButton);
         Play.Tap(chief);
         Assert.Same(chief, GameManager.instance.background.currentlySelected);
         Assert.False(GameManager.instance.GUI.editMode.storageButton.gameObject.activeSelf);

@@ -116,9 +116,11 @@ public class ProductionTests
         Open();
         var coop = Placed<AnimalBuilding>();
         Animal[] animals = coop.GetComponentsInChildren<Animal>();
-        foreach (Animal animal in animals)
-            animal.FeedAnimal();
-        GameRun.Wait(GameConfiguration.GetAnimal(animals[0].userAnimal.animal_id).time);
+        AnimalConfiguration chicken = GameConfiguration.GetAnimal(animals[0].userAnimal.animal_id);
+        Give(chicken.eat_item_id, animals.Length);
+        Tap(coop);
+        Swipe(Items().Single(), coop);
+        GameRun.Wait(chicken.time);
 
         Tap(coop);
         Swipe(Items().Single(), coop);
