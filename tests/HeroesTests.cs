@@ -25,8 +25,7 @@ public class HeroesTests
         Assert.Equal((HeroConfiguration.HeroReputationToHeroId(reputation), HeroRewardGenerator.TYPE_LETTER, 0), (reward.hero_id, reward.hero_reward_type, reward.is_taken));
         Assert.True(Gui.normalMode.diaryButton.transform.Find("Diary_Button_Book").gameObject.activeSelf);
         Assert.True(Gui.DiaryIndicator.gameObject.activeSelf);
-        Gui.normalMode.diaryButton.onClick.Invoke();
-        GameRun.Frames(2);
+        Press(Gui.normalMode.diaryButton);
         Assert.Equal(MainGUI.WINDOW_DIARY, Gui.CurrentVisibleWindow.name);
     }
 
@@ -49,8 +48,7 @@ public class HeroesTests
         Assert.True(Gui.normalMode.superHeroIndicator.gameObject.activeSelf);
         Assert.Equal(GameConfiguration.GetTranslation(GameConfiguration.heroConfiguration.dict[special.hero_id].name), Gui.normalMode.superHeroIndicator.label.text);
 
-        Gui.showWindow(MainGUI.WINDOW_ORDERS, order.id);
-        GameRun.Frames(3);
+        OpenOrder(order);
         Press(MainGUI.WINDOW_ORDERS, "ButtonActive");
 
         var dialog = Gui.DialogPanel.GetComponent<DialogPanel>();
@@ -60,8 +58,7 @@ public class HeroesTests
             Assert.True(Gui.DialogPanel.activeSelf);
             Assert.Equal(phrases[i.ToString()]["message"].str, dialog.phraseText.text);
             Assert.Equal(phrases[i.ToString()]["side"].n == 0, dialog.leftHero.gameObject.activeSelf);
-            dialog.nextButton.onClick.Invoke();
-            GameRun.Frames(2);
+            Press(dialog.nextButton);
         }
         Assert.False(Gui.DialogPanel.activeSelf);
         Assert.Equal(MainGUI.WINDOW_HERO, Gui.CurrentVisibleWindow.name);
@@ -75,10 +72,9 @@ public class HeroesTests
         Assert.True(panel.activeSelf);
         Assert.Equal(LanguageManager.Instance.GetTextValue("advicePopup_moreBeds"), panel.GetComponent<AdvicePanel>().text.text);
 
-        Gui.normalMode.shopButton.onClick.Invoke();
-        GameRun.Frames(2);
+        Press(Gui.normalMode.shopButton);
         Assert.False(panel.activeSelf);
-        Gui.CloseAllWindowsNow();
+        CloseWindows();
         GameRun.Wait(30);
         Assert.False(panel.activeSelf);
         GameRun.Wait(31);
@@ -97,8 +93,7 @@ public class HeroesTests
             Deliver(state.ordersHolder.list.First(o => o.IsNormal));
         Assert.Equal(SuitcaseSuperdeal.MIN_CRYSTALS_TO_BUY, deal.CrystalsCount);
 
-        Gui.normalMode.transform.Find("Actions/ActionBag/Icon").GetComponent<Button>().onClick.Invoke();
-        GameRun.Frames(2);
+        Press(Gui.normalMode.transform.Find("Actions/ActionBag/Icon").GetComponent<Button>());
         var window = Window<SuitcaseWindow>(MainGUI.WINDOW_SUITCASE);
         Assert.Equal(deal.CrystalsCount + "/" + SuitcaseSuperdeal.MAX_CRYSTALS, window.countLabel.text);
         Assert.True(window.buyButton.gameObject.activeSelf);
@@ -118,8 +113,8 @@ public class HeroesTests
         var exp = new List<UserItem> { new UserItem(ItemConfiguration.ITEM_EXP, GameConfiguration.levels.dict[3].exp) };
         GameRun.State.AddItems(exp, "Test");
         FlyingIcon.AnimateIcons(exp, Gui.normalMode.transform);
-        GameRun.Wait(3);
-        Gui.CurrentVisibleWindow.GetComponent<Window>().closeWindow();
+        GameRun.Wait(2);
+        TapOverlay();
         GameRun.Wait(1);
 
         Assert.Equal(MainGUI.WINDOW_LEVELUP, Gui.CurrentVisibleWindow.name);
@@ -129,13 +124,12 @@ public class HeroesTests
         Assert.Contains(GameManager.instance.GetImage(factory.IconName), Gui.CurrentVisibleWindow.GetComponentsInChildren<Image>().Select(i => i.sprite));
         var quest = GameRun.State.heroQuests.list.Single();
         Assert.Equal((factory.id, 0), (quest.building_id, quest.is_shown));
-        Gui.CurrentVisibleWindow.GetComponent<Window>().closeWindow();
+        TapOverlay();
         GameRun.Wait(1);
         var indicator = Gui.transform.Find("SafeAreaContainer/NormalModeGUI/LeftSidebar/QuestIndicator");
         Assert.True(indicator.gameObject.activeSelf);
 
-        indicator.GetComponent<Button>().onClick.Invoke();
-        GameRun.Frames(2);
+        Press(indicator.GetComponent<Button>());
 
         Assert.Equal(MainGUI.WINDOW_HERO, Gui.CurrentVisibleWindow.name);
         var share = Window<HeroShareWindow>(MainGUI.WINDOW_HERO);
@@ -162,13 +156,11 @@ public class HeroesTests
         Assert.Equal(HeroRewardGenerator.TYPE_ITEM, reward.hero_reward_type);
         Assert.True(Gui.DiaryIndicator.gameObject.activeSelf);
         int items = state.getItemCount(reward.item_id), index = state.heroRewards.list.IndexOf(reward);
-        Gui.normalMode.diaryButton.onClick.Invoke();
-        GameRun.Frames(2);
+        Press(Gui.normalMode.diaryButton);
         var row = Window<DiaryWindow>(MainGUI.WINDOW_DIARY).rewardsContainer.GetChild(index);
         Assert.Contains(reward.item_count + " ", row.GetComponent<Text>().text);
 
-        row.GetComponent<Button>().onClick.Invoke();
-        GameRun.Frames(2);
+        Press(row.GetComponent<Button>());
 
         Assert.Equal(1, reward.is_taken);
         Assert.Equal(items + reward.item_count, state.getItemCount(reward.item_id));

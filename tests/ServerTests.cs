@@ -64,7 +64,7 @@ public class ServerTests
 
         var answer = EnterPromo("NOSUCHCODE");
         Assert.Equal(LanguageManager.Instance.GetTextValue("promocode_check_desc_wrong"), answer.line2.text);
-        answer.okButton.onClick.Invoke();
+        Play.Press(answer.okButton);
         GameRun.Frames(5);
 
         Assert.Equal(before, StateTests.Farm(GameRun.State));
@@ -81,7 +81,7 @@ public class ServerTests
         var answer = EnterPromo("GIFT");
         Assert.Equal(LanguageManager.Instance.GetTextValue("promocode_check_desc_succes"), answer.line2.text);
         Assert.Equal(100, Coins);
-        answer.okButton.onClick.Invoke();
+        Play.Press(answer.okButton);
         GameRun.Frames(5);
         Assert.Equal(130, Coins);
     }

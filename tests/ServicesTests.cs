@@ -16,8 +16,7 @@ public class ServicesTests
     public void BankPurchaseIsDeclinedAndAnUnvalidatedReceiptGivesNothing()
     {
         Open();
-        Gui.ShowBankWithCrystals();
-        GameRun.Frames(2);
+        Press(Gui.normalMode.crystalsCounter.GetComponent<Button>());
         int crystals = Count(ItemConfiguration.ITEM_DIAMONDS);
         Press(MainGUI.WINDOW_BANK, "Content1/Slot1");
         Assert.False(Gui.GetWindow(MainGUI.WINDOW_ERROR).activeSelf);
@@ -27,7 +26,7 @@ public class ServicesTests
         {
             Press(MainGUI.WINDOW_BANK, "Content1/Slot1");
             Assert.Equal(LanguageManager.Instance.GetTextValue("validation_not_aprouve"), Window<ErrorWindow>(MainGUI.WINDOW_ERROR).line2.text);
-            Window<ErrorWindow>(MainGUI.WINDOW_ERROR).okButton.onClick.Invoke();
+            Press(Window<ErrorWindow>(MainGUI.WINDOW_ERROR).okButton);
             Press(MainGUI.WINDOW_BANK, "TabVipPassive");
             Press(MainGUI.WINDOW_BANK, "ContentVIP/Slot1");
         }
@@ -50,8 +49,7 @@ public class ServicesTests
         for (int video = 0; video < limit; video++)
         {
             Assert.True(chest.IsFlying);
-            chest.ProcessTouch();
-            GameRun.Frames(2);
+            Tap(chest);
             var window = Window<AdsWindow>(MainGUI.WINDOW_ADS_CHEST);
             int before = rewards.Sum(Count);
             Press(MainGUI.WINDOW_ADS_CHEST, "StatePlay/VideoAdButton");
@@ -62,8 +60,7 @@ public class ServicesTests
         }
         Assert.True(GameRun.State.SoundsEnabled);
         Assert.False(chest.IsFlying);
-        chest.ProcessTouch();
-        GameRun.Frames(2);
+        Tap(chest);
         Assert.True(Gui.GetWindow(MainGUI.WINDOW_ADS_CHEST).transform.Find("StateNoVideos").gameObject.activeSelf);
     }
 
@@ -72,14 +69,13 @@ public class ServicesTests
     {
         Open();
         GameRun.State.AddItems(new List<UserItem> { new UserItem(Constants.EXP_ID, 230) }, "Test");
-        GameRun.Wait(5);
-        Gui.CloseAllWindowsNow();
-        GameRun.Frames(2);
+        GameRun.State.saveGameState();
+        // At the next start the chest flies over the farm.
+        Open(keepData: true);
         UserChest prize = GameRun.State.heroChests.list.Single();
         int before = Count(prize.item_id);
 
-        Gui.FlyingChest.GetComponent<FlyingChest>().ProcessTouch();
-        GameRun.Frames(2);
+        Tap(Gui.FlyingChest.transform);
         var window = Window<ChestWindow>(MainGUI.WINDOW_FLYING_CHEST);
         Assert.True(window.transform.Find("ChestPay/VideoAdButton").gameObject.activeSelf);
         Press(MainGUI.WINDOW_FLYING_CHEST, "ChestPay/VideoAdButton");
@@ -101,7 +97,7 @@ public class ServicesTests
             store.Friends.Add(new JsonObject { ["from"] = 1, ["to"] = 50, ["accepted"] = true });
         }).GetChild(0);
         Assert.Equal("Anna 3", row.GetComponent<Text>().text);
-        row.GetComponent<Button>().onClick.Invoke();
+        Press(row.GetComponent<Button>());
         GameRun.Frames(10);
 
         Assert.True(GameManager.instance.atFriendsFarm);
@@ -110,7 +106,7 @@ public class ServicesTests
         Assert.All(GameManager.instance.location.PlacedBuildings.Keys, building => Assert.Contains(building, GameRun.State.buildingsHolder.list));
         Assert.True(Gui.normalMode.homeButton.gameObject.activeInHierarchy);
 
-        Gui.normalMode.homeButton.onClick.Invoke();
+        Press(Gui.normalMode.homeButton);
         GameRun.Frames(10);
         Assert.False(GameManager.instance.atFriendsFarm);
         Assert.Equal(100, Count(ItemConfiguration.ITEM_MONEY));
@@ -122,8 +118,8 @@ public class ServicesTests
     {
         Open();
         var settings = OpenSettings();
-        settings.SoundsSettings.GetComponent<Toggle>().isOn = false;
-        settings.MusicSettings.GetComponent<Toggle>().isOn = false;
+        Tap(settings.SoundsSettings.GetComponent<Toggle>());
+        Tap(settings.MusicSettings.GetComponent<Toggle>());
         Assert.False(GameRun.State.SoundsEnabled || GameRun.State.MusicEnabled);
         Assert.False(SoundPlayer.instance.effectsEnabled || SoundPlayer.instance.musicEnabled);
 
@@ -166,21 +162,21 @@ public class ServicesTests
         GameRun.Start();
         var daily = Window<DailyBonusWindow>(MainGUI.WINDOW_DAILY);
         Assert.Equal("1", daily.dayLabel.text);
-        daily.takeButton.onClick.Invoke();
+        Press(daily.takeButton);
         GameRun.State.saveGameState();
         GameRun.Frames(2);
         GameRun.Start(keepData: true);
         Assert.False(Gui.IsWindowQueuedOrShown(MainGUI.WINDOW_DAILY));
 
         GameRun.Wait(86400);
-        GameManager.instance.GoToMainScene();
+        GameRun.Start(keepData: true);
         GameRun.Wait(2);
         daily = Window<DailyBonusWindow>(MainGUI.WINDOW_DAILY);
         Assert.True(daily.gameObject.activeSelf);
         Assert.Equal("2", daily.dayLabel.text);
         DailyRewardConfiguration second = GameConfiguration.dailyRewardConfiguration.list.Single(reward => reward.group_id == 2);
         int before = Count(second.item_id);
-        daily.takeButton.onClick.Invoke();
+        Press(daily.takeButton);
         Assert.Equal(before + second.item_count, Count(second.item_id));
     }
 
@@ -196,8 +192,7 @@ public class ServicesTests
         Assert.True(Gui.IsWindowQueuedOrShown(MainGUI.WINDOW_SPECIAL_OFFER_POPUP));
         for (int i = 0; i < 5 && !Gui.IsWindowVisible(MainGUI.WINDOW_SPECIAL_OFFER_POPUP); i++)
         {
-            Gui.CurrentVisibleWindow.GetComponent<Window>().closeWindow();
-            GameRun.Wait(1);
+            TapOverlay();
         }
 
         var popup = Window<SpecialOfferPopup>(MainGUI.WINDOW_SPECIAL_OFFER_POPUP);
@@ -211,8 +206,7 @@ public class ServicesTests
         Open();
         RateMeWindow.CheckRateMeWindow();
         GameRun.Wait(4);
-        Window<RateMeWindow>(MainGUI.WINDOW_RATE_ME).rateButton.onClick.Invoke();
-        GameRun.Frames(2);
+        Press(Window<RateMeWindow>(MainGUI.WINDOW_RATE_ME).rateButton);
         Assert.StartsWith("market://", Application.LastOpenedURL);
 
         RateMeWindow.CheckRateMeWindow();

@@ -88,7 +88,7 @@ public class SignInTests
             Assert.Equal("100", savings.deviceCoins.text);
             Assert.Equal("150", savings.facebookCoins.text);
 
-            savings.facebookButton.onClick.Invoke();
+            Press(savings.facebookButton);
             GameRun.Frames(10);
             Assert.True(GameRun.AtFarm);
             Assert.Equal(linkedFarm, StateTests.Farm(GameRun.State));

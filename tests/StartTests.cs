@@ -39,7 +39,7 @@ public class StartTests
         Assert.False(GameRun.AtFarm);
         GameObject accept = GameObject.Find(GameRun.TermsAccept);
 
-        accept.GetComponent<Button>().onClick.Invoke();
+        Player.Tap(accept);
         GameRun.Frames(100);
 
         Assert.True(GameRun.AtFarm);
