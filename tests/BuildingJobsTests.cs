@@ -14,11 +14,9 @@ public class BuildingJobsTests
         Give(ItemConfiguration.ITEM_MONEY, GameConfiguration.GetBuildingCost(rockPlant.id)[0].item_count);
         PressShopCard(rockPlant, ShopWindow.TabIndexSpecial);
         Building placed = GameManager.instance.background.currentlySelected;
-        Gui.editMode.applyButton.onClick.Invoke();
-        GameRun.Frames(2);
+        Press(Gui.editMode.applyButton);
         if (Gui.currentGameMode != MainGUI.MODE_NORMAL)
-            Gui.editMode.discardButton.onClick.Invoke();
-        GameRun.Frames(2);
+            Press(Gui.editMode.discardButton);
         return placed;
     }
 
@@ -50,7 +48,7 @@ public class BuildingJobsTests
         Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_TEASER));
         Assert.Equal(GameConfiguration.GetTranslation("teaser_2"), Window<TeaserWindow>(MainGUI.WINDOW_TEASER).teaserText.text);
         Assert.False(Gui.IsWindowVisible(MainGUI.WINDOW_MINE));
-        Gui.CloseAllWindowsNow();
+        CloseWindows();
 
         Give(ItemConfiguration.ITEM_EXP, GameConfiguration.levels.dict[MineBuilding.MINE_LEVEL].exp);
         Tap(mine);
@@ -143,12 +141,13 @@ public class BuildingJobsTests
         Give(100, capacity - State.GetWarehouseItemsCount());
         var bed = GameManager.instance.location.PlacedBuildings.Values.OfType<BedBuilding>().First(b => !b.IsGrowing);
         var wheat = GameConfiguration.seedConfiguration.list[0];
-        bed.OnClick(true, wheat.getSeedItem().image, wheat.id);
+        Tap(bed);
+        Swipe(Items()[0], bed);
         GameRun.Wait(wheat.time + 1);
         int wheatCount = State.getItemCount(wheat.id);
 
-        bed.ProcessTouch(true, "pl_c_i");
-        GameRun.Frames(2);
+        Tap(bed);
+        Swipe(Items().Single(), bed);
         Assert.True(bed.IsReady);
         Assert.Equal(wheatCount, State.getItemCount(wheat.id));
         Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_FINALIZE));
@@ -165,7 +164,8 @@ public class BuildingJobsTests
         Assert.True(warehouse.configuration.specific_1 > capacity);
         Assert.All(cost, c => Assert.Equal(have[c.item_id] - c.item_count, State.getItemCount(c.item_id)));
         Assert.False(Gui.IsWindowVisible(MainGUI.WINDOW_FINALIZE));
-        bed.ProcessTouch(true, "pl_c_i");
+        Tap(bed);
+        Swipe(Items().Single(), bed);
         Assert.False(bed.IsReady);
     }
 
@@ -175,8 +175,7 @@ public class BuildingJobsTests
         Tap(Placed<WarehouseBuilding>());
         Press(MainGUI.WINDOW_STORAGE, "GreenButtonBig");
         Press(MainGUI.WINDOW_FINALIZE, button);
-        Gui.CloseAllWindowsNow();
-        GameRun.Frames(2);
+        CloseWindows();
     }
 
     [Fact]
@@ -209,7 +208,7 @@ public class BuildingJobsTests
         Assert.True(docks.transform.Find("Restriction2").gameObject.activeSelf);
         Assert.False(docks.transform.Find("BuyBoat2").gameObject.activeSelf);
         Assert.False(docks.transform.Find("Mask/Ship2").gameObject.activeSelf);
-        docks.closeWindow(true);
+        TapOverlay();
 
         int level = GameConfiguration.levels.list.Where(l => l.boat_count == 2).Min(l => l.id);
         Give(ItemConfiguration.ITEM_EXP, GameConfiguration.levels.dict[level].exp);
@@ -236,7 +235,7 @@ public class BuildingJobsTests
         var boat = State.boatsHolder.list.Single(b => b.index == 0);
         string boxes = "Mask/Ship1/ShipBack/Mask/BoxesGroup/Boxes/BoxesX" + boat.cost.Count + "/ShipBox";
         var docks = Window<DocksWindow>(MainGUI.WINDOW_DOCK);
-        docks.transform.Find(boxes + "2").GetComponent<Button>().onClick.Invoke();
+        Press(MainGUI.WINDOW_DOCK, boxes + "2");
         Assert.True(docks.transform.Find("LoadPanel/GreenButtonHelp").gameObject.activeSelf);
         Press(MainGUI.WINDOW_DOCK, "LoadPanel/GreenButtonHelp");
         GameRun.Frames(3);
@@ -250,7 +249,7 @@ public class BuildingJobsTests
         Tap(Placed<DockBuilding>());
         docks = Window<DocksWindow>(MainGUI.WINDOW_DOCK);
         Assert.True(docks.transform.Find(boxes + "2/ShipBoxHelp").gameObject.activeSelf);
-        docks.transform.Find(boxes + "1").GetComponent<Button>().onClick.Invoke();
+        Press(MainGUI.WINDOW_DOCK, boxes + "1");
         Assert.True(docks.transform.Find("LoadPanel/HelpRequestSent").gameObject.activeSelf);
         Assert.False(docks.transform.Find("LoadPanel/GreenButtonHelp").gameObject.activeSelf);
     }
@@ -262,11 +261,10 @@ public class BuildingJobsTests
         var elevator = GameManager.instance.location.PlacedBuildings[State.GetBuildingsByType(BuildingConfiguration.TYPE_ELEVATOR)[0]];
         Tap(elevator);
         Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_TEASER_DUNGEON));
-        Gui.CloseAllWindowsNow();
+        CloseWindows();
 
         Give(ItemConfiguration.ITEM_EXP, GameConfiguration.levels.dict[Building.DUNGEON_LEVEL].exp);
-        Gui.normalMode.elevatorIndicator.GetComponent<Button>().onClick.Invoke();
-        GameRun.Frames(2);
+        Press(Gui.normalMode.elevatorIndicator.GetComponent<Button>());
         Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_DUNGEON_VISIT));
         GameRun.Wait(2);
         GameRun.Frames(10);
@@ -276,7 +274,7 @@ public class BuildingJobsTests
         Assert.All(State.roomsHolder.list, room => Assert.Equal(!room.IsEmpty, GameManager.instance.dungeon.transform.Find("Room" + room.id).gameObject.activeSelf));
         Assert.True(Gui.normalMode.homeButtonSmall.gameObject.activeSelf);
 
-        Gui.normalMode.homeButtonSmall.onClick.Invoke();
+        Press(Gui.normalMode.homeButtonSmall);
         GameRun.Wait(2);
         GameRun.Frames(10);
         Assert.False(GameManager.instance.atDungeon);

@@ -14,15 +14,13 @@ public class EventsAndDungeonTests
         var userEvent = State.GetCurrentEvent();
         var line = userEvent.ufos.Single().cost.Where(box => box.index == 0).ToList();
         State.AddItems(line.Select(box => new UserItem(box.item_id, box.item_count)).ToList(), "Test");
-        Gui.showWindow(MainGUI.WINDOW_EVENT);
-        GameRun.Frames(2);
-        var eventWindow = Window<EventWindow>(MainGUI.WINDOW_EVENT);
+        Press(Gui.normalMode.eventButton);
         for (int place = 1; place <= line.Count; place++)
         {
-            eventWindow.transform.Find("ItemPlaceMask/ItemPlace2/Shelf1/Place" + place + "/Item").GetComponent<Button>().onClick.Invoke();
+            Press(MainGUI.WINDOW_EVENT, "ItemPlaceMask/ItemPlace2/Shelf1/Place" + place + "/Item");
             Press(MainGUI.WINDOW_EVENT, "LoadPanel/GreenButton");
         }
-        eventWindow.closeWindow(true);
+        TapOverlay();
         GameRun.Wait(UFOGenerator.UfoCount * (UFOGenerator.UfoStayTime + UFOGenerator.UfoFlyTime));
         Assert.False(State.HasActiveEvent);
         // Closing a window opens the next queued one (the rate-me window comes on a timer).
@@ -57,7 +55,7 @@ public class EventsAndDungeonTests
     static void GoDown()
     {
         Give(ItemConfiguration.ITEM_EXP, GameConfiguration.levels.dict[Building.DUNGEON_LEVEL].exp);
-        GameManager.instance.GoToDungeon();
+        Press(Gui.normalMode.elevatorIndicator.GetComponent<Button>());
         GameRun.Wait(2);
         GameRun.Frames(10);
         Assert.True(GameManager.instance.atDungeon);
@@ -71,14 +69,12 @@ public class EventsAndDungeonTests
         var room = GameManager.instance.dungeon.transform.Find("Room1");
         var item = GameConfiguration.GetRoomItems(1)[0];
 
-        room.Find(item.image).GetComponent<Button>().onClick.Invoke();
-        GameRun.Frames(2);
+        Press(room.Find(item.image).GetComponent<Button>());
         Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_COLLECTION_ITEM));
         Assert.Equal(GameConfiguration.GetTranslation(item.name), Gui.GetWindow(MainGUI.WINDOW_COLLECTION_ITEM).transform.Find("ItemName").GetComponent<Text>().text);
-        Gui.CloseAllWindowsNow();
+        CloseWindows();
 
-        room.Find("Prize").GetComponent<Button>().onClick.Invoke();
-        GameRun.Frames(2);
+        Press(room.Find("Prize").GetComponent<Button>());
         Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_COLLECTION_PRIZE));
         var prize = GameConfiguration.GetBuilding(GameConfiguration.collectionRewardConfiguration.list.Single(r => r.room_id == 1 && r.reward_type == CollectionRewardConfiguration.TYPE_BUILDING).reward_id);
         Assert.Equal(prize.IconName, Gui.GetWindow(MainGUI.WINDOW_COLLECTION_PRIZE).transform.Find("PrizeCircle/PrizeIcon").GetComponent<Image>().sprite.name);
@@ -95,7 +91,7 @@ public class EventsAndDungeonTests
         Assert.Equal(1, State.GetCollectionNotTakenRewards());
 
         var take = GameManager.instance.dungeon.transform.Find("Room1/Reward");
-        take.GetComponent<Button>().onClick.Invoke();
+        Press(take.GetComponent<Button>());
         Assert.Equal(before + reward.reward_count, State.getItemCount(reward.reward_id));
         Assert.True(State.HasCollectionReward(reward.id));
         Assert.Equal(0, State.GetCollectionNotTakenRewards());

@@ -53,14 +53,13 @@ public class RulesTests
     [Fact]
     public void CancelledOrderMakesWayAfterItsWaitForANewOneOnTheFreedPin()
     {
-        GameRun.Start();
+        Open();
         var state = GameRun.State;
-        GameManager.instance.GUI.showWindow(MainGUI.WINDOW_ORDERS);
-        GameRun.Frames(2);
-        Window<OrdersWindow>(MainGUI.WINDOW_ORDERS).closeWindow(true);
         var order = state.ordersHolder.list.First(o => o.pin == 0);
 
-        state.CancelOrder(order);
+        OpenOrder(order);
+        Press(MainGUI.WINDOW_ORDERS, "OrderInfo/CancelButton");
+        TapOverlay();
         GameRun.Wait(LevelConfiguration.getCurrentLevelConfiguration().orders_cancel_time * 60 + 1);
 
         Assert.DoesNotContain(order, state.ordersHolder.list);
@@ -131,13 +130,14 @@ public class RulesTests
         {
             var counts = order.cost.ToDictionary(c => c.item_id, c => state.getItemCount(c.item_id));
             state.AddItems(order.cost, "Test");
-            GameManager.instance.GUI.showWindow(MainGUI.WINDOW_ORDERS, order.id);
-            GameRun.Frames(2);
+            // The truck button unloads a waiting truck: the chief's house opens the orders.
+            Tap(Placed<Building>("chief_house"));
+            Press(Window<OrdersWindow>(MainGUI.WINDOW_ORDERS).regions[order.region].pins[order.pin].pinObject.GetComponentInChildren<Button>());
             Press(MainGUI.WINDOW_ORDERS, "ButtonActive");
 
             Assert.Equal(-1, order.finish);
             Assert.All(order.cost, c => Assert.Equal(counts[c.item_id], state.getItemCount(c.item_id)));
-            GameManager.instance.GUI.CloseAllWindowsNow();
+            CloseWindows();
             GameRun.Wait(OrdersWindow.ORDER_TRIP_TIME / 1000 + 1);
             Assert.True(GameManager.instance.Truck.IsWaitingForUnLoading());
         }
@@ -146,7 +146,7 @@ public class RulesTests
     [Fact]
     public void UfoEventBringsItsVisitsInTurnAndTheNextEventWaitsForTheCooldown()
     {
-        GameRun.Start();
+        Open();
         var state = GameRun.State;
         var userEvent = state.GetCurrentEvent();
         var first = userEvent.ufos.Single();
@@ -155,10 +155,8 @@ public class RulesTests
             Assert.Contains(first.result, r => r.index == line && r.item_id == ItemConfiguration.ITEM_MONEY);
             Assert.Contains(first.result, r => r.index == line && r.item_id == ItemConfiguration.ITEM_ENERGY);
         });
-        GameManager.instance.GUI.showWindow(MainGUI.WINDOW_EVENT);
-        GameRun.Frames(2);
-        Window<EventWindow>(MainGUI.WINDOW_EVENT).closeWindow(true);
-        GameRun.Frames(2);
+        Press(Gui.normalMode.eventButton);
+        TapOverlay();
 
         for (int visit = 2; visit <= UFOGenerator.UfoCount; visit++)
         {
@@ -182,18 +180,17 @@ public class RulesTests
     [Fact]
     public void CompletedAchievementIsTakenFromTheDeskForItsRewardAndTheNextLevelFollows()
     {
-        GameRun.Start();
+        Open();
         var state = GameRun.State;
         int type = (int)Achievement.AchievementType.FarmerPlanter;
         var first = GameConfiguration.GetAchievement(type, 1);
         state.achievementCounter.IncrementAchievement(type, first.requirement);
         Assert.True(GameManager.instance.achievementManager.CanTake(type, state.achievementCounter.GetCount(type)));
 
-        GameManager.instance.GUI.showWindow(MainGUI.WINDOW_ACHIEVEMENTS);
-        GameRun.Frames(2);
+        Tap(Placed<Building>("desk"));
         var card = Window<AchievementWindow>(MainGUI.WINDOW_ACHIEVEMENTS).cards[0];
         int crystals = state.getItemCount(ItemConfiguration.ITEM_DIAMONDS);
-        card.transform.Find("Buttons/GreenButtonBig").GetComponent<Button>().onClick.Invoke();
+        Press(card.transform.Find("Buttons/GreenButtonBig").GetComponent<Button>());
 
         Assert.Equal(crystals + first.Reward.Single(r => r.item_id == ItemConfiguration.ITEM_DIAMONDS).item_count, state.getItemCount(ItemConfiguration.ITEM_DIAMONDS));
         Assert.Equal(first.id, GameManager.instance.achievementManager.GetMaxTakenAchievement(type).achievementId);
