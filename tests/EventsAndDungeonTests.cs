@@ -23,13 +23,9 @@ public class EventsAndDungeonTests
         TapOverlay();
         GameRun.Wait(UFOGenerator.UfoCount * (UFOGenerator.UfoStayTime + UFOGenerator.UfoFlyTime));
         Assert.False(State.HasActiveEvent);
-        // Closing a window opens the next queued one (the rate-me window comes on a timer).
-        for (int i = 0; i < 5 && Gui.AnyWindowIsVisible(); i++)
-            Gui.CloseAllWindowsNow();
-
-        // As the start and each level-up check the events.
-        UFOGenerator.CheckEvents();
-        GameRun.Frames(2);
+        // The finish window comes when the event ends, after the windows queued before it (the rate-me window comes on a timer).
+        for (int i = 0; i < 5 && !Gui.IsWindowVisible(MainGUI.WINDOW_EVENT_FINISH); i++)
+            TapOverlay();
         Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_EVENT_FINISH));
         var finish = Window<EventFinishWindow>(MainGUI.WINDOW_EVENT_FINISH);
         // The first visit left unsent with its first line loaded: it owes that line's tier.

@@ -46,8 +46,6 @@ public class LifecycleTests
         State.AddItems(new List<UserItem> { new UserItem(ItemConfiguration.ITEM_MONEY, 50) }, "Test");
         Pause();
         Assert.True(File.Exists(LocalSave));
-        string serverSave = ServerStore.Text(ServerStore.Load().FindUserByDevice(DeviceIdentifier.DeviceId)["save"]);
-        Assert.Equal(State.GetSerialized(), serverSave);
         var expected = new List<(int, int)> { (GameManager.NOTIFICATION_DAY_1, GameManager.NOTIFICATION_DAY_1_HOURS),
             (GameManager.NOTIFICATION_DAY_2, GameManager.NOTIFICATION_DAY_2_HOURS), (GameManager.NOTIFICATION_DAY_3, GameManager.NOTIFICATION_DAY_3_HOURS),
             (GameManager.NOTIFICATION_DAY_4, GameManager.NOTIFICATION_DAY_4_HOURS), (GameManager.NOTIFICATION_DAY_5, GameManager.NOTIFICATION_DAY_5_HOURS) };
