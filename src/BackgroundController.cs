@@ -87,6 +87,7 @@ public class BackgroundController : MonoBehaviour
 	/// </summary>
 	private void TakeTap(Touch touch)
 	{
+		if (touch.phase != TouchPhase.Began && touch.phase != TouchPhase.Ended) return;
 		MainGUI gui = GameManager.instance.GUI;
 		GameObject over = ObjectUnder(touch.position);
 		if (touch.phase == TouchPhase.Began)
@@ -97,7 +98,7 @@ public class BackgroundController : MonoBehaviour
 			if (_mapTouched) gui.AnyPanelIsActiveOnTouchDown = gui.AnyPanelIsVisible();
 			return;
 		}
-		if (touch.phase != TouchPhase.Ended || !_mapTouched) return;
+		if (!_mapTouched) return;
 		_mapTouched = false;
 		if (touch.position != _pressPosition) return;
 

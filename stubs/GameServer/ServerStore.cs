@@ -27,7 +27,7 @@ namespace GameServer
             this.path = path;
         }
 
-        public static string FilePath
+        internal static string FilePath
         {
             get { return Environment.GetEnvironmentVariable("GAME_SERVER_STORE") ?? Path.Combine(Application.persistentDataPath, FILE_NAME); }
         }

@@ -58,17 +58,17 @@ namespace UnityEngine
         // The method a message or a by-name call reaches: declared on the type or a base class, any access; of its
         // overloads, the one whose parameters take the arguments, else the first that takes no more of them.
         static MethodInfo FindMethod(Type type, string name, object[] args) =>
-            methods.GetOrAdd((type, name, string.Join(",", args.Select(a => a == null ? "null" : a.GetType().FullName))), key =>
+            methods.GetOrAdd((type, name, args.Length == 0 ? string.Empty : string.Join(",", args.Select(a => a == null ? "null" : a.GetType().FullName))), (key, arguments) =>
         {
             for (var t = key.Item1; t != typeof(MonoBehaviour); t = t.BaseType)
             {
                 var found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .Where(x => x.Name == key.Item2 && x.GetParameters().Length <= args.Length).ToList();
-                var m = found.FirstOrDefault(x => Takes(x.GetParameters(), args)) ?? found.FirstOrDefault();
+                    .Where(x => x.Name == key.Item2 && x.GetParameters().Length <= arguments.Length).ToList();
+                var m = found.FirstOrDefault(x => Takes(x.GetParameters(), arguments)) ?? found.FirstOrDefault();
                 if (m != null) return m;
             }
             return null;
-        });
+        }, args);
 
         static bool Takes(ParameterInfo[] parameters, object[] args) => parameters.Length == args.Length
             && parameters.Select((p, i) => args[i] == null ? !p.ParameterType.IsValueType : p.ParameterType.IsInstanceOfType(args[i])).All(ok => ok);

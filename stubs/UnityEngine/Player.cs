@@ -186,11 +186,12 @@ namespace UnityEngine
         {
             if (!from.activeInHierarchy) throw new InvalidOperationException(from.name + " is not active");
             Vector2 start = from.transform.position;
+            // A point on the start is nudged aside, so the finger is seen to move.
+            var moves = points.Select(p => (p.over, at: start == (Vector2)p.at ? p.at + new Vector3(1, 0, 0) : p.at)).ToArray();
             Touch(TouchPhase.Began, start, from);
-            foreach (var point in points)
-                Touch(TouchPhase.Moved, start == (Vector2)point.at ? point.at + new Vector3(1, 0, 0) : point.at, point.over);
-            var end = points[points.Length - 1];
-            Touch(TouchPhase.Ended, start == (Vector2)end.at ? end.at + new Vector3(1, 0, 0) : end.at, end.over);
+            foreach (var move in moves)
+                Touch(TouchPhase.Moved, move.at, move.over);
+            Touch(TouchPhase.Ended, moves[moves.Length - 1].at, moves[moves.Length - 1].over);
             PlayerLoop.RunFrame();
         }
 

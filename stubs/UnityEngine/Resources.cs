@@ -100,7 +100,7 @@ namespace UnityEngine
             foreach (var c in prefab.components.ToArray()) Fill(c, 1, new[] { c.GetType() }, counts, places);
             foreach (var words in parts)
             {
-                var holder = words[0] == "." ? prefab : prefab.transform.Find(words[0], true).gameObject;
+                var holder = At(prefab, words[0]);
                 var partType = ComponentType(words[1]);
                 var part = holder.components.FirstOrDefault(partType.IsInstanceOfType) ?? holder.AddComponent(partType);
                 foreach (var field in words.Skip(2).Select(w => w.Split('=', 2)))
@@ -113,6 +113,9 @@ namespace UnityEngine
             cache[(path, typeof(GameObject))] = prefab;
             return prefab;
         }
+
+        // The object a prefab line names: "." for the root, else the path under it (made if missing).
+        static GameObject At(GameObject prefab, string path) => path == "." ? prefab : prefab.transform.Find(path, true).gameObject;
 
         static Type ComponentType(string name) => typeof(Resources).Assembly.GetTypes()
             .FirstOrDefault(t => (t.Name == name || t.FullName == name) && typeof(Component).IsAssignableFrom(t));
@@ -127,7 +130,7 @@ namespace UnityEngine
             int dot = call[0].LastIndexOf('.');
             string typeName = call[0].Substring(0, dot);
             var control = sides[0].Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            var holder = control[0] == "." ? prefab : prefab.transform.Find(control[0], true).gameObject;
+            var holder = At(prefab, control[0]);
             if (ComponentType(typeName) == null)
             {
                 Debug.LogError("Prefab " + path + ": no component class " + typeName + " for " + line);

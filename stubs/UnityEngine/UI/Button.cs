@@ -1,6 +1,5 @@
 // Stand-in for Unity's UnityEngine.UI.Button (the engine is not here): a click on an active, interactable button runs
-// onClick. Press() is the host's tap without the input module: it changes the selection as the pointer-down would
-// (deselect, then select the button if interactable), then clicks.
+// onClick.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -19,20 +18,6 @@ namespace UnityEngine.UI
         {
             get { return m_OnClick; }
             set { m_OnClick = value; }
-        }
-
-        public void Press()
-        {
-            if (!IsActive())
-            {
-                return;
-            }
-            if (EventSystem.current != null && EventSystem.current.currentSelectedGameObject != gameObject)
-            {
-                EventSystem.current.SetSelectedGameObject(null);
-            }
-            Select();
-            Click();
         }
 
         public virtual void OnPointerClick(PointerEventData eventData)
