@@ -209,9 +209,7 @@ public class Adviser{
 		_userBeds = _gameState.GetBuildingsByGroupType(1);
 		foreach (UserBuilding ub in _userBeds) {
 			BedBuilding bed = _gameManager.location.GetBuildingWithUserBuilding(ub) as BedBuilding;
-			// A bed with no view, or a view that is not a BedBuilding, becomes null here and
-			// throws.
-			if (!bed.HasSeed) {
+			if (bed != null && !bed.HasSeed) {
 				return bed;
 			}
 		}
@@ -223,7 +221,7 @@ public class Adviser{
 		_userBeds = _gameState.GetBuildingsByGroupType(1);
 		foreach (UserBuilding ub in _userBeds) {
 			BedBuilding bed = _gameManager.location.GetBuildingWithUserBuilding(ub) as BedBuilding;
-			if (bed.IsReady) {
+			if (bed != null && bed.IsReady) {
 				return bed;
 			}
 		}

@@ -6,8 +6,8 @@ using UnityEngine.UI;
 /// <summary>
 /// The bottom panel for a building: a row of items (seeds, recipes, mine tools) or the single tool
 /// used on crops and animals. An item is dragged over the map: a seed or a tool is swiped over each
-/// building or animal it passes, a recipe, mine tool or clearing tool is taken by the panel's own
-/// building; let go, the item goes to the callback the building gave.
+/// building of the panel's kind or animal it passes, a recipe, mine tool or clearing tool is taken by
+/// the panel's own building; let go, the item goes to the callback the building gave.
 /// </summary>
 public class BottomPanel : Panel
 {
@@ -31,7 +31,7 @@ public class BottomPanel : Panel
                 SeedConfiguration seed = item as SeedConfiguration;
                 if (seed != null)
                 {
-                    if (seed.user_level > level || target == null) return false;
+                    if (seed.user_level > level || !(target is BedBuilding)) return false;
                     target.ProcessTouch(true, seed.getSeedItem().image, seed.id);
                     return true;
                 }
@@ -52,11 +52,13 @@ public class BottomPanel : Panel
             .Exists(cost => cost.item_id.ToString() == toolName);
         AddItem(ITEM_PREFIX + toolName, over =>
         {
-            Animal animal = over.GetComponentInParent<Animal>();
+            // The tool is for the panel's own kind of building (and the animals in it): others are passed over.
+            Animal animal = building is AnimalBuilding ? over.GetComponentInParent<Animal>() : null;
             Building target = over.GetComponentInParent<Building>();
+            if (target != null && (clearing ? target != building : target.GetType() != building.GetType())) target = null;
             if (animal != null) animal.OnClick(true, toolName);
             else if (target != null) target.ProcessTouch(true, toolName);
-            return animal != null || target != null && (!clearing || target == building);
+            return animal != null || target != null;
         }, callback);
     }
 

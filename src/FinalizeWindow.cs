@@ -210,6 +210,8 @@ public class FinalizeWindow : Window
 			SetInsetAndSizeFromParentEdge (RectTransform.Edge.Left, 0, _warehouseProgress.transform.Find ("StorageProgress").transform.GetComponent<RectTransform> ().rect.width * itemsCount / fullCount);
 			_warehouseProgress.transform.Find ("StorageProgress/Label").GetComponent<Text> ().text = itemsCount + "/" + fullCount;
             _buttonLabel.text = LanguageManager.Instance.GetTextValue("finalize_window_extend");
+			// The last level has no next one, so the window offers no upgrade.
+			_simpleButton.SetActive(GameConfiguration.GetNextLevelBuilding(GameConfiguration.GetBuilding(GameManager.instance.gameState.GetBuildingsByType(6)[0].building_id)) != null);
 		}
 	}
 

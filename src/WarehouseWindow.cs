@@ -149,6 +149,8 @@ public class WarehouseWindow : Window
     {
         var warehouse = GameManager.instance.gameState.GetBuildingsByType(Building.WAREHOUSE)[0];
         var cost = GameConfiguration.GetBuildingCost(warehouse.configuration.id + 1);
+        // The last level has no next one, so the window offers no upgrade.
+        _indicator.transform.parent.gameObject.SetActive(GameConfiguration.GetNextLevelBuilding(warehouse.configuration) != null);
         // The indicator shows when the next level's cost is affordable, or at level 2 for a paying
         // user.
         _indicator.SetActive(GameManager.instance.gameState.HasItems(cost, false) || warehouse.configuration.level == 2 && AdsHelpers.IsPayingUser());

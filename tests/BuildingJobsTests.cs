@@ -132,13 +132,10 @@ public class BuildingJobsTests
         Assert.Equal((wheatCount - sold).ToString(), storage.GetComponentsInChildren<Button>().Single(b => b.name == wheat.image).transform.Find("Text").GetComponent<Text>().text);
     }
 
-    [Fact]
-    public void FullWarehouseRefusesAHarvestAndOffersTheNextLevelForItsCost()
+    /// <summary>Fills the warehouse with wheat and harvests a bed into it, which the full warehouse refuses.</summary>
+    static BedBuilding HarvestIntoAFullWarehouse()
     {
-        Open();
-        var warehouse = State.GetBuildingsByType(Building.WAREHOUSE)[0];
-        int capacity = warehouse.configuration.specific_1;
-        Give(100, capacity - State.GetWarehouseItemsCount());
+        Give(100, State.GetBuildingsByType(Building.WAREHOUSE)[0].configuration.specific_1 - State.GetWarehouseItemsCount());
         var bed = GameManager.instance.location.PlacedBuildings.Values.OfType<BedBuilding>().First(b => !b.IsGrowing);
         var wheat = GameConfiguration.seedConfiguration.list[0];
         Tap(bed);
@@ -151,6 +148,16 @@ public class BuildingJobsTests
         Assert.True(bed.IsReady);
         Assert.Equal(wheatCount, State.getItemCount(wheat.id));
         Assert.True(Gui.IsWindowVisible(MainGUI.WINDOW_FINALIZE));
+        return bed;
+    }
+
+    [Fact]
+    public void FullWarehouseRefusesAHarvestAndOffersTheNextLevelForItsCost()
+    {
+        Open();
+        var warehouse = State.GetBuildingsByType(Building.WAREHOUSE)[0];
+        int capacity = warehouse.configuration.specific_1;
+        var bed = HarvestIntoAFullWarehouse();
 
         int next = warehouse.building_id + 1;
         var cost = GameConfiguration.GetBuildingCost(next);
@@ -196,6 +203,26 @@ public class BuildingJobsTests
         UpgradeWarehouse("Buttons/GreenButtonBig");
         Assert.Equal(4, warehouse.configuration.level);
         Assert.All(cost, c => Assert.Equal(have[c.item_id] - c.item_count, State.getItemCount(c.item_id)));
+    }
+
+    [Fact]
+    public void WarehouseAtItsLastLevelShowsItsCapacityAndOffersNoUpgrade()
+    {
+        Open();
+        var warehouse = State.GetBuildingsByType(Building.WAREHOUSE)[0];
+        warehouse.building_id = 18;
+        foreach (var cost in GameConfiguration.GetBuildingCost(19))
+            Give(cost.item_id, cost.item_count);
+        UpgradeWarehouse("Buttons/GreenButtonBig");
+        Assert.Equal(10, warehouse.configuration.level);
+
+        Tap(Placed<WarehouseBuilding>());
+        var storage = Gui.GetWindow(MainGUI.WINDOW_STORAGE).transform;
+        Assert.EndsWith("/" + warehouse.configuration.specific_1, storage.Find("StorageProgress/Label").GetComponent<Text>().text);
+        Assert.False(storage.Find("GreenButtonBig").gameObject.activeSelf);
+        CloseWindows();
+        HarvestIntoAFullWarehouse();
+        Assert.False(Gui.GetWindow(MainGUI.WINDOW_FINALIZE).transform.Find("Buttons/GreenButtonBig").gameObject.activeSelf);
     }
 
     [Fact]

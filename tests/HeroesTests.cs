@@ -82,6 +82,22 @@ public class HeroesTests
     }
 
     [Fact]
+    public void AdvicePassesOverABedPutInStorage()
+    {
+        Open();
+        PressShopCard(GameConfiguration.GetBuilding(1));
+        Press(Gui.editMode.applyButton);
+        Press(Gui.editMode.applyButton);
+        Press(Gui.normalMode.editorButton);
+        Tap(Placed<BedBuilding>());
+        Press(Gui.editMode.storageButton);
+        Press(Gui.editMode.applyButton);
+        GameRun.Wait(180);
+        Assert.False(Gui.IsWindowVisible(MainGUI.WINDOW_ERROR));
+        Assert.True(Gui.Panels["AdvicePanel"].activeSelf);
+    }
+
+    [Fact]
     public void SuitcaseFillsWithCrystalsPerOrderAndItsPurchaseIsDeclinedUnpaid()
     {
         Open();

@@ -61,10 +61,10 @@ public static class Play
         return Gui.Panels[MainGUI.BOTTOM_ITEMS_PANEL].GetComponentsInChildren<Draggable>();
     }
 
-    /// <summary>The player's drag of a bottom-panel item onto a building.</summary>
-    public static void Swipe(Draggable item, Component target)
+    /// <summary>The player's drag of a bottom-panel item over buildings, let go on the last.</summary>
+    public static void Swipe(Draggable item, params Component[] targets)
     {
-        Player.Drag(item.gameObject, target.gameObject);
+        Player.Drag(item.gameObject, targets.Select(target => target.gameObject).ToArray());
         GameRun.Frames(2);
     }
 

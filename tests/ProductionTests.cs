@@ -111,7 +111,7 @@ public class ProductionTests
     }
 
     [Fact]
-    public void FullChickensGiveTheirEggsToTheCollectingTool()
+    public void FeedSwipedOverABedAndThenTheCoopFeedsOnlyTheChickensThatGiveTheirEggsToTheCollectingTool()
     {
         Open();
         var coop = Placed<AnimalBuilding>();
@@ -119,7 +119,10 @@ public class ProductionTests
         AnimalConfiguration chicken = GameConfiguration.GetAnimal(animals[0].userAnimal.animal_id);
         Give(chicken.eat_item_id, animals.Length);
         Tap(coop);
-        Swipe(Items().Single(), coop);
+        Swipe(Items().Single(), Placed<BedBuilding>(), coop);
+        Assert.False(Placed<BedBuilding>().HasSeed);
+        Assert.False(Gui.IsWindowVisible(MainGUI.WINDOW_ERROR));
+        Assert.All(animals, a => Assert.False(a.userAnimal.isHungry));
         GameRun.Wait(chicken.time);
 
         Tap(coop);
@@ -129,13 +132,14 @@ public class ProductionTests
     }
 
     [Fact]
-    public void AxeDroppedOnAnotherBuildingSpendsNothingAndClearsNothing()
+    public void AxeSwipedOverOtherBuildingsOpensNothingSpendsNothingAndClearsNothing()
     {
         Open();
         var bush = Placed<Building>("bush");
         int axes = State.getItemCount(480);
         Tap(bush);
-        Swipe(Items().Single(b => b.name == "Item480"), Placed<Building>("chief_house"));
+        Swipe(Items().Single(b => b.name == "Item480"), Placed<WarehouseBuilding>(), Placed<MineBuilding>(), Placed<BedBuilding>(), Placed<Building>("chief_house"));
+        Assert.Null(Gui.CurrentVisibleWindow);
         Assert.Equal(axes, State.getItemCount(480));
         Assert.Contains(bush.userBuilding, State.buildingsHolder.list);
     }

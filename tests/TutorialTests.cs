@@ -52,6 +52,23 @@ public class TutorialTests
     }
 
     [Fact]
+    public void ExitWindowAnswersDuringAComixThatStaysWhenThePlayerStays()
+    {
+        GameRun.Start();
+        TakeDailyBonus();
+        Player.Key(KeyCode.Escape);
+        GameRun.Wait(1);
+        Press(MainGUI.WINDOW_EXIT, "cancelButton");
+        Assert.False(Gui.IsWindowVisible(MainGUI.WINDOW_EXIT));
+        Assert.True(Shown(MainGUI.COMIX_0));
+
+        Player.Key(KeyCode.Escape);
+        GameRun.Wait(1);
+        Press(MainGUI.WINDOW_EXIT, "okButton");
+        Assert.True(Application.QuitRequested);
+    }
+
+    [Fact]
     public void TutorialGoesOnFromTheComixOnScreenAfterARestartAndStaysDoneOnceFinished()
     {
         GameRun.Start();

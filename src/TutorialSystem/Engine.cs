@@ -120,10 +120,11 @@ namespace TutorialSystem
 			return EverythingIsBlocked;
 		}
 
+		/// <summary>The running quest's element, and the exit and error windows (ErrorWindow), take touches.</summary>
 		public bool CanClick(GameObject clicked)
 		{
 			GameObject clickable = ClickableGuiElement;
-			return clickable == null || (clicked != null && clicked.transform.IsChildOf(clickable.transform));
+			return clickable == null || (clicked != null && (clicked.transform.IsChildOf(clickable.transform) || clicked.GetComponentInParent<ErrorWindow>() != null));
 		}
 
 		public void FinishAllTutorials()
