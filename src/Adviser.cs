@@ -64,7 +64,7 @@ public class Adviser{
 
 	private GameState _gameState;
 	private GameManager _gameManager;
-	private int _lastAdviceIndex = -1;
+	private int _lastAdviceIndex;
 
 	private List<UserBuilding> _userBeds = new List<UserBuilding>();
 	private List<AdviceType> _adviceTypes = new List<AdviceType>(){
@@ -80,6 +80,8 @@ public class Adviser{
 	public Adviser(GameState gameState, GameManager gameManager){
 		_gameState = gameState;
 		_gameManager = gameManager;
+		// The first search starts at the first type.
+		_lastAdviceIndex = _adviceTypes.Count - 1;
 	}
 
 	public AdviceHolder GetAdvice(){
@@ -136,7 +138,10 @@ public class Adviser{
 				return null;
 			}
 			Building readyProductBuilidngView = _gameManager.location.GetBuildingWithUserBuilding(readyProductBuilding);
-			return new AdviceHolder(adviceType, readyProductBuilidngView);
+			if(readyProductBuilidngView != null){
+				return new AdviceHolder(adviceType, readyProductBuilidngView);
+			}
+			break;
 		case AdviceType.UpdateWarehouse:
 			if (HasFullWarehouse()) {
 				// Uses the first building of type 6 and throws if there is none.

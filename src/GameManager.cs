@@ -120,6 +120,7 @@ public class GameManager : MonoBehaviour, IStoreListener
 						instance = this;
 				} else if (instance != this) {
 						DestroyImmediate (gameObject);
+						return;
 				}
 		    DontDestroyOnLoad(gameObject);
 
@@ -324,7 +325,7 @@ public class GameManager : MonoBehaviour, IStoreListener
 
 		void Update ()
 		{
-				if (Input.GetKeyDown (KeyCode.Escape)) {
+				if (Input.GetKeyDown (KeyCode.Escape) && GUI != null) {
 						Debug.Log (GUI.AnyWindowIsClosing ());
 						Debug.Log (GUI.AnyWindowIsOpening ());
 						Debug.Log (GUI.CurrentVisibleWindow);
@@ -629,6 +630,9 @@ public class GameManager : MonoBehaviour, IStoreListener
 								friendPhotoWatingCount--;
 								OnFriendInfoReady ();
 						}
+				} else {
+						friendPhotoWatingCount--;
+						OnFriendInfoReady ();
 				}
 		}
 
@@ -670,7 +674,7 @@ public class GameManager : MonoBehaviour, IStoreListener
 						if (OnAppResurrectedEvent != null) {
 								OnAppResurrectedEvent ();
 						}
-						UnityWebRequest www = UnityWebRequest.Get (ServerActions.GetServerMainUrl () + "?action=get_versions");
+						using UnityWebRequest www = UnityWebRequest.Get (ServerActions.GetServerMainUrl () + "?action=get_versions");
 						www.Send ();
 						while (!www.isDone) {
 						}
@@ -829,6 +833,7 @@ public class GameManager : MonoBehaviour, IStoreListener
 		{
 				if (!_images.ContainsKey (imageName)) {
 						Debug.LogWarning ("Image is missing: " + imageName);
+						return null;
 				}
 				return _images [imageName];
 		}

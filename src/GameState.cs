@@ -358,7 +358,7 @@ public class GameState {
 		// The decrease happens only when the full count is available; a short balance is left
 		// untouched and no decrease events or spending totals are recorded, though
 		// Evaluate25Action still runs for items 2 and 3.
-		if (item.item_id == itemId && item.item_count >= count) {
+		if (item != null && item.item_id == itemId && item.item_count >= count) {
 			item.item_count -= count;
 
 			EventManager.TriggerEvent("EventManager.ItemCountDecreased." + itemId);
@@ -1664,6 +1664,7 @@ public class GameState {
 			MusicEnabled = savedState.MusicEnabled;
 			SoundsEnabled = savedState.SoundsEnabled;
 			BoughtBoats = savedState.BoughtBoats;
+			BoatsWithoutExtensionMaterials = savedState.BoatsWithoutExtensionMaterials;
 			LastGeneratedBoatId = savedState.LastGeneratedBoatId;
 			GoldSpent = savedState.GoldSpent;
 			CrystalsSpent = savedState.CrystalsSpent;
@@ -1700,6 +1701,7 @@ public class GameState {
 			buyForAdCount = savedState.buyForAdCount;
 			firstBuyForAdTime = savedState.firstBuyForAdTime;
 			chestsForAdCount = savedState.chestsForAdCount; 
+			adVideoNumber = savedState.adVideoNumber;
 			specialOfferGenerateTime = savedState.specialOfferGenerateTime;
 			specialOffers = savedState.specialOffers != null ? savedState.specialOffers : new List<ItemPackConfiguration>();
 			boughtSpecialOffers = savedState.boughtSpecialOffers != null ? savedState.boughtSpecialOffers : new List<int> ();

@@ -324,11 +324,11 @@ public class ServerActions : MonoBehaviour
         }
 
         // The first pair gets "?" because the URL still equals the base address, and every later
-        // pair gets "&". Values go into the URL as given.
+        // pair gets "&". Values are escaped for the URL.
         foreach (var parameter in parameters)
         {
             getterString += (getterString == GetServerMainUrl() ? "?" : "&");
-            getterString += String.Format("{0}={1}", parameter.Key, parameter.Value);
+            getterString += String.Format("{0}={1}", parameter.Key, Uri.EscapeDataString(parameter.Value ?? String.Empty));
         }
 
         // sendTime is set only while it is 0. HandleResponse compares the current time against it
@@ -338,7 +338,7 @@ public class ServerActions : MonoBehaviour
             sendTime = Helpers.GetUnityTime();
         }
 
-        UnityWebRequest www = UnityWebRequest.Get(getterString);
+        using UnityWebRequest www = UnityWebRequest.Get(getterString);
         waitForResponse = true;
 
         yield return www.Send();
@@ -374,7 +374,7 @@ public class ServerActions : MonoBehaviour
             sendTime = Helpers.GetUnityTime();
         }
 
-        UnityWebRequest www = UnityWebRequest.Post(GetServerMainUrl(), form);
+        using UnityWebRequest www = UnityWebRequest.Post(GetServerMainUrl(), form);
         waitForResponse = true;
 
         yield return www.Send();
@@ -387,8 +387,8 @@ public class ServerActions : MonoBehaviour
         // A body that is exactly "fail" counts as a failure even when the transport succeeds.
         if (www.isError || www.downloadHandler.text == ServerActions.SERVER_FAIL_MESSAGE)
         {
-            // This is cleared before retrying or throwing. After a throw the queue stays idle
-            // until the next Add or TryToSend.
+            // This is cleared before throwing; a retry sets it again, so the queue waits for the
+            // resend. After a throw the queue stays idle until the next Add or TryToSend.
             waitForResponse = false;
 
             // The retry window runs from the first failure in a row. It is reset to 0 after any
@@ -405,6 +405,7 @@ public class ServerActions : MonoBehaviour
             {
                 if (Helpers.GetCurrentTime() - firstResendTime < TRY_RESEND_DURATION)
                 {
+                    waitForResponse = true;
                     Invoke("ResendLastOne", RESEND_INTERVAL);
                     return;
                 }

@@ -116,6 +116,9 @@ public class SoundPlayer : MonoBehaviour {
     public void SetMusicEnabled(bool value)
     {
         musicEnabled = value;
+        // A fade under way would raise the muted track again.
+        if (!value)
+            volumeIsChanging = false;
 
         // Muting sets volume to 0 instead of stopping the sources, so tracks keep playing silently
         // and keep their position.
@@ -158,9 +161,6 @@ public class SoundPlayer : MonoBehaviour {
 
     public void StopEffect(string soundName)
     {
-        if (!effectsEnabled)
-            return;
-
         if (effectsDict.ContainsKey(soundName))
         {
             effectsDict[soundName].Stop();

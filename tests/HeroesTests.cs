@@ -81,19 +81,52 @@ public class HeroesTests
         Assert.True(panel.activeSelf);
     }
 
-    [Fact]
-    public void AdvicePassesOverABedPutInStorage()
+    /// <summary>A new game with the level's beds all bought from the shop.</summary>
+    static void OpenWithAllBeds()
     {
         Open();
         PressShopCard(GameConfiguration.GetBuilding(1));
         Press(Gui.editMode.applyButton);
         Press(Gui.editMode.applyButton);
+    }
+
+    [Fact]
+    public void AdvicePassesOverABedAndAMillWithItsProductReadyPutInStorage()
+    {
+        OpenWithAllBeds();
+        var mill = Placed<CraftBuilding>();
+        Tap(mill);
+        Swipe(Items()[0], mill);
+        Player.Tap(null, Scenes.CellPosition(30, 30));
+        GameRun.Wait(GameConfiguration.GetRecipe(401).time);
         Press(Gui.normalMode.editorButton);
-        Tap(Placed<BedBuilding>());
-        Press(Gui.editMode.storageButton);
+        foreach (Building building in new Building[] { Placed<BedBuilding>(), mill })
+        {
+            Tap(building);
+            Press(Gui.editMode.storageButton);
+        }
         Press(Gui.editMode.applyButton);
         GameRun.Wait(180);
         Assert.False(Gui.IsWindowVisible(MainGUI.WINDOW_ERROR));
+        var advice = Gui.Panels["AdvicePanel"].GetComponent<AdvicePanel>();
+        Assert.True(advice.gameObject.activeSelf);
+        Assert.Equal(LanguageManager.Instance.GetTextValue("advicePopup_canPlant"), advice.text.text);
+    }
+
+    [Fact]
+    public void AdviceFindingNothingAtTheStartComesWhenTheCropIsReady()
+    {
+        OpenWithAllBeds();
+        foreach (var bed in GameManager.instance.location.PlacedBuildings.Values.OfType<BedBuilding>().ToList())
+        {
+            Tap(bed);
+            Swipe(Items()[0], bed);
+        }
+        PlayerLoop.Broadcast("OnApplicationPause", true);
+        Open(keepData: true);
+        Assert.False(Gui.Panels["AdvicePanel"].activeSelf);
+
+        GameRun.Wait(GameConfiguration.seedConfiguration.list[0].time);
         Assert.True(Gui.Panels["AdvicePanel"].activeSelf);
     }
 

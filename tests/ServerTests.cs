@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json.Nodes;
@@ -71,14 +72,39 @@ public class ServerTests
     }
 
     [Fact]
+    public void RequestThatCouldNotConnectIsSentAgainBeforeOnesAddedWhileItWaits()
+    {
+        GameRun.Start();
+        // The game server cannot be reached: no URL is served.
+        Environment.SetEnvironmentVariable("GAME_SERVER_URLS", ";");
+        try
+        {
+            Player.Type(Play.OpenSettings().promoInput.gameObject, "NOSUCHCODE");
+            Play.Press(MainGUI.WINDOW_SETTINGS, "PromoButton");
+            // The player leaves the game a moment: it saves to the server too.
+            PlayerLoop.Broadcast("OnApplicationPause", true);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("GAME_SERVER_URLS", null);
+        }
+        GameRun.Wait(1);
+
+        var answer = GameManager.instance.GUI.GetWindow(MainGUI.WINDOW_ERROR);
+        Assert.True(answer.activeSelf);
+        Assert.Equal(LanguageManager.Instance.GetTextValue("promocode_check_desc_wrong"), answer.GetComponent<ErrorWindow>().line2.text);
+    }
+
+    [Fact]
     public void StoredPromoCodeRewardsWhenItsAnswerIsDismissed()
     {
         GameRun.Start();
         var store = GameServer.ServerStore.Load();
-        store.PromoCodes.Add(JsonNode.Parse("{\"code\":\"gift\",\"reward\":[{\"item_id\":2,\"item_count\":30}]}"));
+        // A code with '&' reaches the server whole.
+        store.PromoCodes.Add(JsonNode.Parse("{\"code\":\"gift&go\",\"reward\":[{\"item_id\":2,\"item_count\":30}]}"));
         store.Save();
 
-        var answer = EnterPromo("GIFT");
+        var answer = EnterPromo("GIFT&GO");
         Assert.Equal(LanguageManager.Instance.GetTextValue("promocode_check_desc_succes"), answer.line2.text);
         Assert.Equal(100, Coins);
         Play.Press(answer.okButton);

@@ -62,6 +62,12 @@ public class ServicesTests
         Assert.False(chest.IsFlying);
         Tap(chest);
         Assert.True(Gui.GetWindow(MainGUI.WINDOW_ADS_CHEST).transform.Find("StateNoVideos").gameObject.activeSelf);
+
+        // The ad networks' turn is kept in the save.
+        int turn = GameRun.State.adVideoNumber;
+        PlayerLoop.Broadcast("OnApplicationPause", true);
+        GameRun.Start(keepData: true);
+        Assert.Equal(turn, GameRun.State.adVideoNumber);
     }
 
     [Fact]

@@ -62,7 +62,7 @@ namespace GameServer
             return (200, answer);
         }
 
-        /// <summary>Query pairs as the game writes them: values unescaped, the first of a repeated name kept.</summary>
+        /// <summary>Query pairs as the game writes them: values percent-decoded, the first of a repeated name kept.</summary>
         static Dictionary<string, string> ParseQuery(string url)
         {
             var parameters = new Dictionary<string, string>();
@@ -80,7 +80,7 @@ namespace GameServer
                 }
                 else
                 {
-                    parameters.TryAdd(pair.Substring(0, equals), pair.Substring(equals + 1));
+                    parameters.TryAdd(pair.Substring(0, equals), Uri.UnescapeDataString(pair.Substring(equals + 1)));
                 }
             }
             return parameters;
