@@ -114,6 +114,10 @@ public class AdsWindow : Window {
 	public override void closeWindow(bool immediately = false) {
 		if (!_rewardTaken) {
 			TakeReward();
+			// TakeReward's recheck closes the window itself for a paying user with no video left.
+			if (IsClosing || !gameObject.activeSelf) {
+				return;
+			}
 		}
 		base.closeWindow(immediately);
 		AdsChest.CheckConditions();

@@ -449,7 +449,10 @@ public class CheatsWindow : Window
     {
         // The save is deleted locally before the request is even sent, so the app quits only after
         // the server call finishes, whether it succeeded or failed.
-        yield return DoDeleteSaveJob().Send();
+        using (var www = DoDeleteSaveJob())
+        {
+            yield return www.Send();
+        }
         Application.Quit();
     }
 

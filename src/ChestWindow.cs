@@ -134,7 +134,7 @@ public class ChestWindow:Window {
 		if(_freeChest.activeSelf)
 		{
 			_freeChestChest.GetComponent<SkeletonGraphic>().AnimationState.SetAnimation(0, "Open", false);
-			// The handler is added on every opening and is never removed in the shown code.
+			// The handler is added on every opening and removed again in closeWindow.
 			_freeChestChest.GetComponent<SkeletonGraphic>().AnimationState.Complete += PlaceFreeRewardIcon;
 		}
 	}
@@ -154,6 +154,12 @@ public class ChestWindow:Window {
 			// Unsubscribing stops a later animation completion on this reused skeleton from
 			// placing a stale reward icon.
 			skeletonGraphics.AnimationState.Complete -= PlacePayRewardIcon;
+		}
+		skeletonGraphics = _freeChestChest.GetComponent<SkeletonGraphic>();
+		if(skeletonGraphics!=null && skeletonGraphics.AnimationState != null)
+		{
+			// Likewise for the free chest, whose Idle loop would fire it on the next opening.
+			skeletonGraphics.AnimationState.Complete -= PlaceFreeRewardIcon;
 		}
 	}
 
@@ -217,11 +223,11 @@ public class ChestWindow:Window {
 
 	void TakeChestReward()
 	{
-		// The icon is always cleared from, and flown from, the free chest's icon place, even when
-		// the pay chest was opened.
-		Helpers.RemoveAllInactiveChildren(_freeChestIconPlace);
+		// The icon is cleared from, and flown from, the icon place of the chest that was opened.
+		var iconPlace = _freeChest.activeSelf ? _freeChestIconPlace : _payChestIconPlace;
+		Helpers.RemoveAllInactiveChildren(iconPlace);
 		GameManager.instance.gameState.AddItems(new List<UserChest>{_chest}, "Chest");
-		FlyingIcon.AnimateIcons(new List<UserChest> { _chest }, _freeChestIconPlace.transform);
+		FlyingIcon.AnimateIcons(new List<UserChest> { _chest }, iconPlace.transform);
 
 		_chest.is_skipped=false;
 		_chest.is_taken=true;

@@ -300,13 +300,14 @@ public class CraftPanel : Panel
                             () =>
                             {
                                 Building.userBuilding.crafts[i1].finish_time = Helpers.GetCurrentTime();
-                                // Moves this craft and each later one earlier by the same span, so
-                                // the queue keeps its spacing. Example: 300 s left moves every
-                                // queued finish back by 300 s.
-                                for (var k = i1;
+                                // Moves each later craft earlier by the same span, so the queue
+                                // keeps its spacing. Example: 300 s left moves every queued start
+                                // and finish back by 300 s.
+                                for (var k = i1 + 1;
                                      k < Building.userBuilding.crafts.Count;
                                      k++)
                                 {
+                                    Building.userBuilding.crafts[k].start_time -= timeDiff;
                                     Building.userBuilding.crafts[k].finish_time -= timeDiff;
                                 }
 
@@ -315,12 +316,13 @@ public class CraftPanel : Panel
                             });
                     });
                     // Availability is checked once, at draw time; the button does not update if an
-                    // ad loads later.
+                    // ad loads later. The placement is kept too, as the upgrade slot changes it.
+                    var accelerationPlacement = Placement;
                     craftCard.finishForAdButton.gameObject.SetActive(AdsHelpers.CanAccelerateCraft(Placement));
                     if (AdsHelpers.CanAccelerateCraft(Placement))
                         craftCard.finishForAdButton.onClick.AddListener(() =>
                         {
-                            AdsHelpers.PlayVideo(Placement, () =>
+                            AdsHelpers.PlayVideo(accelerationPlacement, () =>
                             {
                                 // The video may end after the panel has closed and released its
                                 // building.

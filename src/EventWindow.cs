@@ -1049,9 +1049,9 @@ public class EventWindow : Window
             for (int i = 0; i <= maxLineLoaded; i++)
             {
                 var reward = _currentUfo.result.Where(res => res.index == i).ToList();
-                // When all three lines are loaded, a random bonus is added to every tier's payout,
-                // not only to the last tier.
-                if (maxLineLoaded == 2)
+                // When all three lines are loaded, a random bonus is added to the last (mystery)
+                // tier's payout only.
+                if (i == 2)
                 {
                     reward.AddRange(UFOGenerator.GenerateRandomReward());
                 }

@@ -51,6 +51,10 @@ public class ScrollWindow : Window
                 shouldClose = true;
             }
         }
+        else
+        {
+            shouldClose = true;
+        }
 
         // The label is rebuilt before its parent, so the button can resize to fit the new text in
         // the same frame.

@@ -111,7 +111,7 @@ public static class UFOGenerator
 			for (int tier = 0; tier < loadedLines; tier++)
 			{
 				rewards.AddRange(ufo.result.Where(result => result.index == tier));
-				if (loadedLines == LINES)
+				if (tier == LINES - 1)
 				{
 					rewards.AddRange(GenerateRandomReward());
 				}

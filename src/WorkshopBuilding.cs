@@ -78,6 +78,12 @@ public class WorkshopBuilding : Building
 		return indicator;
 	}
 
+	private void OnDestroy()
+	{
+		// The indicator lives under the GUI, not under the building, so it goes with the building.
+		Destroy(_indicator);
+	}
+
 	public override void updateBuilding(bool onCreate = false)
 	{
 		base.updateBuilding(onCreate);

@@ -34,20 +34,21 @@ public class ZzzIndicator : MonoBehaviour
 
         InitAnimation();
 
+        // Activating first lets the Spine component initialise its skeleton and state (Awake).
+        gameObject.SetActive(true);
+
         // Resetting the pose and tracks makes each showing start the loop from the beginning.
         animation.skeleton.SetToSetupPose();
         animation.state.ClearTracks();
 
-        gameObject.SetActive(true);
         zzzIsRunning = true;
         animation.state.SetAnimation(0, "Zzz", true);
     }
 
     public void HideIndicator ()
     {
-        // Returns early when the object is already inactive, so the flag is only cleared on an
-        // active indicator.
-        if (!gameObject.active)
+        // Returns early when the object itself is already inactive (its parent's state aside).
+        if (!gameObject.activeSelf)
         {
             return;
         }

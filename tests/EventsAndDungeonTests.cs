@@ -48,6 +48,27 @@ public class EventsAndDungeonTests
         Assert.Equal(coins + owedCoins, State.getItemCount(ItemConfiguration.ITEM_MONEY));
     }
 
+    [Fact]
+    public void VisitSentWithEveryLineLoadedPaysItsRandomBonusOnce()
+    {
+        Open();
+        var ufo = State.GetCurrentEvent().ufos.Single();
+        State.AddItems(ufo.cost.Select(box => new UserItem(box.item_id, box.item_count)).ToList(), "Test");
+        Press(Gui.normalMode.eventButton);
+        for (int line = 0; line < 3; line++)
+            for (int place = 1; place <= 2; place++)
+            {
+                Press(MainGUI.WINDOW_EVENT, "ItemPlaceMask/ItemPlace2/Shelf" + (line + 1) + "/Place" + place + "/Item");
+                Press(MainGUI.WINDOW_EVENT, "LoadPanel/GreenButton");
+            }
+        int energy = State.getItemCount(ItemConfiguration.ITEM_ENERGY);
+        Press(MainGUI.WINDOW_EVENT, "GreenButton");
+        GameRun.Wait(10);
+        // Every tier's energy, and the bonus of one to three that only the top (mystery) tier holds.
+        int bonus = State.getItemCount(ItemConfiguration.ITEM_ENERGY) - energy - ufo.result.Where(r => r.item_id == ItemConfiguration.ITEM_ENERGY).Sum(r => r.item_count);
+        Assert.InRange(bonus, 1, 3);
+    }
+
     static void GoDown()
     {
         Give(ItemConfiguration.ITEM_EXP, GameConfiguration.levels.dict[Building.DUNGEON_LEVEL].exp);
