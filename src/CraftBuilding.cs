@@ -164,6 +164,11 @@ public class CraftBuilding : Building {
         _readyCraftIndicator.transform.localPosition = temp;
     }
 
+    private void OnDestroy() {
+        // The indicator lives under the GUI, not under the building, so it goes with the building.
+        Destroy(_readyCraftIndicator);
+    }
+
     private GameObject CreateCraftIndicator() {
         GameObject go = Instantiate(Resources.Load("CraftPanel") as GameObject);
         go.SetActive(true);

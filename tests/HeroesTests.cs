@@ -99,6 +99,7 @@ public class HeroesTests
         Swipe(Items()[0], mill);
         Player.Tap(null, Scenes.CellPosition(30, 30));
         GameRun.Wait(GameConfiguration.GetRecipe(401).time);
+        int indicators = Gui.timerIndicators.GetComponentsInChildren<Button>().Length;
         Press(Gui.normalMode.editorButton);
         foreach (Building building in new Building[] { Placed<BedBuilding>(), mill })
         {
@@ -106,6 +107,8 @@ public class HeroesTests
             Press(Gui.editMode.storageButton);
         }
         Press(Gui.editMode.applyButton);
+        // The mill's ready-product indicator over the map went with it.
+        Assert.Equal(indicators - 1, Gui.timerIndicators.GetComponentsInChildren<Button>().Length);
         GameRun.Wait(180);
         Assert.False(Gui.IsWindowVisible(MainGUI.WINDOW_ERROR));
         var advice = Gui.Panels["AdvicePanel"].GetComponent<AdvicePanel>();
