@@ -120,7 +120,7 @@ public class AchievementWindow : Window
 
     private int LastPage
     {
-        // With 8 types this gives 2, a page with no cards; with 9 it gives 2, holding the ninth.
-        get { return AchievementConfiguration.achievements.Length / CARDS_COUNT; }
+        // With 8 types this gives 1, holding the fifth to eighth; with 9 it gives 2, holding the ninth.
+        get { return (AchievementConfiguration.achievements.Length - 1) / CARDS_COUNT; }
     }
 }

@@ -187,10 +187,9 @@ public class OrdersWindow: Window {
             if (currentTime < _nextOrderAvailabilityTime) {
                 long remainingTime = _nextOrderAvailabilityTime - currentTime;
                 _sendButtonActiveProgressFiller.GetComponent<Image>().fillAmount = (float)remainingTime / ORDER_TRIP_TIME;
-                // remainingTime / 1000 is integer division before the float cast, so CeilToInt
-                // never rounds up here; the +1 does the rounding instead. Example: 12500 ms left
-                // gives 12 + 1 = 13, and 13000 ms left gives 13 + 1 = 14.
-                _sendButtonActiveProgressLabel.GetComponent<Text>().text = (Mathf.CeilToInt((float)(remainingTime / 1000)) + 1).ToString();
+                // The seconds left are rounded up. Example: 12500 ms left gives 13, and 13000 ms
+                // left gives 13.
+                _sendButtonActiveProgressLabel.GetComponent<Text>().text = Mathf.CeilToInt(remainingTime / 1000f).ToString();
             } else {
                 _sendButtonActiveProgress.SetActive(false);
             }
@@ -204,9 +203,8 @@ public class OrdersWindow: Window {
                 // The fill goes from 1 at cancel_start_time down to 0 at cancel_finish_time.
                 // Example: a 600 s cancel with 150 s left gives a fill of 150000 / 600000 = 0.25.
                 _sendButtonInactiveProgressFiller.GetComponent<Image>().fillAmount = (float)remainingTime / (GameManager.instance.gameState.ordersHolder.dict[_currentlySelectedOrder].cancel_finish_time * 1000 - GameManager.instance.gameState.ordersHolder.dict[_currentlySelectedOrder].cancel_start_time * 1000);
-                // This uses the same integer-division-then-+1 rounding as the send countdown, so
-                // the label reads one second above the truncated remainder.
-                _sendButtonInactiveProgressLabel.GetComponent<Text>().text = Helpers.SecondsToHHMMSS(Mathf.CeilToInt((float)(remainingTime / 1000)) + 1).ToString();
+                // The seconds left are rounded up, as in the send countdown.
+                _sendButtonInactiveProgressLabel.GetComponent<Text>().text = Helpers.SecondsToHHMMSS(Mathf.CeilToInt(remainingTime / 1000f)).ToString();
             }
         }
 
@@ -239,11 +237,11 @@ public class OrdersWindow: Window {
     public void RedrawMapRegions() {
         List<int> unlockedRegions = OrdersGenerator.GetUnlockedRegions(true);
         // _regionsInited counts unlocked regions already redrawn, so the region animators are
-        // reset only when the unlocked count changes. The counter is never reset, so a later call
-        // with a different count adds to the old total.
+        // reset only when the unlocked count changes. The count starts again at each redraw.
         if (_regionsInited == unlockedRegions.Count) {
             return;
         }
+        _regionsInited = 0;
         // Seven regions are hardcoded, and the scene objects are named MapRegion1 to MapRegion7.
         // Region index i maps to MapRegion(i + 1).
         for (int i = 0; i < 7; i++) {
@@ -304,9 +302,9 @@ public class OrdersWindow: Window {
             }
         }
 
-        if (needToSelectOrder) {
-            // If no new pin was drawn, newSelectedOrderId stays -1, and SelectOrder(-1) indexes
-            // the orders dictionary with -1.
+        if (needToSelectOrder && newSelectedOrderId != -1) {
+            // If no new pin was drawn, nothing is selected here; the caller selects the first
+            // order when the selected one is gone.
             SelectOrder(newSelectedOrderId);
         }
     }
@@ -456,7 +454,7 @@ public class OrdersWindow: Window {
                 SelectOrder(regionOrders[0].id);
             }
         } else {
-            List<int> unlockedRegions = OrdersGenerator.GetUnlockedRegions(true);
+            List<int> unlockedRegions = OrdersGenerator.GetUnlockedRegions(false);
             if (!unlockedRegions.Contains (regionId)) {
             	// A click on a locked region shows its unlock hint at the region's position
             	// instead of selecting anything.
@@ -466,8 +464,8 @@ public class OrdersWindow: Window {
     }
 
     public void RedrawOrderInfo(int orderId) {
-        // Helpers.GetCurrentTime is in seconds, matching cancel_finish_time. It is also compared
-        // with _nextOrderAvailabilityTime, which the Update loop treats as milliseconds.
+        // Helpers.GetCurrentTime is in seconds, matching cancel_finish_time.
+        // _nextOrderAvailabilityTime is in milliseconds, as in the Update loop.
         int currentTimestamp = Helpers.GetCurrentTime();
         // The item slots from the previous selection are cleared before rebuilding. The inactive
         // templates are left in place.
@@ -678,7 +676,7 @@ public class OrdersWindow: Window {
                 // While the post-send trip time is running, the active button stays visible with
                 // the progress overlay. Update hides the overlay when the time runs out, and
                 // SendCurrentOrder ignores clicks while it shows.
-                if (currentTimestamp >= _nextOrderAvailabilityTime) {
+                if (Helpers.GetCurrentTimeInMilliseconds() >= _nextOrderAvailabilityTime) {
                     _sendButtonInactive.SetActive(false);
                     _sendButtonActive.SetActive(true);
                     _sendButtonActiveProgress.SetActive(false);
@@ -701,7 +699,7 @@ public class OrdersWindow: Window {
                 // This is the same readiness rule as DrawPin. When it fails, the inactive button
                 // is shown without a countdown.
                 if (GameManager.instance.gameState.HasItems(order.cost) && heroRepLevel >= specialOrder.restriction_hero_level) {
-                    if (currentTimestamp >= _nextOrderAvailabilityTime) {
+                    if (Helpers.GetCurrentTimeInMilliseconds() >= _nextOrderAvailabilityTime) {
                         _sendButtonInactive.SetActive(false);
                         _sendButtonActive.SetActive(true);
                         _sendButtonActiveProgress.SetActive(false);
@@ -725,7 +723,7 @@ public class OrdersWindow: Window {
 				_specialHeroText.SetActive(false);
                 _superHeroText.SetActive(true);
                 _superHeroText.GetComponent<Text>().text = LanguageManager.Instance.GetTextValue("orders_center_super");
-                LayoutRebuilder.ForceRebuildLayoutImmediate(_heroText.transform as RectTransform);
+                LayoutRebuilder.ForceRebuildLayoutImmediate(_superHeroText.transform as RectTransform);
 
                 UserOrderResult heroReputation = order.result.Where(item => ItemConfiguration.IsHeroReputation(item.item_id)).ToList()[0];
                 int heroId = HeroConfiguration.HeroReputationToHeroId(heroReputation.item_id);

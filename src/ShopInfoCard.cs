@@ -31,10 +31,13 @@ public class ShopInfoCard : MonoBehaviour {
 
     /// <summary>
     /// Alpha is set to 0 before the panel is enabled, so it does not flash at full opacity. The
-    /// hidden panel is disabled only after its 0.3 s fade ends.
+    /// hidden panel is disabled only after its 0.3 s fade ends; fades still running are killed
+    /// first, so an earlier fade-out cannot disable the panel shown now.
     /// </summary>
     public void ShowMainPanel()
     {
+        mainGroup.DOKill();
+        descriptionGroup.DOKill();
         mainGroup.alpha = 0;
         mainGroup.gameObject.SetActive(true);
         mainGroup.DOFade(1, 0.3f);
@@ -46,11 +49,12 @@ public class ShopInfoCard : MonoBehaviour {
     }
 
     /// <summary>
-    /// Mirrors ShowMainPanel. Calling both within 0.3 s lets the first OnComplete disable a panel
-    /// that is fading back in.
+    /// Mirrors ShowMainPanel.
     /// </summary>
     public void ShowDescriptionPanel()
     {
+        mainGroup.DOKill();
+        descriptionGroup.DOKill();
         descriptionGroup.alpha = 0;
         descriptionGroup.gameObject.SetActive(true);
         descriptionGroup.DOFade(1, 0.3f);

@@ -176,9 +176,9 @@ public class ShopWindow : Window
 		for (int i = 1; i < 6; i++) {
 			var selectedSubTypes = GetBuildingsSubTypeList (i);
 			var newItemsCount = GameManager.instance.gameState.UnwatchedBuildingGroupTypes.Count (
-				subType => 
+				groupType => 
 				{
-					return selectedSubTypes.Contains(subType);
+					return GameConfiguration.buildings.list.Any(building => building.group_type == groupType && selectedSubTypes.Contains(building.sub_type));
 				}
 			);
 			if (newItemsCount > 0) {
@@ -391,12 +391,14 @@ public class ShopWindow : Window
 				SpriteState spriteState = tab.spriteState;
 				tab.image.sprite = this.selectedTabSprite;
 				spriteState.pressedSprite = this.deselectedTabSprite;
+				tab.spriteState = spriteState;
 				tab.transform.Find ("Image").GetComponent<Image> ().color = new Color (1f, 1f, 1f, 1f);
 				tab.transform.Find ("Text").gameObject.SetActive (true);
 			} else if (this.currentlySelectedTab == i) {
 				SpriteState spriteState = tab.spriteState;
 				tab.image.sprite = this.deselectedTabSprite;
 				spriteState.pressedSprite = this.selectedTabSprite;
+				tab.spriteState = spriteState;
 				tab.transform.Find ("Image").GetComponent<Image> ().color = new Color (1f, 1f, 1f, 0.68f);
 				tab.transform.Find ("Text").gameObject.SetActive (false);
 			}

@@ -55,6 +55,21 @@ public class MapTests
     }
 
     [Fact]
+    public void ShopCardDescriptionClosedWhileItFadesInShowsTheCardAgain()
+    {
+        Open();
+        var coop = GameConfiguration.GetBuilding(110);
+        Press(Gui.normalMode.shopButton);
+        Transform info = Gui.GetWindow(MainGUI.WINDOW_SHOP).transform.Find("ScrollView/Viewport/Content/" + coop.IconName + "/infoCard");
+        Press(info.Find("infoButton").GetComponent<Button>());
+        Press(info.Find("descriptionGroup").GetComponent<Button>());
+        GameRun.Wait(1);
+
+        Assert.True(info.Find("mainGroup").gameObject.activeSelf);
+        Assert.False(info.Find("descriptionGroup").gameObject.activeSelf);
+    }
+
+    [Fact]
     public void OneSwipeOverTwoBedsPlantsBothAndOneSickleSwipeHarvestsBoth()
     {
         Open();

@@ -68,6 +68,43 @@ public class RulesTests
     }
 
     [Fact]
+    public void OrdersOpenAfterARestartKeepTheirInfoWhenACancelledOrderMakesWay()
+    {
+        Open();
+        var state = GameRun.State;
+        var sent = state.ordersHolder.list[0];
+        state.AddItems(sent.cost, "Test");
+        var orders = OpenOrder(state.ordersHolder.list.Last());
+        Press(MainGUI.WINDOW_ORDERS, "OrderInfo/CancelButton");
+        Press(orders.regions[sent.region].pins[sent.pin].pinObject.GetComponentInChildren<Button>());
+        Press(MainGUI.WINDOW_ORDERS, "ButtonActive");
+        PlayerLoop.Broadcast("OnApplicationQuit");
+
+        Open(keepData: true);
+        // The truck waits to be unloaded: the chief's house opens the orders.
+        Tap(Placed<Building>("chief_house"));
+        GameRun.Wait(LevelConfiguration.getCurrentLevelConfiguration().orders_cancel_time * 60 + 1);
+
+        orders = Window<OrdersWindow>(MainGUI.WINDOW_ORDERS);
+        Assert.Equal(orders.GetCurrenlySelectedOrder().cost.Count, orders.transform.Find("OrderInfo/OrderPanel").Cast<Transform>().Count(item => item.gameObject.activeSelf));
+    }
+
+    [Fact]
+    public void OrdersMapShowsEachRegionUnlockedAsTheLevelsUnlockThemOneByOne()
+    {
+        Open();
+        foreach (int level in new[] { 1, 2, 4 })
+        {
+            Give(ItemConfiguration.ITEM_EXP, GameConfiguration.levels.dict[level].exp - GameRun.State.getItemCount(ItemConfiguration.ITEM_EXP));
+            Press(Gui.normalMode.truckButton);
+            Transform map = Gui.GetWindow(MainGUI.WINDOW_ORDERS).transform.Find("Map/MapMask");
+            Assert.All(OrdersGenerator.GetUnlockedRegions(), region =>
+                Assert.NotEqual("Disabled", map.Find("MapRegion" + region).GetComponent<Button>().animationTriggers.normalTrigger));
+            CloseWindows();
+        }
+    }
+
+    [Fact]
     public void DeliveredOrderPaysItsResultAndTheNextLevelUnlocksARegionAndALargerBoard()
     {
         Open();
