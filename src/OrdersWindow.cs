@@ -210,12 +210,12 @@ public class OrdersWindow: Window {
 
         // The callback runs when cancelled orders change. Pins for vanished orders are dropped and
         // new ones drawn, and if the selected order no longer exists the first order in the list
-        // is selected. That step assumes the list is not empty.
+        // that is not on the truck is selected.
         GameManager.instance.gameState.CheckCanceledOrders(() => {
             RedrawUnavailablePins();
             if (!GameManager.instance.gameState.ordersHolder.dict.ContainsKey(_currentlySelectedOrder)) {
-                // list[0] throws if ordersHolder.list is empty.
-                SelectOrder(GameManager.instance.gameState.ordersHolder.list[0].id);
+                // The first order not on the truck; throws if there is none.
+                SelectOrder(GameManager.instance.gameState.ordersHolder.list.First(order => order.finish != -1).id);
             }
         });
 	}
@@ -231,7 +231,7 @@ public class OrdersWindow: Window {
         RedrawMapRegions();
         RedrawPins();
 
-        SelectOrder(GameManager.instance.gameState.ordersHolder.dict.ContainsKey(_currentlySelectedOrder) ? _currentlySelectedOrder : GameManager.instance.gameState.ordersHolder.list[0].id);
+        SelectOrder(GameManager.instance.gameState.ordersHolder.dict.ContainsKey(_currentlySelectedOrder) ? _currentlySelectedOrder : GameManager.instance.gameState.ordersHolder.list.First(order => order.finish != -1).id);
     }
 
     public void RedrawMapRegions() {

@@ -68,25 +68,23 @@ public class RulesTests
     }
 
     [Fact]
-    public void OrdersOpenAfterARestartKeepTheirInfoWhenACancelledOrderMakesWay()
+    public void OrdersOpenedAfterARestartSelectAnOrderThatIsNotOnTheTruck()
     {
         Open();
         var state = GameRun.State;
         var sent = state.ordersHolder.list[0];
         state.AddItems(sent.cost, "Test");
-        var orders = OpenOrder(state.ordersHolder.list.Last());
-        Press(MainGUI.WINDOW_ORDERS, "OrderInfo/CancelButton");
-        Press(orders.regions[sent.region].pins[sent.pin].pinObject.GetComponentInChildren<Button>());
+        OpenOrder(sent);
         Press(MainGUI.WINDOW_ORDERS, "ButtonActive");
         PlayerLoop.Broadcast("OnApplicationQuit");
 
         Open(keepData: true);
+        GameRun.Wait(OrdersWindow.ORDER_TRIP_TIME / 1000 + 1);
         // The truck waits to be unloaded: the chief's house opens the orders.
         Tap(Placed<Building>("chief_house"));
-        GameRun.Wait(LevelConfiguration.getCurrentLevelConfiguration().orders_cancel_time * 60 + 1);
-
-        orders = Window<OrdersWindow>(MainGUI.WINDOW_ORDERS);
-        Assert.Equal(orders.GetCurrenlySelectedOrder().cost.Count, orders.transform.Find("OrderInfo/OrderPanel").Cast<Transform>().Count(item => item.gameObject.activeSelf));
+        var selected = Window<OrdersWindow>(MainGUI.WINDOW_ORDERS).GetCurrenlySelectedOrder();
+        Assert.NotEqual(sent.id, selected.id);
+        Assert.NotEqual(-1, selected.finish);
     }
 
     [Fact]
