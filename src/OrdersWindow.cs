@@ -304,7 +304,7 @@ public class OrdersWindow: Window {
 
         if (needToSelectOrder && newSelectedOrderId != -1) {
             // If no new pin was drawn, nothing is selected here; the caller selects the first
-            // order when the selected one is gone.
+            // order not on the truck when the selected one is gone.
             SelectOrder(newSelectedOrderId);
         }
     }
