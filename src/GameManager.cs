@@ -528,7 +528,7 @@ public class GameManager : MonoBehaviour, IStoreListener
 				}
 		}
 
-		private void UpdateFirendsAchievement ()
+		private void UpdateFriendsAchievement ()
 		{
 				if (gameState.achievementCounter == null) {
 						return;
@@ -554,7 +554,7 @@ public class GameManager : MonoBehaviour, IStoreListener
 						friendsForInfo.AddRange (randomFriends);
 						getFacebookUsersInfo (friendsForInfo, callback.Invoke);
 						GetHelpRequests ();
-						UpdateFirendsAchievement ();
+						UpdateFriendsAchievement ();
 				});
 		}
 
@@ -858,18 +858,18 @@ public class GameManager : MonoBehaviour, IStoreListener
 				background.SelectNewBuilding (userBuilding);
 		}
 
-		public void changeUser (string userId, JSONObject userObject, string save, bool isNeigbour)
+		public void changeUser (string userId, JSONObject userObject, string save, bool isNeighbour)
 		{	
-				if (isNeigbour && !atFriendsFarm)
+				if (isNeighbour && !atFriendsFarm)
 						myGameStateAtFriend = gameState;
 				atDungeon = false;
-				atFriendsFarm = isNeigbour;
-				friendId = !isNeigbour ? null : userId;
-				friendObject = !isNeigbour ? null : userObject;
+				atFriendsFarm = isNeighbour;
+				friendId = !isNeighbour ? null : userId;
+				friendObject = !isNeighbour ? null : userObject;
 
 				LoadGameState(save, false);
 
-				if (!isNeigbour) {
+				if (!isNeighbour) {
 						gameState = myGameStateAtFriend;
 						myGameStateAtFriend = null;
 				}

@@ -1135,9 +1135,9 @@ public class GameState {
 
 	// TREE
 
-	public UserTree GetUserTree(int buildignId) {
+	public UserTree GetUserTree(int buildingId) {
 		foreach (UserTree tree in treesHolder.list) {
-			if (tree.userBuildingId == buildignId) {
+			if (tree.userBuildingId == buildingId) {
 				return tree;
 			}
 		}
