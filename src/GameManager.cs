@@ -433,22 +433,22 @@ public class GameManager : MonoBehaviour, IStoreListener
 		    if (isTouched)
 				{
 						int spaceMinSize = Mathf.Max (Screen.width, Screen.height) / 7;
-						bool isInLeftUpConer = touchPosition.x <= spaceMinSize &&
+						bool isInLeftUpCorner = touchPosition.x <= spaceMinSize &&
 								touchPosition.y <= spaceMinSize;
-						bool isInRightUpConer = touchPosition.x >= (Screen.width - spaceMinSize) &&
+						bool isInRightUpCorner = touchPosition.x >= (Screen.width - spaceMinSize) &&
 								touchPosition.y <= spaceMinSize;
-						bool isInLeftDownConer = touchPosition.x <= spaceMinSize &&
+						bool isInLeftDownCorner = touchPosition.x <= spaceMinSize &&
 								touchPosition.y >= (Screen.height - spaceMinSize);
-						bool isInRightDownConer = touchPosition.x >= (Screen.width - spaceMinSize) &&
+						bool isInRightDownCorner = touchPosition.x >= (Screen.width - spaceMinSize) &&
 								touchPosition.y >= (Screen.height - spaceMinSize);
 						int cornerPosition = -1;
-						if (isInLeftUpConer) {
+						if (isInLeftUpCorner) {
 								cornerPosition = 0;
-						} else if (isInRightUpConer) {
+						} else if (isInRightUpCorner) {
 								cornerPosition = 1;
-						} else if (isInLeftDownConer) {
+						} else if (isInLeftDownCorner) {
 								cornerPosition = 2;
-						} else if (isInRightDownConer) {
+						} else if (isInRightDownCorner) {
 								cornerPosition = 3;
 						}
 
