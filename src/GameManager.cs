@@ -688,8 +688,8 @@ public class GameManager : MonoBehaviour, IStoreListener
 						} else {
 								Debug.Log ("Got versions");
 								Debug.Log (www.downloadHandler.text);
-								var loginObject = JsonUtility.FromJson<Versions> (www.downloadHandler.text);
-								Helpers.SetServerTime(loginObject.serverTime);
+								var versions = JsonUtility.FromJson<Versions> (www.downloadHandler.text);
+								Helpers.SetServerTime(versions.serverTime);
 						}
 				}
 

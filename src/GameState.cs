@@ -1407,7 +1407,7 @@ public class GameState {
 	public int GetCollectionCount(int roomId) {
 		// 999 is the starting minimum, so the number of complete sets is the smallest count among
 		// the room's items, capped at 999; a room with no items gives 0.
-		int collectionClicks = 999;
+		int collectionCount = 999;
 
 		List<UserItem> roomItems = GetRoomItems(roomId);
 
@@ -1416,12 +1416,12 @@ public class GameState {
 		}
 
 		foreach (UserItem userItem in roomItems) {
-			if (userItem.item_count < collectionClicks) {
-				collectionClicks = userItem.item_count;
+			if (userItem.item_count < collectionCount) {
+				collectionCount = userItem.item_count;
 			}
 		}
 
-		return collectionClicks;
+		return collectionCount;
 	}
 	public bool IsNormal {
 		get {
