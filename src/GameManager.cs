@@ -201,7 +201,7 @@ public class GameManager : MonoBehaviour, IStoreListener
 		{
 			if (startLoad)
 			{
-				var localSave = DataSaver.LoadLocalSaveString("gameState.save");
+				var localSave = DataSaver.LoadLocalSaveString(GameState.SAVE_NAME);
 				var gameStateLocal = new GameState(localSave);
 				var gameStateFromServer = new GameState(stateSave);
 
@@ -273,10 +273,10 @@ public class GameManager : MonoBehaviour, IStoreListener
 
 		private GameState GetNewestSave (GameState save1, GameState save2)
 		{
-				if (save1.getItemCount (1, false) > save2.getItemCount (1, false)) {
+				if (save1.getItemCount (ItemConfiguration.ITEM_EXP, false) > save2.getItemCount (ItemConfiguration.ITEM_EXP, false)) {
 						Debug.Log ("Save1 is newer");
 						return save1;
-				} else if (save2.getItemCount (1, false) > save1.getItemCount (1, false)) {
+				} else if (save2.getItemCount (ItemConfiguration.ITEM_EXP, false) > save1.getItemCount (ItemConfiguration.ITEM_EXP, false)) {
 						Debug.Log ("Save2 is newer");
 
 						return save2;
@@ -371,7 +371,7 @@ public class GameManager : MonoBehaviour, IStoreListener
 						if (wasError) {
 								Debug.Log ("_SAVE_ There vas error, save failed");
 								Debug.Log ("_SAVE_ " + errorMessage);
-						} else if (GUI != null && GUI.currentGameMode != 1) {
+						} else if (GUI != null && GUI.currentGameMode != MainGUI.MODE_NORMAL) {
 								Debug.Log ("_SAVE_ Not normal mode, save wait");
 						} else {
 		
@@ -708,7 +708,7 @@ public class GameManager : MonoBehaviour, IStoreListener
 
 		void DoQuittingJobs ()
 		{
-				if (GUI.currentGameMode == 2) {
+				if (GUI.currentGameMode == MainGUI.MODE_EDIT) {
 						GUI.DiscardBuilding ();
 				}
 
@@ -947,9 +947,9 @@ public class GameManager : MonoBehaviour, IStoreListener
 		private void ReadyGUIUpdate ()
 		{
 				if (atDungeon) {
-						GUI.normalMode.UpdateForLocation (2);
+						GUI.normalMode.UpdateForLocation (MainGUI.LOCATION_DUNGEON);
 				} else {
-						GUI.normalMode.UpdateForLocation (1);
+						GUI.normalMode.UpdateForLocation (MainGUI.LOCATION_MAP);
 						if (buildingFromDungeon != 0) {
 								UserBuilding userBuilding = gameState.buildingsHolder.dict [buildingFromDungeon];
 								GUI.setEditMode ();

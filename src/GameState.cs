@@ -145,7 +145,7 @@ public class GameState {
 
 	public int WarehouseMaxCapacity {
 		get {
-			int warehouse_building_id = GetBuildingsByType(6) [0].building_id;
+			int warehouse_building_id = GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_WAREHOUSE) [0].building_id;
 
 			return GameConfiguration.GetBuilding(warehouse_building_id).specific_1;
 		}
@@ -163,7 +163,7 @@ public class GameState {
 	/// </summary>
 	public int getUserLevel(int userExp = -1, bool meVisitingFriend = false)
 	{
-		int userExpAmount = userExp != -1 ? userExp : getItemCount (1, meVisitingFriend);
+		int userExpAmount = userExp != -1 ? userExp : getItemCount (ItemConfiguration.ITEM_EXP, meVisitingFriend);
 
 		int level = 1;
 
@@ -305,11 +305,11 @@ public class GameState {
 
 		// Item 2 is the item whose gain plays the money sound; items 2 and 3 are also the ones
 		// re-evaluated by Evaluate25Action.
-		if (itemId == 2) {
+		if (itemId == ItemConfiguration.ITEM_MONEY) {
 			SoundPlayer.instance.PlayMoney();
 		}
 
-		if (itemId == 2 || itemId == 3) {
+		if (itemId == ItemConfiguration.ITEM_MONEY || itemId == ItemConfiguration.ITEM_DIAMONDS) {
 			GameManager.instance.Evaluate25Action(false);
 		}
 			
@@ -370,18 +370,18 @@ public class GameState {
 			SpentBalance (itemId, count);
 		} 
 
-		if (itemId == 2 || itemId == 3) {
+		if (itemId == ItemConfiguration.ITEM_MONEY || itemId == ItemConfiguration.ITEM_DIAMONDS) {
 			GameManager.instance.Evaluate25Action(false);
 		}
 	}
 
 	private void SpentBalance(int itemId, int count) {
 		switch(itemId) {
-		case 2:
+		case ItemConfiguration.ITEM_MONEY:
 			this.GoldSpent += count;
 			Debug.LogFormat("__Spent Gold: {0}, total spent: {1}", count, GoldSpent);
 			break;
-		case 3:
+		case ItemConfiguration.ITEM_DIAMONDS:
 			this.CrystalsSpent += count;
 			Debug.LogFormat("__Spent Crystals: {0}, total spent: {1}", count, CrystalsSpent);
 			break;
@@ -432,7 +432,7 @@ public class GameState {
 			// Gold (id 2) that comes from the bank or a buy window does not count toward
 			// achievement 4; every other source does. The StartsWith check also covers suffixed
 			// BuyWindow sources.
-			if (source != "Bank" && source != "BuyWindow" && !source.StartsWith("BuyWindow") && id == 2) {
+			if (source != "Bank" && source != "BuyWindow" && !source.StartsWith("BuyWindow") && id == ItemConfiguration.ITEM_MONEY) {
 				
 				GameManager.instance.gameState.achievementCounter.IncrementAchievement (4, count);
 			}
@@ -480,7 +480,7 @@ public class GameState {
 		}
 
 		// This assumes at least one building of type 6 exists; an empty list throws here.
-		float warehouseCapacity = GameConfiguration.GetBuilding (GetBuildingsByType (6) [0].building_id).specific_1;
+		float warehouseCapacity = GameConfiguration.GetBuilding (GetBuildingsByType (BuildingConfiguration.BUILDING_TYPE_WAREHOUSE) [0].building_id).specific_1;
 
 		return (neededWarehouseItems + this.GetWarehouseItemsCount ()) <= warehouseCapacity;
 	}
@@ -496,11 +496,11 @@ public class GameState {
 			// the finalize window offers an upgrade, which raises building_id by one and refreshes
 			// the placed building so the new capacity applies.
 			GameManager.instance.GUI.showWindow ("FinalizeWindow", null, () => {
-				GameManager.instance.GUI.GetWindow ("FinalizeWindow").GetComponent<FinalizeWindow> ().Init (GetBuildingsByType (6) [0], () => {
+				GameManager.instance.GUI.GetWindow ("FinalizeWindow").GetComponent<FinalizeWindow> ().Init (GetBuildingsByType (BuildingConfiguration.BUILDING_TYPE_WAREHOUSE) [0], () => {
 
-					GetBuildingsByType (6) [0].building_id++;
+					GetBuildingsByType (BuildingConfiguration.BUILDING_TYPE_WAREHOUSE) [0].building_id++;
 
-					GameManager.instance.location.PlacedBuildings[GetBuildingsByType (6) [0]].UpdateState ();
+					GameManager.instance.location.PlacedBuildings[GetBuildingsByType (BuildingConfiguration.BUILDING_TYPE_WAREHOUSE) [0]].UpdateState ();
 				});
 			});
 		}
@@ -522,10 +522,10 @@ public class GameState {
 			List<UserItem> absentItems = GetAbsentItems (items, meVisitingFriend);
 
 			if (absentItems.Count > 0) {
-				if (absentItems [0].item_id == 3) {
+				if (absentItems [0].item_id == ItemConfiguration.ITEM_DIAMONDS) {
 					GameManager.instance.GUI.ShowBankWithCrystals ();
-				} else if (absentItems [0].item_id == 8) {
-					int energy = getItemCount (8);
+				} else if (absentItems [0].item_id == ItemConfiguration.ITEM_ENERGY) {
+					int energy = getItemCount (ItemConfiguration.ITEM_ENERGY);
 
 					List<int> energyAmount = new List<int>();
 					energyAmount.Add (energy);
@@ -545,7 +545,7 @@ public class GameState {
 						callback ();
 					});
 
-					if (Helpers.GetItemWithCount (items, 2) != null) {
+					if (Helpers.GetItemWithCount (items, ItemConfiguration.ITEM_MONEY) != null) {
 						AnalyticsProcessor.TrackNotEnoughGold (sourceId);
 					}
 				}
@@ -712,7 +712,7 @@ public class GameState {
 			int bonusCrystals = suitcaseSuperdeal.TakeCrystals ();
 
 			orderResults.Add (new UserOrderResult () {
-				item_id = 9,
+				item_id = ItemConfiguration.ITEM_SUITCASE_DIAMONDS,
 				item_count = bonusCrystals
 			});
 		}

@@ -72,8 +72,8 @@ public class ResetScript : MonoBehaviour {
         // This grants the difference between the next level's threshold and the current count of
         // item 1. For example, a threshold of 500 with 320 held grants 180. A level missing from
         // dict throws KeyNotFoundException.
-        int exp = GameConfiguration.levels.dict[level+1].exp - GameManager.instance.gameState.getItemCount(1);
-        var userOrderResults = new System.Collections.Generic.List<UserOrderResult>{new UserOrderResult { item_id = 1, item_count = exp}};
+        int exp = GameConfiguration.levels.dict[level+1].exp - GameManager.instance.gameState.getItemCount(ItemConfiguration.ITEM_EXP);
+        var userOrderResults = new System.Collections.Generic.List<UserOrderResult>{new UserOrderResult { item_id = ItemConfiguration.ITEM_EXP, item_count = exp}};
         GameManager.instance.gameState.AddItems(userOrderResults);
 
         FlyingIcon.AnimateIcons(userOrderResults, GameManager.instance.GUI.normalMode.transform);
@@ -83,22 +83,22 @@ public class ResetScript : MonoBehaviour {
         int level = GameManager.instance.gameState.getUserLevel();
         // The same calculation aims five levels ahead. On one of the last four levels, the key is
         // missing and the lookup throws.
-        int exp = GameConfiguration.levels.dict[level+5].exp - GameManager.instance.gameState.getItemCount(1);
-        var userOrderResults = new System.Collections.Generic.List<UserOrderResult>{new UserOrderResult { item_id = 1, item_count = exp}};
+        int exp = GameConfiguration.levels.dict[level+5].exp - GameManager.instance.gameState.getItemCount(ItemConfiguration.ITEM_EXP);
+        var userOrderResults = new System.Collections.Generic.List<UserOrderResult>{new UserOrderResult { item_id = ItemConfiguration.ITEM_EXP, item_count = exp}};
         GameManager.instance.gameState.AddItems(userOrderResults);
 
         FlyingIcon.AnimateIcons(userOrderResults, GameManager.instance.GUI.normalMode.transform);
     }
 
     public void PlusCoins() {
-        var userOrderResults = new System.Collections.Generic.List<UserOrderResult>{new UserOrderResult { item_id = 2, item_count = 5000}};
+        var userOrderResults = new System.Collections.Generic.List<UserOrderResult>{new UserOrderResult { item_id = ItemConfiguration.ITEM_MONEY, item_count = 5000}};
         GameManager.instance.gameState.AddItems(userOrderResults);
 
         FlyingIcon.AnimateIcons(userOrderResults, GameManager.instance.GUI.normalMode.transform);
     }
 
     public void PlusDiamonds() {
-        var userOrderResults = new System.Collections.Generic.List<UserOrderResult>{new UserOrderResult { item_id = 3, item_count = 100}};
+        var userOrderResults = new System.Collections.Generic.List<UserOrderResult>{new UserOrderResult { item_id = ItemConfiguration.ITEM_DIAMONDS, item_count = 100}};
         GameManager.instance.gameState.AddItems(userOrderResults);
 
         FlyingIcon.AnimateIcons(userOrderResults, GameManager.instance.GUI.normalMode.transform);
