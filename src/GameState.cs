@@ -145,9 +145,7 @@ public class GameState {
 
 	public int WarehouseMaxCapacity {
 		get {
-			int warehouse_building_id = GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_WAREHOUSE) [0].building_id;
-
-			return GameConfiguration.GetBuilding(warehouse_building_id).specific_1;
+			return GameConfiguration.GetBuilding(GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_WAREHOUSE) [0].building_id).specific_1;
 		}
 	}
 
