@@ -201,7 +201,7 @@ public class GameManager : MonoBehaviour, IStoreListener
 		{
 			if (startLoad)
 			{
-				var localSave = DataSaver.LoadLocalSaveString("gameState.save");
+				var localSave = DataSaver.LoadLocalSaveString(GameState.SAVE_NAME);
 				var gameStateLocal = new GameState(localSave);
 				var gameStateFromServer = new GameState(stateSave);
 
@@ -273,10 +273,10 @@ public class GameManager : MonoBehaviour, IStoreListener
 
 		private GameState GetNewestSave (GameState save1, GameState save2)
 		{
-				if (save1.getItemCount (1, false) > save2.getItemCount (1, false)) {
+				if (save1.getItemCount (ItemConfiguration.ITEM_EXP, false) > save2.getItemCount (ItemConfiguration.ITEM_EXP, false)) {
 						Debug.Log ("Save1 is newer");
 						return save1;
-				} else if (save2.getItemCount (1, false) > save1.getItemCount (1, false)) {
+				} else if (save2.getItemCount (ItemConfiguration.ITEM_EXP, false) > save1.getItemCount (ItemConfiguration.ITEM_EXP, false)) {
 						Debug.Log ("Save2 is newer");
 
 						return save2;
@@ -371,7 +371,7 @@ public class GameManager : MonoBehaviour, IStoreListener
 						if (wasError) {
 								Debug.Log ("_SAVE_ There vas error, save failed");
 								Debug.Log ("_SAVE_ " + errorMessage);
-						} else if (GUI != null && GUI.currentGameMode != 1) {
+						} else if (GUI != null && GUI.currentGameMode != MainGUI.MODE_NORMAL) {
 								Debug.Log ("_SAVE_ Not normal mode, save wait");
 						} else {
 		
@@ -433,22 +433,22 @@ public class GameManager : MonoBehaviour, IStoreListener
 		    if (isTouched)
 				{
 						int spaceMinSize = Mathf.Max (Screen.width, Screen.height) / 7;
-						bool isInLeftUpConer = touchPosition.x <= spaceMinSize &&
+						bool isInLeftUpCorner = touchPosition.x <= spaceMinSize &&
 								touchPosition.y <= spaceMinSize;
-						bool isInRightUpConer = touchPosition.x >= (Screen.width - spaceMinSize) &&
+						bool isInRightUpCorner = touchPosition.x >= (Screen.width - spaceMinSize) &&
 								touchPosition.y <= spaceMinSize;
-						bool isInLeftDownConer = touchPosition.x <= spaceMinSize &&
+						bool isInLeftDownCorner = touchPosition.x <= spaceMinSize &&
 								touchPosition.y >= (Screen.height - spaceMinSize);
-						bool isInRightDownConer = touchPosition.x >= (Screen.width - spaceMinSize) &&
+						bool isInRightDownCorner = touchPosition.x >= (Screen.width - spaceMinSize) &&
 								touchPosition.y >= (Screen.height - spaceMinSize);
 						int cornerPosition = -1;
-						if (isInLeftUpConer) {
+						if (isInLeftUpCorner) {
 								cornerPosition = 0;
-						} else if (isInRightUpConer) {
+						} else if (isInRightUpCorner) {
 								cornerPosition = 1;
-						} else if (isInLeftDownConer) {
+						} else if (isInLeftDownCorner) {
 								cornerPosition = 2;
-						} else if (isInRightDownConer) {
+						} else if (isInRightDownCorner) {
 								cornerPosition = 3;
 						}
 
@@ -528,7 +528,7 @@ public class GameManager : MonoBehaviour, IStoreListener
 				}
 		}
 
-		private void UpdateFirendsAchievement ()
+		private void UpdateFriendsAchievement ()
 		{
 				if (gameState.achievementCounter == null) {
 						return;
@@ -554,7 +554,7 @@ public class GameManager : MonoBehaviour, IStoreListener
 						friendsForInfo.AddRange (randomFriends);
 						getFacebookUsersInfo (friendsForInfo, callback.Invoke);
 						GetHelpRequests ();
-						UpdateFirendsAchievement ();
+						UpdateFriendsAchievement ();
 				});
 		}
 
@@ -688,8 +688,8 @@ public class GameManager : MonoBehaviour, IStoreListener
 						} else {
 								Debug.Log ("Got versions");
 								Debug.Log (www.downloadHandler.text);
-								var loginObject = JsonUtility.FromJson<Versions> (www.downloadHandler.text);
-								Helpers.SetServerTime(loginObject.serverTime);
+								var versions = JsonUtility.FromJson<Versions> (www.downloadHandler.text);
+								Helpers.SetServerTime(versions.serverTime);
 						}
 				}
 
@@ -708,7 +708,7 @@ public class GameManager : MonoBehaviour, IStoreListener
 
 		void DoQuittingJobs ()
 		{
-				if (GUI.currentGameMode == 2) {
+				if (GUI.currentGameMode == MainGUI.MODE_EDIT) {
 						GUI.DiscardBuilding ();
 				}
 
@@ -858,18 +858,18 @@ public class GameManager : MonoBehaviour, IStoreListener
 				background.SelectNewBuilding (userBuilding);
 		}
 
-		public void changeUser (string userId, JSONObject userObject, string save, bool isNeigbour)
+		public void changeUser (string userId, JSONObject userObject, string save, bool isNeighbour)
 		{	
-				if (isNeigbour && !atFriendsFarm)
+				if (isNeighbour && !atFriendsFarm)
 						myGameStateAtFriend = gameState;
 				atDungeon = false;
-				atFriendsFarm = isNeigbour;
-				friendId = !isNeigbour ? null : userId;
-				friendObject = !isNeigbour ? null : userObject;
+				atFriendsFarm = isNeighbour;
+				friendId = !isNeighbour ? null : userId;
+				friendObject = !isNeighbour ? null : userObject;
 
 				LoadGameState(save, false);
 
-				if (!isNeigbour) {
+				if (!isNeighbour) {
 						gameState = myGameStateAtFriend;
 						myGameStateAtFriend = null;
 				}
@@ -947,9 +947,9 @@ public class GameManager : MonoBehaviour, IStoreListener
 		private void ReadyGUIUpdate ()
 		{
 				if (atDungeon) {
-						GUI.normalMode.UpdateForLocation (2);
+						GUI.normalMode.UpdateForLocation (MainGUI.LOCATION_DUNGEON);
 				} else {
-						GUI.normalMode.UpdateForLocation (1);
+						GUI.normalMode.UpdateForLocation (MainGUI.LOCATION_MAP);
 						if (buildingFromDungeon != 0) {
 								UserBuilding userBuilding = gameState.buildingsHolder.dict [buildingFromDungeon];
 								GUI.setEditMode ();
