@@ -107,13 +107,13 @@ public class Adviser{
 	private AdviceHolder GetAdviceWithType(AdviceType adviceType){
 		switch (adviceType) {
 		case AdviceType.Finalize:
-			UserBuilding finalizebleBuilding = GetFinalizableBuilding();
-			if(finalizebleBuilding == null){
+			UserBuilding finalizableBuilding = GetFinalizableBuilding();
+			if(finalizableBuilding == null){
 				return null;
 			}
-			Building finalizebleBuildinView = _gameManager.location.GetBuildingWithUserBuilding(finalizebleBuilding);
-			if(finalizebleBuildinView != null){
-				return new AdviceHolder(adviceType, finalizebleBuildinView);
+			Building finalizableBuildingView = _gameManager.location.GetBuildingWithUserBuilding(finalizableBuilding);
+			if(finalizableBuildingView != null){
+				return new AdviceHolder(adviceType, finalizableBuildingView);
 			}
 			break;
 		case AdviceType.BuildBed:
@@ -137,9 +137,9 @@ public class Adviser{
 			if(readyProductBuilding == null){
 				return null;
 			}
-			Building readyProductBuilidngView = _gameManager.location.GetBuildingWithUserBuilding(readyProductBuilding);
-			if(readyProductBuilidngView != null){
-				return new AdviceHolder(adviceType, readyProductBuilidngView);
+			Building readyProductBuildingView = _gameManager.location.GetBuildingWithUserBuilding(readyProductBuilding);
+			if(readyProductBuildingView != null){
+				return new AdviceHolder(adviceType, readyProductBuildingView);
 			}
 			break;
 		case AdviceType.UpdateWarehouse:
