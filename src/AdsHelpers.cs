@@ -322,7 +322,7 @@ public static class AdsHelpers
         }
     }
 
-    private static bool PlayAnyAvailabelVideo(string placement)
+    private static bool PlayAnyAvailableVideo(string placement)
     {
         if (PlayUnityAdsVideo(placement))
         {
