@@ -297,7 +297,7 @@ public class BuildingConfiguration: BaseIdClass
     /// decorations need only the user level, and everything else also needs room under the
     /// per-level count.
     /// </summary>
-    public bool IsAvaliable
+    public bool IsAvailable
     {
         get
         {
@@ -344,7 +344,7 @@ public class BuildingConfiguration: BaseIdClass
     }
 
     /// <summary>
-    /// These types skip the ownership count in IsAvaliable, so any number can be placed.
+    /// These types skip the ownership count in IsAvailable, so any number can be placed.
     /// </summary>
     public static bool IsDecoration(int buildingType)
     {

@@ -880,7 +880,7 @@ public class MainGUI : MonoBehaviour
         GameManager.instance.background.placeCurrentBuilding();
 
         // Call TutorialEngine if running from Tutorial
-        if (editFromShop && configuration.IsAvaliable)
+        if (editFromShop && configuration.IsAvailable)
         {
             if (GameManager.instance.fromStorage)
             {

@@ -214,7 +214,7 @@ public class ShopWindow : Window
 			int builtCount = buildingsOfCurrentSubtype.Count;
 			int maxBuildingCount = building.MaxBuildingCountByLevel;
 			int maxBuildingCountTotal = building.MaxBuildingCountTotal;
-			bool isAvailable = building.IsAvaliable;
+			bool isAvailable = building.IsAvailable;
 			bool isDecoration = BuildingConfiguration.IsDecoration(building.type);
 
 			// In tutorial mode every building shows as buyable, even if its level requirement is
