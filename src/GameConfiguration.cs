@@ -286,7 +286,7 @@ public static class GameConfiguration
 	/// <summary>
 	/// The number of reward letters a hero has.
 	/// </summary>
-	public static int GetRewardStingsCount(int heroId)
+	public static int GetRewardStringsCount(int heroId)
 	{
 		return heroRewardStringConfiguration.list.Count(rewardString => rewardString.hero_id == heroId);
 	}

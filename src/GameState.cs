@@ -332,9 +332,9 @@ public class GameState {
 
 	private void AddAllLetters(int heroId, int itemId) {
 		int lettersReceived = GetLettersCount (heroId);
-		int totalLetters = GameConfiguration.GetRewardStingsCount (heroId);
+		int totalLetters = GameConfiguration.GetRewardStringsCount (heroId);
 
-		int count = Math.Abs (GetLettersCount (heroId) - GameConfiguration.GetRewardStingsCount (heroId));
+		int count = Math.Abs (GetLettersCount (heroId) - GameConfiguration.GetRewardStringsCount (heroId));
 
 		for (int i = 0; i < count - 1; i++) {
 			heroRewards.add (new UserHeroRewards () {
@@ -1592,7 +1592,7 @@ public class GameState {
 
 	public bool AllLettersTaken(int heroId) {
 			
-		return GetLettersCount (heroId) >= GameConfiguration.GetRewardStingsCount (heroId);
+		return GetLettersCount (heroId) >= GameConfiguration.GetRewardStringsCount (heroId);
 	}
 
 	public UserBoat GetEarliestBoat() {
