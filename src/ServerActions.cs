@@ -287,7 +287,7 @@ public class ServerActions : MonoBehaviour
         SendRequest(request);
     }
 
-    // send different requests with diiferent methods: GET or POST 
+    // send different requests with different methods: GET or POST 
     private void SendRequest(RequestObject request, bool isResended = false)
     {
         switch (request.requestType)
@@ -308,15 +308,15 @@ public class ServerActions : MonoBehaviour
         // The request's own list is extended in place. On a resend it already holds "device", so
         // the defaults and "action" are not appended twice. A null list is replaced by a local
         // one, so a resend builds it again.
-        if (!HasDefaulParams(parameters))
+        if (!HasDefaultParams(parameters))
         {
             if (parameters == null)
             {
-                parameters = getDafaultParams();
+                parameters = getDefaultParams();
             }
             else
             {
-                parameters.AddRange(getDafaultParams());
+                parameters.AddRange(getDefaultParams());
             }
 
             // action
@@ -350,15 +350,15 @@ public class ServerActions : MonoBehaviour
     {
         // Unlike GET, "action" is added to the form on every send rather than stored in the list,
         // so a resend does not duplicate it.
-        if (!HasDefaulParams(parameters))
+        if (!HasDefaultParams(parameters))
         {
             if (parameters == null)
             {
-                parameters = getDafaultParams();
+                parameters = getDefaultParams();
             }
             else
             {
-                parameters.AddRange(getDafaultParams());
+                parameters.AddRange(getDefaultParams());
             }
         }
 
@@ -463,7 +463,7 @@ public class ServerActions : MonoBehaviour
     /// The presence of "device" or "version" marks a list that already carries the defaults. A
     /// caller that passes either key itself gets no defaults and, for GET, no "action".
     /// </summary>
-    private static bool HasDefaulParams(List<KeyValuePair<string, string>> inputParameters)
+    private static bool HasDefaultParams(List<KeyValuePair<string, string>> inputParameters)
     {
         if (inputParameters == null)
         {
@@ -482,7 +482,7 @@ public class ServerActions : MonoBehaviour
         return false;
     }
 
-    private static List<KeyValuePair<string, string>> getDafaultParams(List<KeyValuePair<string, string>> inputParameters = null)
+    private static List<KeyValuePair<string, string>> getDefaultParams(List<KeyValuePair<string, string>> inputParameters = null)
     {
         List<KeyValuePair<string, string>> parameters = inputParameters ?? new List<KeyValuePair<string, string>>();
 
