@@ -30,7 +30,7 @@ public class ItemConfiguration : BaseIdClass
 	public const int ITEM_WOOL = 220;
 
     public const int ITEM_SAW = 481;
-    public const int ITEM_WEAT = 100;
+    public const int ITEM_WHEAT = 100;
     public const int ITEM_AXE = 480;
     public const int ITEM_PICK = 482;
 	public const int ITEM_PUMPKIN = 109;
@@ -69,7 +69,7 @@ public class ItemConfiguration : BaseIdClass
 	public static int ITEM_SILVER_INGOT = 512;
 	public static int ITEM_GOLD_INGOT = 513;
 
-	public static int ITEM_CLOACK = 1021;
+	public static int ITEM_CLOAK = 1021;
 	public static int ITEM_BEARD = 1022;
 	public static int ITEM_STICK = 1023;
 
@@ -77,7 +77,7 @@ public class ItemConfiguration : BaseIdClass
     /// Ids below wheat (100) are currencies and reputations, and they never count toward the
     /// warehouse.
     /// </summary>
-    public static int MINIMUM_VALUABLE_ITEM = ITEM_WEAT;
+    public static int MINIMUM_VALUABLE_ITEM = ITEM_WHEAT;
 
 	public static int ITEM_BUILDING_TYPE_PLANT = 1;
 	public static int ITEM_BUILDING_TYPE_TREE = 2;
