@@ -107,8 +107,8 @@ public class AchievementCounter
         {
             return;
         }
-        var difficultID = GameConfiguration.GetBuilding(GameManager.instance.gameState.GetBuildingsByType(6)[0].building_id).specific_1;
-        GameManager.instance.gameState.achievementCounter.SetCount(20,difficultID);
+        var warehouseCapacity = GameConfiguration.GetBuilding(GameManager.instance.gameState.GetBuildingsByType(6)[0].building_id).specific_1;
+        GameManager.instance.gameState.achievementCounter.SetCount(20,warehouseCapacity);
         GameManager.instance.gameState.achievementCounter.SetCount(2, GameManager.instance.gameState.GetBuildingCountWithType(3));
         GameManager.instance.gameState.achievementCounter.SetCount(11,GameManager.instance.gameState.GetBuildingCountWithType(1));
         GameManager.instance.gameState.achievementCounter.SetCount(13,GameManager.instance.userFriends.Count);

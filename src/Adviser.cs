@@ -146,8 +146,8 @@ public class Adviser{
 			if (HasFullWarehouse()) {
 				// Uses the first building of type 6 and throws if there is none.
 				UserBuilding ub = _gameState.GetBuildingsByType(6)[0];
-				Building shop = _gameManager.location.GetBuildingWithUserBuilding(ub);
-				return new AdviceHolder(adviceType, shop);
+				Building warehouse = _gameManager.location.GetBuildingWithUserBuilding(ub);
+				return new AdviceHolder(adviceType, warehouse);
 			}
 			break;
 		case AdviceType.PlantBed:

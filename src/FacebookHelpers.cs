@@ -67,10 +67,10 @@ public static class FacebookHelpers
 
 		FB.API("/me?fields=id,first_name", HttpMethod.GET, (IGraphResult result) => 
 		{
-			var itemsDict = new JSONObject(result.RawResult);
-			if (itemsDict.HasField("first_name"))
+			var userInfo = new JSONObject(result.RawResult);
+			if (userInfo.HasField("first_name"))
 			{
-				UserName = itemsDict["first_name"].str;
+				UserName = userInfo["first_name"].str;
 			}
 
 			SetFacebookId(afterConnect);
