@@ -98,7 +98,7 @@ public class AchievementCounter
 
     /// <summary>
     /// Recomputes counts from the current game state. Because SetCount only raises them, losing
-    /// buildings never lowers an achievement. This needs at least one building of type 6, or the
+    /// buildings never lowers an achievement. This needs at least one warehouse, or the
     /// [0] index throws.
     /// </summary>
     public void SetCalculatableCounts()
@@ -107,10 +107,10 @@ public class AchievementCounter
         {
             return;
         }
-        var warehouseCapacity = GameConfiguration.GetBuilding(GameManager.instance.gameState.GetBuildingsByType(6)[0].building_id).specific_1;
-        GameManager.instance.gameState.achievementCounter.SetCount(20,warehouseCapacity);
-        GameManager.instance.gameState.achievementCounter.SetCount(2, GameManager.instance.gameState.GetBuildingCountWithType(3));
-        GameManager.instance.gameState.achievementCounter.SetCount(11,GameManager.instance.gameState.GetBuildingCountWithType(1));
+        var warehouseCapacity = GameConfiguration.GetBuilding(GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_WAREHOUSE)[0].building_id).specific_1;
+        GameManager.instance.gameState.achievementCounter.SetCount(AchievementType.WarehouseCapacity,warehouseCapacity);
+        GameManager.instance.gameState.achievementCounter.SetCount(2, GameManager.instance.gameState.GetBuildingCountWithType(BuildingConfiguration.BUILDING_TYPE_FACTORY));
+        GameManager.instance.gameState.achievementCounter.SetCount(11,GameManager.instance.gameState.GetBuildingCountWithType(BuildingConfiguration.BUILDING_TYPE_PLANT));
         GameManager.instance.gameState.achievementCounter.SetCount(13,GameManager.instance.userFriends.Count);
         GameManager.instance.gameState.achievementCounter.SetCount(14,GameManager.instance.gameState.CurrentDailyDay);
         GameManager.instance.gameState.achievementCounter.SetCount(25, OrdersGenerator.GetUnlockedRegions().Count);

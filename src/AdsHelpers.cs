@@ -149,7 +149,7 @@ public static class AdsHelpers
         return GameConfiguration.adsConditions.list.Where(
             condition => (!HasFlag(flags, AdsConditionParameters.Payer)    || condition.payer     == -1     || (condition.payer == 1  && IsPayingUser()) || (condition.payer == 0 && !IsPayingUser())) &&
                          (!HasFlag(flags, AdsConditionParameters.LTV)      || condition.ltv       ==  -1    || (condition.ltv > 0 && GameManager.instance.gameState.PaySum >= condition.ltv))               &&
-                         (!HasFlag(flags, AdsConditionParameters.Diamonds) || condition.diamonds  == -1     || (GameManager.instance.gameState.getItemCount(3) >= condition.diamonds))       &&
+                         (!HasFlag(flags, AdsConditionParameters.Diamonds) || condition.diamonds  == -1     || (GameManager.instance.gameState.getItemCount(ItemConfiguration.ITEM_DIAMONDS) >= condition.diamonds))       &&
                          (!HasFlag(flags, AdsConditionParameters.MinLevel) || condition.min_level == -1     || (condition.min_level > 0 && GameManager.instance.gameState.getUserLevel() >= condition.min_level)) &&
                          (!HasFlag(flags, AdsConditionParameters.Country)  || string.IsNullOrEmpty(condition.country) || 
                                                                              condition.country.Equals(Application.systemLanguage.ToString()))  &&

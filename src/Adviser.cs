@@ -144,8 +144,8 @@ public class Adviser{
 			break;
 		case AdviceType.UpdateWarehouse:
 			if (HasFullWarehouse()) {
-				// Uses the first building of type 6 and throws if there is none.
-				UserBuilding ub = _gameState.GetBuildingsByType(6)[0];
+				// Uses the first warehouse and throws if there is none.
+				UserBuilding ub = _gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_WAREHOUSE)[0];
 				Building warehouse = _gameManager.location.GetBuildingWithUserBuilding(ub);
 				return new AdviceHolder(adviceType, warehouse);
 			}
@@ -178,7 +178,7 @@ public class Adviser{
 
 	private bool HasBedsCanBuild() {
 		LevelConfiguration level = LevelConfiguration.getCurrentLevelConfiguration();
-		int bedsHave = _gameState.GetBuildingsByGroupType(1).Count;
+		int bedsHave = _gameState.GetBuildingsByGroupType(BuildingConfiguration.BUILDING_GROUP_TYPE_BED).Count;
 		return bedsHave < level.max_beds;
 	}
 
@@ -203,7 +203,7 @@ public class Adviser{
 	}
 
 	private bool HasFullWarehouse() {
-		float warehouseSpace = GameConfiguration.GetBuilding(GameManager.instance.gameState.GetBuildingsByType(6)[0].building_id).specific_1;
+		float warehouseSpace = GameConfiguration.GetBuilding(GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_WAREHOUSE)[0].building_id).specific_1;
 		float warehouseCount = GameManager.instance.gameState.GetWarehouseItemsCount();; //+3 slots for free
 		// Warehouse counts as full when 3 or fewer free slots remain.
 		return warehouseSpace - warehouseCount <= 3;
@@ -211,7 +211,7 @@ public class Adviser{
 
 	private Building GetFreeBed() {
 		_userBeds.Clear();
-		_userBeds = _gameState.GetBuildingsByGroupType(1);
+		_userBeds = _gameState.GetBuildingsByGroupType(BuildingConfiguration.BUILDING_GROUP_TYPE_BED);
 		foreach (UserBuilding ub in _userBeds) {
 			BedBuilding bed = _gameManager.location.GetBuildingWithUserBuilding(ub) as BedBuilding;
 			if (bed != null && !bed.HasSeed) {
@@ -223,7 +223,7 @@ public class Adviser{
 
 	private Building GetReadyBed() {
 		_userBeds.Clear();
-		_userBeds = _gameState.GetBuildingsByGroupType(1);
+		_userBeds = _gameState.GetBuildingsByGroupType(BuildingConfiguration.BUILDING_GROUP_TYPE_BED);
 		foreach (UserBuilding ub in _userBeds) {
 			BedBuilding bed = _gameManager.location.GetBuildingWithUserBuilding(ub) as BedBuilding;
 			if (bed != null && bed.IsReady) {

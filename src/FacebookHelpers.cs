@@ -93,8 +93,8 @@ public static class FacebookHelpers
 					GameManager.instance.ServerActions.sendSavePaused = false;
 					if (!GameManager.instance.alwaysMyGameState.FacebookIdEverSet)
 					{
-						// First-ever link bonus: 5 of item 3.
-						var reward = new List<UserOrderResult>{new UserOrderResult { item_id = 3, item_count = 5 }};
+						// First-ever link bonus: 5 diamonds.
+						var reward = new List<UserOrderResult>{new UserOrderResult { item_id = ItemConfiguration.ITEM_DIAMONDS, item_count = 5 }};
 						GameManager.instance.alwaysMyGameState.AddItems(reward);
 						FlyingIcon.AnimateIcons(reward, GameManager.instance.GUI.normalMode.transform);
 					}
@@ -111,7 +111,7 @@ public static class FacebookHelpers
 					GameManager.instance.ServerActions.sendSavePaused = false;
 					if (!GameManager.instance.alwaysMyGameState.FacebookIdEverSet)
 					{
-						var reward = new List<UserOrderResult> { new UserOrderResult { item_id = 3, item_count = 5 } };
+						var reward = new List<UserOrderResult> { new UserOrderResult { item_id = ItemConfiguration.ITEM_DIAMONDS, item_count = 5 } };
 						GameManager.instance.alwaysMyGameState.AddItems(reward);
 						FlyingIcon.AnimateIcons(reward, GameManager.instance.GUI.normalMode.transform);
 					}

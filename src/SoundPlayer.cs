@@ -340,8 +340,8 @@ public class SoundPlayer : MonoBehaviour {
             default:
                 switch (building.type)
                 {
-                    case 2:
-                    case 4:
+                    case BuildingConfiguration.BUILDING_TYPE_TREE:
+                    case BuildingConfiguration.BUILDING_TYPE_TRASH:
                         PlayEffect("tree");
                         break;
                 }
@@ -381,13 +381,13 @@ public class SoundPlayer : MonoBehaviour {
     {
         switch (item_id)
         {
-            case 480:
+            case ItemConfiguration.ITEM_AXE:
                 PlayEffect("axe");
                 break;
-            case 481:
+            case ItemConfiguration.ITEM_SAW:
                 PlayEffect("saw");
                 break;
-            case 482:
+            case ItemConfiguration.ITEM_PICK:
                 PlayEffect("pick");
                 break;
         }
