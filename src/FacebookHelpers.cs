@@ -86,8 +86,7 @@ public static class FacebookHelpers
 			// SavingsWindow.
 			if (downloadHandler.text != "ok")
 			{
-				var jsonString = downloadHandler.text; 
-				var json = new JSONObject(jsonString);
+				var json = new JSONObject(downloadHandler.text);
 				GameManager.instance.GUI.showWindow("SavingsWindow", json, () =>
 				{
 					GameManager.instance.ServerActions.sendSavePaused = false;

@@ -28,7 +28,6 @@ public class LevelConfiguration: BaseIdClass
 	/// </summary>
 	public static LevelConfiguration getCurrentLevelConfiguration()
 	{
-		var currentUserLevel = GameManager.instance.gameState.getUserLevel ();
-		return GameConfiguration.levels.dict [currentUserLevel];
+		return GameConfiguration.levels.dict [GameManager.instance.gameState.getUserLevel ()];
 	}
 }
