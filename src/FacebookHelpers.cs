@@ -67,10 +67,10 @@ public static class FacebookHelpers
 
 		FB.API("/me?fields=id,first_name", HttpMethod.GET, (IGraphResult result) => 
 		{
-			var itemsDict = new JSONObject(result.RawResult);
-			if (itemsDict.HasField("first_name"))
+			var userInfo = new JSONObject(result.RawResult);
+			if (userInfo.HasField("first_name"))
 			{
-				UserName = itemsDict["first_name"].str;
+				UserName = userInfo["first_name"].str;
 			}
 
 			SetFacebookId(afterConnect);
@@ -86,15 +86,14 @@ public static class FacebookHelpers
 			// SavingsWindow.
 			if (downloadHandler.text != "ok")
 			{
-				var jsonString = downloadHandler.text; 
-				var json = new JSONObject(jsonString);
+				var json = new JSONObject(downloadHandler.text);
 				GameManager.instance.GUI.showWindow("SavingsWindow", json, () =>
 				{
 					GameManager.instance.ServerActions.sendSavePaused = false;
 					if (!GameManager.instance.alwaysMyGameState.FacebookIdEverSet)
 					{
-						// First-ever link bonus: 5 of item 3.
-						var reward = new List<UserOrderResult>{new UserOrderResult { item_id = 3, item_count = 5 }};
+						// First-ever link bonus: 5 diamonds.
+						var reward = new List<UserOrderResult>{new UserOrderResult { item_id = ItemConfiguration.ITEM_DIAMONDS, item_count = 5 }};
 						GameManager.instance.alwaysMyGameState.AddItems(reward);
 						FlyingIcon.AnimateIcons(reward, GameManager.instance.GUI.normalMode.transform);
 					}
@@ -111,7 +110,7 @@ public static class FacebookHelpers
 					GameManager.instance.ServerActions.sendSavePaused = false;
 					if (!GameManager.instance.alwaysMyGameState.FacebookIdEverSet)
 					{
-						var reward = new List<UserOrderResult> { new UserOrderResult { item_id = 3, item_count = 5 } };
+						var reward = new List<UserOrderResult> { new UserOrderResult { item_id = ItemConfiguration.ITEM_DIAMONDS, item_count = 5 } };
 						GameManager.instance.alwaysMyGameState.AddItems(reward);
 						FlyingIcon.AnimateIcons(reward, GameManager.instance.GUI.normalMode.transform);
 					}
