@@ -79,11 +79,11 @@ public class CheatsWindow : Window
         buttons.Add("Перегенерировать заказы", RegenerateOrders);
         buttons.Add("Проверить заказы", OnlyCheckOrders);
         buttons.Add("Стоп старт. заказы", StopStart);
-        buttons.Add("Логировать ЛТ", GenerageUFO);
+        buttons.Add("Логировать ЛТ", GenerateUFO);
         buttons.Add("Уск. ЛТ до Т-10", SkipUfoToMinus10);
         buttons.Add("Уск. ожидание ЛТ до Т-10", SkipUfoWaitMinus10);
         buttons.Add("Уск. ожидание эвента до Т-10", SkipEventWaitToMinus10);
-        buttons.Add("Перегенерировать лодки", RegenerageBoats);
+        buttons.Add("Перегенерировать лодки", RegenerateBoats);
         buttons.Add("Нотификация +10 сек", SendNotification);
         buttons.Add("Краш", CauseCrash);
         buttons.Add("Отключить проверку рекламы", DisableAdsChecking);
@@ -378,7 +378,7 @@ public class CheatsWindow : Window
         GameManager.instance.gameState.lastStartOrderId = 99999;
     }
 
-    public static void GenerageUFO()
+    public static void GenerateUFO()
     {
         Debug.Log(UFOGenerator.GenerateUFO().ToString(-1));
     }
@@ -397,7 +397,7 @@ public class CheatsWindow : Window
         OrdersGenerator.GenerateAndInsertOrder();
     }
 
-    public static void RegenerageBoats()
+    public static void RegenerateBoats()
     {
         // Empties boats first so CheckBoats rebuilds them all, then logs each one.
         GameManager.instance.gameState.boatsHolder = new StateHolder<UserBoat>(new List<UserBoat>());

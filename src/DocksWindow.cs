@@ -452,7 +452,7 @@ public class DocksWindow : Window
                 // in both local lists, so a friend cannot fill it again.
                 var helpRequest = getBoxHelpRequest(_loadPanelUserBoat.id, _loadPanelBoxIndex);
                 if(helpRequest != null) {
-                    GameManager.instance.ServerActions.RemoveHelp(helpRequest["id"].i.ToString(), "boat", _loadPanelUserBoat.id.ToString(), _loadPanelBoxIndex.ToString(), downloadHandlert => { });
+                    GameManager.instance.ServerActions.RemoveHelp(helpRequest["id"].i.ToString(), "boat", _loadPanelUserBoat.id.ToString(), _loadPanelBoxIndex.ToString(), downloadHandler => { });
                     GameManager.instance.myHelpRequests.RemoveAll(request => request["help_type"].str == "boat" && request["help_id"].i.ToString() == _loadPanelUserBoat.id.ToString() && request["help_sub_id"].i.ToString() == _loadPanelBoxIndex.ToString());
                     GameManager.instance.helpsToMe.RemoveAll(request => request["help_type"].str == "boat" && request["help_id"].i.ToString() == _loadPanelUserBoat.id.ToString() && request["help_sub_id"].i.ToString() == _loadPanelBoxIndex.ToString());
                 }

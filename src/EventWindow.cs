@@ -111,7 +111,7 @@ public class EventWindow : Window
         var eventUfos = _currentEvent.ufos.OrderBy(ufo => ufo.start_time).ToList();
         _currentUfo = GameManager.instance.gameState.GetCurrentUfo(_currentEvent);
 
-        int boxeCount = GetUfoBoxesCount(_currentUfo);
+        int boxesCount = GetUfoBoxesCount(_currentUfo);
 
         for (int i = 0; i < UFOGenerator.UfoCount; i++)
         {
@@ -381,7 +381,7 @@ public class EventWindow : Window
 
             // A visit with two boxes per line uses the second shelf layout. Any other count uses
             // the first one.
-            if (boxeCount == 2)
+            if (boxesCount == 2)
             {
                 transform.Find("ItemPlaceMask/ItemPlace2").gameObject.SetActive(true);
                 transform.Find("ItemPlaceMask/ItemPlace").gameObject.SetActive(false);
@@ -466,20 +466,20 @@ public class EventWindow : Window
 
     public void RedrawBoxes()
     {
-        int boxeCount = GetUfoBoxesCount(_currentUfo);
+        int boxesCount = GetUfoBoxesCount(_currentUfo);
         for (int i = 0; i < 3; i++)
         {
             SwitchIndicator(_shelvesIndicators[i], IsLineLoaded(_currentUfo, i));
 
-            GameObject shelf = GetShelfObject(boxeCount, i + 1);
+            GameObject shelf = GetShelfObject(boxesCount, i + 1);
 
             shelf.GetComponent<Animator>().Play("EventRayUfoIdle");
 
-            // Lines are picked by cost.index. Each line must hold at least boxeCount entries,
+            // Lines are picked by cost.index. Each line must hold at least boxesCount entries,
             // because the loop indexes boxes[j] directly.
             List<UserUfoCost> boxes = _currentUfo.cost.Where(cost => cost.index == i).ToList();
 
-            for (int j = 0; j < boxeCount; j++)
+            for (int j = 0; j < boxesCount; j++)
             {
                 shelf.transform.Find("Place" + (j + 1)).gameObject.SetActive(true);
                 shelf.transform.Find("Place" + (j + 1) + "/Item").GetComponent<Image>().sprite = GameManager.instance.GetImage(GameConfiguration.GetItem(boxes[j].item_id).IconName);
@@ -926,7 +926,7 @@ public class EventWindow : Window
 
         // The count is read before CheckEvents, which can change the list of visits.
         int loadedUfosNumber = _currentEvent.ufos.Count;
-        int boxeCount = GetUfoBoxesCount(_currentUfo);
+        int boxesCount = GetUfoBoxesCount(_currentUfo);
         // Sending ends the stay now, and the cooldown starts from this moment.
         _currentUfo.finish_time = Helpers.GetCurrentTime();
         _currentUfo.cooldown_end_time = _currentUfo.finish_time + (int) UFOGenerator.UfoFlyTime;
@@ -972,11 +972,11 @@ public class EventWindow : Window
         _raysToAnimate = new List<GameObject>();
         for (int i = 0; i < 3; i++)
         {
-            GameObject shelf = GetShelfObject(boxeCount, i + 1);
+            GameObject shelf = GetShelfObject(boxesCount, i + 1);
 
             List<UserUfoCost> boxes = _currentUfo.cost.Where(cost => cost.index == i).ToList();
 
-            for (int j = 0; j < boxeCount; j++)
+            for (int j = 0; j < boxesCount; j++)
             {
                 // After sending, only loaded places stay visible.
                 shelf.transform.Find("Place" + (j + 1)).gameObject.SetActive(boxes[j].item_count == boxes[j].item_count_loaded);

@@ -312,7 +312,7 @@ public class OrdersWindow: Window {
     public void RedrawPins() {
         // _pins is cleared and inactive pin children removed before redrawing, so every drawn
         // order gets exactly one pin.
-        СlearPinPositions();
+        ClearPinPositions();
         foreach (int orderId in GameManager.instance.gameState.ordersHolder.dict.Keys) {
             if (GameManager.instance.gameState.ordersHolder.dict[orderId].finish != -1) {
                 DrawPin(orderId, GameManager.instance.gameState.ordersHolder.dict[orderId]);
@@ -856,7 +856,7 @@ public class OrdersWindow: Window {
         }, true);
     }
 
-    private void СlearPinPositions() {
+    private void ClearPinPositions() {
         _pins.Clear();
         for (int i = 0; i < regions.Count; i++) {
             for (int j = 0; j < regions[i].pins.Count; j++) {
@@ -870,7 +870,7 @@ public class OrdersWindow: Window {
         _nextOrderAvailabilityTime = time;
     }
 
-    public UserOrder GetCurrenlySelectedOrder() {
+    public UserOrder GetCurrentlySelectedOrder() {
         if (!GameManager.instance.gameState.ordersHolder.dict.ContainsKey(_currentlySelectedOrder)) {
             return null;
         }

@@ -82,7 +82,7 @@ public class RulesTests
         GameRun.Wait(OrdersWindow.ORDER_TRIP_TIME / 1000 + 1);
         // The truck waits to be unloaded: the chief's house opens the orders.
         Tap(Placed<Building>("chief_house"));
-        var selected = Window<OrdersWindow>(MainGUI.WINDOW_ORDERS).GetCurrenlySelectedOrder();
+        var selected = Window<OrdersWindow>(MainGUI.WINDOW_ORDERS).GetCurrentlySelectedOrder();
         Assert.NotEqual(sent.id, selected.id);
         Assert.NotEqual(-1, selected.finish);
     }
