@@ -274,10 +274,10 @@ public class DocksWindow : Window
                     var havetext = box.transform.Find("Item/ItemCounter/Have").GetComponent<Text>();
                     var have = GameManager.instance.gameState.getItemCount(userBoatCost.item_id, GameManager.instance.atFriendsFarm);
                     havetext.text = have.ToString();
-                    // info is true when the player holds enough of the item; it colours the Have
+                    // hasEnough is true when the player holds enough of the item; it colours the Have
                     // counter and shows the ready check image.
-                    var info = userBoatCost.need_item_count <= GameManager.instance.gameState.getItemCount(userBoatCost.item_id, GameManager.instance.atFriendsFarm);
-                    box.transform.Find("Item/ItemCounter/Have").GetComponent<Text>().color = info ? Color.white : Helpers.RedColor();
+                    var hasEnough = userBoatCost.need_item_count <= GameManager.instance.gameState.getItemCount(userBoatCost.item_id, GameManager.instance.atFriendsFarm);
+                    box.transform.Find("Item/ItemCounter/Have").GetComponent<Text>().color = hasEnough ? Color.white : Helpers.RedColor();
                     var boxIndex = i;
                     if(GameManager.instance.atFriendsFarm) {
                         var level = GameManager.instance.alwaysMyGameState.getUserLevel();
@@ -295,7 +295,7 @@ public class DocksWindow : Window
                                 // closed.
                                 if(forceHelp || helpRequests.Count > 0 && helpRequests[0]["out_user_id"].i == 0) {
                                     box.transform.Find("ShipBoxHelp").gameObject.SetActive(true);
-                                    box.transform.Find("Item/Image").gameObject.SetActive(info);
+                                    box.transform.Find("Item/Image").gameObject.SetActive(hasEnough);
                                     box.GetComponent<Button>().onClick.AddListener(() => PositionLoadPanel(box, userBoat, boxIndex));
                                 }
                                 else {
@@ -308,7 +308,7 @@ public class DocksWindow : Window
                         }
                     }
                     else {
-                        box.transform.Find("Item/Image").gameObject.SetActive(info);
+                        box.transform.Find("Item/Image").gameObject.SetActive(hasEnough);
                         box.GetComponent<Button>().onClick.AddListener(() => PositionLoadPanel(box, userBoat, boxIndex));
                     }
                 }
@@ -389,12 +389,12 @@ public class DocksWindow : Window
     }
 
     /// <summary>
-    /// Matches by boat id, though the parameter is named boatIndex. Requests the user sent are
-    /// checked before help received, and the first match of each list is used.
+    /// Matches by boat id. Requests the user sent are checked before help received, and the first
+    /// match of each list is used.
     /// </summary>
-    JSONObject getBoxHelpRequest(int boatIndex, int boxIndex) {
-        var myHelpRequests = GameManager.instance.myHelpRequests.Where(helpRequest => helpRequest["help_type"].str == "boat" && helpRequest["help_id"].i.ToString() == boatIndex.ToString() && helpRequest["help_sub_id"].i.ToString() == boxIndex.ToString()).ToList();
-        var helpsToMe = GameManager.instance.helpsToMe.Where(helpRequest => helpRequest["help_type"].str == "boat" && helpRequest["help_id"].i.ToString() == boatIndex.ToString() && helpRequest["help_sub_id"].i.ToString() == boxIndex.ToString()).ToList();
+    JSONObject getBoxHelpRequest(int boatId, int boxIndex) {
+        var myHelpRequests = GameManager.instance.myHelpRequests.Where(helpRequest => helpRequest["help_type"].str == "boat" && helpRequest["help_id"].i.ToString() == boatId.ToString() && helpRequest["help_sub_id"].i.ToString() == boxIndex.ToString()).ToList();
+        var helpsToMe = GameManager.instance.helpsToMe.Where(helpRequest => helpRequest["help_type"].str == "boat" && helpRequest["help_id"].i.ToString() == boatId.ToString() && helpRequest["help_sub_id"].i.ToString() == boxIndex.ToString()).ToList();
         if(myHelpRequests.Count > 0) {
             return myHelpRequests[0];
         }

@@ -826,9 +826,9 @@ public class EventWindow : Window
         }
     }
 
-    private GameObject GetShelfObject(int shelvesCount, int index)
+    private GameObject GetShelfObject(int boxesCount, int index)
     {
-        if (shelvesCount != 2)
+        if (boxesCount != 2)
         {
             return transform.Find("ItemPlaceMask/ItemPlace/Shelf" + index).gameObject;
         }
