@@ -115,7 +115,7 @@ public class EventWindow : Window
 
         for (int i = 0; i < UFOGenerator.UfoCount; i++)
         {
-            GameObject ufoObj = (GameObject) Instantiate(_ufoExample, _ufosContainer.transform);
+            GameObject ufoObj = Instantiate(_ufoExample, _ufosContainer.transform);
             ufoObj.SetActive(true);
 
             // This covers the current visit (the last one generated) and every slot with no visit
@@ -218,7 +218,7 @@ public class EventWindow : Window
             Helpers.RemoveAllInactiveChildren(_nextUfoItemsContainer);
             for (int i = 0; i < firstBoxes.Count; i++)
             {
-                GameObject scrollViewItem = (GameObject)Instantiate(_nextUfoItemExample, _nextUfoItemsContainer.transform);
+                GameObject scrollViewItem = Instantiate(_nextUfoItemExample, _nextUfoItemsContainer.transform);
                 scrollViewItem.SetActive(true);
                 scrollViewItem.GetComponent<Image>().sprite = GameManager.instance.GetImage(GameConfiguration.GetItem(firstBoxes[i].item_id).IconName);
             }

@@ -157,11 +157,11 @@ public class FinalizeWindow : Window
 						// the required count, e.g. 5 held against 5 needed uses Yes.
 						if (GameManager.instance.gameState.getItemCount(cost.item_id) >= cost.item_count)
 						{
-							itemContainer = Instantiate(_exampleItemYes, _itemsContainer.transform) as GameObject;
+							itemContainer = Instantiate(_exampleItemYes, _itemsContainer.transform);
 						}
 						else
 						{
-							itemContainer = Instantiate(_exampleItemNo, _itemsContainer.transform) as GameObject;
+							itemContainer = Instantiate(_exampleItemNo, _itemsContainer.transform);
 						}
 						itemContainer.SetActive(true);
 
@@ -290,11 +290,11 @@ public class FinalizeWindow : Window
                     GameObject itemContainer = null;
                     if (GameManager.instance.gameState.getItemCount(cost.item_id) >= cost.item_count)
                     {
-                        itemContainer = Instantiate(_exampleItemYes, _itemsContainer.transform) as GameObject;
+                        itemContainer = Instantiate(_exampleItemYes, _itemsContainer.transform);
                     }
                     else
                     {
-                        itemContainer = Instantiate(_exampleItemNo, _itemsContainer.transform) as GameObject;
+                        itemContainer = Instantiate(_exampleItemNo, _itemsContainer.transform);
                     }
                     itemContainer.SetActive(true);
 
@@ -395,11 +395,11 @@ public class FinalizeWindow : Window
                 GameObject itemContainer = null;
                 if (GameManager.instance.gameState.getItemCount(cost.item_id) >= cost.item_count)
                 {
-                    itemContainer = Instantiate(_exampleItemYes, _itemsContainer.transform) as GameObject;
+                    itemContainer = Instantiate(_exampleItemYes, _itemsContainer.transform);
                 }
                 else
                 {
-                    itemContainer = Instantiate(_exampleItemNo, _itemsContainer.transform) as GameObject;
+                    itemContainer = Instantiate(_exampleItemNo, _itemsContainer.transform);
                 }
                 itemContainer.SetActive(true);
 

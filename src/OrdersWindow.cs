@@ -204,7 +204,7 @@ public class OrdersWindow: Window {
                 // Example: a 600 s cancel with 150 s left gives a fill of 150000 / 600000 = 0.25.
                 _sendButtonInactiveProgressFiller.GetComponent<Image>().fillAmount = (float)remainingTime / (GameManager.instance.gameState.ordersHolder.dict[_currentlySelectedOrder].cancel_finish_time * 1000 - GameManager.instance.gameState.ordersHolder.dict[_currentlySelectedOrder].cancel_start_time * 1000);
                 // The seconds left are rounded up, as in the send countdown.
-                _sendButtonInactiveProgressLabel.GetComponent<Text>().text = Helpers.SecondsToHHMMSS(Mathf.CeilToInt(remainingTime / 1000f)).ToString();
+                _sendButtonInactiveProgressLabel.GetComponent<Text>().text = Helpers.SecondsToHHMMSS(Mathf.CeilToInt(remainingTime / 1000f));
             }
         }
 
@@ -644,7 +644,7 @@ public class OrdersWindow: Window {
 				Helpers.RemoveAllInactiveChildren(_superHeroPlace);
 				// Hero prefabs are loaded by id from Resources at "Heroes/Hero<id>". A missing
 				// prefab makes Instantiate fail.
-				GameObject newHero = Instantiate(Resources.Load("Heroes/Hero" + (int)heroId) as GameObject);
+				GameObject newHero = Instantiate(Resources.Load("Heroes/Hero" + heroId) as GameObject);
 				// Pattern 1 places the hero in the special slot. Pattern 0 uses the normal slot.
 				newHero.transform.SetParent(order.pattern != 0 ? _specialHeroPlace.transform : _heroPlace.transform, false);
                 newHero.SetActive(true);
