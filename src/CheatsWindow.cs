@@ -479,8 +479,6 @@ public class CheatsWindow : Window
             url += (url == ServerActions.GetServerMainUrl() ? "?" : "&");
             url += String.Format("{0}={1}", p.Key, p.Value);
         }
-        var www = UnityWebRequest.Get(url);
-
-        return www;
+        return UnityWebRequest.Get(url);
     }
 }

@@ -271,9 +271,7 @@ public class DocksWindow : Window
                     }
                     box.transform.Find("Item").GetComponent<Image>().sprite = GameManager.instance.GetImage(GameConfiguration.GetItem(userBoatCost.item_id).IconName);
                     box.transform.Find("Item/ItemCounter/Need").GetComponent<Text>().text = userBoatCost.need_item_count.ToString();
-                    var havetext = box.transform.Find("Item/ItemCounter/Have").GetComponent<Text>();
-                    var have = GameManager.instance.gameState.getItemCount(userBoatCost.item_id, GameManager.instance.atFriendsFarm);
-                    havetext.text = have.ToString();
+                    box.transform.Find("Item/ItemCounter/Have").GetComponent<Text>().text = GameManager.instance.gameState.getItemCount(userBoatCost.item_id, GameManager.instance.atFriendsFarm).ToString();
                     // hasEnough is true when the player holds enough of the item; it colours the Have
                     // counter and shows the ready check image.
                     var hasEnough = userBoatCost.need_item_count <= GameManager.instance.gameState.getItemCount(userBoatCost.item_id, GameManager.instance.atFriendsFarm);
@@ -353,8 +351,7 @@ public class DocksWindow : Window
         // bottom-left corner, with the box's local position added so it sits in the parent's
         // space.
         var localTopCenter = new Vector3((corners[1].x + corners[2].x) / 2, corners[0].y, corners[0].z);
-        var position = Helpers.ConvertLocalGUIPointInObjectToOtherObject(box.transform.parent, localTopCenter + box.transform.localPosition, this.gameObject);
-        _loadPanel.transform.localPosition = position;
+        _loadPanel.transform.localPosition = Helpers.ConvertLocalGUIPointInObjectToOtherObject(box.transform.parent, localTopCenter + box.transform.localPosition, this.gameObject);
         _loadPanel.transform.Find("Header/BlueTop/Text").GetComponent<Text>().text = GameConfiguration.GetTranslation(GameConfiguration.GetItem(userBoat.cost[boxIndex].item_id).name);
         _loadPanel.transform.Find("TextDescription").GetComponent<Text>().text = GameConfiguration.GetTranslation(GameConfiguration.GetItem(userBoat.cost[boxIndex].item_id).description);
         if(!GameManager.instance.atFriendsFarm) {

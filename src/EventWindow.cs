@@ -736,8 +736,7 @@ public class EventWindow : Window
         // edge. The panel is anchored there.
         Vector3 localPoint = new Vector3((localCorners[1].x + localCorners[2].x) / 2, localCorners[1].y, localCorners[0].z);
         
-        Vector2 finalPosition = Helpers.ConvertLocalGUIPointInObjectToOtherObject(box.transform.parent, localPoint + box.transform.localPosition, gameObject);
-        _loadPanel.transform.localPosition = finalPosition;
+        _loadPanel.transform.localPosition = Helpers.ConvertLocalGUIPointInObjectToOtherObject(box.transform.parent, localPoint + box.transform.localPosition, gameObject);
 
         // The header reads the item name, then the player's own stock, then the requested amount.
         // For example, "Corn 7/10".

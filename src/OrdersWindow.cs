@@ -626,8 +626,7 @@ public class OrdersWindow: Window {
                     newItem.SetActive(true);
                     newItem.GetComponent<Image>().sprite = GameManager.instance.GetImage(GameConfiguration.GetItem(order.cost[i].item_id).IconName);
                     newItem.transform.Find("ItemCounter/Need").GetComponent<Text>().text = order.cost[i].item_count.ToString();
-                    int numberOfItemUserHas = GameManager.instance.gameState.getItemCount(order.cost[i].item_id);
-					newItem.transform.Find("ItemCounter/Have").GetComponent<Text>().text = numberOfItemUserHas.ToString();
+					newItem.transform.Find("ItemCounter/Have").GetComponent<Text>().text = GameManager.instance.gameState.getItemCount(order.cost[i].item_id).ToString();
                     newItem.GetComponent<ItemWithHint>().Init(GameConfiguration.GetItem(order.cost[i].item_id), newItem.GetComponent<RectTransform>());
                     LayoutRebuilder.ForceRebuildLayoutImmediate(newItem.transform.Find("ItemCounter/Need").transform as RectTransform);
                     LayoutRebuilder.ForceRebuildLayoutImmediate(newItem.transform.Find("ItemCounter/Have").transform as RectTransform);
