@@ -53,20 +53,20 @@ public class CheatsWindow : Window
         buttons.Add("Уровень +5", Plus5Level);
         buttons.Add("Уровень +10", Plus10Level);
 
-        buttons.Add("Опыт +10", new Action(() => { AddUserItem(1, 10); }));
-        buttons.Add("Опыт +100", new Action(() => { AddUserItem(1, 100); }));
-        buttons.Add("Опыт +1000", new Action(() => { AddUserItem(1, 1000); }));
-        buttons.Add("Опыт +10000", new Action(() => { AddUserItem(1, 10000); }));
+        buttons.Add("Опыт +10", new Action(() => { AddUserItem(ItemConfiguration.ITEM_EXP, 10); }));
+        buttons.Add("Опыт +100", new Action(() => { AddUserItem(ItemConfiguration.ITEM_EXP, 100); }));
+        buttons.Add("Опыт +1000", new Action(() => { AddUserItem(ItemConfiguration.ITEM_EXP, 1000); }));
+        buttons.Add("Опыт +10000", new Action(() => { AddUserItem(ItemConfiguration.ITEM_EXP, 10000); }));
 
-        buttons.Add("Монеты +100", new Action(() => { AddUserItem(2, 100); }));
-        buttons.Add("Монеты +1000", new Action(() => { AddUserItem(2, 1000); }));
-        buttons.Add("Монеты +10000", new Action(() => { AddUserItem(2, 10000); }));
-        buttons.Add("Монеты +100000", new Action(() => { AddUserItem(2, 100000); }));
+        buttons.Add("Монеты +100", new Action(() => { AddUserItem(ItemConfiguration.ITEM_MONEY, 100); }));
+        buttons.Add("Монеты +1000", new Action(() => { AddUserItem(ItemConfiguration.ITEM_MONEY, 1000); }));
+        buttons.Add("Монеты +10000", new Action(() => { AddUserItem(ItemConfiguration.ITEM_MONEY, 10000); }));
+        buttons.Add("Монеты +100000", new Action(() => { AddUserItem(ItemConfiguration.ITEM_MONEY, 100000); }));
 
-        buttons.Add("Кристаллы +10", new Action(() => { AddUserItem(3, 10); }));
-        buttons.Add("Кристаллы +100", new Action(() => { AddUserItem(3, 100); }));
-        buttons.Add("Кристаллы +1000", new Action(() => { AddUserItem(3, 1000); }));
-        buttons.Add("Кристаллы +10000", new Action(() => { AddUserItem(3, 10000); }));
+        buttons.Add("Кристаллы +10", new Action(() => { AddUserItem(ItemConfiguration.ITEM_DIAMONDS, 10); }));
+        buttons.Add("Кристаллы +100", new Action(() => { AddUserItem(ItemConfiguration.ITEM_DIAMONDS, 100); }));
+        buttons.Add("Кристаллы +1000", new Action(() => { AddUserItem(ItemConfiguration.ITEM_DIAMONDS, 1000); }));
+        buttons.Add("Кристаллы +10000", new Action(() => { AddUserItem(ItemConfiguration.ITEM_DIAMONDS, 10000); }));
 
         buttons.Add("Открыть комнаты", OpenAllRooms);
         buttons.Add("Закрыть комнаты", CloseAllRooms);
@@ -261,22 +261,22 @@ public class CheatsWindow : Window
         // Experience to add is the threshold for the target level minus current experience. For
         // example, with 450 exp and level 6 needing 600, it adds 150. A target level beyond the
         // configured table throws from the dictionary lookup.
-        var userExpDiff = GameConfiguration.levels.dict[userLevel + 1].exp - GameManager.instance.gameState.getItemCount(1);
-        AddUserItem(1, userExpDiff);
+        var userExpDiff = GameConfiguration.levels.dict[userLevel + 1].exp - GameManager.instance.gameState.getItemCount(ItemConfiguration.ITEM_EXP);
+        AddUserItem(ItemConfiguration.ITEM_EXP, userExpDiff);
     }
 
     public static void Plus5Level()
     {
         var userLevel = GameManager.instance.gameState.getUserLevel(-1);
-        var userExpDiff = GameConfiguration.levels.dict[userLevel + 5].exp - GameManager.instance.gameState.getItemCount(1);
-        AddUserItem(1, userExpDiff);
+        var userExpDiff = GameConfiguration.levels.dict[userLevel + 5].exp - GameManager.instance.gameState.getItemCount(ItemConfiguration.ITEM_EXP);
+        AddUserItem(ItemConfiguration.ITEM_EXP, userExpDiff);
     }
 
     public static void Plus10Level()
     {
         var userLevel = GameManager.instance.gameState.getUserLevel(-1);
-        var userExpDiff = GameConfiguration.levels.dict[userLevel + 10].exp - GameManager.instance.gameState.getItemCount(1);
-        AddUserItem(1, userExpDiff);
+        var userExpDiff = GameConfiguration.levels.dict[userLevel + 10].exp - GameManager.instance.gameState.getItemCount(ItemConfiguration.ITEM_EXP);
+        AddUserItem(ItemConfiguration.ITEM_EXP, userExpDiff);
     }
 
     public static void AddUserItem(int itemId, int itemCount)
@@ -296,13 +296,13 @@ public class CheatsWindow : Window
     public static void OpenAllRooms()
     {
         foreach (UserRoom userRoom in GameManager.instance.gameState.roomsHolder.list)
-            userRoom.status = 2;
+            userRoom.status = UserRoom.STATUS_OPENED;
     }
 
     public static void CloseAllRooms()
     {
         foreach (UserRoom userRoom in GameManager.instance.gameState.roomsHolder.list)
-            userRoom.status = 1;
+            userRoom.status = UserRoom.STATUS_CLOSED;
     }
 
     public static void CollectOneEachItems()

@@ -118,7 +118,7 @@ public class DocksWindow : Window
                         _speedUpAdShipButtons[userBoat.index].SetActive(false);
                         // The dock building is looked up as the first placed building of type 9;
                         // this assumes one exists and throws otherwise.
-                        GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(9)[0]].GetComponent<DockBuilding>().ChangeBoatState(userBoat.index);
+                        GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_BERTH)[0]].GetComponent<DockBuilding>().ChangeBoatState(userBoat.index);
                         FillResultBoxes(_ships[userBoat.index], userBoat);
                         GameManager.instance.GUI.UpdateIndicators();
                         GameManager.instance.TutorialEngine.Process();
@@ -459,7 +459,7 @@ public class DocksWindow : Window
             userBoatCost.item_count = userBoatCost.need_item_count;
             // Item 1 receives experience equal to the item's boats_exp times the amount loaded;
             // for example, 5 exp per unit and 10 units gives 50.
-            var reward = new List<UserItem> { new UserItem(1, GameConfiguration.GetItem(userBoatCost.item_id).boats_exp * userBoatCost.item_count) };
+            var reward = new List<UserItem> { new UserItem(ItemConfiguration.ITEM_EXP, GameConfiguration.GetItem(userBoatCost.item_id).boats_exp * userBoatCost.item_count) };
             GameManager.instance.gameState.AddItems(reward, "Boat", 0, GameManager.instance.atFriendsFarm);
             FlyingIcon.AnimateIcons(reward, _ships[_loadPanelUserBoat.index].transform.Find("ShipBack/Mask/BoxesGroup/Boxes/BoxesX" + _loadPanelUserBoat.cost.Count + "/ShipBox" + (_loadPanelBoxIndex + 1)));
             // On a friend's farm the boat is not dispatched and no boxes are redrawn; only the
@@ -498,7 +498,7 @@ public class DocksWindow : Window
             userBoat.finish_time = time + randomTime;
             _ships[userBoat.index].GetComponent<Animator>().Play("Ship" + (userBoat.index + 1) + "_load");
             _shipStates[userBoat.index] = SHIP_STATE_DISPATCHING;
-            GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(9)[0]].GetComponent<DockBuilding>().ChangeBoatState(userBoat.index);
+            GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_BERTH)[0]].GetComponent<DockBuilding>().ChangeBoatState(userBoat.index);
             GameManager.instance.GUI.UpdateIndicators();
             GameManager.instance.gameState.BoatsSendCount++;
             GameManager.instance.gameState.achievementCounter.IncrementAchievement(3, 1);
@@ -516,7 +516,7 @@ public class DocksWindow : Window
         foreach(var userBoat in GameManager.instance.gameState.boatsHolder.list) {
             if(userBoat.start_time > 0 && time >= userBoat.finish_time && userBoat.result.Count == 0) {
                 BoatsGenerator.GenerateBoatReward(userBoat);
-                GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(9)[0]].GetComponent<DockBuilding>().ChangeBoatState(userBoat.index);
+                GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_BERTH)[0]].GetComponent<DockBuilding>().ChangeBoatState(userBoat.index);
                 GameManager.instance.GUI.UpdateIndicators();
                 GameManager.instance.TutorialEngine.Process();
             }
@@ -542,7 +542,7 @@ public class DocksWindow : Window
             _speedUpAdShipButtons[shipIndex].SetActive(false);
             _ships[userBoat.index].GetComponent<Animator>().Play("Ship" + (userBoat.index + 1) + "_arrive");
             _shipStates[userBoat.index] = SHIP_STATE_ARRIVING;
-            GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(9)[0]].GetComponent<DockBuilding>().ChangeBoatState(userBoat.index);
+            GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_BERTH)[0]].GetComponent<DockBuilding>().ChangeBoatState(userBoat.index);
             FillResultBoxes(_ships[userBoat.index], userBoat);
             GameManager.instance.GUI.UpdateIndicators();
             GameManager.instance.TutorialEngine.Process();
@@ -576,7 +576,7 @@ public class DocksWindow : Window
         _ships[shipIndex].GetComponent<Animator>().Play("Ship" + (shipIndex + 1) + "_unload");
         _shipStates[shipIndex] = SHIP_STATE_LOAD;
         FillOrderBoxes(_ships[shipIndex], GameManager.instance.gameState.boatsHolder.list.Where(boat => boat.index == shipIndex).ToList()[0]);
-        GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(9)[0]].GetComponent<DockBuilding>().ChangeBoatState(userBoat.index);
+        GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_BERTH)[0]].GetComponent<DockBuilding>().ChangeBoatState(userBoat.index);
         GameManager.instance.GUI.UpdateIndicators();
         GameManager.instance.TutorialEngine.Process();
     }
@@ -596,9 +596,9 @@ public class DocksWindow : Window
                 _ships[GameManager.instance.gameState.BoughtBoats - 1].GetComponent<Animator>().Play("Ship" + GameManager.instance.gameState.BoughtBoats + "_order");
                 _shipStates[GameManager.instance.gameState.BoughtBoats - 1] = SHIP_STATE_LOAD;
                 FillOrderBoxes(_ships[GameManager.instance.gameState.BoughtBoats - 1], GameManager.instance.gameState.boatsHolder.list.Last());
-                GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(9)[0]].GetComponent<DockBuilding>().RedrawBoats();
+                GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_BERTH)[0]].GetComponent<DockBuilding>().RedrawBoats();
                 GameManager.instance.GUI.UpdateIndicators();
-                GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(9)[0]].UpdateState();
+                GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_BERTH)[0]].UpdateState();
                 GameManager.instance.TutorialEngine.Process();
             }, true, false, false, "rewardedVideo");
         }

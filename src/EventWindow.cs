@@ -529,17 +529,17 @@ public class EventWindow : Window
             {
                 // Tiers 0 and 1 each need result entries with item_id 2 and 8 for their index.
                 // ToList()[0] throws if either is absent.
-                _rewards[i].transform.Find("Count1").GetComponent<Text>().text = _currentUfo.result.Where(result => result.item_id == 2 && result.index == i).ToList()[0].item_count.ToString();
-                _rewards[i].transform.Find("Count2").GetComponent<Text>().text = _currentUfo.result.Where(result => result.item_id == 8 && result.index == i).ToList()[0].item_count.ToString();
+                _rewards[i].transform.Find("Count1").GetComponent<Text>().text = _currentUfo.result.Where(result => result.item_id == ItemConfiguration.ITEM_MONEY && result.index == i).ToList()[0].item_count.ToString();
+                _rewards[i].transform.Find("Count2").GetComponent<Text>().text = _currentUfo.result.Where(result => result.item_id == ItemConfiguration.ITEM_ENERGY && result.index == i).ToList()[0].item_count.ToString();
 
                 // A third icon appears only when some other item id is listed for this tier. Only
                 // the first such entry is shown.
-                var hasThirdReward = _currentUfo.result.Any(result => result.item_id != 8 && result.item_id != 2 && result.index == i);
+                var hasThirdReward = _currentUfo.result.Any(result => result.item_id != ItemConfiguration.ITEM_ENERGY && result.item_id != ItemConfiguration.ITEM_MONEY && result.index == i);
                 if (hasThirdReward)
                 {
                     _rewards[i].transform.Find("Count3").gameObject.SetActive(true);
                     _rewards[i].transform.Find("Icon3").gameObject.SetActive(true);
-                    var thirdReward = _currentUfo.result.Where(result => result.item_id != 8 && result.item_id != 2 && result.index == i).ToList()[0];
+                    var thirdReward = _currentUfo.result.Where(result => result.item_id != ItemConfiguration.ITEM_ENERGY && result.item_id != ItemConfiguration.ITEM_MONEY && result.index == i).ToList()[0];
                     _rewards[i].transform.Find("Count3").GetComponent<Text>().text = thirdReward.item_count.ToString();
                     _rewards[i].transform.Find("Icon3").GetComponent<Image>().sprite = GameManager.instance.GetImage(GameConfiguration.GetItem(thirdReward.item_id).IconName);
                 }
@@ -768,8 +768,8 @@ public class EventWindow : Window
             // panel preview.
             var addedItems = new List<UserItem>
             {
-                new UserItem(1, GameConfiguration.GetItem(_loadPanelBox.item_id).ufo_exp * _loadPanelBox.item_count),
-                new UserItem(2, GameConfiguration.GetItem(_loadPanelBox.item_id).ufo_money * _loadPanelBox.item_count)
+                new UserItem(ItemConfiguration.ITEM_EXP, GameConfiguration.GetItem(_loadPanelBox.item_id).ufo_exp * _loadPanelBox.item_count),
+                new UserItem(ItemConfiguration.ITEM_MONEY, GameConfiguration.GetItem(_loadPanelBox.item_id).ufo_money * _loadPanelBox.item_count)
             };
             
             GameManager.instance.gameState.AddItems(addedItems, "EventWindow", 0, GameManager.instance.atFriendsFarm);

@@ -187,7 +187,7 @@ public class FinalizeWindow : Window
 
                 _buttonLabel.text = LanguageManager.Instance.GetTextValue("finalize_window_complete");
 			}
-			else if (building.configuration.type == 6)
+			else if (building.configuration.type == BuildingConfiguration.BUILDING_TYPE_WAREHOUSE)
 			{
 				SetWindowForWarehouse (building);
 			}
@@ -199,10 +199,10 @@ public class FinalizeWindow : Window
 		else
 		{
 			// Expects at least one type 6 building in the game state; [0] throws if there is none.
-			_titleImage.sprite = GameManager.instance.GetImage(GameConfiguration.GetBuilding(GameManager.instance.gameState.GetBuildingsByType(6)[0].building_id).IconName);
+			_titleImage.sprite = GameManager.instance.GetImage(GameConfiguration.GetBuilding(GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_WAREHOUSE)[0].building_id).IconName);
             _titleLabel.text = LanguageManager.Instance.GetTextValue("finalize_window_warehouse_is_full");
 			_warehouseProgress.SetActive(true);
-			float fullCount = GameConfiguration.GetBuilding(GameManager.instance.gameState.GetBuildingsByType(6)[0].building_id).specific_1;
+			float fullCount = GameConfiguration.GetBuilding(GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_WAREHOUSE)[0].building_id).specific_1;
 			float itemsCount = GameManager.instance.gameState.GetWarehouseItemsCount();
 			// The mask width is the bar width scaled by fill; e.g. a 300-wide bar with 150 of 200
 			// items gives a 225-wide mask. Above capacity the mask grows wider than the bar.
@@ -211,7 +211,7 @@ public class FinalizeWindow : Window
 			_warehouseProgress.transform.Find ("StorageProgress/Label").GetComponent<Text> ().text = itemsCount + "/" + fullCount;
             _buttonLabel.text = LanguageManager.Instance.GetTextValue("finalize_window_extend");
 			// The last level has no next one, so the window offers no upgrade.
-			_simpleButton.SetActive(GameConfiguration.GetNextLevelBuilding(GameConfiguration.GetBuilding(GameManager.instance.gameState.GetBuildingsByType(6)[0].building_id)) != null);
+			_simpleButton.SetActive(GameConfiguration.GetNextLevelBuilding(GameConfiguration.GetBuilding(GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_WAREHOUSE)[0].building_id)) != null);
 		}
 	}
 
@@ -331,9 +331,9 @@ public class FinalizeWindow : Window
 
 		_forbidBuyForAd = true;
 
-		float currentCount = GameConfiguration.GetBuilding(GameManager.instance.gameState.GetBuildingsByType(6)[0].building_id).specific_1;
+		float currentCount = GameConfiguration.GetBuilding(GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_WAREHOUSE)[0].building_id).specific_1;
 		// The next warehouse level is assumed to be the configuration with the next building id.
-		float nextCount = GameConfiguration.GetBuilding(GameManager.instance.gameState.GetBuildingsByType(6)[0].building_id + 1).specific_1;
+		float nextCount = GameConfiguration.GetBuilding(GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_WAREHOUSE)[0].building_id + 1).specific_1;
 		float itemsCount = GameManager.instance.gameState.GetWarehouseItemsCount();
 		_warehouseProgress.transform.Find ("StorageProgress/Mask").GetComponent<RectTransform>().
 		SetInsetAndSizeFromParentEdge(RectTransform.Edge.Left, 0, _warehouseProgress.transform.Find ("StorageProgress").transform.GetComponent<RectTransform> ().rect.width * itemsCount / currentCount);
@@ -481,7 +481,7 @@ public class FinalizeWindow : Window
 	private void CheckUserQuests()
 	{
 		int level = GameManager.instance.gameState.getUserLevel(-1);
-		if (level >= 3 && _payload is UserBuilding && ((UserBuilding)_payload).configuration.type == 3)
+		if (level >= 3 && _payload is UserBuilding && ((UserBuilding)_payload).configuration.type == BuildingConfiguration.BUILDING_TYPE_FACTORY)
 		{
 			List<UserHeroQuest> heroQuests = GameManager.instance.gameState.heroQuests.list.Where(quest => quest.building_id == ((UserBuilding)_payload).configuration.id).ToList();
 

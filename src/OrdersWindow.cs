@@ -581,9 +581,9 @@ public class OrdersWindow: Window {
             // ResultWithBonuses supplies the displayed numbers. Item 1 fills the Exp field and
             // item 2 the Gold field, and other items are ignored here.
             foreach (UserOrderResult item in order.ResultWithBonuses) {
-                if (item.item_id == 1) {
+                if (item.item_id == ItemConfiguration.ITEM_EXP) {
                     _orderExp.transform.Find("Text").GetComponent<Text>().text = item.item_count.ToString();
-                } else if (item.item_id == 2) {
+                } else if (item.item_id == ItemConfiguration.ITEM_MONEY) {
                     _orderMoney.transform.Find("Text").GetComponent<Text>().text = item.item_count.ToString();
                 }
             }
