@@ -118,7 +118,7 @@ public class DocksWindow : Window
                         _speedUpAdShipButtons[userBoat.index].SetActive(false);
                         // The dock building is looked up as the first placed building of type 9;
                         // this assumes one exists and throws otherwise.
-                        GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(9)[0]].GetComponent<DockBuilding>().ChangeBoatState(userBoat.index);
+                        GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_BERTH)[0]].GetComponent<DockBuilding>().ChangeBoatState(userBoat.index);
                         FillResultBoxes(_ships[userBoat.index], userBoat);
                         GameManager.instance.GUI.UpdateIndicators();
                         GameManager.instance.TutorialEngine.Process();
@@ -271,13 +271,11 @@ public class DocksWindow : Window
                     }
                     box.transform.Find("Item").GetComponent<Image>().sprite = GameManager.instance.GetImage(GameConfiguration.GetItem(userBoatCost.item_id).IconName);
                     box.transform.Find("Item/ItemCounter/Need").GetComponent<Text>().text = userBoatCost.need_item_count.ToString();
-                    var havetext = box.transform.Find("Item/ItemCounter/Have").GetComponent<Text>();
-                    var have = GameManager.instance.gameState.getItemCount(userBoatCost.item_id, GameManager.instance.atFriendsFarm);
-                    havetext.text = have.ToString();
-                    // info is true when the player holds enough of the item; it colours the Have
+                    box.transform.Find("Item/ItemCounter/Have").GetComponent<Text>().text = GameManager.instance.gameState.getItemCount(userBoatCost.item_id, GameManager.instance.atFriendsFarm).ToString();
+                    // hasEnough is true when the player holds enough of the item; it colours the Have
                     // counter and shows the ready check image.
-                    var info = userBoatCost.need_item_count <= GameManager.instance.gameState.getItemCount(userBoatCost.item_id, GameManager.instance.atFriendsFarm);
-                    box.transform.Find("Item/ItemCounter/Have").GetComponent<Text>().color = info ? Color.white : Helpers.RedColor();
+                    var hasEnough = userBoatCost.need_item_count <= GameManager.instance.gameState.getItemCount(userBoatCost.item_id, GameManager.instance.atFriendsFarm);
+                    box.transform.Find("Item/ItemCounter/Have").GetComponent<Text>().color = hasEnough ? Color.white : Helpers.RedColor();
                     var boxIndex = i;
                     if(GameManager.instance.atFriendsFarm) {
                         var level = GameManager.instance.alwaysMyGameState.getUserLevel();
@@ -295,7 +293,7 @@ public class DocksWindow : Window
                                 // closed.
                                 if(forceHelp || helpRequests.Count > 0 && helpRequests[0]["out_user_id"].i == 0) {
                                     box.transform.Find("ShipBoxHelp").gameObject.SetActive(true);
-                                    box.transform.Find("Item/Image").gameObject.SetActive(info);
+                                    box.transform.Find("Item/Image").gameObject.SetActive(hasEnough);
                                     box.GetComponent<Button>().onClick.AddListener(() => PositionLoadPanel(box, userBoat, boxIndex));
                                 }
                                 else {
@@ -308,7 +306,7 @@ public class DocksWindow : Window
                         }
                     }
                     else {
-                        box.transform.Find("Item/Image").gameObject.SetActive(info);
+                        box.transform.Find("Item/Image").gameObject.SetActive(hasEnough);
                         box.GetComponent<Button>().onClick.AddListener(() => PositionLoadPanel(box, userBoat, boxIndex));
                     }
                 }
@@ -353,8 +351,7 @@ public class DocksWindow : Window
         // bottom-left corner, with the box's local position added so it sits in the parent's
         // space.
         var localTopCenter = new Vector3((corners[1].x + corners[2].x) / 2, corners[0].y, corners[0].z);
-        var position = Helpers.ConvertLocalGUIPointInObjectToOtherObject(box.transform.parent, localTopCenter + box.transform.localPosition, this.gameObject);
-        _loadPanel.transform.localPosition = position;
+        _loadPanel.transform.localPosition = Helpers.ConvertLocalGUIPointInObjectToOtherObject(box.transform.parent, localTopCenter + box.transform.localPosition, this.gameObject);
         _loadPanel.transform.Find("Header/BlueTop/Text").GetComponent<Text>().text = GameConfiguration.GetTranslation(GameConfiguration.GetItem(userBoat.cost[boxIndex].item_id).name);
         _loadPanel.transform.Find("TextDescription").GetComponent<Text>().text = GameConfiguration.GetTranslation(GameConfiguration.GetItem(userBoat.cost[boxIndex].item_id).description);
         if(!GameManager.instance.atFriendsFarm) {
@@ -389,12 +386,12 @@ public class DocksWindow : Window
     }
 
     /// <summary>
-    /// Matches by boat id, though the parameter is named boatIndex. Requests the user sent are
-    /// checked before help received, and the first match of each list is used.
+    /// Matches by boat id. Requests the user sent are checked before help received, and the first
+    /// match of each list is used.
     /// </summary>
-    JSONObject getBoxHelpRequest(int boatIndex, int boxIndex) {
-        var myHelpRequests = GameManager.instance.myHelpRequests.Where(helpRequest => helpRequest["help_type"].str == "boat" && helpRequest["help_id"].i.ToString() == boatIndex.ToString() && helpRequest["help_sub_id"].i.ToString() == boxIndex.ToString()).ToList();
-        var helpsToMe = GameManager.instance.helpsToMe.Where(helpRequest => helpRequest["help_type"].str == "boat" && helpRequest["help_id"].i.ToString() == boatIndex.ToString() && helpRequest["help_sub_id"].i.ToString() == boxIndex.ToString()).ToList();
+    JSONObject getBoxHelpRequest(int boatId, int boxIndex) {
+        var myHelpRequests = GameManager.instance.myHelpRequests.Where(helpRequest => helpRequest["help_type"].str == "boat" && helpRequest["help_id"].i.ToString() == boatId.ToString() && helpRequest["help_sub_id"].i.ToString() == boxIndex.ToString()).ToList();
+        var helpsToMe = GameManager.instance.helpsToMe.Where(helpRequest => helpRequest["help_type"].str == "boat" && helpRequest["help_id"].i.ToString() == boatId.ToString() && helpRequest["help_sub_id"].i.ToString() == boxIndex.ToString()).ToList();
         if(myHelpRequests.Count > 0) {
             return myHelpRequests[0];
         }
@@ -452,7 +449,7 @@ public class DocksWindow : Window
                 // in both local lists, so a friend cannot fill it again.
                 var helpRequest = getBoxHelpRequest(_loadPanelUserBoat.id, _loadPanelBoxIndex);
                 if(helpRequest != null) {
-                    GameManager.instance.ServerActions.RemoveHelp(helpRequest["id"].i.ToString(), "boat", _loadPanelUserBoat.id.ToString(), _loadPanelBoxIndex.ToString(), downloadHandlert => { });
+                    GameManager.instance.ServerActions.RemoveHelp(helpRequest["id"].i.ToString(), "boat", _loadPanelUserBoat.id.ToString(), _loadPanelBoxIndex.ToString(), downloadHandler => { });
                     GameManager.instance.myHelpRequests.RemoveAll(request => request["help_type"].str == "boat" && request["help_id"].i.ToString() == _loadPanelUserBoat.id.ToString() && request["help_sub_id"].i.ToString() == _loadPanelBoxIndex.ToString());
                     GameManager.instance.helpsToMe.RemoveAll(request => request["help_type"].str == "boat" && request["help_id"].i.ToString() == _loadPanelUserBoat.id.ToString() && request["help_sub_id"].i.ToString() == _loadPanelBoxIndex.ToString());
                 }
@@ -462,7 +459,7 @@ public class DocksWindow : Window
             userBoatCost.item_count = userBoatCost.need_item_count;
             // Item 1 receives experience equal to the item's boats_exp times the amount loaded;
             // for example, 5 exp per unit and 10 units gives 50.
-            var reward = new List<UserItem> { new UserItem(1, GameConfiguration.GetItem(userBoatCost.item_id).boats_exp * userBoatCost.item_count) };
+            var reward = new List<UserItem> { new UserItem(ItemConfiguration.ITEM_EXP, GameConfiguration.GetItem(userBoatCost.item_id).boats_exp * userBoatCost.item_count) };
             GameManager.instance.gameState.AddItems(reward, "Boat", 0, GameManager.instance.atFriendsFarm);
             FlyingIcon.AnimateIcons(reward, _ships[_loadPanelUserBoat.index].transform.Find("ShipBack/Mask/BoxesGroup/Boxes/BoxesX" + _loadPanelUserBoat.cost.Count + "/ShipBox" + (_loadPanelBoxIndex + 1)));
             // On a friend's farm the boat is not dispatched and no boxes are redrawn; only the
@@ -501,7 +498,7 @@ public class DocksWindow : Window
             userBoat.finish_time = time + randomTime;
             _ships[userBoat.index].GetComponent<Animator>().Play("Ship" + (userBoat.index + 1) + "_load");
             _shipStates[userBoat.index] = SHIP_STATE_DISPATCHING;
-            GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(9)[0]].GetComponent<DockBuilding>().ChangeBoatState(userBoat.index);
+            GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_BERTH)[0]].GetComponent<DockBuilding>().ChangeBoatState(userBoat.index);
             GameManager.instance.GUI.UpdateIndicators();
             GameManager.instance.gameState.BoatsSendCount++;
             GameManager.instance.gameState.achievementCounter.IncrementAchievement(3, 1);
@@ -519,7 +516,7 @@ public class DocksWindow : Window
         foreach(var userBoat in GameManager.instance.gameState.boatsHolder.list) {
             if(userBoat.start_time > 0 && time >= userBoat.finish_time && userBoat.result.Count == 0) {
                 BoatsGenerator.GenerateBoatReward(userBoat);
-                GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(9)[0]].GetComponent<DockBuilding>().ChangeBoatState(userBoat.index);
+                GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_BERTH)[0]].GetComponent<DockBuilding>().ChangeBoatState(userBoat.index);
                 GameManager.instance.GUI.UpdateIndicators();
                 GameManager.instance.TutorialEngine.Process();
             }
@@ -545,7 +542,7 @@ public class DocksWindow : Window
             _speedUpAdShipButtons[shipIndex].SetActive(false);
             _ships[userBoat.index].GetComponent<Animator>().Play("Ship" + (userBoat.index + 1) + "_arrive");
             _shipStates[userBoat.index] = SHIP_STATE_ARRIVING;
-            GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(9)[0]].GetComponent<DockBuilding>().ChangeBoatState(userBoat.index);
+            GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_BERTH)[0]].GetComponent<DockBuilding>().ChangeBoatState(userBoat.index);
             FillResultBoxes(_ships[userBoat.index], userBoat);
             GameManager.instance.GUI.UpdateIndicators();
             GameManager.instance.TutorialEngine.Process();
@@ -579,7 +576,7 @@ public class DocksWindow : Window
         _ships[shipIndex].GetComponent<Animator>().Play("Ship" + (shipIndex + 1) + "_unload");
         _shipStates[shipIndex] = SHIP_STATE_LOAD;
         FillOrderBoxes(_ships[shipIndex], GameManager.instance.gameState.boatsHolder.list.Where(boat => boat.index == shipIndex).ToList()[0]);
-        GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(9)[0]].GetComponent<DockBuilding>().ChangeBoatState(userBoat.index);
+        GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_BERTH)[0]].GetComponent<DockBuilding>().ChangeBoatState(userBoat.index);
         GameManager.instance.GUI.UpdateIndicators();
         GameManager.instance.TutorialEngine.Process();
     }
@@ -599,9 +596,9 @@ public class DocksWindow : Window
                 _ships[GameManager.instance.gameState.BoughtBoats - 1].GetComponent<Animator>().Play("Ship" + GameManager.instance.gameState.BoughtBoats + "_order");
                 _shipStates[GameManager.instance.gameState.BoughtBoats - 1] = SHIP_STATE_LOAD;
                 FillOrderBoxes(_ships[GameManager.instance.gameState.BoughtBoats - 1], GameManager.instance.gameState.boatsHolder.list.Last());
-                GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(9)[0]].GetComponent<DockBuilding>().RedrawBoats();
+                GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_BERTH)[0]].GetComponent<DockBuilding>().RedrawBoats();
                 GameManager.instance.GUI.UpdateIndicators();
-                GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(9)[0]].UpdateState();
+                GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_BERTH)[0]].UpdateState();
                 GameManager.instance.TutorialEngine.Process();
             }, true, false, false, "rewardedVideo");
         }

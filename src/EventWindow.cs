@@ -111,11 +111,11 @@ public class EventWindow : Window
         var eventUfos = _currentEvent.ufos.OrderBy(ufo => ufo.start_time).ToList();
         _currentUfo = GameManager.instance.gameState.GetCurrentUfo(_currentEvent);
 
-        int boxeCount = GetUfoBoxesCount(_currentUfo);
+        int boxesCount = GetUfoBoxesCount(_currentUfo);
 
         for (int i = 0; i < UFOGenerator.UfoCount; i++)
         {
-            GameObject ufoObj = (GameObject) Instantiate(_ufoExample, _ufosContainer.transform);
+            GameObject ufoObj = Instantiate(_ufoExample, _ufosContainer.transform);
             ufoObj.SetActive(true);
 
             // This covers the current visit (the last one generated) and every slot with no visit
@@ -218,7 +218,7 @@ public class EventWindow : Window
             Helpers.RemoveAllInactiveChildren(_nextUfoItemsContainer);
             for (int i = 0; i < firstBoxes.Count; i++)
             {
-                GameObject scrollViewItem = (GameObject)Instantiate(_nextUfoItemExample, _nextUfoItemsContainer.transform);
+                GameObject scrollViewItem = Instantiate(_nextUfoItemExample, _nextUfoItemsContainer.transform);
                 scrollViewItem.SetActive(true);
                 scrollViewItem.GetComponent<Image>().sprite = GameManager.instance.GetImage(GameConfiguration.GetItem(firstBoxes[i].item_id).IconName);
             }
@@ -381,7 +381,7 @@ public class EventWindow : Window
 
             // A visit with two boxes per line uses the second shelf layout. Any other count uses
             // the first one.
-            if (boxeCount == 2)
+            if (boxesCount == 2)
             {
                 transform.Find("ItemPlaceMask/ItemPlace2").gameObject.SetActive(true);
                 transform.Find("ItemPlaceMask/ItemPlace").gameObject.SetActive(false);
@@ -466,20 +466,20 @@ public class EventWindow : Window
 
     public void RedrawBoxes()
     {
-        int boxeCount = GetUfoBoxesCount(_currentUfo);
+        int boxesCount = GetUfoBoxesCount(_currentUfo);
         for (int i = 0; i < 3; i++)
         {
             SwitchIndicator(_shelvesIndicators[i], IsLineLoaded(_currentUfo, i));
 
-            GameObject shelf = GetShelfObject(boxeCount, i + 1);
+            GameObject shelf = GetShelfObject(boxesCount, i + 1);
 
             shelf.GetComponent<Animator>().Play("EventRayUfoIdle");
 
-            // Lines are picked by cost.index. Each line must hold at least boxeCount entries,
+            // Lines are picked by cost.index. Each line must hold at least boxesCount entries,
             // because the loop indexes boxes[j] directly.
             List<UserUfoCost> boxes = _currentUfo.cost.Where(cost => cost.index == i).ToList();
 
-            for (int j = 0; j < boxeCount; j++)
+            for (int j = 0; j < boxesCount; j++)
             {
                 shelf.transform.Find("Place" + (j + 1)).gameObject.SetActive(true);
                 shelf.transform.Find("Place" + (j + 1) + "/Item").GetComponent<Image>().sprite = GameManager.instance.GetImage(GameConfiguration.GetItem(boxes[j].item_id).IconName);
@@ -529,17 +529,17 @@ public class EventWindow : Window
             {
                 // Tiers 0 and 1 each need result entries with item_id 2 and 8 for their index.
                 // ToList()[0] throws if either is absent.
-                _rewards[i].transform.Find("Count1").GetComponent<Text>().text = _currentUfo.result.Where(result => result.item_id == 2 && result.index == i).ToList()[0].item_count.ToString();
-                _rewards[i].transform.Find("Count2").GetComponent<Text>().text = _currentUfo.result.Where(result => result.item_id == 8 && result.index == i).ToList()[0].item_count.ToString();
+                _rewards[i].transform.Find("Count1").GetComponent<Text>().text = _currentUfo.result.Where(result => result.item_id == ItemConfiguration.ITEM_MONEY && result.index == i).ToList()[0].item_count.ToString();
+                _rewards[i].transform.Find("Count2").GetComponent<Text>().text = _currentUfo.result.Where(result => result.item_id == ItemConfiguration.ITEM_ENERGY && result.index == i).ToList()[0].item_count.ToString();
 
                 // A third icon appears only when some other item id is listed for this tier. Only
                 // the first such entry is shown.
-                var hasThirdReward = _currentUfo.result.Any(result => result.item_id != 8 && result.item_id != 2 && result.index == i);
+                var hasThirdReward = _currentUfo.result.Any(result => result.item_id != ItemConfiguration.ITEM_ENERGY && result.item_id != ItemConfiguration.ITEM_MONEY && result.index == i);
                 if (hasThirdReward)
                 {
                     _rewards[i].transform.Find("Count3").gameObject.SetActive(true);
                     _rewards[i].transform.Find("Icon3").gameObject.SetActive(true);
-                    var thirdReward = _currentUfo.result.Where(result => result.item_id != 8 && result.item_id != 2 && result.index == i).ToList()[0];
+                    var thirdReward = _currentUfo.result.Where(result => result.item_id != ItemConfiguration.ITEM_ENERGY && result.item_id != ItemConfiguration.ITEM_MONEY && result.index == i).ToList()[0];
                     _rewards[i].transform.Find("Count3").GetComponent<Text>().text = thirdReward.item_count.ToString();
                     _rewards[i].transform.Find("Icon3").GetComponent<Image>().sprite = GameManager.instance.GetImage(GameConfiguration.GetItem(thirdReward.item_id).IconName);
                 }
@@ -736,8 +736,7 @@ public class EventWindow : Window
         // edge. The panel is anchored there.
         Vector3 localPoint = new Vector3((localCorners[1].x + localCorners[2].x) / 2, localCorners[1].y, localCorners[0].z);
         
-        Vector2 finalPosition = Helpers.ConvertLocalGUIPointInObjectToOtherObject(box.transform.parent, localPoint + box.transform.localPosition, gameObject);
-        _loadPanel.transform.localPosition = finalPosition;
+        _loadPanel.transform.localPosition = Helpers.ConvertLocalGUIPointInObjectToOtherObject(box.transform.parent, localPoint + box.transform.localPosition, gameObject);
 
         // The header reads the item name, then the player's own stock, then the requested amount.
         // For example, "Corn 7/10".
@@ -769,8 +768,8 @@ public class EventWindow : Window
             // panel preview.
             var addedItems = new List<UserItem>
             {
-                new UserItem(1, GameConfiguration.GetItem(_loadPanelBox.item_id).ufo_exp * _loadPanelBox.item_count),
-                new UserItem(2, GameConfiguration.GetItem(_loadPanelBox.item_id).ufo_money * _loadPanelBox.item_count)
+                new UserItem(ItemConfiguration.ITEM_EXP, GameConfiguration.GetItem(_loadPanelBox.item_id).ufo_exp * _loadPanelBox.item_count),
+                new UserItem(ItemConfiguration.ITEM_MONEY, GameConfiguration.GetItem(_loadPanelBox.item_id).ufo_money * _loadPanelBox.item_count)
             };
             
             GameManager.instance.gameState.AddItems(addedItems, "EventWindow", 0, GameManager.instance.atFriendsFarm);
@@ -826,9 +825,9 @@ public class EventWindow : Window
         }
     }
 
-    private GameObject GetShelfObject(int shelvesCount, int index)
+    private GameObject GetShelfObject(int boxesCount, int index)
     {
-        if (shelvesCount != 2)
+        if (boxesCount != 2)
         {
             return transform.Find("ItemPlaceMask/ItemPlace/Shelf" + index).gameObject;
         }
@@ -926,7 +925,7 @@ public class EventWindow : Window
 
         // The count is read before CheckEvents, which can change the list of visits.
         int loadedUfosNumber = _currentEvent.ufos.Count;
-        int boxeCount = GetUfoBoxesCount(_currentUfo);
+        int boxesCount = GetUfoBoxesCount(_currentUfo);
         // Sending ends the stay now, and the cooldown starts from this moment.
         _currentUfo.finish_time = Helpers.GetCurrentTime();
         _currentUfo.cooldown_end_time = _currentUfo.finish_time + (int) UFOGenerator.UfoFlyTime;
@@ -972,11 +971,11 @@ public class EventWindow : Window
         _raysToAnimate = new List<GameObject>();
         for (int i = 0; i < 3; i++)
         {
-            GameObject shelf = GetShelfObject(boxeCount, i + 1);
+            GameObject shelf = GetShelfObject(boxesCount, i + 1);
 
             List<UserUfoCost> boxes = _currentUfo.cost.Where(cost => cost.index == i).ToList();
 
-            for (int j = 0; j < boxeCount; j++)
+            for (int j = 0; j < boxesCount; j++)
             {
                 // After sending, only loaded places stay visible.
                 shelf.transform.Find("Place" + (j + 1)).gameObject.SetActive(boxes[j].item_count == boxes[j].item_count_loaded);

@@ -204,7 +204,7 @@ public class OrdersWindow: Window {
                 // Example: a 600 s cancel with 150 s left gives a fill of 150000 / 600000 = 0.25.
                 _sendButtonInactiveProgressFiller.GetComponent<Image>().fillAmount = (float)remainingTime / (GameManager.instance.gameState.ordersHolder.dict[_currentlySelectedOrder].cancel_finish_time * 1000 - GameManager.instance.gameState.ordersHolder.dict[_currentlySelectedOrder].cancel_start_time * 1000);
                 // The seconds left are rounded up, as in the send countdown.
-                _sendButtonInactiveProgressLabel.GetComponent<Text>().text = Helpers.SecondsToHHMMSS(Mathf.CeilToInt(remainingTime / 1000f)).ToString();
+                _sendButtonInactiveProgressLabel.GetComponent<Text>().text = Helpers.SecondsToHHMMSS(Mathf.CeilToInt(remainingTime / 1000f));
             }
         }
 
@@ -312,7 +312,7 @@ public class OrdersWindow: Window {
     public void RedrawPins() {
         // _pins is cleared and inactive pin children removed before redrawing, so every drawn
         // order gets exactly one pin.
-        СlearPinPositions();
+        ClearPinPositions();
         foreach (int orderId in GameManager.instance.gameState.ordersHolder.dict.Keys) {
             if (GameManager.instance.gameState.ordersHolder.dict[orderId].finish != -1) {
                 DrawPin(orderId, GameManager.instance.gameState.ordersHolder.dict[orderId]);
@@ -581,9 +581,9 @@ public class OrdersWindow: Window {
             // ResultWithBonuses supplies the displayed numbers. Item 1 fills the Exp field and
             // item 2 the Gold field, and other items are ignored here.
             foreach (UserOrderResult item in order.ResultWithBonuses) {
-                if (item.item_id == 1) {
+                if (item.item_id == ItemConfiguration.ITEM_EXP) {
                     _orderExp.transform.Find("Text").GetComponent<Text>().text = item.item_count.ToString();
-                } else if (item.item_id == 2) {
+                } else if (item.item_id == ItemConfiguration.ITEM_MONEY) {
                     _orderMoney.transform.Find("Text").GetComponent<Text>().text = item.item_count.ToString();
                 }
             }
@@ -626,8 +626,7 @@ public class OrdersWindow: Window {
                     newItem.SetActive(true);
                     newItem.GetComponent<Image>().sprite = GameManager.instance.GetImage(GameConfiguration.GetItem(order.cost[i].item_id).IconName);
                     newItem.transform.Find("ItemCounter/Need").GetComponent<Text>().text = order.cost[i].item_count.ToString();
-                    int numberOfItemUserHas = GameManager.instance.gameState.getItemCount(order.cost[i].item_id);
-					newItem.transform.Find("ItemCounter/Have").GetComponent<Text>().text = numberOfItemUserHas.ToString();
+					newItem.transform.Find("ItemCounter/Have").GetComponent<Text>().text = GameManager.instance.gameState.getItemCount(order.cost[i].item_id).ToString();
                     newItem.GetComponent<ItemWithHint>().Init(GameConfiguration.GetItem(order.cost[i].item_id), newItem.GetComponent<RectTransform>());
                     LayoutRebuilder.ForceRebuildLayoutImmediate(newItem.transform.Find("ItemCounter/Need").transform as RectTransform);
                     LayoutRebuilder.ForceRebuildLayoutImmediate(newItem.transform.Find("ItemCounter/Have").transform as RectTransform);
@@ -644,7 +643,7 @@ public class OrdersWindow: Window {
 				Helpers.RemoveAllInactiveChildren(_superHeroPlace);
 				// Hero prefabs are loaded by id from Resources at "Heroes/Hero<id>". A missing
 				// prefab makes Instantiate fail.
-				GameObject newHero = Instantiate(Resources.Load("Heroes/Hero" + (int)heroId) as GameObject);
+				GameObject newHero = Instantiate(Resources.Load("Heroes/Hero" + heroId) as GameObject);
 				// Pattern 1 places the hero in the special slot. Pattern 0 uses the normal slot.
 				newHero.transform.SetParent(order.pattern != 0 ? _specialHeroPlace.transform : _heroPlace.transform, false);
                 newHero.SetActive(true);
@@ -856,7 +855,7 @@ public class OrdersWindow: Window {
         }, true);
     }
 
-    private void СlearPinPositions() {
+    private void ClearPinPositions() {
         _pins.Clear();
         for (int i = 0; i < regions.Count; i++) {
             for (int j = 0; j < regions[i].pins.Count; j++) {
@@ -870,7 +869,7 @@ public class OrdersWindow: Window {
         _nextOrderAvailabilityTime = time;
     }
 
-    public UserOrder GetCurrenlySelectedOrder() {
+    public UserOrder GetCurrentlySelectedOrder() {
         if (!GameManager.instance.gameState.ordersHolder.dict.ContainsKey(_currentlySelectedOrder)) {
             return null;
         }
