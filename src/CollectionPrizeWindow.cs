@@ -21,8 +21,8 @@ public class CollectionPrizeWindow : Window
     {
         base.Init(payload, callback);
         // Payload must be a boxed int building id.
-        int buildngId = (int) payload;   
-        BuildingConfiguration building = GameConfiguration.GetBuilding(buildngId);
+        int buildingId = (int) payload;   
+        BuildingConfiguration building = GameConfiguration.GetBuilding(buildingId);
         // Unlike other windows, the building name is used directly as a localization key.
         _prizeName.text = LanguageManager.Instance.GetTextValue(building.name);
         _prizeImage.sprite = GameManager.instance.GetImage(building.IconName);
