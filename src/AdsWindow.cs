@@ -41,12 +41,12 @@ public class AdsWindow : Window {
 	/// no video is available.
 	/// </summary>
 	public void CheckAdsForVideos() {
-		bool stateIfVideo = AdsHelpers.HasVideoToPlay(Placement);
-		if (stateIfVideo && !AdsHelpers.IsPayingUser()) {
+		bool hasVideo = AdsHelpers.HasVideoToPlay(Placement);
+		if (hasVideo && !AdsHelpers.IsPayingUser()) {
 			_statePlay.SetActive(true);
 			_statePrize.SetActive(false);
 			_stateNoVideo.SetActive(false);
-		} else if (stateIfVideo && AdsHelpers.IsPayingUser()) {
+		} else if (hasVideo && AdsHelpers.IsPayingUser()) {
 			ShowReward();
 		} else if(AdsHelpers.IsPayingUser()){
 			closeWindow(true);

@@ -72,13 +72,13 @@ public class BuyWindow : Window
 		
 		for ( int i = 0; i < _items.Count; i++ )
 		{
-			GameObject temp = UnityEngine.Object.Instantiate(_exampleItem, _itemsContainer.transform) as GameObject;
-			temp.SetActive(true);
+			GameObject newItem = UnityEngine.Object.Instantiate(_exampleItem, _itemsContainer.transform) as GameObject;
+			newItem.SetActive(true);
 			
-			temp.GetComponent<Image>().sprite = GameManager.instance.GetImage(GameConfiguration.GetItem(_items[i].item_id).IconName);
-			temp.transform.Find("Text").GetComponent<Text>().text = _items[i].item_count.ToString();
+			newItem.GetComponent<Image>().sprite = GameManager.instance.GetImage(GameConfiguration.GetItem(_items[i].item_id).IconName);
+			newItem.transform.Find("Text").GetComponent<Text>().text = _items[i].item_count.ToString();
 			
-			temp.GetComponent<ItemWithHint>().Init(GameConfiguration.GetItem(_items[i].item_id), temp.GetComponent<RectTransform>());
+			newItem.GetComponent<ItemWithHint>().Init(GameConfiguration.GetItem(_items[i].item_id), newItem.GetComponent<RectTransform>());
 		}
 		
 		// Layouts are rebuilt at once so the button resizes to the new cost text in the same

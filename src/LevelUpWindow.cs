@@ -92,16 +92,16 @@ public class LevelUpWindow : Window
         if (levelConfiguration.max_beds > prevLevelConfiguration.max_beds)
         {
             // Takes the first BED-type building; this throws if the configuration has none.
-            BuildingConfiguration bedBuildings =
+            BuildingConfiguration bedBuilding =
                 GameConfiguration.buildings.list.Where(building => building.type == (int) ItemTypeEnum.BED).ToList()[0];
             // Shows the bed gain as a count, e.g. max_beds going from 4 to 6 shows "+2".
-            items[bedBuildings.IconName] =
+            items[bedBuilding.IconName] =
                 new KeyValuePair<bool, int>(true, levelConfiguration.max_beds - prevLevelConfiguration.max_beds);
-            itemConfigurations.Add(bedBuildings);
+            itemConfigurations.Add(bedBuilding);
             
-            if (!GameManager.instance.gameState.UnwatchedBuildingGroupTypes.Contains(bedBuildings.group_type))
+            if (!GameManager.instance.gameState.UnwatchedBuildingGroupTypes.Contains(bedBuilding.group_type))
             {
-                GameManager.instance.gameState.UnwatchedBuildingGroupTypes.Add(bedBuildings.group_type);
+                GameManager.instance.gameState.UnwatchedBuildingGroupTypes.Add(bedBuilding.group_type);
             }
         }
 

@@ -175,12 +175,12 @@ public class MineWindow : Window
 		if (disabledCarts.Contains(cartId))
 			return;
 
-		var payWith = new List<UserMineReward>();
+		var rewards = new List<UserMineReward>();
 		// Two disabled carts means only this one is left, so it takes every remaining reward,
 		// including the item_id 3 ones no cart shows.
 		if (disabledCarts.Count == 2)
 		{
-			payWith = GameManager.instance.gameState.mineRewardHolder.list;
+			rewards = GameManager.instance.gameState.mineRewardHolder.list;
 		}
 		else
 		{
@@ -188,22 +188,22 @@ public class MineWindow : Window
 			{
 				if (item.item_id != 3)
 				{
-					payWith.Add(item);
+					rewards.Add(item);
 					break;
 				}
 			}
 			// When only item_id 3 rewards are left, the first of them is taken so the pick still
 			// collects something.
-			if (payWith.Count == 0 && GameManager.instance.gameState.mineRewardHolder.list.Count > 0)
+			if (rewards.Count == 0 && GameManager.instance.gameState.mineRewardHolder.list.Count > 0)
 			{
-				payWith.Add(GameManager.instance.gameState.mineRewardHolder.list[0]);
+				rewards.Add(GameManager.instance.gameState.mineRewardHolder.list[0]);
 			}
 		}
 
 		// The icons get copies taken before doubling, so they show the undoubled count while the
 		// collected item is doubled.
 		var flyingReward = new List<UserMineReward>();
-		foreach (var item in payWith)
+		foreach (var item in rewards)
 		{
 			flyingReward.Add(new UserMineReward { item_id = item.item_id, item_count = item.item_count, shouldDouble = item.shouldDouble });
 			if (item.shouldDouble)
@@ -212,12 +212,12 @@ public class MineWindow : Window
 			}
 		}
 
-		GameManager.instance.gameState.TryToCollect(payWith, "Mine", 0, () =>
+		GameManager.instance.gameState.TryToCollect(rewards, "Mine", 0, () =>
 		{
 			FlyingIcon.AnimateIcons(flyingReward, carts[cartId].transform);
 			// More than one entry means the whole holder was paid, so it is emptied; its entries
 			// went through doubling above.
-			if (payWith.Count > 1)
+			if (rewards.Count > 1)
 			{
 				while (GameManager.instance.gameState.mineRewardHolder.list.Count > 0)
 				{
@@ -225,11 +225,11 @@ public class MineWindow : Window
 					GameManager.instance.gameState.mineRewardHolder.delete(GameManager.instance.gameState.mineRewardHolder.list[0]);
 				}
 			}
-			else if (payWith.Count > 0)
+			else if (rewards.Count > 0)
 			{
 
-				UpdateAchievement(payWith[0]);
-				GameManager.instance.gameState.mineRewardHolder.delete(payWith[0]);
+				UpdateAchievement(rewards[0]);
+				GameManager.instance.gameState.mineRewardHolder.delete(rewards[0]);
 			}
 
 			carts[cartId].GetComponent<Animator>().Play("Cart" + (cartId + 1) + "_Unload");

@@ -261,11 +261,11 @@ public class WarehouseWindow : Window
         }
         // One shelf per row of five items, never fewer than two: 0 to 10 items give 2 shelves, 11
         // give 3.
-        var blacks = Mathf.Max(2, Mathf.CeilToInt(items.Count / 5.0f));
-        for (var i = 0; i < blacks; i++)
+        var shelvesCount = Mathf.Max(2, Mathf.CeilToInt(items.Count / 5.0f));
+        for (var i = 0; i < shelvesCount; i++)
         {
-            var newItem = Instantiate(_exampleShelf, _shelvesContainer.transform);
-            newItem.SetActive(true);
+            var newShelf = Instantiate(_exampleShelf, _shelvesContainer.transform);
+            newShelf.SetActive(true);
         }
     }
 
