@@ -72,7 +72,7 @@ public class BuyWindow : Window
 		
 		for ( int i = 0; i < _items.Count; i++ )
 		{
-			GameObject newItem = UnityEngine.Object.Instantiate(_exampleItem, _itemsContainer.transform) as GameObject;
+			GameObject newItem = UnityEngine.Object.Instantiate(_exampleItem, _itemsContainer.transform);
 			newItem.SetActive(true);
 			
 			newItem.GetComponent<Image>().sprite = GameManager.instance.GetImage(GameConfiguration.GetItem(_items[i].item_id).IconName);

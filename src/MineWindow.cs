@@ -115,13 +115,12 @@ public class MineWindow : Window
 		// Mining again is refused while any reward is still in the carts.
 		if (GameManager.instance.gameState.mineRewardHolder.list.Count == 0)
 		{
-			var _itemConfiguration = itemConfiguration;
 
 			var payWith = new List<ItemWithCount>()
 			{
 				new ItemWithCount()
 				{
-					item_id = _itemConfiguration.id,
+					item_id = itemConfiguration.id,
 					item_count = 1
 				}
 			};
@@ -133,7 +132,7 @@ public class MineWindow : Window
 				disabledCarts.Add(1);
 				disabledCarts.Add(2);
 
-				GameManager.instance.gameState.UseMineTool(_itemConfiguration);
+				GameManager.instance.gameState.UseMineTool(itemConfiguration);
 
 				for (var i = 0; i < GameManager.instance.gameState.mineRewardHolder.list.Count; i++)
 				{

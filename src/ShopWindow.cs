@@ -279,7 +279,7 @@ public class ShopWindow : Window
 						{
 							this.closeWindow(true);
 							GameManager.instance.GUI.HideAllPanels(false,false);
-							GameManager.instance.GUI.setMode((int) GUIManager.MODE_EDITOR, true);
+							GameManager.instance.GUI.setMode(GUIManager.MODE_EDITOR, true);
 							if (inStorageCount > 0) {
 								GameManager.instance.PlaceFromStorage(building);
 							} else {
@@ -300,7 +300,7 @@ public class ShopWindow : Window
 			}
 			else
 			{
-				var newShopCard = Instantiate (this.shopCardRestricted, this.itemsContainer.transform) as ShopCardRestricted;
+				var newShopCard = Instantiate (this.shopCardRestricted, this.itemsContainer.transform);
 				newShopCard.name = building.IconName;
 				newShopCard.gameObject.SetActive (true);
 				newShopCard.buildingName.text = GameConfiguration.GetTranslation (building.name);
