@@ -35,7 +35,7 @@ public class Action25Window : Window {
         _timer.text = Helpers.SecondsToHHMMSS(time);
 
         var id = GameManager.instance.GetRunning25ActionItemId();
-        var showCrystals = id == 3;
+        var showCrystals = id == ItemConfiguration.ITEM_DIAMONDS;
 
         // Changed only when the state differs, to avoid calling SetActive every frame.
         if (_crystals.activeSelf != showCrystals)
@@ -69,7 +69,7 @@ public class Action25Window : Window {
     {
         var id = GameManager.instance.GetRunning25ActionItemId();
         
-        if (id == 3)
+        if (id == ItemConfiguration.ITEM_DIAMONDS)
         {
             
             GameManager.instance.GUI.ShowBankWithCrystals();

@@ -177,7 +177,7 @@ public class ChestWindow:Window {
 	{
 		var icon = UnityEngine.Object.Instantiate(Resources.Load("AnimNewIcon") as GameObject);
 		// Item 3 gets the premium icon variant; all other items use the usual one.
-		if(_chest.item_id == 3)
+		if(_chest.item_id == ItemConfiguration.ITEM_DIAMONDS)
 		{
 			icon.transform.Find("AnimItemUsual").gameObject.SetActive(false);
 			icon.transform.Find("AnimItemPremium").gameObject.SetActive(true);

@@ -65,14 +65,14 @@ public class EventFinishWindow: Window {
 
             // Only the first entry with this item_id is shown; duplicates are not summed, and a
             // missing one shows "0".
-            if (_rewards.Where (reward => reward.item_id == 2).Count() > 0) {
-                _moneyCount.text = _rewards.Where (reward => reward.item_id == 2).ToList () [0].item_count.ToString ();
+            if (_rewards.Where (reward => reward.item_id == ItemConfiguration.ITEM_MONEY).Count() > 0) {
+                _moneyCount.text = _rewards.Where (reward => reward.item_id == ItemConfiguration.ITEM_MONEY).ToList () [0].item_count.ToString ();
             } else {
                 _moneyCount.text = "0";
             }
 
-            if (_rewards.Where (reward => reward.item_id == 8).Count() > 0) {
-                _energyCount.text = _rewards.Where (reward => reward.item_id == 8).ToList () [0].item_count.ToString ();
+            if (_rewards.Where (reward => reward.item_id == ItemConfiguration.ITEM_ENERGY).Count() > 0) {
+                _energyCount.text = _rewards.Where (reward => reward.item_id == ItemConfiguration.ITEM_ENERGY).ToList () [0].item_count.ToString ();
             } else {
                 _energyCount.text = "0";
             }
@@ -95,20 +95,20 @@ public class EventFinishWindow: Window {
                 transform.Find ("BubbleFinal/Text").GetComponent<Text> ().text = LanguageManager.Instance.GetTextValue ("event_final_text1");
             }
 
-            if (_userEvent.total_earned.Where (reward => reward.item_id == 2).Count () > 0) {
-                _moneyEarned.text = _userEvent.total_earned.Where (reward => reward.item_id == 2).ToList () [0].item_count.ToString ();
+            if (_userEvent.total_earned.Where (reward => reward.item_id == ItemConfiguration.ITEM_MONEY).Count () > 0) {
+                _moneyEarned.text = _userEvent.total_earned.Where (reward => reward.item_id == ItemConfiguration.ITEM_MONEY).ToList () [0].item_count.ToString ();
             } else {
                 _moneyEarned.text = "0";
             }
 
-            if (_userEvent.total_earned.Where(reward => reward.item_id == 1).Count() > 0) {
-                _expEarned.text = _userEvent.total_earned.Where (reward => reward.item_id == 1).ToList () [0].item_count.ToString ();
+            if (_userEvent.total_earned.Where(reward => reward.item_id == ItemConfiguration.ITEM_EXP).Count() > 0) {
+                _expEarned.text = _userEvent.total_earned.Where (reward => reward.item_id == ItemConfiguration.ITEM_EXP).ToList () [0].item_count.ToString ();
             } else {
                 _expEarned.text = "0";
             }
 
-            if (_userEvent.total_earned.Where (reward => reward.item_id == 8).Count () > 0) {
-                _energyEarned.text = _userEvent.total_earned.Where (reward => reward.item_id == 8).ToList () [0].item_count.ToString ();
+            if (_userEvent.total_earned.Where (reward => reward.item_id == ItemConfiguration.ITEM_ENERGY).Count () > 0) {
+                _energyEarned.text = _userEvent.total_earned.Where (reward => reward.item_id == ItemConfiguration.ITEM_ENERGY).ToList () [0].item_count.ToString ();
             } else {
                 _energyEarned.text = "0";
             }

@@ -138,7 +138,7 @@ public class MineWindow : Window
 				{
 					// Rewards with item_id 3 fill no cart, so their index stays disabled and
 					// cannot be picked.
-					if (GameManager.instance.gameState.mineRewardHolder.list[i].item_id != 3)
+					if (GameManager.instance.gameState.mineRewardHolder.list[i].item_id != ItemConfiguration.ITEM_DIAMONDS)
                     {
                         carts[i].SetActive(true);
                         carts[i].GetComponent<Animator>().Play("Cart" + (i + 1) + "_ArriveFull");
@@ -146,7 +146,7 @@ public class MineWindow : Window
                     }
 				}
 
-				var mineBuildingObject = GameManager.instance.gameState.GetBuildingsByType(11)[0];
+				var mineBuildingObject = GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_MINE)[0];
 				var placedMineBuilding = GameManager.instance.location.PlacedBuildings[mineBuildingObject].GetComponent<MineBuilding>();
 				placedMineBuilding.UpdateState();
 
@@ -185,7 +185,7 @@ public class MineWindow : Window
 		{
 			foreach (var item in GameManager.instance.gameState.mineRewardHolder.list)
 			{
-				if (item.item_id != 3)
+				if (item.item_id != ItemConfiguration.ITEM_DIAMONDS)
 				{
 					rewards.Add(item);
 					break;
@@ -234,7 +234,7 @@ public class MineWindow : Window
 			carts[cartId].GetComponent<Animator>().Play("Cart" + (cartId + 1) + "_Unload");
 			disabledCarts.Add(cartId);
 
-			var mineBuildingObject = GameManager.instance.gameState.GetBuildingsByType(11)[0];
+			var mineBuildingObject = GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_MINE)[0];
 			var mineBuilding = GameManager.instance.location.PlacedBuildings[mineBuildingObject].GetComponent<MineBuilding>();
 			mineBuilding.UpdateState();
 
@@ -248,7 +248,7 @@ public class MineWindow : Window
 	private void UpdateAchievement(UserMineReward reward)
 	{
 		// item_id 3 counts toward the toy-blocks achievement, any other id toward metals.
-		if(reward.item_id == 3){
+		if(reward.item_id == ItemConfiguration.ITEM_DIAMONDS){
 			GameManager.instance.gameState.achievementCounter.IncrementAchievement((int)AchievementConfiguration.Action.PickToyBlocks, reward.item_count);
 		} else {
 			GameManager.instance.gameState.achievementCounter.IncrementAchievement((int)AchievementConfiguration.Action.PickMetals, reward.item_count);

@@ -457,9 +457,9 @@ public class ShopWindow : Window
 			if (building.in_shop == 0) continue;
 			if (actualtab == ShopWindow.TabIndexYard && this.yardTypes.IndexOf (building.type) != -1) {
 				result.Add (building.sub_type);
-			} else if (actualtab == ShopWindow.TabIndexFactories && building.type == 3) {
+			} else if (actualtab == ShopWindow.TabIndexFactories && building.type == BuildingConfiguration.BUILDING_TYPE_FACTORY) {
 				result.Add (building.sub_type);
-			} else if (actualtab == ShopWindow.TabIndexTrees && building.type == 2) {
+			} else if (actualtab == ShopWindow.TabIndexTrees && building.type == BuildingConfiguration.BUILDING_TYPE_TREE) {
 				result.Add (building.sub_type);
 			} else if (actualtab == ShopWindow.TabIndexSpecial && this.specialTypes.IndexOf (building.type) != -1) {
 				result.Add (building.sub_type);

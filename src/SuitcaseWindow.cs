@@ -50,13 +50,13 @@ public class SuitcaseWindow : Window
 
         // 120 is the crystal total shown. For example, 30 crystals display "30/120" and fill the
         // bar to 25.
-        countLabel.text = sd.CrystalsCount + "/" + 120;
+        countLabel.text = sd.CrystalsCount + "/" + SuitcaseSuperdeal.MAX_CRYSTALS;
 
         // This lock state is overridden by the CanBuyCrystals branch below, so that branch decides
         // the final state.
-        lockImage.gameObject.SetActive( sd.CrystalsCount < 60 );
-        Debug.Log("Crystals percent "+(float)sd.CrystalsCount / 120);
-        progress.SetCurrentValue(100 * ((float)sd.CrystalsCount / 120));
+        lockImage.gameObject.SetActive( sd.CrystalsCount < SuitcaseSuperdeal.MIN_CRYSTALS_TO_BUY );
+        Debug.Log("Crystals percent "+(float)sd.CrystalsCount / SuitcaseSuperdeal.MAX_CRYSTALS);
+        progress.SetCurrentValue(100 * ((float)sd.CrystalsCount / SuitcaseSuperdeal.MAX_CRYSTALS));
         var item = GameConfiguration.GetSuitcase();
         var product = GameManager.instance.GetPurchaseProduct(item.id.ToString());
         if (product != null)
