@@ -115,13 +115,12 @@ public class MineWindow : Window
 		// Mining again is refused while any reward is still in the carts.
 		if (GameManager.instance.gameState.mineRewardHolder.list.Count == 0)
 		{
-			var _itemConfiguration = itemConfiguration;
 
 			var payWith = new List<ItemWithCount>()
 			{
 				new ItemWithCount()
 				{
-					item_id = _itemConfiguration.id,
+					item_id = itemConfiguration.id,
 					item_count = 1
 				}
 			};
@@ -133,13 +132,13 @@ public class MineWindow : Window
 				disabledCarts.Add(1);
 				disabledCarts.Add(2);
 
-				GameManager.instance.gameState.UseMineTool(_itemConfiguration);
+				GameManager.instance.gameState.UseMineTool(itemConfiguration);
 
 				for (var i = 0; i < GameManager.instance.gameState.mineRewardHolder.list.Count; i++)
 				{
 					// Rewards with item_id 3 fill no cart, so their index stays disabled and
 					// cannot be picked.
-					if (GameManager.instance.gameState.mineRewardHolder.list[i].item_id != 3)
+					if (GameManager.instance.gameState.mineRewardHolder.list[i].item_id != ItemConfiguration.ITEM_DIAMONDS)
                     {
                         carts[i].SetActive(true);
                         carts[i].GetComponent<Animator>().Play("Cart" + (i + 1) + "_ArriveFull");
@@ -147,7 +146,7 @@ public class MineWindow : Window
                     }
 				}
 
-				var mineBuildingObject = GameManager.instance.gameState.GetBuildingsByType(11)[0];
+				var mineBuildingObject = GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_MINE)[0];
 				var placedMineBuilding = GameManager.instance.location.PlacedBuildings[mineBuildingObject].GetComponent<MineBuilding>();
 				placedMineBuilding.UpdateState();
 
@@ -175,35 +174,35 @@ public class MineWindow : Window
 		if (disabledCarts.Contains(cartId))
 			return;
 
-		var payWith = new List<UserMineReward>();
+		var rewards = new List<UserMineReward>();
 		// Two disabled carts means only this one is left, so it takes every remaining reward,
 		// including the item_id 3 ones no cart shows.
 		if (disabledCarts.Count == 2)
 		{
-			payWith = GameManager.instance.gameState.mineRewardHolder.list;
+			rewards = GameManager.instance.gameState.mineRewardHolder.list;
 		}
 		else
 		{
 			foreach (var item in GameManager.instance.gameState.mineRewardHolder.list)
 			{
-				if (item.item_id != 3)
+				if (item.item_id != ItemConfiguration.ITEM_DIAMONDS)
 				{
-					payWith.Add(item);
+					rewards.Add(item);
 					break;
 				}
 			}
 			// When only item_id 3 rewards are left, the first of them is taken so the pick still
 			// collects something.
-			if (payWith.Count == 0 && GameManager.instance.gameState.mineRewardHolder.list.Count > 0)
+			if (rewards.Count == 0 && GameManager.instance.gameState.mineRewardHolder.list.Count > 0)
 			{
-				payWith.Add(GameManager.instance.gameState.mineRewardHolder.list[0]);
+				rewards.Add(GameManager.instance.gameState.mineRewardHolder.list[0]);
 			}
 		}
 
 		// The icons get copies taken before doubling, so they show the undoubled count while the
 		// collected item is doubled.
 		var flyingReward = new List<UserMineReward>();
-		foreach (var item in payWith)
+		foreach (var item in rewards)
 		{
 			flyingReward.Add(new UserMineReward { item_id = item.item_id, item_count = item.item_count, shouldDouble = item.shouldDouble });
 			if (item.shouldDouble)
@@ -212,12 +211,12 @@ public class MineWindow : Window
 			}
 		}
 
-		GameManager.instance.gameState.TryToCollect(payWith, "Mine", 0, () =>
+		GameManager.instance.gameState.TryToCollect(rewards, "Mine", 0, () =>
 		{
 			FlyingIcon.AnimateIcons(flyingReward, carts[cartId].transform);
 			// More than one entry means the whole holder was paid, so it is emptied; its entries
 			// went through doubling above.
-			if (payWith.Count > 1)
+			if (rewards.Count > 1)
 			{
 				while (GameManager.instance.gameState.mineRewardHolder.list.Count > 0)
 				{
@@ -225,17 +224,17 @@ public class MineWindow : Window
 					GameManager.instance.gameState.mineRewardHolder.delete(GameManager.instance.gameState.mineRewardHolder.list[0]);
 				}
 			}
-			else if (payWith.Count > 0)
+			else if (rewards.Count > 0)
 			{
 
-				UpdateAchievement(payWith[0]);
-				GameManager.instance.gameState.mineRewardHolder.delete(payWith[0]);
+				UpdateAchievement(rewards[0]);
+				GameManager.instance.gameState.mineRewardHolder.delete(rewards[0]);
 			}
 
 			carts[cartId].GetComponent<Animator>().Play("Cart" + (cartId + 1) + "_Unload");
 			disabledCarts.Add(cartId);
 
-			var mineBuildingObject = GameManager.instance.gameState.GetBuildingsByType(11)[0];
+			var mineBuildingObject = GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_MINE)[0];
 			var mineBuilding = GameManager.instance.location.PlacedBuildings[mineBuildingObject].GetComponent<MineBuilding>();
 			mineBuilding.UpdateState();
 
@@ -249,7 +248,7 @@ public class MineWindow : Window
 	private void UpdateAchievement(UserMineReward reward)
 	{
 		// item_id 3 counts toward the toy-blocks achievement, any other id toward metals.
-		if(reward.item_id == 3){
+		if(reward.item_id == ItemConfiguration.ITEM_DIAMONDS){
 			GameManager.instance.gameState.achievementCounter.IncrementAchievement((int)AchievementConfiguration.Action.PickToyBlocks, reward.item_count);
 		} else {
 			GameManager.instance.gameState.achievementCounter.IncrementAchievement((int)AchievementConfiguration.Action.PickMetals, reward.item_count);

@@ -279,7 +279,7 @@ public class ShopWindow : Window
 						{
 							this.closeWindow(true);
 							GameManager.instance.GUI.HideAllPanels(false,false);
-							GameManager.instance.GUI.setMode((int) GUIManager.MODE_EDITOR, true);
+							GameManager.instance.GUI.setMode(GUIManager.MODE_EDITOR, true);
 							if (inStorageCount > 0) {
 								GameManager.instance.PlaceFromStorage(building);
 							} else {
@@ -300,7 +300,7 @@ public class ShopWindow : Window
 			}
 			else
 			{
-				var newShopCard = Instantiate (this.shopCardRestricted, this.itemsContainer.transform) as ShopCardRestricted;
+				var newShopCard = Instantiate (this.shopCardRestricted, this.itemsContainer.transform);
 				newShopCard.name = building.IconName;
 				newShopCard.gameObject.SetActive (true);
 				newShopCard.buildingName.text = GameConfiguration.GetTranslation (building.name);
@@ -457,9 +457,9 @@ public class ShopWindow : Window
 			if (building.in_shop == 0) continue;
 			if (actualtab == ShopWindow.TabIndexYard && this.yardTypes.IndexOf (building.type) != -1) {
 				result.Add (building.sub_type);
-			} else if (actualtab == ShopWindow.TabIndexFactories && building.type == 3) {
+			} else if (actualtab == ShopWindow.TabIndexFactories && building.type == BuildingConfiguration.BUILDING_TYPE_FACTORY) {
 				result.Add (building.sub_type);
-			} else if (actualtab == ShopWindow.TabIndexTrees && building.type == 2) {
+			} else if (actualtab == ShopWindow.TabIndexTrees && building.type == BuildingConfiguration.BUILDING_TYPE_TREE) {
 				result.Add (building.sub_type);
 			} else if (actualtab == ShopWindow.TabIndexSpecial && this.specialTypes.IndexOf (building.type) != -1) {
 				result.Add (building.sub_type);
