@@ -116,9 +116,9 @@ public class AchievementCard : MonoBehaviour
 			// and the placement can double a bonus.
 			_adsButton.gameObject.SetActive(!IsBonusTaken() && AdsHelpers.CanDoublingBonus(_parentWindow.Placement));
 
-			_icon.sprite = GameManager.instance.GetImage(NextAchivement.IconName);
-			_nameLabel.text = GameConfiguration.GetTranslation(NextAchivement.title);
-			_descriptionLabel.text = string.Format(GameConfiguration.GetTranslation(NextAchivement.description), NextAchivement.requirement);
+			_icon.sprite = GameManager.instance.GetImage(NextAchievement.IconName);
+			_nameLabel.text = GameConfiguration.GetTranslation(NextAchievement.title);
+			_descriptionLabel.text = string.Format(GameConfiguration.GetTranslation(NextAchievement.description), NextAchievement.requirement);
 			SetReward(_currentReward);
 		}
 		else
@@ -129,10 +129,10 @@ public class AchievementCard : MonoBehaviour
 			_takeButton.gameObject.SetActive(false);
 			_adsButton.gameObject.SetActive(false);
 
-			_icon.sprite = GameManager.instance.GetImage(NextAchivement.IconName);
-			_nameLabel.text = GameConfiguration.GetTranslation(NextAchivement.title);
-			_descriptionLabel.text = string.Format(GameConfiguration.GetTranslation(NextAchivement.description), NextAchivement.requirement);
-			SetProgress(_currentCount, NextAchivement.requirement);
+			_icon.sprite = GameManager.instance.GetImage(NextAchievement.IconName);
+			_nameLabel.text = GameConfiguration.GetTranslation(NextAchievement.title);
+			_descriptionLabel.text = string.Format(GameConfiguration.GetTranslation(NextAchievement.description), NextAchievement.requirement);
+			SetProgress(_currentCount, NextAchievement.requirement);
 			SetReward(_currentReward);
 		}
 	}
@@ -145,7 +145,7 @@ public class AchievementCard : MonoBehaviour
     {
         if (!IsMaxLevel)
         {
-            _currentReward = NextAchivement.Reward.Select(reward => new AchievementRewardConfiguration
+            _currentReward = NextAchievement.Reward.Select(reward => new AchievementRewardConfiguration
             {
                 achievement_type = reward.achievement_type,
                 level = reward.level,
@@ -203,20 +203,20 @@ public class AchievementCard : MonoBehaviour
 		get{ return GameManager.instance.achievementManager.GetMaxTakenAchievement(_achievementType);}
 	}
 	
-	private AchievementConfiguration NextAchivement
+	private AchievementConfiguration NextAchievement
 	{
 		get{ return GameManager.instance.achievementManager.GetNextAchievement(_achievementType);}
 	}
 
 	/// <summary>
-	/// The reward is granted before TakeAchievement moves NextAchivement on, so the current level's
+	/// The reward is granted before TakeAchievement moves NextAchievement on, so the current level's
 	/// reward is the one paid out.
 	/// </summary>
 	public void OnTakeButton()
 	{
 	    GameManager.instance.gameState.AddItems(_currentReward, "Unknown", 0, false);
 	    FlyingIcon.AnimateIcons(_currentReward, _takeButton.transform);
-	    GameManager.instance.achievementManager.TakeAchievement(NextAchivement);
+	    GameManager.instance.achievementManager.TakeAchievement(NextAchievement);
 		UpdateCard();
 	    GameManager.instance.achievementManager.UpdateBuildingIndicator();
 	}
@@ -244,7 +244,7 @@ public class AchievementCard : MonoBehaviour
 	{
 	    DoubleDiamonds(_currentReward);
 	    SetReward(_currentReward);
-        GameManager.instance.gameState.AdsShowedForAchievement.Add(NextAchivement);
+        GameManager.instance.gameState.AdsShowedForAchievement.Add(NextAchievement);
 	    _adsButton.gameObject.SetActive(false);
         _parentWindow.UpdateAdsButtons();
 	}
@@ -256,13 +256,13 @@ public class AchievementCard : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Matches by type and level rather than reference, since NextAchivement is looked up anew on
+	/// Matches by type and level rather than reference, since NextAchievement is looked up anew on
 	/// each call.
 	/// </summary>
 	private bool IsBonusTaken()
 	{
 	    return GameManager.instance.gameState.AdsShowedForAchievement
-	        .Any(achievement => achievement.achievement_type == NextAchivement.achievement_type
-	            && achievement.level == NextAchivement.level);
+	        .Any(achievement => achievement.achievement_type == NextAchievement.achievement_type
+	            && achievement.level == NextAchievement.level);
 	}
 }

@@ -20,7 +20,7 @@ public class BankSlot : MonoBehaviour
 	private Text _priceCountText;
 	private Text _priceCurrencyText;
 
-	private GameObject _acitonBadge;
+	private GameObject _actionBadge;
 	private Text _actionCountText;
 
     private GameObject _crossing;
@@ -43,7 +43,7 @@ public class BankSlot : MonoBehaviour
 		_priceCountText = transform.Find("Price/TextCount").GetComponent<Text>();
 		_priceCurrencyText = transform.Find("Price/TextCurrency").GetComponent<Text>();
 
-		_acitonBadge = transform.Find("SaleLabel").gameObject;
+		_actionBadge = transform.Find("SaleLabel").gameObject;
 		_actionCountText = transform.Find("SaleLabel/Text").GetComponent<Text>();
 
 		_priceContainer = transform.Find("Price").gameObject;
@@ -79,13 +79,13 @@ public class BankSlot : MonoBehaviour
 		//action
 		if (GameManager.instance.HasBankX2Action() && tab == 1)
 		{
-			_acitonBadge.SetActive(true);
+			_actionBadge.SetActive(true);
 		    _crossing.SetActive(true);
 			_actionCountText.text = (itemPacksResult.item_count * 2).ToString();
 		}
 		else 
         {
-			_acitonBadge.SetActive(false);
+			_actionBadge.SetActive(false);
 		    _crossing.SetActive(false);
 		}
         

@@ -1444,7 +1444,7 @@ public class GameManager : MonoBehaviour, IStoreListener
 					UpdateBank();
 
 					SoundPlayer.instance.PlayFanfar();
-					GUI.CloseActinoWindows();
+					GUI.CloseActionWindows();
 
 	    	}
 	      AnalyticsProcessor.TrackPurchase(lastISOCurrencyCode, lastLocalizedPrice, lastReceiptInt, itemName, actionType, productId);

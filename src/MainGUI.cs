@@ -1636,7 +1636,7 @@ public class MainGUI : MonoBehaviour
     /**
      * Close windows that belongs to venn diagrams (eg. can be closed simultaneously)
      */
-    public void CloseActinoWindows()
+    public void CloseActionWindows()
     {
         GameObject actionWindow = GetWindow(WINDOW_ACTION);
         if (actionWindow && actionWindow.activeSelf)
