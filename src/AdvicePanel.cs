@@ -17,10 +17,10 @@ public class AdvicePanel : Panel {
 		if(Building != null){
 			Transform tr = Building.transform;
 			// Offsets upward by half of the scaled building height so the bubble sits above it.
-			Vector3 v = new Vector2(0, Building.sizeY * 0.36F / 2);
-			Vector2 v2;
-			RectTransformUtility.ScreenPointToLocalPointInRectangle(GameManager.instance.GUI.transform as RectTransform, Camera.main.WorldToScreenPoint(tr.parent.TransformPoint(tr.localPosition + v)), Camera.main, out v2);
-			transform.localPosition = v2;
+			Vector3 offset = new Vector2(0, Building.sizeY * 0.36F / 2);
+			Vector2 localPoint;
+			RectTransformUtility.ScreenPointToLocalPointInRectangle(GameManager.instance.GUI.transform as RectTransform, Camera.main.WorldToScreenPoint(tr.parent.TransformPoint(tr.localPosition + offset)), Camera.main, out localPoint);
+			transform.localPosition = localPoint;
 		} else if (_advice.adviceType == Adviser.AdviceType.BuildBed) {
 			if((float)Screen.width / Screen.height < 1.34F){//for iPad and our config only
 				gameObject.transform.position = GameManager.instance.GUI.normalMode.shopButton.transform.position - new Vector3(0.28F, -0.33F) * Camera.main.orthographicSize;

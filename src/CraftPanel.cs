@@ -161,10 +161,10 @@ public class CraftPanel : Panel
         var time = Helpers.GetCurrentTime();
         // specific_1 is compared with the slot index below to decide how many slots are open for
         // new crafts.
-        var buildingId = GameConfiguration.GetBuilding(Building.userBuilding.building_id).specific_1;
+        var slotsCount = GameConfiguration.GetBuilding(Building.userBuilding.building_id).specific_1;
 
-        var isReadyCrafted = false;
-        var isPauseCrafted = false;
+        var hasActiveCraft = false;
+        var hasUpgradeSlot = false;
 
         // Only running and paused cards go into this list; it is used to close the other action
         // panels.
@@ -231,9 +231,9 @@ public class CraftPanel : Panel
                     craftCard.panel = this;
                     craftCard.canTake = (GameManager.instance.gameState.CanCollect(recipeReward));
                 }
-                else if (!isReadyCrafted)
+                else if (!hasActiveCraft)
                 {
-                    isReadyCrafted = true;
+                    hasActiveCraft = true;
                     _placement = "craftAcceleration";
                  
                     var activeCraft = Instantiate(_exampleActiveCraft, transform);
@@ -287,23 +287,23 @@ public class CraftPanel : Panel
                                     .IconName
                             );
 
-                    var i1 = i;
+                    var craftIndex = i;
                     craftCard.finishButton.onClick.AddListener(() =>
                     {
                         // Charges for the time left when the button is pressed, not the time shown
                         // when the card was drawn.
-                        var timeDiff = Building.userBuilding.crafts[i1].finish_time - Helpers.GetCurrentTime();
+                        var timeDiff = Building.userBuilding.crafts[craftIndex].finish_time - Helpers.GetCurrentTime();
                         GameManager.instance.gameState.TryToBuy(
                                 Helpers.CrystalsToCost(Helpers.GetSpeedUpCost(timeDiff)),
                                 CustomGAVariables.SOURCE_SPEED_UP,
                                 $"Craft_{Building.userBuilding.configuration.group_type}",
                             () =>
                             {
-                                Building.userBuilding.crafts[i1].finish_time = Helpers.GetCurrentTime();
+                                Building.userBuilding.crafts[craftIndex].finish_time = Helpers.GetCurrentTime();
                                 // Moves each later craft earlier by the same span, so the queue
                                 // keeps its spacing. Example: 300 s left moves every queued start
                                 // and finish back by 300 s.
-                                for (var k = i1 + 1;
+                                for (var k = craftIndex + 1;
                                      k < Building.userBuilding.crafts.Count;
                                      k++)
                                 {
@@ -332,20 +332,20 @@ public class CraftPanel : Panel
                                 // Example: a value of 50 with 600 s left cuts 300 s; the int cast
                                 // truncates.
                                 var part = Convert.ToInt32(GameConfiguration.GetCustomVariable("craft_speedup_percent")) / 100f;
-                                var diff = (int) ((Building.userBuilding.crafts[i1].finish_time -
+                                var diff = (int) ((Building.userBuilding.crafts[craftIndex].finish_time -
                                                   Helpers.GetCurrentTime()) * part);
                                 // The time of the first ad speed-up in a series is stored when the
                                 // counter is at zero.
                                 if (GameManager.instance.gameState.craftForAdCount == 0)
                                     GameManager.instance.gameState.craftForAdTime = Helpers.GetCurrentTime();
                                 GameManager.instance.gameState.craftForAdCount++;
-                                Building.userBuilding.crafts[i1].finish_time -= diff;
+                                Building.userBuilding.crafts[craftIndex].finish_time -= diff;
                                 for (var k = 0; k < Building.userBuilding.crafts.Count; k++)
                                 {
                                     var c = Building.userBuilding.crafts[k];
                                     // Ready crafts are skipped so their finish times stay where
                                     // they are; queued crafts move by the same diff as this one.
-                                    if (k == i1 || (c.IsReady)) continue;
+                                    if (k == craftIndex || (c.IsReady)) continue;
                                     Building.userBuilding.crafts[k].start_time -= diff;
                                     Building.userBuilding.crafts[k].finish_time -= diff;
                                 }
@@ -407,16 +407,16 @@ public class CraftPanel : Panel
                 }
             }
             // New craft
-            else if (buildingId > i)
+            else if (slotsCount > i)
             {
                 var empty = Instantiate(_exampleEmptyCraft, transform);
                 empty.name = "empty";
                 empty.SetActive(true);
             }
             // Upgrade building
-            else if (!isPauseCrafted)
+            else if (!hasUpgradeSlot)
             {
-                isPauseCrafted = true;
+                hasUpgradeSlot = true;
                 _placement = "firstCraftingSlots";
                 var newBuilding =
                     GameConfiguration.GetNextLevelBuilding(GameConfiguration.GetBuilding(Building.userBuilding
