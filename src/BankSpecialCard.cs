@@ -70,17 +70,12 @@ public class BankSpecialCard : MonoBehaviour
 
         // Keys are pack action_type values; each shows its own illustration. Dictionary.Add throws
         // if a key repeats.
-        GameObject vip1 = transform.Find("icons/s_bank_icon_vip_ill1").gameObject;
-        icons.Add(7, vip1);
-        GameObject vip2 = transform.Find("icons/s_bank_icon_vip_ill2").gameObject;
-        icons.Add(5, vip2);
-        GameObject vip3 = transform.Find("icons/s_bank_icon_vip_ill3").gameObject;
-        icons.Add(6, vip3);
+        icons.Add(7, transform.Find("icons/s_bank_icon_vip_ill1").gameObject);
+        icons.Add(5, transform.Find("icons/s_bank_icon_vip_ill2").gameObject);
+        icons.Add(6, transform.Find("icons/s_bank_icon_vip_ill3").gameObject);
 
-        GameObject ill1 = transform.Find("icons/s_bank_icon_vip_ill4").gameObject;
-        icons.Add(9, ill1);
-        GameObject ill2 = transform.Find("icons/s_bank_icon_vip_ill5").gameObject;
-        icons.Add(8, ill2);
+        icons.Add(9, transform.Find("icons/s_bank_icon_vip_ill4").gameObject);
+        icons.Add(8, transform.Find("icons/s_bank_icon_vip_ill5").gameObject);
     }
 
     public void FillOfferInfo(ItemPackConfiguration packConfiguration, Product product)
@@ -123,8 +118,7 @@ public class BankSpecialCard : MonoBehaviour
 
                 if (i < packResults.Count)
                 {
-                    ItemPackResultConfiguration packResult = packResults[i];
-                    FillItem(item, packResult);
+                    FillItem(item, packResults[i]);
                 }
             }
 

@@ -203,9 +203,7 @@ public class CraftPanel : Panel
                         StartCoroutine(AnimateReadyCraft(anim));
                     }
 
-                    // Redefine i for delegate
-                    var k = i;
-                    var userCraft = Building.userBuilding.crafts[k];
+                    var userCraft = Building.userBuilding.crafts[i];
                     RecipeConfiguration recipeConfiguration = GameConfiguration.recipeConfiguration.dict[userCraft.recipe_id];
                     var recipeReward = GameConfiguration.GetRecipeResult(recipeConfiguration.id);
                     System.Action takeCraftReward = () =>

@@ -409,12 +409,10 @@ public class MainGUI : MonoBehaviour
     {
         normalMode.diaryButton.transform.Find("Diary_Button_Hero/HeroPresentProgress").GetComponent<ProgressBarBehaviour>().SetCurrentValue(0);
 
-        GameObject indicator = DiaryIndicator.gameObject;
-        indicator.SetActive(GameManager.instance.gameState.heroRewards.list.Count(
+        DiaryIndicator.gameObject.SetActive(GameManager.instance.gameState.heroRewards.list.Count(
             (heroReward) => heroReward.is_taken == 0
         ) > 0);
-        ButtonIndicator indicatorState = DiaryIndicator.GetComponent<ButtonIndicator>();
-        indicatorState.setState(ButtonIndicator.NEEDS_ATTENTION, ButtonIndicator.TYPE_READY, GameManager.instance.gameState.heroRewards.list.Count(
+        DiaryIndicator.GetComponent<ButtonIndicator>().setState(ButtonIndicator.NEEDS_ATTENTION, ButtonIndicator.TYPE_READY, GameManager.instance.gameState.heroRewards.list.Count(
             (heroReward) => heroReward.is_taken == 0
         ));
     }
