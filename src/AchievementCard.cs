@@ -183,8 +183,8 @@ public class AchievementCard : MonoBehaviour
 	{
 		// Item id 3 is shown as crystals and id 1 as experience; both must be present in the
 		// reward list.
-		_crystalLabel.text = Helpers.GetItemWithCount(reward, 3).item_count.ToString();
-		_experienceLabel.text = Helpers.GetItemWithCount(reward, 1).item_count.ToString();
+		_crystalLabel.text = Helpers.GetItemWithCount(reward, ItemConfiguration.ITEM_DIAMONDS).item_count.ToString();
+		_experienceLabel.text = Helpers.GetItemWithCount(reward, ItemConfiguration.ITEM_EXP).item_count.ToString();
 	}
 
 	private bool CanTakeReward
@@ -252,7 +252,7 @@ public class AchievementCard : MonoBehaviour
 	private void DoubleDiamonds(List<AchievementRewardConfiguration> rewards)
 	{
 	    // Single throws unless the reward has exactly one entry with item id 3.
-	    rewards.Single(reward => reward.item_id == 3).item_count *= 2;
+	    rewards.Single(reward => reward.item_id == ItemConfiguration.ITEM_DIAMONDS).item_count *= 2;
 	}
 
 	/// <summary>

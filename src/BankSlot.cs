@@ -55,13 +55,13 @@ public class BankSlot : MonoBehaviour
 	public void SetSlot(int tab, Product product, ItemPackCostConfiguration itemPacksCost, ItemPackResultConfiguration itemPacksResult)
 	{
 		//visibility
-		_moneyImage.SetActive(tab == 0);
-		_crystalImage.SetActive(tab == 1);
+		_moneyImage.SetActive(tab == BankWindow.TAB_GOLD);
+		_crystalImage.SetActive(tab == BankWindow.TAB_CRYSTALS);
 
 		//product count
 		_productCountText.text = itemPacksResult.item_count.ToString();
 		// Item id 2 is labelled as coins and every other id as crystals.
-		_productNameText.text = itemPacksResult.item_id != 2 ? LanguageManager.Instance.GetTextValue("bank_count_crystal") : LanguageManager.Instance.GetTextValue("bank_count_coins");
+		_productNameText.text = itemPacksResult.item_id != ItemConfiguration.ITEM_MONEY ? LanguageManager.Instance.GetTextValue("bank_count_crystal") : LanguageManager.Instance.GetTextValue("bank_count_coins");
 
 		// A store product, when given, supplies the localized price; otherwise the configured cost
 		// is shown with a dollar sign.
@@ -77,7 +77,7 @@ public class BankSlot : MonoBehaviour
 		}
 
 		//action
-		if (GameManager.instance.HasBankX2Action() && tab == 1)
+		if (GameManager.instance.HasBankX2Action() && tab == BankWindow.TAB_CRYSTALS)
 		{
 			_actionBadge.SetActive(true);
 		    _crossing.SetActive(true);

@@ -44,10 +44,10 @@ public class FlyingIcon : MonoBehaviour
 	{
 		// The counter already holds the new exp, so subtracting itemCount recovers the old value;
 		// e.g. level needs 100, exp 105, reward 10 gives 95 before, so the level is crossed.
-		if (itemId == 1) {
+		if (itemId == ItemConfiguration.ITEM_EXP) {
 			int currentLevel = GameManager.instance.gameState.getUserLevel();
 			LevelConfiguration currentLevelConfiguration = GameConfiguration.levels.dict[currentLevel];
-			int exp = GameManager.instance.gameState.getItemCount(1);
+			int exp = GameManager.instance.gameState.getItemCount(ItemConfiguration.ITEM_EXP);
 			int previousExp = exp - itemCount;
 			bool expIncreasesLevel = exp >= currentLevelConfiguration.exp && previousExp < currentLevelConfiguration.exp;
 			if (expIncreasesLevel) {
@@ -136,16 +136,16 @@ public class FlyingIcon : MonoBehaviour
 			if (item.item_type == ItemConfiguration.ITEM_TYPE_COLLECTION) {
 				// Collection items head for the dungeon button regardless of their id.
 				path = CreateSubPath(GameManager.instance.GUI.normalMode.dungeonButton.transform, 100, 50);
-			} else if (itemId == 1) {
+			} else if (itemId == ItemConfiguration.ITEM_EXP) {
 				SoundPlayer.instance.PlayStarSound();
 				path = CreateSubPath(GameManager.instance.GUI.transform.Find("SafeAreaContainer/NormalModeGUI/ExpProgress/Image"), 50, 100);
-			} else if (itemId == 2) {
+			} else if (itemId == ItemConfiguration.ITEM_MONEY) {
 				path = CreateSubPath(GameManager.instance.GUI.transform.Find("SafeAreaContainer/NormalModeGUI/CoinsCounter/Image"), -50, 100);
-			} else if (itemId == 3) {
+			} else if (itemId == ItemConfiguration.ITEM_DIAMONDS) {
 				path = CreateSubPath(GameManager.instance.GUI.transform.Find("SafeAreaContainer/NormalModeGUI/CrystalsCounter/Image"), -50, 100);
-			} else if (itemId == 5) {
+			} else if (itemId == ItemConfiguration.ITEM_TICKET) {
 				path = CreateSubPath(GameManager.instance.GUI.transform.Find("SafeAreaContainer/NormalModeGUI/TicketsCounter/Image"), -50, 100);
-			} else if (itemId == 9) {
+			} else if (itemId == ItemConfiguration.ITEM_SUITCASE_DIAMONDS) {
 				path = CreateSubPath(GameManager.instance.GUI.transform.Find("SafeAreaContainer/NormalModeGUI/Actions/ActionBag"), -50, 100);
 			}else if (ItemConfiguration.IsHeroReputation(itemId)) {
 				path = CreateSubPath(GameManager.instance.GUI.normalMode.diaryButton.transform, -50, -100);
@@ -171,11 +171,11 @@ public class FlyingIcon : MonoBehaviour
 				.Append(transform.DOLocalPath(path, 1.2f, PathType.CatmullRom, PathMode.Sidescroller2D, 100).SetEase(Ease.InCubic))
 				.OnComplete(() => {
 					if (itemCategory == FlyingIcon.CATEGORY_ITEM) {
-						if (itemId == 1) {
+						if (itemId == ItemConfiguration.ITEM_EXP) {
 							// Cleared on landing so game elements stop watching the exp counter.
 							FlyingIcon.ExpForNewLevelIsFlying = false;
 							GameManager.instance.GUI.UpdateExpBar(false, itemCount);
-						} else if (itemId == 2 || itemId == 3 || itemId == 5 || itemId == 8) {
+						} else if (itemId == ItemConfiguration.ITEM_MONEY || itemId == ItemConfiguration.ITEM_DIAMONDS || itemId == ItemConfiguration.ITEM_TICKET || itemId == ItemConfiguration.ITEM_ENERGY) {
 							GameManager.instance.GUI.normalMode.UpdateGUICounter(false, itemId, itemCount);
 						}
 

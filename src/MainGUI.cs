@@ -264,7 +264,7 @@ public class MainGUI : MonoBehaviour
     }
 
     public void OnHomeButtonClick() {
-        GameManager.instance.GUI.showWindow(WINDOW_FRIEND_VISIT, 2, null);
+        GameManager.instance.GUI.showWindow(WINDOW_FRIEND_VISIT, FriendVisitWindow.BACK_HOME, null);
         GameManager.instance.changeUser(null, null, GameManager.instance.saveHolder.save, false);
         TutorialBase.RemoveArrow();
         GameManager.instance.GUI.HideTutorialPopup();
@@ -646,7 +646,7 @@ public class MainGUI : MonoBehaviour
         {
             _heroQuestIndicator.SetActive(true);
             _heroQuestIndicator.transform.Find("HeroPortrait").GetComponent<Image>().sprite = GameManager.instance.GetImage("tab_her_" + heroQuests[0].hero_id + "_i");
-            _heroQuestIndicator.transform.Find("Indicator").GetComponent<ButtonIndicator>().setState(ButtonIndicator.NEEDS_ATTENTION, 0, 0);
+            _heroQuestIndicator.transform.Find("Indicator").GetComponent<ButtonIndicator>().setState(ButtonIndicator.NEEDS_ATTENTION, ButtonIndicator.CONTENT_STATE_ALERT, 0);
         }
         else
         {
@@ -756,7 +756,7 @@ public class MainGUI : MonoBehaviour
 
 
     public void setEditMode() {
-        setMode(2);
+        setMode(MODE_EDIT);
     }
 
 
@@ -1122,7 +1122,7 @@ public class MainGUI : MonoBehaviour
         // Bank analytics tag: a payload of int 1 counts as crystals, and anything else, including
         // null, counts as coins. This matches ShowBankWithCrystals passing 1 and ShowBankWithGold
         // passing 0.
-        string tag = !windowName.Equals(WINDOW_BANK) ? null : !(payload is int) || (int)payload != 1 ? Helpers.TagAnalyticsCoins : Helpers.TagAnalyticsCrystals;
+        string tag = !windowName.Equals(WINDOW_BANK) ? null : !(payload is int) || (int)payload != BankWindow.TAB_CRYSTALS ? Helpers.TagAnalyticsCoins : Helpers.TagAnalyticsCrystals;
         
         AnalyticsProcessor.TrackWindowOpen(windowName, tag);
     }
@@ -1142,12 +1142,12 @@ public class MainGUI : MonoBehaviour
 
     public void ShowBankWithGold()
     {
-        showWindow(WINDOW_BANK, 0, () => { });
+        showWindow(WINDOW_BANK, BankWindow.TAB_GOLD, () => { });
     }
 
     public void ShowBankWithCrystals()
     {
-        showWindow(WINDOW_BANK, 1, () => { });
+        showWindow(WINDOW_BANK, BankWindow.TAB_CRYSTALS, () => { });
     }
 
     public void ShowSuitcaseWindow() {

@@ -109,7 +109,7 @@ public class NormalModeGUI : MonoBehaviour {
         _bank25ActionCoinsIcon = _bank25ActionBadge.transform.Find("Coins").gameObject;
         _bank25ActionBadge.GetComponent<Button>().onClick.RemoveAllListeners();
         _bank25ActionBadge.GetComponent<Button>().onClick.AddListener(() => {
-            if (GameManager.instance.GetRunning25ActionItemId() == 3)
+            if (GameManager.instance.GetRunning25ActionItemId() == ItemConfiguration.ITEM_DIAMONDS)
                 GameManager.instance.GUI.ShowBankWithCrystals();
             else
                 GameManager.instance.GUI.ShowBankWithGold();
@@ -117,15 +117,15 @@ public class NormalModeGUI : MonoBehaviour {
     }
 
     void Start() {
-        EventManager.StartListening("EventManager.ItemCountDecreased." + 2, OnMoneyDecreased);
-        EventManager.StartListening("EventManager.ItemCountDecreased." + 3, OnCrystalsDecreased);
-        EventManager.StartListening("EventManager.ItemCountDecreased." + 5, OnTicketsDecreased);
-        EventManager.StartListening("EventManager.ItemCountDecreased." + 8, OnEnergyDecreased);
+        EventManager.StartListening("EventManager.ItemCountDecreased." + ItemConfiguration.ITEM_MONEY, OnMoneyDecreased);
+        EventManager.StartListening("EventManager.ItemCountDecreased." + ItemConfiguration.ITEM_DIAMONDS, OnCrystalsDecreased);
+        EventManager.StartListening("EventManager.ItemCountDecreased." + ItemConfiguration.ITEM_TICKET, OnTicketsDecreased);
+        EventManager.StartListening("EventManager.ItemCountDecreased." + ItemConfiguration.ITEM_ENERGY, OnEnergyDecreased);
 
-        UpdateGUICounter(true, 2);
-        UpdateGUICounter(true, 3);
-        UpdateGUICounter(true, 5);
-        UpdateGUICounter(true, 8);
+        UpdateGUICounter(true, ItemConfiguration.ITEM_MONEY);
+        UpdateGUICounter(true, ItemConfiguration.ITEM_DIAMONDS);
+        UpdateGUICounter(true, ItemConfiguration.ITEM_TICKET);
+        UpdateGUICounter(true, ItemConfiguration.ITEM_ENERGY);
 
         _moneySizeRebuilded = false;
         _crystalSizeRebuilded = false;
@@ -197,29 +197,29 @@ public class NormalModeGUI : MonoBehaviour {
     /// </summary>
     public void UpdateGUICounter(bool initial, int itemId, int itemCount = 0) {
         if (initial) {
-            if (itemId == 2) {
+            if (itemId == ItemConfiguration.ITEM_MONEY) {
                 _currentMoneyCount = _savedMoneyCount = _displayedMoneyCount = GameManager.instance.gameState.getItemCount(itemId, GameManager.instance.atFriendsFarm);
                 moneyLabel.text = _displayedMoneyCount.ToString();
                 return;
             }
-            if (itemId == 3) {
+            if (itemId == ItemConfiguration.ITEM_DIAMONDS) {
                 _currentCrystalsCount = _savedCrystalsCount = _displayedCrystalsCount = GameManager.instance.gameState.getItemCount(itemId, GameManager.instance.atFriendsFarm);
                 crystalsLabel.text = _displayedCrystalsCount.ToString();
                 return;
             }
-            if (itemId == 5) {
+            if (itemId == ItemConfiguration.ITEM_TICKET) {
                 _currentTicketsCount = _savedTicketsCount = _displayedTicketsCount = GameManager.instance.gameState.getItemCount(itemId, GameManager.instance.atFriendsFarm);
                 ticketsLabel.text = _displayedTicketsCount.ToString();
                 return;
             }
-            if (itemId == 8) {
+            if (itemId == ItemConfiguration.ITEM_ENERGY) {
                 _currentEnergyCount = _savedEnergyCount = _displayedEnergyCount = GameManager.instance.gameState.getItemCount(itemId, GameManager.instance.atFriendsFarm);
                 energyLabel.text = _displayedEnergyCount.ToString();
                 return;
             }
         }
         else {
-            if (itemId == 2) {
+            if (itemId == ItemConfiguration.ITEM_MONEY) {
                 // The tween starts from the value currently shown, not the old target, so a second
                 // gain during a running tween carries on without a jump backwards.
                 _savedMoneyCount = _displayedMoneyCount;
@@ -227,19 +227,19 @@ public class NormalModeGUI : MonoBehaviour {
                 _moneyTimer = 0;
                 return;
             }
-            if (itemId == 3) {
+            if (itemId == ItemConfiguration.ITEM_DIAMONDS) {
                 _savedCrystalsCount = _displayedCrystalsCount;
                 _currentCrystalsCount += itemCount;
                 _crystalsTimer = 0;
                 return;
             }
-            if (itemId == 5) {
+            if (itemId == ItemConfiguration.ITEM_TICKET) {
                 _savedTicketsCount = _displayedTicketsCount;
                 _currentTicketsCount += itemCount;
                 _ticketsTimer = 0;
                 return;
             }
-            if (itemId == 8) {
+            if (itemId == ItemConfiguration.ITEM_ENERGY) {
                 _savedEnergyCount = _displayedEnergyCount;
                 _currentEnergyCount += itemCount;
                 _energyTimer = 0;
@@ -253,21 +253,21 @@ public class NormalModeGUI : MonoBehaviour {
     /// the On*Decreased handlers.
     /// </summary>
     public void UpdateGUICountersToActual () {
-        int itemCountMoney = GameManager.instance.gameState.getItemCount(2, GameManager.instance.atFriendsFarm);
+        int itemCountMoney = GameManager.instance.gameState.getItemCount(ItemConfiguration.ITEM_MONEY, GameManager.instance.atFriendsFarm);
         if (itemCountMoney > _currentMoneyCount) {
-            UpdateGUICounter(false, 2, itemCountMoney - _currentMoneyCount);
+            UpdateGUICounter(false, ItemConfiguration.ITEM_MONEY, itemCountMoney - _currentMoneyCount);
         }
-        int itemCountCrystals = GameManager.instance.gameState.getItemCount(3, GameManager.instance.atFriendsFarm);
+        int itemCountCrystals = GameManager.instance.gameState.getItemCount(ItemConfiguration.ITEM_DIAMONDS, GameManager.instance.atFriendsFarm);
         if (itemCountCrystals > _currentCrystalsCount) {
-            UpdateGUICounter(false, 3, itemCountCrystals - _currentCrystalsCount);
+            UpdateGUICounter(false, ItemConfiguration.ITEM_DIAMONDS, itemCountCrystals - _currentCrystalsCount);
         }
-        int itemCountTickets = GameManager.instance.gameState.getItemCount(5, GameManager.instance.atFriendsFarm);
+        int itemCountTickets = GameManager.instance.gameState.getItemCount(ItemConfiguration.ITEM_TICKET, GameManager.instance.atFriendsFarm);
         if (itemCountTickets > _currentTicketsCount) {
-            UpdateGUICounter(false, 5, itemCountTickets - _currentTicketsCount);
+            UpdateGUICounter(false, ItemConfiguration.ITEM_TICKET, itemCountTickets - _currentTicketsCount);
         }
-        int itemCountEnergy = GameManager.instance.gameState.getItemCount(8, GameManager.instance.atFriendsFarm);
+        int itemCountEnergy = GameManager.instance.gameState.getItemCount(ItemConfiguration.ITEM_ENERGY, GameManager.instance.atFriendsFarm);
         if (itemCountEnergy > _currentEnergyCount) {
-            UpdateGUICounter(false, 8, itemCountEnergy - _currentEnergyCount);
+            UpdateGUICounter(false, ItemConfiguration.ITEM_ENERGY, itemCountEnergy - _currentEnergyCount);
         }
     }
 
@@ -276,21 +276,21 @@ public class NormalModeGUI : MonoBehaviour {
     /// running keeps its offset and finishes at the new target.
     /// </summary>
     void OnMoneyDecreased () {
-        var grow = GameManager.instance.gameState.getItemCount(2, GameManager.instance.atFriendsFarm) - _currentMoneyCount;
+        var grow = GameManager.instance.gameState.getItemCount(ItemConfiguration.ITEM_MONEY, GameManager.instance.atFriendsFarm) - _currentMoneyCount;
         _currentMoneyCount += grow;
         _displayedMoneyCount += grow;
         _savedMoneyCount += grow;
         moneyLabel.text = _displayedMoneyCount.ToString();
     }
     void OnCrystalsDecreased () {
-        var grow = GameManager.instance.gameState.getItemCount(3, GameManager.instance.atFriendsFarm) - _currentCrystalsCount;
+        var grow = GameManager.instance.gameState.getItemCount(ItemConfiguration.ITEM_DIAMONDS, GameManager.instance.atFriendsFarm) - _currentCrystalsCount;
         _currentCrystalsCount += grow;
         _displayedCrystalsCount += grow;
         _savedCrystalsCount += grow;
         crystalsLabel.text = _displayedCrystalsCount.ToString();
     }
     void OnTicketsDecreased () {
-        var grow = GameManager.instance.gameState.getItemCount(5, GameManager.instance.atFriendsFarm) - _currentTicketsCount;
+        var grow = GameManager.instance.gameState.getItemCount(ItemConfiguration.ITEM_TICKET, GameManager.instance.atFriendsFarm) - _currentTicketsCount;
         _currentTicketsCount += grow;
         _displayedTicketsCount += grow;
         _savedTicketsCount += grow;
@@ -298,7 +298,7 @@ public class NormalModeGUI : MonoBehaviour {
     }
 
     void OnEnergyDecreased () {
-        var grow = GameManager.instance.gameState.getItemCount(8, GameManager.instance.atFriendsFarm) - _currentEnergyCount;
+        var grow = GameManager.instance.gameState.getItemCount(ItemConfiguration.ITEM_ENERGY, GameManager.instance.atFriendsFarm) - _currentEnergyCount;
         _currentEnergyCount += grow;
         _displayedEnergyCount += grow;
         _savedEnergyCount += grow;
@@ -310,7 +310,7 @@ public class NormalModeGUI : MonoBehaviour {
     /// </summary>
     public void UpdateForLocation(int location) {
         switch (location) {
-            case 2: // floating
+            case MainGUI.LOCATION_DUNGEON: // floating
                 friendsButton.gameObject.SetActive (true);
                 editorButton.gameObject.SetActive (false);
                 eventButton.gameObject.SetActive (false);
@@ -332,7 +332,7 @@ public class NormalModeGUI : MonoBehaviour {
                 ticketsCounter.SetActive (false);
                 GameManager.instance.GUI.FriendsIndicator.gameObject.SetActive (false);
                 break;
-            case 1: // main farm
+            case MainGUI.LOCATION_MAP: // main farm
                 friendsButton.gameObject.SetActive (true);
                 editorButton.gameObject.SetActive (true);
                 eventButton.gameObject.SetActive (GameManager.instance.gameState.HasActiveEvent);
@@ -413,7 +413,7 @@ public class NormalModeGUI : MonoBehaviour {
             var itemId = GameManager.instance.GetRunning25ActionItemId();
             _bank25ActionBadge.SetActive(true);
             // Item id 3 means crystals. Any other id shows the coins icon.
-            var isCrystals = itemId == 3;
+            var isCrystals = itemId == ItemConfiguration.ITEM_DIAMONDS;
             // SetActive is only called when the state actually differs.
             if (_bank25ActionCrystalsIcon.activeSelf != isCrystals)
                 _bank25ActionCrystalsIcon.SetActive(isCrystals);
