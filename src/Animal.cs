@@ -203,7 +203,7 @@ public class Animal : MonoBehaviour
 
     Vector2 GetNextPosition()
     {
-        Vector2 position = GeneratePostiton();
+        Vector2 position = GeneratePosition();
         // Up to 50 tries for a point with no other animal near it; after that the last point is
         // used anyway.
         for (int i = 0; i < 50; ++i)
@@ -212,12 +212,12 @@ public class Animal : MonoBehaviour
             {
                 break;
             }
-            position = GeneratePostiton();
+            position = GeneratePosition();
         }
         return position;
     }
 
-    Vector2 GeneratePostiton()
+    Vector2 GeneratePosition()
     {
         // A random row, then a random x within that row's bounds; the row value becomes the target
         // y.
