@@ -221,10 +221,10 @@ public class Animal : MonoBehaviour
     {
         // A random row, then a random x within that row's bounds; the row value becomes the target
         // y.
-        int key = UnityEngine.Random.Range(0, positionsRange.Keys.Count);
-        float z = positionsRange.Keys.ToArray()[key];
-        float x = UnityEngine.Random.Range(positionsRange[z].x, positionsRange[z].y);
-        return new Vector2(x, z);
+        int index = UnityEngine.Random.Range(0, positionsRange.Keys.Count);
+        float y = positionsRange.Keys.ToArray()[index];
+        float x = UnityEngine.Random.Range(positionsRange[y].x, positionsRange[y].y);
+        return new Vector2(x, y);
     }
 
     /// <summary>

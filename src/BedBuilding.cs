@@ -68,7 +68,7 @@ public class BedBuilding : Building
                 {
                     return seedConfiguration.user_level;
                 }).ToList();
-                bool needToPushMore = false;
+                bool lockedOneAdded = false;
 
                 foreach (var seedConfiguration in sortedAllSeedsList)
                 {
@@ -78,10 +78,10 @@ public class BedBuilding : Building
                     }
                     else
                     {
-                        if (!needToPushMore)
+                        if (!lockedOneAdded)
                         {
                             filteredSeedConfigurationsList.Add(seedConfiguration);
-                            needToPushMore = true;
+                            lockedOneAdded = true;
                         }
                     }
                 }

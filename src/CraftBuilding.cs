@@ -146,22 +146,22 @@ public class CraftBuilding : Building {
             return;
         }
 
-        Vector2 temp;
+        Vector2 position;
         // The anchor is, in order of preference, the tutorial arrow, then the top corner, then the
         // building itself, converted from world space to GUI-local space.
         if (tutorialArrowPosition != null) {
             RectTransformUtility.ScreenPointToLocalPointInRectangle(GameManager.instance.GUI.transform as RectTransform,
-                Camera.main.WorldToScreenPoint(tutorialArrowPosition.transform.parent.TransformPoint(tutorialArrowPosition.transform.localPosition)), Camera.main, out temp);
+                Camera.main.WorldToScreenPoint(tutorialArrowPosition.transform.parent.TransformPoint(tutorialArrowPosition.transform.localPosition)), Camera.main, out position);
         } else if (topCornerPosition != null) {
             RectTransformUtility.ScreenPointToLocalPointInRectangle(GameManager.instance.GUI.transform as RectTransform,
-                Camera.main.WorldToScreenPoint(topCornerPosition.transform.parent.TransformPoint(topCornerPosition.transform.localPosition)), Camera.main, out temp);
+                Camera.main.WorldToScreenPoint(topCornerPosition.transform.parent.TransformPoint(topCornerPosition.transform.localPosition)), Camera.main, out position);
         }
         else {
             RectTransformUtility.ScreenPointToLocalPointInRectangle(GameManager.instance.GUI.transform as RectTransform,
-                Camera.main.WorldToScreenPoint(transform.parent.TransformPoint(transform.localPosition)), Camera.main, out temp);
+                Camera.main.WorldToScreenPoint(transform.parent.TransformPoint(transform.localPosition)), Camera.main, out position);
         }
 
-        _readyCraftIndicator.transform.localPosition = temp;
+        _readyCraftIndicator.transform.localPosition = position;
     }
 
     private void OnDestroy() {
@@ -239,15 +239,15 @@ public class CraftBuilding : Building {
         {
             return recipeConfiguration.user_level;
         }).ToList();
-        bool needToPushMore = false;
+        bool lockedOneAdded = false;
         foreach (var recipeConfiguration in sortedAllRecipesList) {
             
             if (recipeConfiguration.user_level <= level) {
                 filteredRecipeConfigurationsList.Add(recipeConfiguration);
             } else {
-                if (!needToPushMore) {
+                if (!lockedOneAdded) {
                     filteredRecipeConfigurationsList.Add(recipeConfiguration);
-                    needToPushMore = true;
+                    lockedOneAdded = true;
                 }
             }
         }
@@ -286,11 +286,11 @@ public class CraftBuilding : Building {
 				time = Mathf.Max(time, userBuilding.crafts[i].finish_time);
 			}
 		}
-		UserCraft craftQueue = new UserCraft();
-		craftQueue.recipe_id = recipe.id;
-		craftQueue.start_time = time;
-		craftQueue.finish_time = time + recipe.TimeWithBonuses;
-		userBuilding.crafts.Add(craftQueue);
+		UserCraft craft = new UserCraft();
+		craft.recipe_id = recipe.id;
+		craft.start_time = time;
+		craft.finish_time = time + recipe.TimeWithBonuses;
+		userBuilding.crafts.Add(craft);
 		_isCrafting = true;
 		_animation.state.SetAnimation(0, "animation", true);
 	}

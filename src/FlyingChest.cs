@@ -64,8 +64,8 @@ public class FlyingChest : Building {
 
     public override void OnClick(bool fromSwype = false, string swypeType = "", int swypeItemId = 0)
     {
-        int l = GameManager.instance.gameState.getUserLevel();
-        if (l >= CHEST_LEVEL)
+        int level = GameManager.instance.gameState.getUserLevel();
+        if (level >= CHEST_LEVEL)
         {
             // Destroyed before the window opens; the chest is passed on and the window takes over
             // its handling.
@@ -97,7 +97,7 @@ public class FlyingChest : Building {
         UserChest chest = null;
         Debug.Log("__FL_CHEST__ Generate chest");
 
-        int l = GameManager.instance.gameState.getUserLevel();
+        int level = GameManager.instance.gameState.getUserLevel();
         int usedFreeChests = GameManager.instance.gameState.heroChests.list.Where(heroChest => heroChest.is_taken == true).ToList().Count;
 
         if (usedFreeChests == 0)
@@ -132,7 +132,7 @@ public class FlyingChest : Building {
         {
             // Below level 15 the roll is 0 to 79, so the last branch cannot happen; e.g. rolls
             // 0–19 give item 3, 20–29 give item 2, 30–79 give a building item.
-            int random = UnityEngine.Random.Range(0, (l < 15)? 80 : 100);
+            int random = UnityEngine.Random.Range(0, (level < 15)? 80 : 100);
 
             if (random < 20)
             {
@@ -191,7 +191,7 @@ public class FlyingChest : Building {
 	                items.Add(ItemConfiguration.ITEM_GOGGLE);
 	            }
 
-	            if (l >= 15)
+	            if (level >= 15)
 	            {
 	                items.Add(ItemConfiguration.ITEM_MINE_DYNAMITE);
 	                items.Add(ItemConfiguration.ITEM_MINE_SQUIB);

@@ -209,16 +209,16 @@ public class TreeBuilding : Building
 	public override void OnCreateBuilding()
 	{
 		base.OnCreateBuilding();
-		var item = GameManager.instance.gameState.GetUserTree(userBuilding.id);
+		var savedTree = GameManager.instance.gameState.GetUserTree(userBuilding.id);
 
-		if (item == null)
+		if (savedTree == null)
 		{
 			userTree = new UserTree(this);
 			GameManager.instance.gameState.treesHolder.add(userTree);
 		}
 		else
 		{
-			userTree = item;
+			userTree = savedTree;
 		}
 	}
 

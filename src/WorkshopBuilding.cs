@@ -44,11 +44,11 @@ public class WorkshopBuilding : Building
 
 		if (GameManager.instance.gameState.nextWorkshopTime < Helpers.GetCurrentTime())
 		{
-			List<ItemWithCount> crystalReward = new List<ItemWithCount>() { new ItemWithCount() { item_id = GameManager.instance.gameState.nextWorkshopItem, item_count = 1 } };
-			GameManager.instance.gameState.TryToCollect(crystalReward, "Unknown", 0, () =>
+			List<ItemWithCount> reward = new List<ItemWithCount>() { new ItemWithCount() { item_id = GameManager.instance.gameState.nextWorkshopItem, item_count = 1 } };
+			GameManager.instance.gameState.TryToCollect(reward, "Unknown", 0, () =>
 			{
 				SoundPlayer.instance.PlayStarSound();
-				FlyingIcon.AnimateIcons(crystalReward, transform);
+				FlyingIcon.AnimateIcons(reward, transform);
 				// A new bonus item is generated only after the collect succeeds, which moves
 				// nextWorkshopTime forward.
 				WorkshopBonus.GenerateNewItem();
