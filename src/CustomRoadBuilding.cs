@@ -60,10 +60,10 @@ public class CustomRoadBuilding : Building {
 	public void UpdateBinds(bool updateNeighbours  = false){
 		// Neighbours are two cells away along each axis, and each axis maps to one diagonal of the
 		// iso view.
-		bottomLeft = GameManager.instance.location.GetBuildingOnPosition (this.userBuilding.coords_x, this.userBuilding.coords_y - 2, 0);	
-		bottomRight = GameManager.instance.location.GetBuildingOnPosition (this.userBuilding.coords_x + 2, this.userBuilding.coords_y, 0);
-		topLeft = GameManager.instance.location.GetBuildingOnPosition (this.userBuilding.coords_x - 2, this.userBuilding.coords_y, 0);
-		topRight = GameManager.instance.location.GetBuildingOnPosition (this.userBuilding.coords_x, this.userBuilding.coords_y + 2, 0);
+		bottomLeft = GameManager.instance.location.GetBuildingOnPosition (this.userBuilding.coords_x, this.userBuilding.coords_y - 2, UserBuilding.POSITION_MAP);	
+		bottomRight = GameManager.instance.location.GetBuildingOnPosition (this.userBuilding.coords_x + 2, this.userBuilding.coords_y, UserBuilding.POSITION_MAP);
+		topLeft = GameManager.instance.location.GetBuildingOnPosition (this.userBuilding.coords_x - 2, this.userBuilding.coords_y, UserBuilding.POSITION_MAP);
+		topRight = GameManager.instance.location.GetBuildingOnPosition (this.userBuilding.coords_x, this.userBuilding.coords_y + 2, UserBuilding.POSITION_MAP);
 
 		bool hasBL = false;
 		bool hasBR = false;

@@ -72,7 +72,7 @@ public class FlyStorage : MonoBehaviour {
 	
 	public void UpdateProgress (bool initial = false)
 	{
-		float fullCount = GameConfiguration.GetBuilding(GameManager.instance.gameState.GetBuildingsByType(6)[0].building_id).specific_1;
+		float fullCount = GameConfiguration.GetBuilding(GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_WAREHOUSE)[0].building_id).specific_1;
 		float itemsCount = GameManager.instance.gameState.GetWarehouseItemsCount();
 		if (initial)
 		{

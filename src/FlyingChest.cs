@@ -105,7 +105,7 @@ public class FlyingChest : Building {
             Debug.Log("__FL_CHEST__ Returned -3- ITEM_DIAMONDS");
             chest = new UserChest() 
             { 
-                item_id = 3,
+                item_id = ItemConfiguration.ITEM_DIAMONDS,
                 item_count = 3,
                 hard_paid = false,
                 is_taken = false,
@@ -119,7 +119,7 @@ public class FlyingChest : Building {
             Debug.Log("__FL_CHEST__ Returned -5- ITEM_DIAMONDS");
             chest = new UserChest() 
             { 
-                item_id = 3,
+                item_id = ItemConfiguration.ITEM_DIAMONDS,
                 item_count = 5,
                 hard_paid = true,
                 is_taken = false,
@@ -132,14 +132,14 @@ public class FlyingChest : Building {
         {
             // Below level 15 the roll is 0 to 79, so the last branch cannot happen; e.g. rolls
             // 0–19 give item 3, 20–29 give item 2, 30–79 give a building item.
-            int random = UnityEngine.Random.Range(0, (level < 15)? 80 : 100);
+            int random = UnityEngine.Random.Range(0, (level < MineBuilding.MINE_LEVEL)? 80 : 100);
 
             if (random < 20)
             {
                 Debug.Log("__FL_CHEST__ Returned ITEM_DIAMONDS, random < 20");
 	            chest = new UserChest() 
 	            { 
-					item_id = 3,
+					item_id = ItemConfiguration.ITEM_DIAMONDS,
 					item_count = UnityEngine.Random.Range(4, 6),
 					hard_paid = false,
 					is_taken = false,
@@ -153,7 +153,7 @@ public class FlyingChest : Building {
 	            Debug.Log("__FL_CHEST__ Returned ITEM_MONEY, random < 30");
 	            chest = new UserChest() 
 	            { 
-	            	item_id = 2,
+	            	item_id = ItemConfiguration.ITEM_MONEY,
 					item_count = GameConfiguration.GetDailyReward(4).item_count,
 					hard_paid = false,
 	            	is_taken = false,
@@ -191,7 +191,7 @@ public class FlyingChest : Building {
 	                items.Add(ItemConfiguration.ITEM_GOGGLE);
 	            }
 
-	            if (level >= 15)
+	            if (level >= MineBuilding.MINE_LEVEL)
 	            {
 	                items.Add(ItemConfiguration.ITEM_MINE_DYNAMITE);
 	                items.Add(ItemConfiguration.ITEM_MINE_SQUIB);
