@@ -196,8 +196,7 @@ public class CraftBuilding : Building {
         if (_zzzIndicator == null) {
         	// The indicator is created lazily on first use and added to the depth positioner so it
         	// sorts with the building.
-        	ZzzIndicator zzz = Resources.Load<ZzzIndicator>("zzz");
-			_zzzIndicator = Instantiate(zzz);
+			_zzzIndicator = Instantiate(Resources.Load<ZzzIndicator>("zzz"));
 			_zzzIndicator.transform.parent = gameObject.transform;
             _zzzIndicator.transform.localPosition = new Vector3(0, sizeY * 0.36f / 2);
             _depthPositioner.innerRenderers.Add(_zzzIndicator.GetComponent<MeshRenderer>());

@@ -24,8 +24,7 @@ public class Grid
 		float ybg = localPoint.y-Grid.ky*localPoint.x;
 		// Floor and ceiling snap the point to the cell containing it; the second axis is negated
 		// back.
-		Vector3 isoPoint = new Vector3(Mathf.Floor((ysm-Grid.b0)/RHOMBUS_HEIGHT), -Mathf.Ceil((ybg-Grid.b0)/RHOMBUS_HEIGHT), 0);
-		return isoPoint;
+		return new Vector3(Mathf.Floor((ysm-Grid.b0)/RHOMBUS_HEIGHT), -Mathf.Ceil((ybg-Grid.b0)/RHOMBUS_HEIGHT), 0);
 	}
 
 	public static Vector3 isoToScr(Vector3 point)
@@ -33,8 +32,7 @@ public class Grid
 		// Inverse of scrToIso: with ky-kx = 1, cell (1,1) gives x = 0.72.
 		float x = RHOMBUS_HEIGHT*(point.x+point.y)/(Grid.ky-Grid.kx);
 		float y = Grid.kx*x + (Grid.b0 + RHOMBUS_HEIGHT*point.x);
-		Vector3 scrPoint = new Vector3(x, -y, 0);
-		return scrPoint;
+		return new Vector3(x, -y, 0);
 	}
 
 	public static bool cellOnGrid(int x, int y)

@@ -105,7 +105,7 @@ public class WarehouseBuilding : Building
 			{
 				// Random.Range with ints excludes the upper bound, so only "animation1" or
 				// "animation2" play, every 3 to 5 seconds.
-				_currentAnimationObject.GetComponent<SkeletonAnimation>().state.SetAnimation(0, "animation" + Random.Range(1, 3), false);
+				_currentAnimationObject.state.SetAnimation(0, "animation" + Random.Range(1, 3), false);
 			}
 			yield return new WaitForSeconds(Random.Range(3.0f, 5.0f));
 		}
