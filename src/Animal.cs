@@ -203,7 +203,7 @@ public class Animal : MonoBehaviour
 
     Vector2 GetNextPosition()
     {
-        Vector2 position = GeneratePostiton();
+        Vector2 position = GeneratePosition();
         // Up to 50 tries for a point with no other animal near it; after that the last point is
         // used anyway.
         for (int i = 0; i < 50; ++i)
@@ -212,19 +212,19 @@ public class Animal : MonoBehaviour
             {
                 break;
             }
-            position = GeneratePostiton();
+            position = GeneratePosition();
         }
         return position;
     }
 
-    Vector2 GeneratePostiton()
+    Vector2 GeneratePosition()
     {
         // A random row, then a random x within that row's bounds; the row value becomes the target
         // y.
-        int key = UnityEngine.Random.Range(0, positionsRange.Keys.Count);
-        float z = positionsRange.Keys.ToArray()[key];
-        float x = UnityEngine.Random.Range(positionsRange[z].x, positionsRange[z].y);
-        return new Vector2(x, z);
+        int index = UnityEngine.Random.Range(0, positionsRange.Keys.Count);
+        float y = positionsRange.Keys.ToArray()[index];
+        float x = UnityEngine.Random.Range(positionsRange[y].x, positionsRange[y].y);
+        return new Vector2(x, y);
     }
 
     /// <summary>
