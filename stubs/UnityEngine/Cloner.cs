@@ -41,10 +41,10 @@ namespace UnityEngine
             copy.transform.CopyFrom(source.transform);
             foreach (var c in source.components.Skip(1))
             {
-                var k = (Component)Activator.CreateInstance(c.GetType(), true);
-                if (k is Behaviour b) b.enabledValue = ((Behaviour)c).enabledValue;
-                copy.Attach(k);
-                map[c] = k;
+                var componentCopy = (Component)Activator.CreateInstance(c.GetType(), true);
+                if (componentCopy is Behaviour b) b.enabledValue = ((Behaviour)c).enabledValue;
+                copy.Attach(componentCopy);
+                map[c] = componentCopy;
             }
             foreach (var child in source.transform.children)
                 Copy(child.gameObject, copy.transform, map);
